@@ -1,0 +1,12 @@
+namespace DataManagerAPI.Databases.FreePBX
+{
+    /// <summary>
+    /// Settings for one hardware module, stored as raw bytes.
+    /// </summary>
+    public class DahdiAdvancedModules
+    {
+        public int Id { get; set; }
+        public string ModuleName { get; set; }
+        public byte[] Settings { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace DataManagerAPI.Service
+{
+    public interface IAccountService
+    {
+        void LoginWithToken();
+    }
+}

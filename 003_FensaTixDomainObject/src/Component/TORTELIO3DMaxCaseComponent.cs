@@ -1,0 +1,20 @@
+using FensaTix.Enumeration;
+using FensaTix.DomainObject.ViewModel;
+using DB = FensaTix.Database;
+
+namespace FensaTix.DomainObject.Component
+{
+    public class TORTELIO3DMaxCaseComponent : BodyCaseComponent
+    {
+        /// <summary>
+        /// A constant getter, so it returns this name even when a base-class constructor calls it.
+        /// </summary>
+        protected override string OdooProductName { get => "3D Max Metal Case"; }
+        public TORTELIO3DMaxCaseComponent(ComponentVM componentVM) : base(componentVM)
+        {
+            // Runs only after the base constructor finishes, so BodyCaseComponent state is set up
+            // first.
+            SetComponentVariantList();
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using FensaTix.Database.RetailCamControlPanel;
+using FensaTix.Domain.Objects.InternalDataSetModels;
+using FensaTix.Domain.Utility;
+using FensaTix.FFC.HadesModule.Domain;
+using VelbeMex.ViewModel;
+using FensaTix.Repository;
+using FensaTix.Repository.CentralServerControl;
+using FensaTix.Utility;
+using FensaTix.Utility.ViewModel;
+using FensaTix.v3.Domain.Objects;
+using MetaUtility;
+using MetaUtility.Encryption;
+using MetaUtility.Services;
+using Microsoft.EntityFrameworkCore.Internal;
+using Service.Utility;
+using static FFC_LicenseModuleService.ViewModels.PackageDetailViewModel;
+
+namespace FensaTix.Domain.Services
+{
+    /// <summary>
+    /// Entry point for financial entity lookups by id.
+    /// </summary>
+    public class FinancialEntityManager
+    {
+        public FinancialEntityManager() { }
+
+        /// <summary>
+        /// Builds the entity directly from the id; no lookup or validation happens here.
+        /// </summary>
+        public FinancialEntity GetFinancialEntity(long Id)
+        {
+            var financialEntity = new FinancialEntity(Id);
+            return financialEntity;
+        }
+    }
+}

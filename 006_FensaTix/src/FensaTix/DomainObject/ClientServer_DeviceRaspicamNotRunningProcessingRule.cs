@@ -1,0 +1,68 @@
+using FensaTix.Utility;
+using System;
+using System.Collections.Generic;
+
+namespace FensaTix.DomainObject
+{
+    /// <summary>
+    /// Rule that keeps a scheduled workflow in step with a stored raspicam-not-running rule. It
+    /// takes no settings.
+    /// </summary>
+    public class ClientServer_DeviceRaspicamNotRunningProcessingRule : ClientServer_Rule
+    {
+        private readonly ClientServer_DeviceRaspicamNotRunningProcessingRuleParams _paramObject;
+        protected string DeviceRaspicamNotRunningProcessingRuleTemplate { get; set; } = "device_raspicam_not_running_processing_rule_template";
+
+        public ClientServer_DeviceRaspicamNotRunningProcessingRule(FensaTix.Database.RetailCamControlPanel.Rules ruleEntity) : base(ruleEntity)
+        {
+            try
+            {
+                // Deserializing still runs, so unreadable stored params fail construction even
+                // though no field is used.
+                _paramObject = Params.Deserialize<ClientServer_DeviceRaspicamNotRunningProcessingRuleParams>();
+            }
+            catch
+            {
+                throw new Exception("Failed to deserialize params");
+            }
+        }
+
+        protected string ConstructDagId()
+        {
+            // The create, enable and delete calls all find the workflow by this name alone, so it
+            // has to stay fixed.
+            return $"device_raspicam_not_running_processing__rule_{Id}";
+        }
+
+        public override void OnRuleCreated()
+        {
+            Service.ClientServer_AirflowService.CreateRule(DeviceRaspicamNotRunningProcessingRuleTemplate, ConstructDagId(), GetValuesToReplaceForPlacement());
+        }
+
+        public override void OnRuleUpdated()
+        {
+            Service.ClientServer_AirflowService.SetActiveRule(ConstructDagId(), IsActive);
+        }
+
+        public override void OnRuleDeleted()
+        {
+            Service.ClientServer_AirflowService.DeleteRule(ConstructDagId());
+        }
+
+        /// <summary>
+        /// Only the workflow name and description are filled into the template.
+        /// </summary>
+        protected Dictionary<string, string> GetValuesToReplaceForPlacement()
+        {
+            return new Dictionary<string, string>()
+            {
+                {"DagId", ConstructDagId() },
+                {"DagDescription", "Device Raspicam Not Running Processing Rule" }
+            };
+        }
+
+        class ClientServer_DeviceRaspicamNotRunningProcessingRuleParams
+        {
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using TORTELIOEnum;
+using TORTELIOException;
+using VelbeMex;
+using Itenso.TimePeriod;
+using MetaDataRepository;
+using MetaResponse;
+using Utility;
+using Newtonsoft.Json;
+
+namespace FensaTix.v3.Domain.Objects
+{
+    /// <summary>
+    /// Report entry, the same shape as AnalyticsModel, with nullable folder ids.
+    /// </summary>
+    public class ReportModel
+    {
+        [JsonProperty(PropertyName = "UserName")]
+        public string UserName { get; set; }
+
+        [JsonProperty(PropertyName = "UserRole")]
+        public string UserRole { get; set; }
+
+        [JsonProperty(PropertyName = "FilterHyperlink")]
+        public string FilterHyperlink { get; set; }
+
+        [JsonProperty(PropertyName = "CompanyId")]
+        public long CompanyId { get; set; }
+
+        [JsonProperty(PropertyName = "CompanyName")]
+        public string CompanyName { get; set; }
+
+        /// <summary>
+        /// A missing folder reads as null, not 0.
+        /// </summary>
+        [JsonProperty(PropertyName = "FolderId")]
+        public long? FolderId { get; set; }
+
+        [JsonProperty(PropertyName = "FolderName")]
+        public string FolderName { get; set; }
+
+        /// <summary>
+        /// Null stays distinct from a parent id of 0.
+        /// </summary>
+        [JsonProperty(PropertyName = "ParentFolderId")]
+        public long? ParentFolderId { get; set; }
+
+        [JsonProperty(PropertyName = "ReportType")]
+        public string ReportType { get; set; }
+
+        [JsonProperty(PropertyName = "URL")]
+        public string URL { get; set; }
+    }
+}

@@ -1,0 +1,76 @@
+using System;
+using System.Data.SqlClient;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using FensaTix.Database;
+using MySql.Data.MySqlClient;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace FensaTix.v3.Domain.Services
+{
+    public class DorisManager
+    {
+        public void InsertDataIntoDoris(Object requestBody)
+        {
+            var connectionStr = DBConnection.Connect("DorisClient");
+
+            JObject requestObj = requestBody as JObject;
+
+            string tableName = (string)requestObj["TableName"];
+            JArray requestData = (JArray)requestObj["Data"];
+
+            try
+            {
+                using var conn = new MySqlConnection(connectionStr);
+                conn.Open();
+
+                using var cmd = conn.CreateCommand();
+
+                StringBuilder queryBuilder = new StringBuilder();
+                queryBuilder.Append($"INSERT INTO `{tableName?.Replace("`", "``")}` (");
+                queryBuilder.Append(string.Join(", ", requestData.First().Value<JObject>().Properties().Select(p => $"`{p.Name.Replace("`", "``")}`")));
+                queryBuilder.Append(") VALUES ");
+
+                StringBuilder valuesBuilder = new StringBuilder();
+
+                for (int i = 0; i < requestData.Count; i++)
+                {
+                    JObject data = requestData[i] as JObject;
+                    valuesBuilder.Append("(");
+                    int j = 0;
+                    foreach (JProperty prop in data.Properties())
+                    {
+                        string parameterName = $"@p{i}_{j}";
+                        cmd.Parameters.AddWithValue(parameterName, prop.Value.ToString());
+                        valuesBuilder.Append(parameterName);
+                        if (j < data.Properties().Count() - 1)
+                        {
+                            valuesBuilder.Append(", ");
+                        }
+                        j++;
+                    }
+                    valuesBuilder.Append(")");
+                    if (i < requestData.Count - 1)
+                    {
+                        valuesBuilder.Append(", ");
+                    }
+
+                }
+                queryBuilder.Append(valuesBuilder);
+                cmd.CommandText = queryBuilder.ToString();
+
+                cmd.ExecuteNonQuery();
+
+                conn.Close();
+
+            }
+            catch (Exception e)
+            {
+                throw e;
+            }
+
+        }
+    }
+}

@@ -1,0 +1,17 @@
+#region USING
+using FensaTix.FFCEnum;
+#endregion
+
+namespace Service.ViewModel
+{
+    /// <summary>
+    /// A generic ViewModel for all configuration requests.
+    /// </summary>
+    public class ConfigurationRequestVM : LogBaseVM
+    {
+        /// <summary>
+        /// The various  types of configuration requests.
+        /// </summary>
+        public ConfigurationRequestType RequestType { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+#region USING
+using FensaTix.FFCEnum;
+#endregion
+namespace Service.ViewModel
+{
+    /// <summary>
+    /// Carries a device action identified by its serial number, plus logging fields.
+    /// </summary>
+    public class DeviceActionVM : LogBaseVM
+    {
+        public string DeviceSerial { get; set; }
+    }
+}

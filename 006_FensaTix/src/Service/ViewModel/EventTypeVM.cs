@@ -1,0 +1,7 @@
+namespace Service.ViewModel
+{
+    public class EventTypeVM
+    {
+        public string Name { get; set; }
+    }
+}
