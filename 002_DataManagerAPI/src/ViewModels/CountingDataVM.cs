@@ -1,6 +1,4 @@
-using DataManagerAPI.Databases.IxroLinControlPanel;
 using DataManagerAPI.EnumItem;
-using DataManagerAPI.Utility;
 using System;
 using System.Collections.Generic;
 

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using static DataManagerAPI.EnumItem;
+using DataManagerAPI.EnumItem;
 
 namespace DataManagerAPI.ViewModels
 {

@@ -39,4 +39,11 @@ namespace DataManagerAPI.ViewModels
         public string ToConnectDB { get; set; }
         public string ConnectionString { get; set; }
     }
+
+    /// <summary>
+    /// The Druid section of Config.json; no caller reads its members yet.
+    /// </summary>
+    public class Druid
+    {
+    }
 }

@@ -1,4 +1,5 @@
 using System;
+using VelbeMex.Enums;
 
 namespace VelbeMex.ViewModel
 {

@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace DataManagerAPI.Helpers
+{
+    /// <summary>
+    /// Shared helpers of the program: the config folder, config files, logs and JSON text.
+    /// </summary>
+    public static class Utility
+    {
+        /// <summary>
+        /// The environment variable that names the folder holding Config.json.
+        /// </summary>
+        public const string ConfigDirSetting = "RetailCamModulesConfigDir";
+
+        public static bool IsLocalDebug()
+        {
+            return LoggingManagers.Helper.Utilities.IsLocalDebug();
+        }
+
+        /// <summary>
+        /// The folder of Config.json, with a trailing separator so that callers can append the file name.
+        /// </summary>
+        public static string RetailCamModulesConfigDirPath()
+        {
+            string dir = Environment.GetEnvironmentVariable(ConfigDirSetting);
+            if (string.IsNullOrEmpty(dir))
+            {
+                dir = Path.Combine(Directory.GetCurrentDirectory(), "RetailCamModulesConfig");
+            }
+            return dir.EndsWith(Path.DirectorySeparatorChar) ? dir : dir + Path.DirectorySeparatorChar;
+        }
+
+        /// <summary>
+        /// Reads one setting of Config.json; the host given is the answer when the file has none.
+        /// </summary>
+        public static string GetThisServerDataManagerHostAddress(string key, string host = null)
+        {
+            string path = IsLocalDebug() ? @"C:\RetailCamModulesConfig\Config.json" : RetailCamModulesConfigDirPath() + "Config.json";
+            string value = JObject.Parse(File.ReadAllText(path))[key]?.ToString();
+            return string.IsNullOrEmpty(value) ? host ?? "" : value;
+        }
+
+        /// <summary>
+        /// Appends (or writes) the content to a file under the given folder of the program's working directory.
+        /// </summary>
+        public static void WriteLogs(string content, string folder, string fileName, bool append)
+        {
+            string dir = Path.Combine(Directory.GetCurrentDirectory(), folder.Replace('\\', '/'));
+            Directory.CreateDirectory(dir);
+            string path = Path.Combine(dir, fileName);
+            if (append)
+            {
+                File.AppendAllText(path, content + Environment.NewLine);
+            }
+            else
+            {
+                File.WriteAllText(path, content);
+            }
+        }
+
+        public static string ConvertModelToString(object model, bool indent = true)
+        {
+            return JsonConvert.SerializeObject(model, indent ? Formatting.Indented : Formatting.None);
+        }
+
+        /// <summary>
+        /// Reads a JSON file into one object or a list of them.
+        /// </summary>
+        public class ConvertFileContentToObjects<T>
+        {
+            public T MapContentToObject(string path)
+            {
+                return JsonConvert.DeserializeObject<T>(File.ReadAllText(path));
+            }
+
+            public List<T> MapContentToObjects(string path)
+            {
+                return JsonConvert.DeserializeObject<List<T>>(File.ReadAllText(path));
+            }
+        }
+    }
+}

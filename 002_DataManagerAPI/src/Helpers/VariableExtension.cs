@@ -1,0 +1,50 @@
+using System;
+using System.Collections;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace DataManagerAPI.Helpers
+{
+    public static class VariableExtension
+    {
+        /// <summary>
+        /// The exception's type, message and stack, with those of every inner exception.
+        /// </summary>
+        public static string GetExceptionDetails(this Exception exception)
+        {
+            return exception.ToString();
+        }
+
+        /// <summary>
+        /// True for null, an empty or white-space string, an empty collection or JSON value, and a value type's default.
+        /// </summary>
+        public static bool IsNullOrEmpty(this object value)
+        {
+            switch (value)
+            {
+                case null:
+                    return true;
+                case string text:
+                    return string.IsNullOrWhiteSpace(text);
+                case JContainer container:
+                    return container.Count == 0;
+                case JValue jsonValue:
+                    return jsonValue.Value == null || jsonValue.Value.ToString() == "";
+                case ICollection collection:
+                    return collection.Count == 0;
+            }
+            Type type = value.GetType();
+            return type.IsValueType && value.Equals(Activator.CreateInstance(type));
+        }
+
+        public static bool IsNotNullOrEmpty(this object value)
+        {
+            return !value.IsNullOrEmpty();
+        }
+
+        public static T Deserialize<T>(this string json)
+        {
+            return JsonConvert.DeserializeObject<T>(json);
+        }
+    }
+}

@@ -1,0 +1,31 @@
+namespace LoggingManagers.Helper
+{
+    /// <summary>
+    /// Kind of log record; LoggingModule sends each under its name (GetEnumDescription falls back to it).
+    /// </summary>
+    public enum LogType
+    {
+        DeviceActivityLog,
+        DeviceProductionLog,
+        ComponentActivityLog,
+        SageActivityLog,
+        SageJobStatusLog,
+        ExceptionLog,
+        UserActivityLog,
+        MessageLog,
+    }
+
+    /// <summary>
+    /// What a LogBase record reports.
+    /// </summary>
+    public enum Action
+    {
+    }
+
+    /// <summary>
+    /// Who made the change that a log record reports.
+    /// </summary>
+    public enum UpdatedByUserSource
+    {
+    }
+}

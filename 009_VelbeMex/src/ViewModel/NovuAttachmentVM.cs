@@ -1,0 +1,9 @@
+namespace VelbeMex.ViewModel
+{
+    /// <summary>
+    /// One attachment of SendVerificationEmailVM; no caller reads its members yet.
+    /// </summary>
+    public class NovuAttachmentVM
+    {
+    }
+}
