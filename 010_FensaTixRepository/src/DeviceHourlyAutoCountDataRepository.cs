@@ -1,5 +1,5 @@
 using global::Database.Doris;
-using FensaTix.Database.RetailCamControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using System;
 using System.Collections.Generic;
 using System.Linq;

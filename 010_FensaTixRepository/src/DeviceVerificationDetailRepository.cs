@@ -1,4 +1,4 @@
-using FensaTix.Database.RetailCamControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -9,7 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
-using DataManagerAPI.Databases.IxroLinControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 
 namespace DataManagerAPI.Controllers
 {
@@ -27,7 +27,7 @@ namespace DataManagerAPI.Controllers
         {
             prestoService = new PrestoService();
             processManagerService = new ProcessManagerService();
-            dataRetrieverService = new DataRetrieverService(new Databases.IxroLinControlPanel.IxroLinControlPanelContext());
+            dataRetrieverService = new DataRetrieverService(new Databases.RetailCamControlPanel.RetailCamControlPanelContext());
             fileSystemDatabaseService = new FileSystemDatabaseService();
             _airflowService = airflowService;
         }

@@ -10,7 +10,7 @@ using Database;
 using Database.Database;
 using System.Collections.Concurrent;
 using DataManagerAPI.Service;
-using DataManagerAPI.Databases.IxroLinControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.EnumItem;
 using DataManagerAPI.Databases.IxroLin;
 using Utility.Utility;
@@ -24,7 +24,7 @@ namespace DataManagerAPI.Controllers
     {
         private readonly ProcessManagerService processManagerService;
 
-        public HealthCheckController(IxroLinControlPanelContext ixroLinControlPanelContext)
+        public HealthCheckController(RetailCamControlPanelContext ixroLinControlPanelContext)
         {
             this.processManagerService = new ProcessManagerService();
         }

@@ -3,7 +3,7 @@ using System.Net.Http;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json.Linq;
-using DataManagerAPI.Databases.IxroLinControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.Helpers;
 using DataManagerAPI.Service;
 using DataManagerAPI.ViewModels;
@@ -28,7 +28,7 @@ namespace DataManagerAPI.Controllers
 
         public HeatMapController(IAirflowService airflowService)
         {
-            this.heatMapService = new HeatMapService(new IxroLinControlPanelContext());
+            this.heatMapService = new HeatMapService(new RetailCamControlPanelContext());
         }
 
         [AllowAnonymous]

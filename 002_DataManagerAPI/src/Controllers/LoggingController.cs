@@ -7,7 +7,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using DataManagerAPI.ViewModels;
 using DataManagerAPI.Service;
-using DataManagerAPI.Databases.IxroLinControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using IxroLin.EntityFramework.Entities;
 using Microsoft.EntityFrameworkCore;
 using DataManagerAPI.Helpers;

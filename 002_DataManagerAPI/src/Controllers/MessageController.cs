@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using DataManagerAPI.Databases.IxroLin;
-using DataManagerAPI.Databases.IxroLinControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.Helpers;
 using DataManagerAPI.Service;
 using FensaTix.DomainObject.ViewModel;

@@ -1,5 +1,5 @@
 using DataManagerAPI.Databases;
-using DataManagerAPI.Databases.IxroLinControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.EnumItem;
 using DataManagerAPI.ViewModels;
 using DataManagerAPI.ViewModels.DataObject;
@@ -134,7 +134,7 @@ namespace DataManagerAPI.DataObject
                 {
                     List<long> BranchIds = new List<long>();
                     // A new context per group is disposed right after its branch ids are read.
-                    using (IxroLinControlPanelContext rc = new IxroLinControlPanelContext())
+                    using (RetailCamControlPanelContext rc = new RetailCamControlPanelContext())
                         BranchIds = rc.SiteGroupLinks.Where(w=>w.SiteGroupId == Convert.ToInt64(group)).Select(s=>s.BranchId).ToList();
 
                     var BranchString = string.Join(',', BranchIds);

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using FensaTix.Database.RetailCamControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.ViewModels;
 
 namespace DataManagerAPI.Service

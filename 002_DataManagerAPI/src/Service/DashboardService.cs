@@ -6,7 +6,7 @@ using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using DataManagerAPI.ViewModels;
-using DataManagerAPI.Databases.IxroLinControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.Helpers;
 
 
@@ -16,7 +16,7 @@ namespace DataManagerAPI.Service
     {
         private readonly QueryDataService queryDataService;
 
-        public DashboardService(IxroLinControlPanelContext ixroLinControlPanelContext)
+        public DashboardService(RetailCamControlPanelContext ixroLinControlPanelContext)
         {
             this.queryDataService = new QueryDataService(ixroLinControlPanelContext);
         }

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Data;
 using Database.DataBaseContext.IxroLin;
 using DataManagerAPI.DataCache;
-using DataManagerAPI.Databases.IxroLinControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.Databases.IxroLinControlPanel_v3;
 using DataManagerAPI.Databases.IxroLinDataContext.MysqlDb;
 using DataManagerAPI.Databases.IxroLinDataContext.MysqlDb.IxroLinmodels;

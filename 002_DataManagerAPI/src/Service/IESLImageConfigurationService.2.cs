@@ -1,5 +1,5 @@
 using AutoMapper;
-using DataManagerAPI.Databases.IxroLinControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.EnumItem;
 using DataManagerAPI.Services;
 using DataManagerAPI.Utility;

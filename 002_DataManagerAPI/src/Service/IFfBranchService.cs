@@ -5,7 +5,7 @@ using DataManagerAPI.Models;
 using Microsoft.EntityFrameworkCore;
 using DataManagerAPI.Services;
 using DataManagerAPI.ViewModels;
-using DataManagerAPI.Databases.IxroLinControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.Utility;
 
 namespace DataManagerAPI.Service
@@ -20,10 +20,10 @@ namespace DataManagerAPI.Service
         /// Returns one branch that matches the predicate. The predicate is an expression tree, so
         /// it must be something the query provider can translate.
         /// </summary>
-        Databases.IxroLinControlPanel.Ffbranches GetBranch(Expression<Func<Databases.IxroLinControlPanel.Ffbranches, bool>> where);
+        Databases.RetailCamControlPanel.Ffbranches GetBranch(Expression<Func<Databases.RetailCamControlPanel.Ffbranches, bool>> where);
         /// <summary>
         /// Returns every branch that matches the predicate, so the result can be an empty list.
         /// </summary>
-        List<Databases.IxroLinControlPanel.Ffbranches> GetBranches(Expression<Func<Databases.IxroLinControlPanel.Ffbranches, bool>> where);
+        List<Databases.RetailCamControlPanel.Ffbranches> GetBranches(Expression<Func<Databases.RetailCamControlPanel.Ffbranches, bool>> where);
     }
 }

@@ -7,7 +7,7 @@ using DataManagerAPI.ViewModels;
 using Microsoft.Extensions.Configuration;
 using System.Linq.Expressions;
 using Microsoft.EntityFrameworkCore;
-using DataManagerAPI.Databases.IxroLinControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using System.Threading.Tasks;
 using System.Web.Http;
 using DataManagerAPI.Utility;

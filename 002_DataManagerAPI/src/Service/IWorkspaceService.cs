@@ -1,6 +1,6 @@
 using AutoMapper;
 using AutoMapper.Internal;
-using DataManagerAPI.Databases.IxroLinControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.EnumItem;
 using DataManagerAPI.Services;
 using DataManagerAPI.Utility;

@@ -1,4 +1,4 @@
-using DataManagerAPI.Databases.IxroLinControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,13 +12,13 @@ namespace DataManagerAPI.Services
     /// </summary>
     public class AreaSpaceAmenitysService : IAreaSpaceAmenitiesService
     {
-        private readonly IxroLinControlPanelContext ixroLinControlPanelContext = new IxroLinControlPanelContext();
+        private readonly RetailCamControlPanelContext ixroLinControlPanelContext = new RetailCamControlPanelContext();
 
-        public AreaSpaceAmenitysService(IxroLinControlPanelContext ixroLinControlPanelContext)
+        public AreaSpaceAmenitysService(RetailCamControlPanelContext ixroLinControlPanelContext)
         {
             // The injected context is ignored; this instance always uses a context it builds
             // itself, so changes tracked elsewhere are not seen here.
-            this.ixroLinControlPanelContext = new IxroLinControlPanelContext();
+            this.ixroLinControlPanelContext = new RetailCamControlPanelContext();
         }
 
         /// <summary>

@@ -1,4 +1,4 @@
-using DataManagerAPI.Databases.IxroLinControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,13 +12,13 @@ namespace DataManagerAPI.Services
         /// The field initializer and the constructor each create a context; the constructor's
         /// instance is the one kept.
         /// </summary>
-        private readonly IxroLinControlPanelContext ixroLinControlPanelContext = new IxroLinControlPanelContext();
+        private readonly RetailCamControlPanelContext ixroLinControlPanelContext = new RetailCamControlPanelContext();
 
-        public AreaSpaceConfigurationsService(IxroLinControlPanelContext ixroLinControlPanelContext)
+        public AreaSpaceConfigurationsService(RetailCamControlPanelContext ixroLinControlPanelContext)
         {
             // The context passed in is not used, so instances created by dependency injection do
             // not share its change tracker.
-            this.ixroLinControlPanelContext = new IxroLinControlPanelContext();
+            this.ixroLinControlPanelContext = new RetailCamControlPanelContext();
         }
 
         public AreaSpaceConfigurations GetAreaSpaceConfiguration(Expression<Func<AreaSpaceConfigurations, bool>> where)

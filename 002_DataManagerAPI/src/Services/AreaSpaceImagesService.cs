@@ -1,4 +1,4 @@
-using DataManagerAPI.Databases.IxroLinControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,13 +8,13 @@ namespace DataManagerAPI.Services
 {
     public class AreaSpaceImagesService : IAreaSpaceImagesService
     {
-        private readonly IxroLinControlPanelContext ixroLinControlPanelContext = new IxroLinControlPanelContext();
+        private readonly RetailCamControlPanelContext ixroLinControlPanelContext = new RetailCamControlPanelContext();
 
-        public AreaSpaceImagesService(IxroLinControlPanelContext ixroLinControlPanelContext)
+        public AreaSpaceImagesService(RetailCamControlPanelContext ixroLinControlPanelContext)
         {
             // The injected context is discarded; a fresh one is created, which replaces the one
             // from the field initializer.
-            this.ixroLinControlPanelContext = new IxroLinControlPanelContext();
+            this.ixroLinControlPanelContext = new RetailCamControlPanelContext();
         }
 
         public AreaSpaceImages GetAreaSpaceImage(Expression<Func<AreaSpaceImages, bool>> where)

@@ -181,7 +181,7 @@ namespace DataManagerAPI.Services
                 // part-minute, and an end before the start gives a negative value.
                 var duration = bookRoomConfigModuleVM.EndTime - bookRoomConfigModuleVM.StartTime;
 
-                FensaTix.Database.RetailCamControlPanel.BookingSchedules bookingSchedule = new FensaTix.Database.RetailCamControlPanel.BookingSchedules();
+                DataManagerAPI.Databases.RetailCamControlPanel.BookingSchedules bookingSchedule = new DataManagerAPI.Databases.RetailCamControlPanel.BookingSchedules();
                 bookingSchedule.SiteId = area.BranchId;
                 bookingSchedule.BookingTitle = bookRoomConfigModuleVM.Subject;
                 bookingSchedule.BookingStartDateTime = bookRoomConfigModuleVM.StartTime;

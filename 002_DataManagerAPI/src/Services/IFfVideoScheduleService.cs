@@ -3,7 +3,7 @@ using System.Linq.Expressions;
 using DataManagerAPI.Models;
 using Microsoft.EntityFrameworkCore;
 using DataManagerAPI.ViewModels;
-using DataManagerAPI.Databases.IxroLinControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.Utility;
 using DataManagerAPI.EnumItem;
 

@@ -4,7 +4,7 @@ using System.Linq;
 using DevExtreme.AspNet.Data;
 using DevExtreme.AspNet.Mvc;
 using FensaTix.Database.CentralServerControl;
-using FensaTix.Database.RetailCamControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using FensaTix.Repository;
 using FensaTix.Service.DomainObject;
 using FensaTix.Utility;

@@ -5,7 +5,7 @@ using FensaTix.v3.Domain.Objects;
 using Newtonsoft.Json;
 using FensaTix.v3.Domain.Services;
 using FensaTix.Domain.Services;
-using FensaTix.Database.RetailCamControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using VelbeMex.ViewModel;
 using VelbeMex.Enums;
 using Microsoft.AspNetCore.Authorization;

@@ -4,7 +4,7 @@ using FensaTix.v3.Domain.Objects;
 using DataManagerAPI.Framework.DM_Validations;
 using Microsoft.AspNetCore.Mvc;
 using FensaTix.Domain.Services;
-using FensaTix.Database.RetailCamControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.Helpers;
 using FensaTix.Domain;
 using FensaTix.Framework;

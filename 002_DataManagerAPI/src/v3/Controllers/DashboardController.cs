@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel.DataAnnotations;
 using VelbeMex.ViewModel;
-using FensaTix.Database.RetailCamControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using FensaTix.v3.Domain.Services;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
@@ -97,7 +97,7 @@ namespace DataManagerAPI.v3.Controllers
         [AllowAnonymous]
         [ActionName("Dashboards/SaveAsWidget")]
         public void SaveAsWidget([FromBody]Databases.RetailCamControlPanel.WidgetSaveVM widgetSaveVM) {
-            FensaTix.Database.RetailCamControlPanel.WidgetInstances widgetSave = new WidgetInstances {
+            DataManagerAPI.Databases.RetailCamControlPanel.WidgetInstances widgetSave = new WidgetInstances {
                 TemplateId = 0,
                 Name = widgetSaveVM.Name,
                 Configuration = widgetSaveVM.Configuration,
@@ -111,13 +111,13 @@ namespace DataManagerAPI.v3.Controllers
         
         [HttpGet]
         [AllowAnonymous]
-        public System.Collections.Generic.List<FensaTix.Database.RetailCamControlPanel.WidgetInstances> GetCompanyWidgetList(long companyId) {
+        public System.Collections.Generic.List<DataManagerAPI.Databases.RetailCamControlPanel.WidgetInstances> GetCompanyWidgetList(long companyId) {
             return _dashboardManager.GetCompanyWidgetList(companyId);
         }
 
         [HttpGet]
         [ActionName("Dashboards/{widgetId:long}/GetWidget")]
-        public FensaTix.Database.RetailCamControlPanel.WidgetInstances GetWidget([FromRoute]long widgetId){
+        public DataManagerAPI.Databases.RetailCamControlPanel.WidgetInstances GetWidget([FromRoute]long widgetId){
             return _dashboardManager.GetWidgetById(widgetId);
         }
     }

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using FensaTix.Database;
-using FensaTix.Database.RetailCamControlPanel;
-using FensaTix.Database.RetailCamControlPanel.View;
+using DataManagerAPI.Databases.RetailCamControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel.View;
 using FensaTix.DomainObject.ControlPanel;
 using FensaTix.DomainObject.ControlPanel.View;
 using FensaTix.FFCEnum;

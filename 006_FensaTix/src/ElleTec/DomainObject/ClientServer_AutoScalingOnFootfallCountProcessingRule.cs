@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using FensaTix.Database.RetailCamControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using FensaTix.DomainObject;
 using FensaTix.Repository;
 using FensaTix.Utility;

@@ -6,7 +6,7 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using DomainObject.ViewModel;
 using FensaTix.Constant;
-using FensaTix.Database.RetailCamControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using FensaTix.HttpService;
 using FensaTix.Repository;
 using FensaTix.ServiceObject;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using FensaTix.Constant;
-using FensaTix.Database.RetailCamControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using FensaTix.HttpService;
 using FensaTix.Repository;
 using FensaTix.Service;

@@ -19,7 +19,7 @@ namespace FensaTix.DomainObject
         protected string AutoReplyEvaluatorRuleTemplate { get; set; } = "auto_reply_evaluator_template.json";
 
         public ClientServer_AutoReplyEvaluatorRule(
-            FensaTix.Database.RetailCamControlPanel.Rules ruleEntity)
+            DataManagerAPI.Databases.RetailCamControlPanel.Rules ruleEntity)
             : base(ruleEntity)
         {
             try

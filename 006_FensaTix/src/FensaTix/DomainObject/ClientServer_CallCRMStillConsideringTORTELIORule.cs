@@ -17,7 +17,7 @@ namespace FensaTix.DomainObject
         protected string CallCRMStillConsideringTORTELIORuleTemplate { get; set; } = "call_crm_still_considering_tortelio_rule_template";
 
         public ClientServer_CallCRMStillConsideringTORTELIORule(
-            FensaTix.Database.RetailCamControlPanel.Rules ruleEntity)
+            DataManagerAPI.Databases.RetailCamControlPanel.Rules ruleEntity)
             : base(ruleEntity)
         {
             try

@@ -17,7 +17,7 @@ namespace FensaTix.DomainObject
         protected string CallOverdueProcessingRuleTemplate { get; set; } = "call_overdue_processing_rule_template";
 
         public ClientServer_CallOverdueProcessingRule(
-            FensaTix.Database.RetailCamControlPanel.Rules ruleEntity)
+            DataManagerAPI.Databases.RetailCamControlPanel.Rules ruleEntity)
             : base(ruleEntity)
         {
             try

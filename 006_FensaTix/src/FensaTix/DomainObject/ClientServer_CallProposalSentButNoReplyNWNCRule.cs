@@ -17,7 +17,7 @@ namespace FensaTix.DomainObject
         protected string CallProposalSentButNoReplyNWNCRuleTemplate { get; set; } = "call_proposal_sent_but_no_reply_nw_nc_rule_template";
 
         public ClientServer_CallProposalSentButNoReplyNWNCRule(
-            FensaTix.Database.RetailCamControlPanel.Rules ruleEntity)
+            DataManagerAPI.Databases.RetailCamControlPanel.Rules ruleEntity)
             : base(ruleEntity)
         {
             try

@@ -13,7 +13,7 @@ namespace FensaTix.DomainObject
         private readonly ClientServer_DeviceFullStorageProcessingRuleParams _paramObject;
         protected string DeviceFullStorageProcessingRuleTemplate { get; set; } = "device_full_storage_processing_rule_template";
 
-        public ClientServer_DeviceFullStorageProcessingRule(FensaTix.Database.RetailCamControlPanel.Rules ruleEntity) : base(ruleEntity)
+        public ClientServer_DeviceFullStorageProcessingRule(DataManagerAPI.Databases.RetailCamControlPanel.Rules ruleEntity) : base(ruleEntity)
         {
             try
             {

@@ -13,7 +13,7 @@ namespace FensaTix.DomainObject
         private readonly ClientServer_DeviceHighTemperatureProcessingRuleParams _paramObject;
         protected string DeviceHighTemperatureProcessingRuleTemplate { get; set; } = "device_high_temperature_processing_rule_template";
 
-        public ClientServer_DeviceHighTemperatureProcessingRule(FensaTix.Database.RetailCamControlPanel.Rules ruleEntity) : base(ruleEntity)
+        public ClientServer_DeviceHighTemperatureProcessingRule(DataManagerAPI.Databases.RetailCamControlPanel.Rules ruleEntity) : base(ruleEntity)
         {
             try
             {

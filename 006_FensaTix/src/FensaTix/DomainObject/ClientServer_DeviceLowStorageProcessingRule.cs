@@ -13,7 +13,7 @@ namespace FensaTix.DomainObject
         private readonly ClientServer_DeviceLowStorageProcessingRuleParams _paramObject;
         protected string DeviceLowStorageProcessingRuleTemplate { get; set; } = "device_low_storage_processing_rule_template";
 
-        public ClientServer_DeviceLowStorageProcessingRule(FensaTix.Database.RetailCamControlPanel.Rules ruleEntity) : base(ruleEntity)
+        public ClientServer_DeviceLowStorageProcessingRule(DataManagerAPI.Databases.RetailCamControlPanel.Rules ruleEntity) : base(ruleEntity)
         {
             try
             {

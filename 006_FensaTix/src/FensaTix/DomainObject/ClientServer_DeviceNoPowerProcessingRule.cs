@@ -13,7 +13,7 @@ namespace FensaTix.DomainObject
         private readonly ClientServer_DeviceNoPowerProcessingRuleParams _paramObject;
         protected string DeviceNoPowerProcessingRuleTemplate { get; set; } = "device_no_power_processing_rule_template";
 
-        public ClientServer_DeviceNoPowerProcessingRule(FensaTix.Database.RetailCamControlPanel.Rules ruleEntity) : base(ruleEntity)
+        public ClientServer_DeviceNoPowerProcessingRule(DataManagerAPI.Databases.RetailCamControlPanel.Rules ruleEntity) : base(ruleEntity)
         {
             try
             {

@@ -13,7 +13,7 @@ namespace FensaTix.DomainObject
         private readonly ClientServer_DeviceOfflineAlertRuleParams _paramObject;
         protected string DeviceOfflineAlertRuleTemplate { get; set; } = "device_offline_alert_rule_template";
 
-        public ClientServer_DeviceOfflineAlertRule(FensaTix.Database.RetailCamControlPanel.Rules ruleEntity) : base(ruleEntity)
+        public ClientServer_DeviceOfflineAlertRule(DataManagerAPI.Databases.RetailCamControlPanel.Rules ruleEntity) : base(ruleEntity)
         {
             try
             {

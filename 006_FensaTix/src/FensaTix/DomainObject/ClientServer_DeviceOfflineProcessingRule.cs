@@ -13,7 +13,7 @@ namespace FensaTix.DomainObject
         private readonly ClientServer_DeviceOfflineProcessingRuleParams _paramObject;
         protected string DeviceOfflineProcessingRuleTemplate { get; set; } = "device_offline_processing_rule_template";
 
-        public ClientServer_DeviceOfflineProcessingRule(FensaTix.Database.RetailCamControlPanel.Rules ruleEntity) : base(ruleEntity)
+        public ClientServer_DeviceOfflineProcessingRule(DataManagerAPI.Databases.RetailCamControlPanel.Rules ruleEntity) : base(ruleEntity)
         {
             try
             {

@@ -13,7 +13,7 @@ namespace FensaTix.DomainObject
         private readonly ClientServer_DeviceParamApplyFailedProcessingRuleParams _paramObject;
         protected string DeviceParamApplyFailedProcessingRuleTemplate_evaluation { get; set; } = "device_param_apply_failed_processing_rule_template";
 
-        public ClientServer_DeviceParamApplyFailedProcessingRule(FensaTix.Database.RetailCamControlPanel.Rules ruleEntity) : base(ruleEntity)
+        public ClientServer_DeviceParamApplyFailedProcessingRule(DataManagerAPI.Databases.RetailCamControlPanel.Rules ruleEntity) : base(ruleEntity)
         {
             try
             {

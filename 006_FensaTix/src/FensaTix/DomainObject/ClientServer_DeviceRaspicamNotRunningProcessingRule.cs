@@ -13,7 +13,7 @@ namespace FensaTix.DomainObject
         private readonly ClientServer_DeviceRaspicamNotRunningProcessingRuleParams _paramObject;
         protected string DeviceRaspicamNotRunningProcessingRuleTemplate { get; set; } = "device_raspicam_not_running_processing_rule_template";
 
-        public ClientServer_DeviceRaspicamNotRunningProcessingRule(FensaTix.Database.RetailCamControlPanel.Rules ruleEntity) : base(ruleEntity)
+        public ClientServer_DeviceRaspicamNotRunningProcessingRule(DataManagerAPI.Databases.RetailCamControlPanel.Rules ruleEntity) : base(ruleEntity)
         {
             try
             {

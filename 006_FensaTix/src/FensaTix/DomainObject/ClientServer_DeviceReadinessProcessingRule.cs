@@ -13,7 +13,7 @@ namespace FensaTix.DomainObject
         private readonly ClientServer_DeviceReadinessProcessingRuleParams _paramObject;
         protected string DeviceReadinessProcessingRuleTemplate { get; set; } = "device_readiness_processing_rule_template";
 
-        public ClientServer_DeviceReadinessProcessingRule(FensaTix.Database.RetailCamControlPanel.Rules ruleEntity) : base(ruleEntity)
+        public ClientServer_DeviceReadinessProcessingRule(DataManagerAPI.Databases.RetailCamControlPanel.Rules ruleEntity) : base(ruleEntity)
         {
             try
             {

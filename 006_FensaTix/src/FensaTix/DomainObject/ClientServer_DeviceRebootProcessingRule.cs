@@ -13,7 +13,7 @@ namespace FensaTix.DomainObject
         private readonly ClientServer_DeviceRebootProcessingRuleParams _paramObject;
         protected string DeviceRebootProcessingRuleTemplate { get; set; } = "device_reboot_processing_rule_template";
 
-        public ClientServer_DeviceRebootProcessingRule(FensaTix.Database.RetailCamControlPanel.Rules ruleEntity) : base(ruleEntity)
+        public ClientServer_DeviceRebootProcessingRule(DataManagerAPI.Databases.RetailCamControlPanel.Rules ruleEntity) : base(ruleEntity)
         {
             try
             {

@@ -17,7 +17,7 @@ namespace FensaTix.DomainObject
         /// </summary>
         protected string DeviceHourlyHeartbeatCountProcessingRuleTemplate { get; set; } = "device_suspected_offline_processing_rule_template";
 
-        public ClientServer_DeviceSuspectedOfflineProcessingRule(FensaTix.Database.RetailCamControlPanel.Rules ruleEntity) : base(ruleEntity)
+        public ClientServer_DeviceSuspectedOfflineProcessingRule(DataManagerAPI.Databases.RetailCamControlPanel.Rules ruleEntity) : base(ruleEntity)
         {
             try
             {

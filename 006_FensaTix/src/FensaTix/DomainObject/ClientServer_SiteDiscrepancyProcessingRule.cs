@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using FensaTix.Database.RetailCamControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using FensaTix.Service;
 using FensaTix.Utility;
 

@@ -1,4 +1,4 @@
-using FensaTix.Database.RetailCamControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using FensaTix.DomainObject.ViewModel;
 using FensaTix.TORTELIOEnum;
 using FensaTix.Repository;

@@ -1,4 +1,4 @@
-using FensaTix.Database.RetailCamControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using FensaTix.TORTELIOEnum;
 using System.Collections.Generic;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Net.Mail;
 using FensaTix.Utility;
-using FensaTix.Database.RetailCamControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using System.Net;
 using FensaTix.Utility.ViewModel;
 using FensaTix.FFCEnum;

@@ -1,5 +1,5 @@
 using FensaTix.Database;
-using FensaTix.Database.RetailCamControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using FensaTix.Repository;
 using FensaTix.SiteCounts.Domain.ViewModels;
 using MetaModels.RCCP;

@@ -1,5 +1,5 @@
 using FensaTix.Database;
-using FensaTix.Database.RetailCamControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using FensaTix.FFCEnum;
 using FensaTix.PowerBI.Domain.Objects;
 using FensaTix.PowerBI.Domain.ViewModels;

@@ -1,4 +1,4 @@
-using FensaTix.Database.RetailCamControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using FensaTix.FFC.HadesModule.Service.Utility;
 using FensaTix.FFCEnum;
 using FensaTix.PowerBI.Domain.Objects;

@@ -1,4 +1,4 @@
-using FensaTix.Database.RetailCamControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using FensaTix.Domain.Objects.InternalDataSetModels;
 using FensaTix.Domain.Utility;
 using FensaTix.FFC.HadesModule.Domain;

@@ -1,5 +1,5 @@
 using FensaTix.Utility;
-using FensaTix.Database.RetailCamControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using Service.ViewModel;
 using Newtonsoft.Json;
 using FensaTix.TORTELIOException;

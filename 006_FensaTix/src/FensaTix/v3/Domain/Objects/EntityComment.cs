@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using FensaTix.Database.RetailCamControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using FensaTix.Repository;
 using FensaTix.Utility;
 using Newtonsoft.Json;

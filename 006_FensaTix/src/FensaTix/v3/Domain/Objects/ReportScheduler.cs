@@ -1,4 +1,4 @@
-using FensaTix.Database.RetailCamControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using FensaTix.Repository;
 using FensaTix.Utility;
 using System;

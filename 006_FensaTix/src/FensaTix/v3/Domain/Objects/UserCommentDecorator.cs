@@ -1,5 +1,5 @@
 using System;
-using FensaTix.Database.RetailCamControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using FensaTix.Repository;
 
 namespace FensaTix.v3.Domain.Objects

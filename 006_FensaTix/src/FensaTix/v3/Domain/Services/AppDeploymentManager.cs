@@ -1,5 +1,5 @@
 using DomainObject.ViewModel;
-using FensaTix.Database.RetailCamControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using FensaTix.DomainObject;
 using FensaTix.Repository.RetailCamControlPanel;
 using FensaTix.Repository.Utility;

@@ -13,7 +13,7 @@ using VelbeMex.Enums;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using FensaTix.Database.ResellerPortal;
-using FensaTix.Database.RetailCamControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 
 namespace FensaTix.v3.Domain.Services
 {

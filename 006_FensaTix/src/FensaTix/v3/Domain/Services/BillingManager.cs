@@ -1,6 +1,6 @@
 using FensaTix.Database.Billing;
 using FensaTix.Database.ResellerPortal;
-using FensaTix.Database.RetailCamControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using FensaTix.Repository.Billing;
 using FensaTix.Repository.ControlPanel;
 using FensaTix.Repository.FensaTix_Cloud;

@@ -3,7 +3,7 @@ using VelbeMex.Enums;
 using VelbeMex.ViewModel;
 using FensaTix.Database;
 using FensaTix.Database.CamCellGateway;
-using FensaTix.Database.RetailCamControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using FensaTix.Database.RetailCamStream;
 using FensaTix.Database.FFSolutions.RE;
 using FensaTix.Database.Remark;

@@ -3,7 +3,7 @@ using FensaTix.Utility;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FensaTix.Database.RetailCamControlPanel;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using FensaTix.v3.Domain.Objects;
 
 namespace FensaTix.v3.Domain.Services
