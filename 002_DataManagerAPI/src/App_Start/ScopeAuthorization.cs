@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.IdentityModel.Tokens.Jwt;
 using System.Linq;
 using System.Net;
+using Utility = DataManagerAPI.Helpers.Utility;
 
 namespace DataManagerAPI.App_Start
 {

@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using DataManagerAPI.ViewModels;
+using FensaTix.Utility.ViewModel;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using RestSharp;
 
 namespace DataManagerAPI.Helpers
 {
@@ -39,14 +42,67 @@ namespace DataManagerAPI.Helpers
         /// </summary>
         public static string GetThisServerDataManagerHostAddress(string key, string host = null)
         {
-            string path = IsLocalDebug() ? @"C:\RetailCamModulesConfig\Config.json" : RetailCamModulesConfigDirPath() + "Config.json";
-            string value = JObject.Parse(File.ReadAllText(path))[key]?.ToString();
+            string value = ReadConfigSetting(key);
             return string.IsNullOrEmpty(value) ? host ?? "" : value;
+        }
+
+        /// <summary>
+        /// The Keycloak realm address (ending in "/") from the KeyCloakUserFrontUrl setting of Config.json.
+        /// </summary>
+        public static string GetKeyCloakUserFrontUrl()
+        {
+            return ReadConfigSetting("KeyCloakUserFrontUrl") ?? "";
+        }
+
+        private static string ReadConfigSetting(string key)
+        {
+            string path = IsLocalDebug() ? @"C:\RetailCamModulesConfig\Config.json" : RetailCamModulesConfigDirPath() + "Config.json";
+            return JObject.Parse(File.ReadAllText(path))[key]?.ToString();
+        }
+
+        /// <summary>
+        /// Sends the call that the payload describes and gives its response.
+        /// </summary>
+        public static IRestResponse CallApi(ApiPayload payload)
+        {
+            var client = new RestClient(payload.URL);
+            var request = new RestRequest(payload.Method);
+            payload.HeaderList?.ForEach(h => request.AddHeader(h.Name, h.Value));
+            payload.ParameterList?.ForEach(p => request.AddParameter(p.Name, p.Value, p.Type));
+            return client.Execute(request);
         }
 
         /// <summary>
         /// Appends (or writes) the content to a file under the given folder of the program's working directory.
         /// </summary>
+        /// <summary>
+        /// The caller of a request: the AccessToken header when given, else the AToken header; null when neither
+        /// is given or decodes.
+        /// </summary>
+        public static AccessToken DecryptHexAccessToken(string accessToken, string aToken, string unused = "")
+        {
+            return !string.IsNullOrEmpty(accessToken) ? DecryptAToken(accessToken) : DecryptAToken(aToken);
+        }
+
+        /// <summary>
+        /// Decodes a token as IAMModule.IdentityService does: hex of the Unicode text of the JSON AccessToken.
+        /// </summary>
+        public static AccessToken DecryptAToken(string token)
+        {
+            if (string.IsNullOrEmpty(token))
+            {
+                return null;
+            }
+            try
+            {
+                return JsonConvert.DeserializeObject<AccessToken>(IAMModule.IdentityService.Convert_HexvalueToStringvalue(token, System.Text.Encoding.Unicode));
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
         public static void WriteLogs(string content, string folder, string fileName, bool append)
         {
             string dir = Path.Combine(Directory.GetCurrentDirectory(), folder.Replace('\\', '/'));
