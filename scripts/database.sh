@@ -33,7 +33,7 @@ GRANT ALL PRIVILEGES ON *.* TO '${DB_USER}'@'127.0.0.1';
 FLUSH PRIVILEGES;
 SQL
 
-find 0*/src -name '*.sql' | sort | while read -r schema; do
+find 0*/src stubs/hosts -name '*.sql' | sort | while read -r schema; do
     if [ "${1:-}" = "--reset" ]; then
         sed -n 's/^CREATE DATABASE IF NOT EXISTS \([A-Za-z0-9_]*\);.*/DROP DATABASE IF EXISTS \1;/p' "$schema" | mariadb -uroot
     fi

@@ -1,0 +1,85 @@
+// Stand-ins for the outside HTTP hosts that the program calls and that cannot be had here, served on this machine
+// (http://localhost:8901 unless HOSTS_URL says otherwise). Each answers only what a job of the program needs:
+// - Druid SQL (POST /druid/v2/sql/): runs the query on the MariaDB database "druid", whose tables stand for the
+//   Druid datasources (stubs/hosts/druid.sql); double-quoted names are read as Druid reads them.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Hosting;
+using MySql.Data.MySqlClient;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace Stubs.Hosts
+{
+    public class Program
+    {
+        public static void Main(string[] args)
+        {
+            CreateHostBuilder(args).Build().Run();
+        }
+
+        public static IHostBuilder CreateHostBuilder(string[] args)
+        {
+            return Host.CreateDefaultBuilder(args).ConfigureWebHostDefaults(web => web
+                .UseUrls(Environment.GetEnvironmentVariable("HOSTS_URL") ?? "http://localhost:8901")
+                .Configure(app =>
+                {
+                    app.UseRouting();
+                    app.UseEndpoints(endpoints =>
+                    {
+                        endpoints.MapPost("/druid/v2/sql", DruidSql);
+                        endpoints.MapPost("/druid/v2/sql/", DruidSql);
+                    });
+                }));
+        }
+
+        private static string DruidConnectionString =>
+            Environment.GetEnvironmentVariable("DRUID_STANDIN_DB") ?? "Server=127.0.0.1;Database=druid;Uid=dbuser;Pwd=DataManager-Sample-1";
+
+        private static async Task DruidSql(HttpContext context)
+        {
+            string body = await new StreamReader(context.Request.Body).ReadToEndAsync();
+            string query = JObject.Parse(body)["query"]?.ToString() ?? "";
+            // Druid takes OFFSET without LIMIT; MariaDB needs a LIMIT before it.
+            if (!Regex.IsMatch(query, @"\bLIMIT\b", RegexOptions.IgnoreCase))
+            {
+                query = Regex.Replace(query, @"\bOFFSET\b", "LIMIT 18446744073709551615 OFFSET", RegexOptions.IgnoreCase);
+            }
+            var rows = new List<Dictionary<string, object>>();
+            try
+            {
+                using var connection = new MySqlConnection(DruidConnectionString);
+                connection.Open();
+                using (var mode = new MySqlCommand("SET SESSION sql_mode = CONCAT(@@sql_mode, ',ANSI_QUOTES')", connection))
+                {
+                    mode.ExecuteNonQuery();
+                }
+                using var command = new MySqlCommand(query, connection);
+                using var reader = command.ExecuteReader();
+                while (reader.Read())
+                {
+                    var row = new Dictionary<string, object>();
+                    for (int i = 0; i < reader.FieldCount; i++)
+                    {
+                        row[reader.GetName(i)] = reader.IsDBNull(i) ? null : reader.GetValue(i);
+                    }
+                    rows.Add(row);
+                }
+            }
+            catch (MySqlException exception)
+            {
+                context.Response.StatusCode = StatusCodes.Status400BadRequest;
+                await context.Response.WriteAsync(JsonConvert.SerializeObject(new { error = "SQL parse failed", errorMessage = exception.Message }));
+                return;
+            }
+            context.Response.ContentType = "application/json";
+            await context.Response.WriteAsync(JsonConvert.SerializeObject(rows));
+        }
+    }
+}
