@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -40,6 +41,20 @@ namespace DataManagerAPI.Helpers
         public static bool IsNotNullOrEmpty(this object value)
         {
             return !value.IsNullOrEmpty();
+        }
+
+        public static string Serialize(this object value, bool format = true)
+        {
+            return JsonConvert.SerializeObject(value, format ? Formatting.Indented : Formatting.None,
+                new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore });
+        }
+
+        /// <summary>
+        /// The value as an action's JSON answer, written with the program's JSON settings.
+        /// </summary>
+        public static JsonResult ToJsonResult(this object value)
+        {
+            return new JsonResult(value);
         }
 
         public static T Deserialize<T>(this string json)
