@@ -65,11 +65,10 @@ namespace DataManagerAPI
                 option.EnableEndpointRouting = false;
                 option.Filters.Add(new AuthorizeFilter(policy));
             }).SetCompatibilityVersion(CompatibilityVersion.Version_2_1).AddControllersAsServices();
-            services.AddScoped<IDependencyResolver>(s => new FuncDependencyResolver(s.GetRequiredService));
             services.AddScoped<GraphSchema>();
 
-            services.AddGraphQL()
-                .AddGraphTypes(ServiceLifetime.Scoped);
+            services.AddGraphQL(graphQL => graphQL.AddSchema<GraphSchema>(GraphQL.DI.ServiceLifetime.Scoped)
+                .AddGraphTypes(typeof(GraphSchema).Assembly).AddNewtonsoftJson());
             services.AddControllers(options => options.MaxIAsyncEnumerableBufferLimit = 200000);
 			services.AddDbContext<RetailCamControlPanelContext>(options => options.UseSqlServer(DBConnection.Connect("RetailCamControlPanelDF")), ServiceLifetime.Scoped, ServiceLifetime.Scoped);
             if (!string.IsNullOrEmpty(DBConnection.Connect("FreePBXDF")))
@@ -126,6 +125,8 @@ namespace DataManagerAPI
             });
 
             services.AddScoped<IAirflowService, AirflowService>();
+            services.AddHttpContextAccessor();
+            services.AddScoped<AccountService>();
 
             LicenseManager.AddLicense("LICENSE_NAME_PLACEHOLDER", "LICENSE_KEY_PLACEHOLDER");
 
@@ -135,6 +136,7 @@ namespace DataManagerAPI
 		public void Configure(IApplicationBuilder app, IWebHostEnvironment env)
 		{
             app.UseCors("CorsPolicy");
+            app.UseMiddleware<App_Start.Global>();
             if (env.IsDevelopment())
             {
                 app.UseDeveloperExceptionPage();
@@ -174,7 +176,7 @@ namespace DataManagerAPI
             }
             
             app.UseGraphQL<GraphSchema>("/graphql");
-            app.UseGraphQLPlayground(new GraphQLPlaygroundOptions());
+            app.UseGraphQLPlayground("/ui/playground", new PlaygroundOptions());
             app.UseForwardedHeaders(new ForwardedHeadersOptions { ForwardedHeaders = ForwardedHeaders.XForwardedFor | ForwardedHeaders.XForwardedProto});
 
 		}

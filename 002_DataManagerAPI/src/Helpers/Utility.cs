@@ -19,6 +19,17 @@ namespace DataManagerAPI.Helpers
         /// </summary>
         public const string ConfigDirSetting = "RetailCamModulesConfigDir";
 
+        /// <summary>
+        /// The program's folder (its working directory, which is also its content root).
+        /// </summary>
+        public static string DataManagerApiPath => Directory.GetCurrentDirectory();
+
+        /// <summary>
+        /// The program's own OData route (rccp_odi), at the address Config.json gives for this server.
+        /// </summary>
+        public static string ThisDataManagerOdataInterface =>
+            GetThisServerDataManagerHostAddress(IsLocalDebug() ? "Data_Manager_API_Server_Local" : "Data_Manager_API_Server") + "/rccp_odi";
+
         public static bool IsLocalDebug()
         {
             return LoggingManagers.Helper.Utilities.IsLocalDebug();
@@ -58,6 +69,23 @@ namespace DataManagerAPI.Helpers
         {
             string path = IsLocalDebug() ? @"C:\RetailCamModulesConfig\Config.json" : RetailCamModulesConfigDirPath() + "Config.json";
             return JObject.Parse(File.ReadAllText(path))[key]?.ToString();
+        }
+
+        /// <summary>
+        /// GETs the address and reads the JSON answer into T (default when the call fails).
+        /// </summary>
+        public static T GetModelFromAPICall<T>(string url)
+        {
+            IRestResponse response = new RestClient(url).Execute(new RestRequest(Method.GET));
+            return response.IsSuccessful ? JsonConvert.DeserializeObject<T>(response.Content) : default;
+        }
+
+        /// <summary>
+        /// Creates the folder and any missing parents; Windows separators are read as folder separators.
+        /// </summary>
+        public static void CreateMultipleDirectoryIfNotExists(string path)
+        {
+            Directory.CreateDirectory(path.Replace('\\', '/'));
         }
 
         /// <summary>
