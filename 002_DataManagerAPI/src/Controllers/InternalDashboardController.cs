@@ -5,9 +5,7 @@ using DataManagerAPI.Service;
 using DataManagerAPI.ViewModels;
 using DataManagerAPI.Databases.InternalDashboard;
 using Microsoft.AspNetCore.Mvc;
-using DataManagerAPI.Database;
 using DataManagerAPI.EnumItem;
-using SOLLEVIO.Helper;
 using DataManagerAPI.Databases.CDRdb;
 using Microsoft.AspNetCore.Authorization;
 

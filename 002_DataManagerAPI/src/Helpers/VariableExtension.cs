@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -45,6 +46,14 @@ namespace DataManagerAPI.Helpers
         public static T Deserialize<T>(this string json)
         {
             return JsonConvert.DeserializeObject<T>(json);
+        }
+
+        /// <summary>
+        /// Wraps the value in a JsonResult, written with the program's JSON settings.
+        /// </summary>
+        public static JsonResult ToJsonResult(this object value)
+        {
+            return new JsonResult(value);
         }
     }
 }
