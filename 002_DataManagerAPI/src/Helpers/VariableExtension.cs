@@ -61,13 +61,5 @@ namespace DataManagerAPI.Helpers
         {
             return JsonConvert.DeserializeObject<T>(json);
         }
-
-        /// <summary>
-        /// Wraps the value in a JsonResult, written with the program's JSON settings.
-        /// </summary>
-        public static JsonResult ToJsonResult(this object value)
-        {
-            return new JsonResult(value);
-        }
     }
 }
