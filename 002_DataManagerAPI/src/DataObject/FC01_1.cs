@@ -20,7 +20,7 @@ namespace DataManagerAPI.DataObject
         /// <summary>
         /// Places this metric in the FFC KPI metric group.
         /// </summary>
-        public override MetricGroup? MetricGrouping { get { return MetricGroup.FFC_KPI_Metric; } }
+        public override MetricGroup? MetricGrouping { get { return MetricGroup.TORTELIO_KPI_Metric; } }
 
         /// <summary>
         /// Doubles single quotes so a value can sit inside a quoted SQL literal, e.g. O'Neil

@@ -4,7 +4,6 @@ using DataManagerAPI.Databases;
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.ViewModels;
 using DataManagerAPI.ViewModels.DataObject;
-using Microsoft.AspNetCore.OData.Query;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -17,7 +16,7 @@ namespace DataManagerAPI.DataObject
     public class FC02_1 : FC
     {
 
-        public override MetricGroup? MetricGrouping =>MetricGroup.FFC_KPI_Metric;
+        public override MetricGroup? MetricGrouping =>MetricGroup.TORTELIO_KPI_Metric;
 
         /// <summary>
         /// Doubles single quotes so the value can sit inside a quoted SQL string literal. A null

@@ -89,7 +89,7 @@ namespace DataManagerAPI.DataObject
 
         public override MetricGroup? MetricGrouping
         {
-            get { return MetricGroup.FFC_Health_Check; }
+            get { return MetricGroup.TORTELIO_Health_Check; }
         }
         /// <summary>
         /// Only the first non-empty filter is used, in the order company, branch, device. Later
@@ -214,7 +214,7 @@ namespace DataManagerAPI.DataObject
 
         public override MetricGroup? MetricGrouping
         {
-            get { return MetricGroup.FFC_Health_Check; }
+            get { return MetricGroup.TORTELIO_Health_Check; }
         }
         public override void pullData(ObjectPayload payload, AccessToken token)
         {
