@@ -52,6 +52,7 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel {
         public bool PendingVerification { get; set; }
         public bool IsSubscribeNewsLetters { get; set; }
         public int PatchToKcstate { get; set; }
+        public bool ViewV9layout { get; set; }
     
         public virtual ICollection<Companies> Companies { get; set; }
         public virtual ICollection<CustomReports> CustomReports { get; set; }

@@ -1,0 +1,7 @@
+namespace DataManagerAPI.Databases.RetailCamControlPanel {
+    using System;
+    
+    public partial class BusStations {
+        public System.Guid Id { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace DataManagerAPI.Databases.RetailCamControlPanel {
+    using System;
+    
+    public partial class BusTrips {
+        public System.Guid Id { get; set; }
+        public System.Guid BusRouteId { get; set; }
+        public System.DateTime Date { get; set; }
+        public bool IsActive { get; set; }
+        public int IsDeleted { get; set; }
+    }
+}

@@ -1,0 +1,5 @@
+namespace DataManagerAPI.Databases.RetailCamControlPanel {
+    public partial class CustomDashboardWidgets {
+        public long Id { get; set; }
+    }
+}

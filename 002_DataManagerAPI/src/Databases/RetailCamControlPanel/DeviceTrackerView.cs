@@ -1,0 +1,7 @@
+namespace DataManagerAPI.Databases.RetailCamControlPanel {
+    public partial class DeviceTrackerView {
+        public long Id { get; set; }
+        public string CompanySerial { get; set; }
+        public string Serial { get; set; }
+    }
+}

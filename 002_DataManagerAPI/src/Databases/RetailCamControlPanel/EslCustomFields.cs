@@ -1,0 +1,11 @@
+namespace DataManagerAPI.Databases.RetailCamControlPanel {
+    using System;
+    
+    public partial class EslCustomFields {
+        public long Id { get; set; }
+        public long CompanyId { get; set; }
+        public Nullable<long> UserId { get; set; }
+    
+        public virtual Users User { get; set; }
+    }
+}

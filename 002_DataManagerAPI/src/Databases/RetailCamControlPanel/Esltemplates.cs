@@ -1,0 +1,11 @@
+namespace DataManagerAPI.Databases.RetailCamControlPanel {
+    using System;
+    
+    public partial class Esltemplates {
+        public long Id { get; set; }
+        public string CompanyCode { get; set; }
+        public Nullable<long> UserId { get; set; }
+    
+        public virtual Users User { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+namespace DataManagerAPI.Databases.RetailCamControlPanel {
+    using System;
+    
+    public partial class FfbranchMinuteStaffOccupancyValues {
+        public long Id { get; set; }
+        public long BranchId { get; set; }
+        public System.DateTime ValueDateTime { get; set; }
+        public System.DateTime ValueTimestamp { get; set; }
+        public int Occupancy { get; set; }
+        public int PreCountOccupancy { get; set; }
+        public int PlcountOccupancy { get; set; }
+    }
+}

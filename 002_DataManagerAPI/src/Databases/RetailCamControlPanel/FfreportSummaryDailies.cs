@@ -1,0 +1,5 @@
+namespace DataManagerAPI.Databases.RetailCamControlPanel {
+    public partial class FfreportSummaryDailies {
+        public long Id { get; set; }
+    }
+}

@@ -1,0 +1,5 @@
+namespace DataManagerAPI.Databases.RetailCamControlPanel {
+    public partial class MagicMirrorCompanyLinks {
+        public long RowId { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace DataManagerAPI.Databases.RetailCamControlPanel {
+    public partial class PublicHolidayLinks {
+        public long Id { get; set; }
+        public long PublicHolidayId { get; set; }
+        public int GranularityType { get; set; }
+        public long GranularityId { get; set; }
+        public enum GranularityEnum { Company = 4, SiteGroup = 7 }
+    
+        public virtual PublicHolidayConfigurations PublicHoliday { get; set; }
+    }
+}

@@ -1,0 +1,5 @@
+namespace DataManagerAPI.Databases.RetailCamControlPanel {
+    public partial class ServerIdentifications {
+        public string Guid { get; set; }
+    }
+}

@@ -1,0 +1,5 @@
+namespace DataManagerAPI.Databases.RetailCamControlPanel {
+    public partial class SiteHourlyDataView {
+        public long CompanyId { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace DataManagerAPI.Databases.RetailCamControlPanel {
+    public partial class SiteProfileDetails {
+        public long Id { get; set; }
+        public long BranchId { get; set; }
+    }
+}
