@@ -234,11 +234,15 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
             modelBuilder.Entity<AllUserAccessibleSiteListView>(entity =>
             {
                 entity.HasKey(e => e.CompanyId);
+
+                entity.Property(e => e.CompanyId).ValueGeneratedNever();
             });
 
             modelBuilder.Entity<AreaCameraLinkageView>(entity =>
             {
                 entity.HasKey(e => e.CompanyId);
+
+                entity.Property(e => e.CompanyId).ValueGeneratedNever();
             });
 
             modelBuilder.Entity<AreaGroupTypeView>(entity =>
@@ -286,6 +290,8 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
             modelBuilder.Entity<ClientUserAccessibleSiteListView>(entity =>
             {
                 entity.HasKey(e => e.UserId);
+
+                entity.Property(e => e.UserId).ValueGeneratedNever();
             });
 
             modelBuilder.Entity<Companies>(entity =>
@@ -490,6 +496,8 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
             modelBuilder.Entity<SiteHourlyDataView>(entity =>
             {
                 entity.HasKey(e => e.CompanyId);
+
+                entity.Property(e => e.CompanyId).ValueGeneratedNever();
             });
 
             modelBuilder.Entity<TestAllServerDeviceView>(entity =>
@@ -502,6 +510,8 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
             modelBuilder.Entity<ThresholdConfigurationView>(entity =>
             {
                 entity.HasKey(e => e.CompanyId);
+
+                entity.Property(e => e.CompanyId).ValueGeneratedNever();
             });
 
             modelBuilder.Entity<ThresholdMetricRules>(entity =>
