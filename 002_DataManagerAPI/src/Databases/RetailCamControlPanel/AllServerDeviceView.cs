@@ -1,6 +1,10 @@
 namespace DataManagerAPI.Databases.RetailCamControlPanel {
     using System;
     
+    /// <summary>
+    /// The device columns of TestAllServerDeviceView, with CompanyId and BranchId not null, plus the
+    /// allocation, LED and data-issue columns the device export reads.
+    /// </summary>
     public partial class AllServerDeviceView {
         public string Serial { get; set; }
         public string CompanySerial { get; set; }

@@ -5,6 +5,9 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel {
         public System.Guid Id { get; set; }
         public long CompanyId { get; set; }
         public bool IsActive { get; set; }
+        /// <summary>
+        /// A number rather than a bool: the bus export compares it with 0.
+        /// </summary>
         public int IsDeleted { get; set; }
     }
 }

@@ -6,6 +6,9 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel {
         public System.Guid BusRouteId { get; set; }
         public System.DateTime Date { get; set; }
         public bool IsActive { get; set; }
+        /// <summary>
+        /// A number rather than a bool: the bus export compares it with 0.
+        /// </summary>
         public int IsDeleted { get; set; }
     }
 }

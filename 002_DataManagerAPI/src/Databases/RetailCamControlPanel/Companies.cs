@@ -7,6 +7,9 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel {
         public string CompanyCode { get; set; }
         public bool IsDeleted { get; set; }
         public bool FensaTix { get; set; }
+        /// <summary>
+        /// Foreign key behind Users.Companies; null where no user is linked.
+        /// </summary>
         public Nullable<long> UserId { get; set; }
     
         public virtual Users User { get; set; }

@@ -11,6 +11,9 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel {
         public bool IsDeleted { get; set; }
         public Nullable<System.DateTime> ActiveCcFareCalFromDate { get; set; }
         public Nullable<System.DateTime> ActiveCcFareCalToDate { get; set; }
+        /// <summary>
+        /// Foreign key behind Users.Ffbranches; null where no user is linked.
+        /// </summary>
         public Nullable<long> UserId { get; set; }
     
         public virtual Users User { get; set; }

@@ -1723,6 +1723,7 @@ CREATE TABLE IF NOT EXISTS `WorkspacePeriods` (
 );
 
 -- Views
+-- The branch columns of AllServerBranches under the view's names; the figures the code works out afterwards are NULL.
 CREATE OR REPLACE VIEW `AllServerBranchView` AS
 SELECT
     `ServerGuid`,
@@ -1784,6 +1785,7 @@ SELECT
     IF(OpenRmaticket, 1, 0) AS `OpenRmaticket`
 FROM AllServerBranches;
 
+-- AllServerBranchView without the text and score columns.
 CREATE OR REPLACE VIEW `AllServerBranchViewIndexed` AS
 SELECT
     `ServerGuid`,
@@ -1839,12 +1841,14 @@ SELECT
     IF(OpenRmaticket, 1, 0) AS `OpenRmaticket`
 FROM AllServerBranches;
 
+-- Area group types with the company they belong to.
 CREATE OR REPLACE VIEW `AreaGroupTypeView` AS
 SELECT
     Id AS `AreaGroupTypeId`,
     `CompanyId`
 FROM AreaGroupTypes;
 
+-- Areas that group other areas (a parent in AreaGroupingConfigurations), with their branch and company.
 CREATE OR REPLACE VIEW `AreaGroupView` AS
 SELECT
     a.Id AS `AreaId`,
@@ -1854,6 +1858,7 @@ FROM Ffareas a
 JOIN Ffbranches b ON b.Id = a.BranchId
 WHERE a.IsDeleted = 0 AND EXISTS (SELECT 1 FROM AreaGroupingConfigurations g WHERE g.ParentAreaId = a.Id);
 
+-- The rows of DeviceTrackers.
 CREATE OR REPLACE VIEW `DeviceTrackerView` AS
 SELECT
     `Id`,
@@ -1861,6 +1866,7 @@ SELECT
     `Serial`
 FROM DeviceTrackers;
 
+-- Branches that are not deleted.
 CREATE OR REPLACE VIEW `OperatingSiteView` AS
 SELECT
     Id AS `BranchId`,
@@ -1868,18 +1874,21 @@ SELECT
 FROM Ffbranches
 WHERE IsDeleted = 0;
 
+-- Report dashboard tag types with their company.
 CREATE OR REPLACE VIEW `ReportDashboardTagTypeView` AS
 SELECT
     `Id`,
     `CompanyId`
 FROM ReportDashboardTagTypes;
 
+-- Report dashboard tags with their company.
 CREATE OR REPLACE VIEW `ReportDashboardTagView` AS
 SELECT
     `Id`,
     `CompanyId`
 FROM ReportDashboardTags;
 
+-- Floor plans that are not deleted, by company and branch.
 CREATE OR REPLACE VIEW `SiteFloorPlanView` AS
 SELECT
     `CompanyId`,
@@ -1888,6 +1897,7 @@ SELECT
 FROM SiteFloorplanDetails
 WHERE IsDeleted = 0;
 
+-- The columns of the AllServerDeviceView table.
 CREATE OR REPLACE VIEW `TestAllServerDeviceView` AS
 SELECT
     `Serial`,
@@ -1972,6 +1982,7 @@ SELECT
     `Mtu`
 FROM AllServerDeviceView;
 
+-- Same as TimeZoneView.
 CREATE OR REPLACE VIEW `TimeZoneFunctionView` AS
 SELECT
     UTC_TIMESTAMP(6) AS `CurrentUtcTime`,
@@ -1982,6 +1993,7 @@ SELECT
     CAST(NULL AS SIGNED) AS `IsCurrentlyDst`,
     TIMESTAMPDIFF(SECOND, UTC_TIMESTAMP(), NOW()) AS `OffsetSeconds`;
 
+-- The server clock. A view cannot read system variables, so the zone names and the DST flag are NULL.
 CREATE OR REPLACE VIEW `TimeZoneView` AS
 SELECT
     UTC_TIMESTAMP(6) AS `CurrentUtcTime`,

@@ -214,6 +214,8 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
         {
             modelBuilder.Entity<AllServerBranchView>(entity =>
             {
+                // The key is the one Startup's EDM gives, and it repeats from row to row: a tracking query
+                // hands back the first row again for every repeat, so read this set with AsNoTracking.
                 entity.HasKey(e => e.ServerGuid);
 
                 entity.ToView("AllServerBranchView");
@@ -228,11 +230,15 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
 
             modelBuilder.Entity<AllServerDeviceView>(entity =>
             {
+                // The key is the one Startup's EDM gives, and it repeats from row to row: a tracking query
+                // hands back the first row again for every repeat, so read this set with AsNoTracking.
                 entity.HasKey(e => e.ServerGuid);
             });
 
             modelBuilder.Entity<AllUserAccessibleSiteListView>(entity =>
             {
+                // The key is the one Startup's EDM gives, and it repeats from row to row: a tracking query
+                // hands back the first row again for every repeat, so read this set with AsNoTracking.
                 entity.HasKey(e => e.CompanyId);
 
                 entity.Property(e => e.CompanyId).ValueGeneratedNever();
@@ -240,6 +246,8 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
 
             modelBuilder.Entity<AreaCameraLinkageView>(entity =>
             {
+                // The key is the one Startup's EDM gives, and it repeats from row to row: a tracking query
+                // hands back the first row again for every repeat, so read this set with AsNoTracking.
                 entity.HasKey(e => e.CompanyId);
 
                 entity.Property(e => e.CompanyId).ValueGeneratedNever();
@@ -289,6 +297,8 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
 
             modelBuilder.Entity<ClientUserAccessibleSiteListView>(entity =>
             {
+                // The key is the one Startup's EDM gives, and it repeats from row to row: a tracking query
+                // hands back the first row again for every repeat, so read this set with AsNoTracking.
                 entity.HasKey(e => e.UserId);
 
                 entity.Property(e => e.UserId).ValueGeneratedNever();
@@ -334,9 +344,17 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
 
             modelBuilder.Entity<DeviceTrackers>(entity =>
             {
+                // CompanySerial is the key (as in the EDM); Id is still an identity column.
                 entity.HasKey(e => e.CompanySerial);
 
                 entity.Property(e => e.Id).ValueGeneratedOnAdd();
+            });
+
+            modelBuilder.Entity<EslAreaSpaceLinks>(entity =>
+            {
+                // Keyed on Id rather than on AreaId (the EDM's key): an area links to several ESL tags, so
+                // AreaId repeats, and the services find a link by its Id.
+                entity.HasKey(e => e.Id);
             });
 
             modelBuilder.Entity<EslCustomFields>(entity =>
@@ -443,6 +461,13 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
                 entity.HasKey(e => e.RowId);
             });
 
+            modelBuilder.Entity<PublicHolidayConfigurations>(entity =>
+            {
+                // Keyed on Id rather than on CompanyId (the EDM's key): a company has many holidays, and
+                // PublicHolidayLinks.PublicHolidayId points at Id.
+                entity.HasKey(e => e.Id);
+            });
+
             modelBuilder.Entity<PublicHolidayLinks>(entity =>
             {
                 entity.HasOne(d => d.PublicHoliday)
@@ -481,11 +506,15 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
 
             modelBuilder.Entity<SiteDailyDataView>(entity =>
             {
+                // The key is the one Startup's EDM gives, and it repeats from row to row: a tracking query
+                // hands back the first row again for every repeat, so read this set with AsNoTracking.
                 entity.HasKey(e => e.Day);
             });
 
             modelBuilder.Entity<SiteFloorPlanView>(entity =>
             {
+                // The key is the one Startup's EDM gives, and it repeats from row to row: a tracking query
+                // hands back the first row again for every repeat, so read this set with AsNoTracking.
                 entity.HasKey(e => e.CompanyId);
 
                 entity.ToView("SiteFloorPlanView");
@@ -495,6 +524,8 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
 
             modelBuilder.Entity<SiteHourlyDataView>(entity =>
             {
+                // The key is the one Startup's EDM gives, and it repeats from row to row: a tracking query
+                // hands back the first row again for every repeat, so read this set with AsNoTracking.
                 entity.HasKey(e => e.CompanyId);
 
                 entity.Property(e => e.CompanyId).ValueGeneratedNever();
@@ -509,6 +540,8 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
 
             modelBuilder.Entity<ThresholdConfigurationView>(entity =>
             {
+                // The key is the one Startup's EDM gives, and it repeats from row to row: a tracking query
+                // hands back the first row again for every repeat, so read this set with AsNoTracking.
                 entity.HasKey(e => e.CompanyId);
 
                 entity.Property(e => e.CompanyId).ValueGeneratedNever();
