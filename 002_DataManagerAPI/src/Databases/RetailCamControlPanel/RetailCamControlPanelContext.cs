@@ -287,7 +287,8 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
             {
                 entity.HasOne(d => d.WorkspacePeriod)
                     .WithMany(p => p.BranchWorkspaceDetails)
-                    .HasForeignKey(d => d.WorkspacePeriodId);
+                    .HasForeignKey(d => d.WorkspacePeriodId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<BusSiteIdView>(entity =>
@@ -308,7 +309,8 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
             {
                 entity.HasOne(d => d.User)
                     .WithMany(p => p.Companies)
-                    .HasForeignKey(d => d.UserId);
+                    .HasForeignKey(d => d.UserId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<CompanySettings>(entity =>
@@ -327,7 +329,8 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
             {
                 entity.HasOne(d => d.User)
                     .WithMany(p => p.CustomReports)
-                    .HasForeignKey(d => d.UserId);
+                    .HasForeignKey(d => d.UserId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<DeviceListView>(entity =>
@@ -361,28 +364,32 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
             {
                 entity.HasOne(d => d.User)
                     .WithMany(p => p.EslCustomFields)
-                    .HasForeignKey(d => d.UserId);
+                    .HasForeignKey(d => d.UserId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<Esltemplates>(entity =>
             {
                 entity.HasOne(d => d.User)
                     .WithMany(p => p.Esltemplates)
-                    .HasForeignKey(d => d.UserId);
+                    .HasForeignKey(d => d.UserId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<Ffareas>(entity =>
             {
                 entity.HasOne(d => d.Branch)
                     .WithMany()
-                    .HasForeignKey(d => d.BranchId);
+                    .HasForeignKey(d => d.BranchId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<Ffbranches>(entity =>
             {
                 entity.HasOne(d => d.User)
                     .WithMany(p => p.Ffbranches)
-                    .HasForeignKey(d => d.UserId);
+                    .HasForeignKey(d => d.UserId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<FfcameraHourlyValues>(entity =>
@@ -401,21 +408,24 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
             {
                 entity.HasOne(d => d.User)
                     .WithMany(p => p.FfpageAccesses)
-                    .HasForeignKey(d => d.UserId);
+                    .HasForeignKey(d => d.UserId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<FfuserAccesses>(entity =>
             {
                 entity.HasOne(d => d.User)
                     .WithMany(p => p.FfuserAccesses)
-                    .HasForeignKey(d => d.UserId);
+                    .HasForeignKey(d => d.UserId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<FolderSubscribers>(entity =>
             {
                 entity.HasOne(d => d.User)
                     .WithMany(p => p.FolderSubscribers)
-                    .HasForeignKey(d => d.UserId);
+                    .HasForeignKey(d => d.UserId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<MagicMirrorCompanyLinks>(entity =>
@@ -427,21 +437,24 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
             {
                 entity.HasOne(d => d.MetricDefinition)
                     .WithMany(p => p.MetricThresholdConfigurations)
-                    .HasForeignKey(d => d.MetricDefinitionId);
+                    .HasForeignKey(d => d.MetricDefinitionId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<NotificationRecipients>(entity =>
             {
                 entity.HasOne(d => d.UserGroup)
                     .WithMany(p => p.NotificationRecipients)
-                    .HasForeignKey(d => d.UserGroupId);
+                    .HasForeignKey(d => d.UserGroupId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<NotificationUserLinks>(entity =>
             {
                 entity.HasOne(d => d.User)
                     .WithMany(p => p.NotificationUserLinks)
-                    .HasForeignKey(d => d.UserId);
+                    .HasForeignKey(d => d.UserId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<OperatingSiteView>(entity =>
@@ -472,7 +485,8 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
             {
                 entity.HasOne(d => d.PublicHoliday)
                     .WithMany()
-                    .HasForeignKey(d => d.PublicHolidayId);
+                    .HasForeignKey(d => d.PublicHolidayId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<PulsarItems>(entity =>
@@ -551,7 +565,8 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
             {
                 entity.HasOne(d => d.AlertRule)
                     .WithMany()
-                    .HasForeignKey(d => d.AlertRuleId);
+                    .HasForeignKey(d => d.AlertRuleId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<TimeZoneFunctionView>(entity =>
@@ -572,47 +587,55 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
             {
                 entity.HasOne(d => d.Report)
                     .WithMany()
-                    .HasForeignKey(d => d.ReportId);
+                    .HasForeignKey(d => d.ReportId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
 
                 entity.HasOne(d => d.User)
                     .WithMany(p => p.UserBookmarkedReports)
-                    .HasForeignKey(d => d.UserId);
+                    .HasForeignKey(d => d.UserId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<UserDefinedImportFileHeaderMappings>(entity =>
             {
                 entity.HasOne(d => d.Company)
                     .WithMany()
-                    .HasForeignKey(d => d.CompanyId);
+                    .HasForeignKey(d => d.CompanyId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<UserGroupLinks>(entity =>
             {
                 entity.HasOne(d => d.ConfigurationUserGroup)
                     .WithMany()
-                    .HasForeignKey(d => d.ConfigurationUserGroupId);
+                    .HasForeignKey(d => d.ConfigurationUserGroupId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
 
                 entity.HasOne(d => d.User)
                     .WithMany(p => p.UserGroupLinks)
-                    .HasForeignKey(d => d.UserId);
+                    .HasForeignKey(d => d.UserId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<UserGroupSettings>(entity =>
             {
                 entity.HasOne(d => d.ConfigurationUserGroup)
                     .WithMany()
-                    .HasForeignKey(d => d.ConfigurationUserGroupId);
+                    .HasForeignKey(d => d.ConfigurationUserGroupId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<UserGroupsEmails>(entity =>
             {
                 entity.HasOne(d => d.User)
                     .WithMany(p => p.UserGroupsEmails)
-                    .HasForeignKey(d => d.UserId);
+                    .HasForeignKey(d => d.UserId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
 
                 entity.HasOne(d => d.UserGroup)
                     .WithMany(p => p.UserGroupsEmails)
-                    .HasForeignKey(d => d.UserGroupId);
+                    .HasForeignKey(d => d.UserGroupId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<UserGroupsScheduledNotifications>(entity =>
@@ -621,22 +644,26 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
 
                 entity.HasOne(d => d.ScheduledNotifications)
                     .WithMany()
-                    .HasForeignKey(d => d.ScheduledNotificationsId);
+                    .HasForeignKey(d => d.ScheduledNotificationsId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
 
                 entity.HasOne(d => d.UserGroups)
                     .WithMany(p => p.UserGroupsScheduledNotifications)
-                    .HasForeignKey(d => d.UserGroupsId);
+                    .HasForeignKey(d => d.UserGroupsId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<UserSiteGroupLinks>(entity =>
             {
                 entity.HasOne(d => d.SiteGroup)
                     .WithMany()
-                    .HasForeignKey(d => d.SiteGroupId);
+                    .HasForeignKey(d => d.SiteGroupId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
 
                 entity.HasOne(d => d.User)
                     .WithMany(p => p.UserSiteGroupLinks)
-                    .HasForeignKey(d => d.UserId);
+                    .HasForeignKey(d => d.UserId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<VerificationView>(entity =>
@@ -650,7 +677,8 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
 
                 entity.HasOne(d => d.VideoSchedule)
                     .WithMany()
-                    .HasForeignKey(d => d.VideoScheduleId);
+                    .HasForeignKey(d => d.VideoScheduleId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<VideoSchedules>(entity =>
@@ -659,7 +687,8 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
 
                 entity.HasOne(d => d.VideoSchedule)
                     .WithMany()
-                    .HasForeignKey(d => d.VideoScheduleId);
+                    .HasForeignKey(d => d.VideoScheduleId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<ViewSessions>(entity =>
@@ -671,25 +700,29 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
             {
                 entity.HasOne(d => d.User)
                     .WithMany(p => p.VirtualReceptionRoles)
-                    .HasForeignKey(d => d.UserId);
+                    .HasForeignKey(d => d.UserId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
 
                 entity.HasOne(d => d.VisitationPurpose)
                     .WithMany(p => p.VirtualReceptionRoles)
-                    .HasForeignKey(d => d.VisitationPurposeId);
+                    .HasForeignKey(d => d.VisitationPurposeId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<VirtualReceptionVisitationPurposes>(entity =>
             {
                 entity.HasOne(d => d.Branch)
                     .WithMany()
-                    .HasForeignKey(d => d.BranchId);
+                    .HasForeignKey(d => d.BranchId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<WidgetMetricSets>(entity =>
             {
                 entity.HasOne(d => d.CustomDashboardWidget)
                     .WithMany()
-                    .HasForeignKey(d => d.CustomDashboardWidgetId);
+                    .HasForeignKey(d => d.CustomDashboardWidgetId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<WidgetSsiTemplates>(entity =>
@@ -698,28 +731,32 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
 
                 entity.HasOne(d => d.Company)
                     .WithMany()
-                    .HasForeignKey(d => d.CompanyId);
+                    .HasForeignKey(d => d.CompanyId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<WorkWeekConfigurations>(entity =>
             {
                 entity.HasOne(d => d.Company)
                     .WithMany()
-                    .HasForeignKey(d => d.CompanyId);
+                    .HasForeignKey(d => d.CompanyId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<WorkspaceAttendees>(entity =>
             {
                 entity.HasOne(d => d.Booking)
                     .WithMany()
-                    .HasForeignKey(d => d.BookingId);
+                    .HasForeignKey(d => d.BookingId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             modelBuilder.Entity<WorkspacePeriods>(entity =>
             {
                 entity.HasOne(d => d.Company)
                     .WithMany()
-                    .HasForeignKey(d => d.CompanyId);
+                    .HasForeignKey(d => d.CompanyId)
+                    .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
             OnModelCreatingPartial(modelBuilder);
