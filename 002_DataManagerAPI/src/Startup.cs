@@ -67,7 +67,7 @@ namespace DataManagerAPI
             }).SetCompatibilityVersion(CompatibilityVersion.Version_2_1).AddControllersAsServices();
             services.AddScoped<GraphSchema>();
 
-            services.AddGraphQL(graphQL => graphQL.AddSchema<GraphSchema>(GraphQL.DI.ServiceLifetime.Scoped)
+            services.AddGraphQL(graphQL => graphQL.AddSchema<GraphSchema>(global::GraphQL.DI.ServiceLifetime.Scoped)
                 .AddGraphTypes(typeof(GraphSchema).Assembly).AddNewtonsoftJson());
             services.AddControllers(options => options.MaxIAsyncEnumerableBufferLimit = 200000);
 			services.AddDbContext<RetailCamControlPanelContext>(options => options.UseSqlServer(DBConnection.Connect("RetailCamControlPanelDF")), ServiceLifetime.Scoped, ServiceLifetime.Scoped);

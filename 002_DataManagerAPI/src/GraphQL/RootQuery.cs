@@ -1,3 +1,4 @@
+using GraphQL;
 using System.Collections.Generic; 
 using System.Linq;
 using DataManagerAPI.GraphQL.Models;

@@ -1,6 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using DataManagerAPI.Databases.RetailCamControlPanel;
+using DataManagerAPI.Service;
 using DataManagerAPI.ViewModels;
 using FensaTix.Utility.ViewModel;
 using Newtonsoft.Json;
@@ -29,6 +34,14 @@ namespace DataManagerAPI.Helpers
         /// </summary>
         public static string ThisDataManagerOdataInterface =>
             GetThisServerDataManagerHostAddress(IsLocalDebug() ? "Data_Manager_API_Server_Local" : "Data_Manager_API_Server") + "/rccp_odi";
+
+        /// <summary>
+        /// The program's folder with a trailing separator.
+        /// </summary>
+        public static string Root()
+        {
+            return DataManagerApiPath + Path.DirectorySeparatorChar;
+        }
 
         public static bool IsLocalDebug()
         {
@@ -86,6 +99,96 @@ namespace DataManagerAPI.Helpers
         public static void CreateMultipleDirectoryIfNotExists(string path)
         {
             Directory.CreateDirectory(path.Replace('\\', '/'));
+        }
+
+        /// <summary>
+        /// This server's GUID, from the ServerIdentifications table.
+        /// </summary>
+        public static string getCurrentServerGUID()
+        {
+            using var db = new RetailCamControlPanelContext();
+            return db.ServerIdentifications.Select(s => s.Guid).First();
+        }
+
+        /// <summary>
+        /// A date and time text (with or without a zone) as UTC.
+        /// </summary>
+        public static DateTime ConvertToDateTIme(string value)
+        {
+            return DateTime.Parse(value, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
+        }
+
+        /// <summary>
+        /// Sends the message to the Pulsar topic of the PulsarServerAddress setting (held on this machine by the producer
+        /// stand-in); Data is the message's id.
+        /// </summary>
+        public static Task<ResponseWithDataVM<DotPulsar.MessageId>> SendByPulsarClient(string topic, string message, string mode = "default")
+        {
+            var result = new ResponseWithDataVM<DotPulsar.MessageId>();
+            try
+            {
+                result.Data = Stubs.PulsarProducerStandIn.Send(SystemSettingService.GetPulsarInterfaceUrl(), topic, message);
+                result.IsSuccessful = true;
+            }
+            catch (Exception ex)
+            {
+                result.ErrorMessage = ex.GetExceptionDetails();
+            }
+            return Task.FromResult(result);
+        }
+
+        /// <summary>
+        /// A run id of the DAG for one item of this server: "{dagId}_{server GUID}_{ITEM ID}_{UTC time}", so that runs can
+        /// be found again by item and server.
+        /// </summary>
+        public static string GenerateRunDagId(string dagId, string id)
+        {
+            return $"{dagId}_{getCurrentServerGUID()}_{id.ToUpper()}_{DateTime.UtcNow:yyyyMMddHHmmssfff}";
+        }
+
+        public static ResponseVM TriggerAirflowDAG(string dagId, string payloadJson)
+        {
+            return CallAirflow(Method.POST, $"api/v1/dags/{dagId}/dagRuns", payloadJson);
+        }
+
+        /// <summary>
+        /// The DAG's runs; Message holds Airflow's JSON answer.
+        /// </summary>
+        public static ResponseVM GetDagRuns(string dagId)
+        {
+            return CallAirflow(Method.GET, $"api/v1/dags/{dagId}/dagRuns", null);
+        }
+
+        public static ResponseVM DeleteAirflowDag(string dagId, string dagRunId)
+        {
+            return CallAirflow(Method.DELETE, $"api/v1/dags/{dagId}/dagRuns/{dagRunId}", null);
+        }
+
+        /// <summary>
+        /// A call to Airflow's REST API at the address and sign-in of the AirflowDetails setting; Message holds the answer.
+        /// </summary>
+        private static ResponseVM CallAirflow(Method method, string path, string body)
+        {
+            var result = new ResponseVM();
+            try
+            {
+                UrlAccessVM airflow = SystemSettingService.GetAirflowDetails();
+                var request = new RestRequest(method);
+                request.AddHeader("Authorization", "Basic " + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(airflow.UserName + ":" + airflow.Password)));
+                if (body != null)
+                {
+                    request.AddParameter("application/json", body, ParameterType.RequestBody);
+                }
+                IRestResponse response = new RestClient(airflow.Url + path).Execute(request);
+                result.IsSuccessful = response.IsSuccessful;
+                result.Message = response.Content;
+                result.ErrorMessage = response.IsSuccessful ? null : response.StatusCode + " " + response.ErrorMessage;
+            }
+            catch (Exception ex)
+            {
+                result.ErrorMessage = ex.GetExceptionDetails();
+            }
+            return result;
         }
 
         /// <summary>

@@ -1,10 +1,13 @@
 namespace DataManagerAPI.ViewModels
 {
     /// <summary>
-    /// The JSON of the AirflowDetails system setting; no caller reads its members yet.
+    /// The JSON of the AirflowDetails system setting: the Airflow address (ending in "/") and its sign-in.
     /// </summary>
     public class UrlAccessVM
     {
+        public string Url { get; set; }
+        public string UserName { get; set; }
+        public string Password { get; set; }
     }
 
     /// <summary>

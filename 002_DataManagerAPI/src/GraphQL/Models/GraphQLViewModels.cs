@@ -1,3 +1,4 @@
+using GraphQL;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
