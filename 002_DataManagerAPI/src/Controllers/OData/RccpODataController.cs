@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using DataManagerAPI.Databases.RetailCamControlPanel;
@@ -52,6 +53,9 @@ namespace DataManagerAPI.Controllers.OData
         {
         }
 
+        /// <summary>
+        /// Answers 200 with the created row as a one-row collection ({"value": [row]}), which is what the Odata gateway reads.
+        /// </summary>
         public IActionResult Post([FromBody] TEntity entity)
         {
             if (!ModelState.IsValid)
@@ -60,7 +64,7 @@ namespace DataManagerAPI.Controllers.OData
             }
             Db.Set<TEntity>().Add(entity);
             Db.SaveChanges();
-            return Created(entity);
+            return Ok(new List<TEntity> { entity });
         }
 
         public IActionResult Patch([FromODataUri] TKey key, Delta<TEntity> delta)
