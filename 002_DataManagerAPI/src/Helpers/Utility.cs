@@ -8,6 +8,7 @@ using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.Service;
 using DataManagerAPI.ViewModels;
 using FensaTix.Utility.ViewModel;
+using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RestSharp;
@@ -189,6 +190,66 @@ namespace DataManagerAPI.Helpers
                 result.ErrorMessage = ex.GetExceptionDetails();
             }
             return result;
+        }
+
+        /// <summary>
+        /// Forwards the caller's query string ($filter, $select, $orderby, $top, $skip, $count, …) to the set on the program's
+        /// own rccp_odi route.
+        /// </summary>
+        public static IRestResponse QueryOdata(this HttpRequest request, string set)
+        {
+            return CallOdata(request, Method.GET, set + request.QueryString.Value, null);
+        }
+
+        /// <summary>
+        /// Posts the caller's body to the set on rccp_odi.
+        /// </summary>
+        public static IRestResponse PostOdataEntity(HttpRequest request, string set)
+        {
+            string body = new StreamReader(request.Body).ReadToEnd();
+            return CallOdata(request, Method.POST, set, body);
+        }
+
+        /// <summary>
+        /// Patches the row of the set whose Id the entity carries with the entity's members.
+        /// </summary>
+        public static IRestResponse PatchOdataEntity(HttpRequest request, string set, object entity)
+        {
+            JObject json = JObject.FromObject(entity);
+            return CallOdata(request, Method.PATCH, $"{set}({OdataKey(json)})", json.ToString(Formatting.None));
+        }
+
+        /// <summary>
+        /// Deletes the row of the set whose Id the JSON entity carries.
+        /// </summary>
+        public static IRestResponse DeleteOdataEntity(HttpRequest request, string set, string entityJson)
+        {
+            return CallOdata(request, Method.DELETE, $"{set}({OdataKey(JObject.Parse(entityJson))})", null);
+        }
+
+        private static string OdataKey(JObject entity)
+        {
+            return entity.GetValue("Id", StringComparison.OrdinalIgnoreCase).ToString();
+        }
+
+        /// <summary>
+        /// A call of the program to its own rccp_odi route, with the caller's JWT, else one from the program's sign-in.
+        /// </summary>
+        private static IRestResponse CallOdata(HttpRequest request, Method method, string path, string body)
+        {
+            string authorization = request.Headers["Authorization"];
+            if (string.IsNullOrEmpty(authorization))
+            {
+                string host = GetThisServerDataManagerHostAddress(IsLocalDebug() ? "Data_Manager_API_Server_Local" : "Data_Manager_API_Server");
+                authorization = "Bearer " + GetModelFromAPICall<JwtTokenVM>(host + "/Account/AuthorizeUser?internalToken=INTERNAL_TOKEN_PLACEHOLDER")?.jwtToken;
+            }
+            var odataRequest = new RestRequest(method);
+            odataRequest.AddHeader("Authorization", authorization);
+            if (body != null)
+            {
+                odataRequest.AddParameter("application/json", body, ParameterType.RequestBody);
+            }
+            return new RestClient(ThisDataManagerOdataInterface + "/" + path).Execute(odataRequest);
         }
 
         /// <summary>
