@@ -146,9 +146,45 @@ namespace DataManagerAPI.Helpers
             }
         }
 
-        public static string ConvertModelToString(object model, bool indent = true)
+        public static string ConvertModelToString(object model, bool isFormat = true)
         {
-            return JsonConvert.SerializeObject(model, indent ? Formatting.Indented : Formatting.None);
+            return JsonConvert.SerializeObject(model, isFormat ? Formatting.Indented : Formatting.None);
+        }
+
+        /// <summary>
+        /// The program's folder with a trailing separator; files under it are served at CentralServerControlUrl.
+        /// </summary>
+        public static string Root()
+        {
+            return DataManagerApiPath + Path.DirectorySeparatorChar;
+        }
+
+        /// <summary>
+        /// The folder under Root() that holds the data sync files, one subfolder per server.
+        /// </summary>
+        public static string DataSyncFilePath => Root() + "DataSync" + Path.DirectorySeparatorChar;
+
+        /// <summary>
+        /// The address at which the files under Root() are fetched (the CentralServerControlUrl setting of Config.json).
+        /// </summary>
+        public static string CentralServerControlUrl => GetThisServerDataManagerHostAddress("CentralServerControlUrl");
+
+        /// <summary>
+        /// Writes the content to name.extension in the folder (created when missing; Windows separators are read as
+        /// folder separators) and gives the file's path.
+        /// </summary>
+        public static string WriteToFile(string fileName, string content, string extension, string directory)
+        {
+            string dir = directory.Replace('\\', '/');
+            Directory.CreateDirectory(dir);
+            string path = Path.Combine(dir, fileName + "." + extension);
+            File.WriteAllText(path, content);
+            return path;
+        }
+
+        public static string ProcessExceptionDetails(Exception exception)
+        {
+            return exception.GetExceptionDetails();
         }
 
         /// <summary>

@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.ComponentModel;
+using System.Reflection;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -14,6 +16,16 @@ namespace DataManagerAPI.Helpers
         public static string GetExceptionDetails(this Exception exception)
         {
             return exception.ToString();
+        }
+
+        /// <summary>
+        /// The [Description] text of the enum member; its name when it has none.
+        /// </summary>
+        public static string GetEnumDescription(this Enum value)
+        {
+            FieldInfo field = value.GetType().GetField(value.ToString());
+            DescriptionAttribute attribute = field?.GetCustomAttribute<DescriptionAttribute>(false);
+            return attribute != null ? attribute.Description : value.ToString();
         }
 
         /// <summary>

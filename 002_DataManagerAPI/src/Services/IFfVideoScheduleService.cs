@@ -4,7 +4,6 @@ using DataManagerAPI.Models;
 using Microsoft.EntityFrameworkCore;
 using DataManagerAPI.ViewModels;
 using DataManagerAPI.Databases.RetailCamControlPanel;
-using DataManagerAPI.Utility;
 using DataManagerAPI.EnumItem;
 
 namespace DataManagerAPI.Services

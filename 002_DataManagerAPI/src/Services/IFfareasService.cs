@@ -5,7 +5,6 @@ using DataManagerAPI.Models;
 using Microsoft.EntityFrameworkCore;
 using DataManagerAPI.ViewModels;
 using DataManagerAPI.Databases.RetailCamControlPanel;
-using DataManagerAPI.Utility;
 
 namespace DataManagerAPI.Services
 {
