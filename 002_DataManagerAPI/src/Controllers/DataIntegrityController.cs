@@ -10,6 +10,7 @@ using DataManagerAPI.ViewModels;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json;
+using static LoggingManagers.Helper.VariableExtension;
 
 namespace DataManagerAPI.Controllers
 {

@@ -10,6 +10,7 @@ using DataManagerAPI.Service;
 using DataManagerAPI.EnumItem;
 using DataManagerAPI.ViewModels;
 using DataManagerAPI.Helpers;
+using static LoggingManagers.Helper.VariableExtension;
 
 namespace DataManagerAPI.Controllers
 {

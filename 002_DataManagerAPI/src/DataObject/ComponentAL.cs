@@ -4,6 +4,7 @@ using DataManagerAPI.EnumItem;
 using DataManagerAPI.Helpers;
 using DataManagerAPI.ViewModels;
 using DataManagerAPI.ViewModels.DataObject;
+using LoggingManagers.Helper;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

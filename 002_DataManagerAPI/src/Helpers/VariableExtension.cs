@@ -1,7 +1,5 @@
 using System;
 using System.Collections;
-using System.ComponentModel;
-using System.Reflection;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -16,16 +14,6 @@ namespace DataManagerAPI.Helpers
         public static string GetExceptionDetails(this Exception exception)
         {
             return exception.ToString();
-        }
-
-        /// <summary>
-        /// The [Description] text of the enum member; its name when it has none.
-        /// </summary>
-        public static string GetEnumDescription(this Enum value)
-        {
-            FieldInfo field = value.GetType().GetField(value.ToString());
-            DescriptionAttribute attribute = field?.GetCustomAttribute<DescriptionAttribute>(false);
-            return attribute != null ? attribute.Description : value.ToString();
         }
 
         /// <summary>

@@ -13,6 +13,7 @@ using MessageId = DotPulsar.MessageId;
 using Microsoft.AspNetCore.Mvc.Infrastructure;
 using Microsoft.AspNetCore.Mvc.Controllers;
 using System.Net.Http;
+using static LoggingManagers.Helper.VariableExtension;
 
 namespace DataManagerAPI.Service
 {

@@ -8,6 +8,7 @@ using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.Helpers;
 using DataManagerAPI.ViewModels;
 using DataManagerAPI.EnumItem;
+using static LoggingManagers.Helper.VariableExtension;
 
 namespace DataManagerAPI.Services
 {
