@@ -265,9 +265,6 @@ namespace DataManagerAPI.Helpers
         }
 
         /// <summary>
-        /// Appends (or writes) the content to a file under the given folder of the program's working directory.
-        /// </summary>
-        /// <summary>
         /// The caller of a request: the AccessToken header when given, else the AToken header; null when neither
         /// is given or decodes.
         /// </summary>
@@ -295,6 +292,9 @@ namespace DataManagerAPI.Helpers
             }
         }
 
+        /// <summary>
+        /// Appends (or writes) the content to a file under the given folder of the program's working directory.
+        /// </summary>
         public static void WriteLogs(string content, string folder, string fileName, bool append)
         {
             string dir = Path.Combine(Directory.GetCurrentDirectory(), folder.Replace('\\', '/'));
