@@ -316,14 +316,6 @@ namespace DataManagerAPI.Helpers
         }
 
         /// <summary>
-        /// The program's folder with a trailing separator; files under it are served at CentralServerControlUrl.
-        /// </summary>
-        public static string Root()
-        {
-            return DataManagerApiPath + Path.DirectorySeparatorChar;
-        }
-
-        /// <summary>
         /// The folder under Root() that holds the data sync files, one subfolder per server.
         /// </summary>
         public static string DataSyncFilePath => Root() + "DataSync" + Path.DirectorySeparatorChar;
