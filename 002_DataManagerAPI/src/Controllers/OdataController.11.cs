@@ -18,6 +18,7 @@ using RestSharp;
 using System.Data;
 using System.Transactions;
 using DataManagerAPI.Helpers;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 
 namespace DataManagerAPI.Controllers
 {

@@ -168,7 +168,7 @@ namespace DataManagerAPI.Controllers
             {
                 var decryptedAccessToken = GetDecryptedAccessToken();
                 if (decryptedAccessToken.IsNullOrEmpty()) return NotAllowedResponse();
-                var result = Utility.QueryOdata(Request, "FfCameraVersions");
+                var result = Utility.QueryOdata(Request, "FfcameraVersions");
                 if (result.StatusCode == HttpStatusCode.OK)
                 {
                     var jsonResult = JsonConvert.DeserializeObject<ODataResponse<FfcameraVersions>>(result.Content);
@@ -203,7 +203,7 @@ namespace DataManagerAPI.Controllers
                 var decryptedAccessToken = GetDecryptedAccessToken();
                 if (decryptedAccessToken.IsNullOrEmpty()) return NotAllowedResponse();
                 
-                var result = Utility.QueryOdata(Request, "FfCameras");
+                var result = Utility.QueryOdata(Request, "Ffcameras");
                 if (result.StatusCode == HttpStatusCode.OK)
                 {
                     var jsonResult = JsonConvert.DeserializeObject<ODataResponse<Ffcameras>>(result.Content);

@@ -32,7 +32,7 @@ namespace DataManagerAPI.Controllers
                 }
                 else
                 {
-                    IRestResponse response = Utility.QueryOdata(Request, "FFBranchSummaryDailyReports");
+                    IRestResponse response = Utility.QueryOdata(Request, "FfbranchSummaryDailyReports");
 
                     if (response.StatusCode == HttpStatusCode.OK)
                     {

@@ -42,7 +42,7 @@ namespace DataManagerAPI.Controllers
                 if (decryptedAccessToken.IsNullOrEmpty())
                     return NotAllowedResponse();
 
-                var response = Utility.QueryOdata(Request, "FfBranches");
+                var response = Utility.QueryOdata(Request, "Ffbranches");
 
                 if (response.StatusCode != HttpStatusCode.OK)
                 {
