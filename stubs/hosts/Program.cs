@@ -2,6 +2,10 @@
 // (http://localhost:8901 unless HOSTS_URL says otherwise). Each answers only what a job of the program needs:
 // - Druid SQL (POST /druid/v2/sql/): runs the query on the MariaDB database "druid", whose tables stand for the
 //   Druid datasources (stubs/hosts/druid.sql); double-quoted names are read as Druid reads them.
+// - The central portal's POST /api/ResellerPortal/GetPurchaseOrderDate: gives back the posted devices, each with the
+//   PurchaseOrderDate of its Serial from the MariaDB database "central" (stubs/hosts/central.sql), null when none.
+// - The Central Control Panel API's GET /api/Action/GetAccuracyAuditStage: the accuracy audit stages (StageValue,
+//   StageName) of the database "central".
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -35,6 +39,8 @@ namespace Stubs.Hosts
                     {
                         endpoints.MapPost("/druid/v2/sql", DruidSql);
                         endpoints.MapPost("/druid/v2/sql/", DruidSql);
+                        endpoints.MapPost("/api/ResellerPortal/GetPurchaseOrderDate", GetPurchaseOrderDate);
+                        endpoints.MapGet("/api/Action/GetAccuracyAuditStage", GetAccuracyAuditStage);
                     });
                 }));
         }
@@ -80,6 +86,42 @@ namespace Stubs.Hosts
             }
             context.Response.ContentType = "application/json";
             await context.Response.WriteAsync(JsonConvert.SerializeObject(rows));
+        }
+
+        private static string CentralConnectionString =>
+            Environment.GetEnvironmentVariable("CENTRAL_STANDIN_DB") ?? "Server=127.0.0.1;Database=central;Uid=dbuser;Pwd=DataManager-Sample-1";
+
+        private static async Task GetPurchaseOrderDate(HttpContext context)
+        {
+            JArray devices = JArray.Parse(await new StreamReader(context.Request.Body).ReadToEndAsync());
+            using var connection = new MySqlConnection(CentralConnectionString);
+            connection.Open();
+            foreach (JObject device in devices.Children<JObject>())
+            {
+                using var command = new MySqlCommand("SELECT PurchaseOrderDate FROM PurchaseOrderDevices WHERE Serial = @serial", connection);
+                command.Parameters.AddWithValue("@serial", device["Serial"]?.ToString());
+                object date = command.ExecuteScalar();
+                device["PurchaseOrderDate"] = date == null ? JValue.CreateNull() : new JValue((DateTime)date);
+            }
+            context.Response.ContentType = "application/json";
+            await context.Response.WriteAsync(devices.ToString(Formatting.None));
+        }
+
+        private static async Task GetAccuracyAuditStage(HttpContext context)
+        {
+            var stages = new List<object>();
+            using (var connection = new MySqlConnection(CentralConnectionString))
+            {
+                connection.Open();
+                using var command = new MySqlCommand("SELECT StageValue, StageName FROM AccuracyAuditStages ORDER BY StageValue", connection);
+                using var reader = command.ExecuteReader();
+                while (reader.Read())
+                {
+                    stages.Add(new { StageValue = reader.GetInt32(0), StageName = reader.GetString(1) });
+                }
+            }
+            context.Response.ContentType = "application/json";
+            await context.Response.WriteAsync(JsonConvert.SerializeObject(stages));
         }
     }
 }

@@ -18,7 +18,7 @@ namespace DataManagerAPI.Helpers
     /// <summary>
     /// Shared helpers of the program: the config folder, config files, logs and JSON text.
     /// </summary>
-    public static class Utility
+    public static partial class Utility
     {
         /// <summary>
         /// The environment variable that names the folder holding Config.json.

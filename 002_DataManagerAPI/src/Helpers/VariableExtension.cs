@@ -73,5 +73,13 @@ namespace DataManagerAPI.Helpers
         {
             return JsonConvert.DeserializeObject<T>(json);
         }
+
+        /// <summary>
+        /// The value as T by way of its JSON text, so that members are matched by name.
+        /// </summary>
+        public static T ParseTo<T>(this object value)
+        {
+            return JsonConvert.DeserializeObject<T>(JsonConvert.SerializeObject(value));
+        }
     }
 }

@@ -1,6 +1,7 @@
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.Helpers;
 using DataManagerAPI.ViewModels;
+using Microsoft.EntityFrameworkCore;
 using Newtonsoft.Json;
 using RestSharp;
 using System;
@@ -53,7 +54,7 @@ namespace DataManagerAPI.Service
             //Get server guids from allServerBranchesList list
             List<string> serverGuidList = allServerBranchesList.Select(s => s.ServerGuid).ToList();
             //Get list of devices matching the companies, servers and branches
-            List<AllServerDeviceView> allServerDevicesList = retailCamControlPanelContext.AllServerDeviceView.Where(w => companyIDlist.Contains((long)w.CompanyId) && serverGuidList.Contains(w.ServerGuid) && branchIDList.Contains(w.BranchId)).ToList();
+            List<AllServerDeviceView> allServerDevicesList = retailCamControlPanelContext.AllServerDeviceView.AsNoTracking().Where(w => companyIDlist.Contains((long)w.CompanyId) && serverGuidList.Contains(w.ServerGuid) && branchIDList.Contains(w.BranchId)).ToList();
             ExportDataToExcelViewModel exportData = new ExportDataToExcelViewModel();
 
             if (isMeta)
@@ -75,7 +76,7 @@ namespace DataManagerAPI.Service
             //Get serials of the devices
             List<string> allServerDeviceViewSerialList = allServerDevicesList.Select(s => s.Serial).ToList();
             //Get list of branches based on the Branch Ids
-            List<AllServerBranchView> allServerBranchList = retailCamControlPanelContext.AllServerBranchView.Where(w => branchIDList.Contains(w.BranchId)).ToList();
+            List<AllServerBranchView> allServerBranchList = retailCamControlPanelContext.AllServerBranchView.AsNoTracking().Where(w => branchIDList.Contains(w.BranchId)).ToList();
             //Get health checks of the devices based on the serials
             List<CounterHealthChecks> counterHealthCheckList = retailCamControlPanelContext.CounterHealthChecks.Where(w => allServerDeviceViewSerialList.Contains(w.Serial)).ToList();
             ExportDataToExcelViewModel exportData = new ExportDataToExcelViewModel();
@@ -90,7 +91,7 @@ namespace DataManagerAPI.Service
                 {
                     using (WebClient wc = new WebClient())
                     {
-                        var url = Utility.IsLocalDebug() ? $"http://localhost:53582/" : "https://central-portal.example/";
+                        var url = Utility.IsLocalDebug() ? $"http://localhost:53582/" : Utility.GetThisServerDataManagerHostAddress("CentralPortalUrl", "https://central-portal.example/");
                         string RequestUrl = url + "api/ResellerPortal/GetPurchaseOrderDate";
                         wc.Headers[HttpRequestHeader.ContentType] = "application/json";
                         wc.Encoding = Encoding.UTF8;

@@ -3,7 +3,7 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel {
     
     /// <summary>
     /// The device columns of TestAllServerDeviceView, with CompanyId and BranchId not null, plus the
-    /// allocation, LED and data-issue columns the device export reads.
+    /// allocation, LED, data-issue and report columns the device export reads.
     /// </summary>
     public partial class AllServerDeviceView {
         public string Serial { get; set; }
@@ -92,6 +92,8 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel {
         public string FfcdataIssueCategory { get; set; }
         public Nullable<long> FfcdataIssueCommentTimestamp { get; set; }
         public Nullable<long> CustomerDataIssueCommentTimestamp { get; set; }
+        public string CustomerDataIssueCategory { get; set; }
+        public string ReportSendStatus { get; set; }
         public string Dns1 { get; set; }
         public string Dns2 { get; set; }
         public string Mtu { get; set; }

@@ -196,6 +196,8 @@ CREATE TABLE IF NOT EXISTS `AllServerDeviceView` (
     `FfcdataIssueCategory` VARCHAR(255) NULL,
     `FfcdataIssueCommentTimestamp` BIGINT NULL,
     `CustomerDataIssueCommentTimestamp` BIGINT NULL,
+    `CustomerDataIssueCategory` VARCHAR(255) NULL,
+    `ReportSendStatus` VARCHAR(255) NULL,
     `Dns1` VARCHAR(255) NULL,
     `Dns2` VARCHAR(255) NULL,
     `Mtu` VARCHAR(255) NULL,
