@@ -121,11 +121,11 @@ namespace DataManagerAPI.GraphQL
         private static List<Databases.RetailCamControlPanel.FfbranchOperatingHours> GetOperatingHours(Databases.RetailCamControlPanel.FfbranchOperatingHours entityFilter)
         {
             var whereClause = new List<string>();
-            if (!VariableExtension.IsNullOrEmpty(entityFilter.BranchId)) whereClause.Add($"branchId eq {entityFilter.BranchId}");
+            if (!VariableExtension.IsNullOrEmpty(entityFilter.BranchId)) whereClause.Add($"BranchId eq {entityFilter.BranchId}");
             if (!VariableExtension.IsNullOrEmpty(entityFilter.IsDayOff))
             {
                 string _dayOff = entityFilter.IsDayOff == true ? "true" : "false";
-                whereClause.Add($"isDayOff eq " + _dayOff);
+                whereClause.Add($"IsDayOff eq " + _dayOff);
             }
             var whereClauss = whereClause.Count() > 0 ? "$filter=" + string.Join(" and ", whereClause) : "";
 
