@@ -34,7 +34,6 @@ namespace Stubs.Hosts
                     app.UseEndpoints(endpoints =>
                     {
                         endpoints.MapPost("/druid/v2/sql", DruidSql);
-                        endpoints.MapPost("/druid/v2/sql/", DruidSql);
                     });
                 }));
         }

@@ -61,11 +61,14 @@ namespace DataManagerAPI.Tests
             db.Add(row);
             db.SaveChanges();
 
-            IList rows = (IList)ReadOneMethod.MakeGenericMethod(type).Invoke(null, new object[] { db });
-            Assert.Single(rows);
+            // The row is read back by its key: the shared database may hold other rows (the sample SystemSettings).
+            object[] key = entityType.FindPrimaryKey().Properties.Select(p => p.PropertyInfo.GetValue(row)).ToArray();
+            db.ChangeTracker.Clear();
+            object back = db.Find(type, key);
+            Assert.NotNull(back);
             foreach (IProperty property in given)
             {
-                Assert.Equal(property.PropertyInfo.GetValue(row), property.PropertyInfo.GetValue(rows[0]));
+                Assert.Equal(property.PropertyInfo.GetValue(row), property.PropertyInfo.GetValue(back));
             }
             transaction.Rollback();
         }

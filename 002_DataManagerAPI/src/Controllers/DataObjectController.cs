@@ -1,6 +1,7 @@
 using System;
 using DataManagerAPI.Helpers;
 using DataManagerAPI.ViewModels;
+using VelbeMex.ViewModel;
 using Microsoft.AspNetCore.Mvc;
 
 namespace DataManagerAPI.Controllers

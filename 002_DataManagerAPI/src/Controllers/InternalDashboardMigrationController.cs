@@ -10,9 +10,7 @@ using DataManagerAPI.Databases.FreePBX;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Authorization;
 using DataManagerAPI.Databases.InternalDashboard;
-using DataManagerAPI.Database;
 using System.Text.RegularExpressions;
-using SOLLEVIO.Helper;
 
 namespace DataManagerAPI.Controllers
 {

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.ViewModels;
 using FensaTix.Utility.ViewModel;
 using Newtonsoft.Json;
@@ -144,6 +146,40 @@ namespace DataManagerAPI.Helpers
             {
                 File.WriteAllText(path, content);
             }
+        }
+
+        /// <summary>
+        /// This server's GUID: the Guid of its ServerIdentifications row (null when the table has none).
+        /// </summary>
+        public static string GetServerGuid()
+        {
+            using (var db = new RetailCamControlPanelContext())
+            {
+                return db.ServerIdentifications.Select(s => s.Guid).FirstOrDefault();
+            }
+        }
+
+        /// <summary>
+        /// The date and time of a Unix timestamp in whole seconds since 1970-01-01 (the inverse of
+        /// LoggingManagers' ConvertToTimestamp).
+        /// </summary>
+        public static DateTime ConvertToDateTime(long timestamp)
+        {
+            return new DateTime(1970, 1, 1, 0, 0, 0, 0).AddSeconds(timestamp);
+        }
+
+        /// <summary>
+        /// The message of the exception and of each inner one, outermost first, as a response's message;
+        /// called both as Utility.ProcessExceptionDetails(ex) and as ex.ProcessExceptionDetails().
+        /// </summary>
+        public static string ProcessExceptionDetails(this Exception exception)
+        {
+            var messages = new List<string>();
+            for (Exception e = exception; e != null; e = e.InnerException)
+            {
+                messages.Add(e.Message);
+            }
+            return string.Join(" --> ", messages);
         }
 
         public static string ConvertModelToString(object model, bool indent = true)

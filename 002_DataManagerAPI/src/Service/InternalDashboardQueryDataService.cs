@@ -1,7 +1,6 @@
 using AutoMapper;
 using DataManagerAPI.Databases.InternalDashboard;
 using DataManagerAPI.Databases.RetailCamControlPanel;
-using Repository;
 using System;
 using System.Collections.Generic;
 using System.Linq;
