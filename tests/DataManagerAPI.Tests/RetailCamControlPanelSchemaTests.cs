@@ -61,6 +61,7 @@ namespace DataManagerAPI.Tests
             db.Add(row);
             db.SaveChanges();
 
+            // The row is read back by its key: the shared database may hold other rows (the sample SystemSettings).
             object[] key = entityType.FindPrimaryKey().Properties.Select(p => p.PropertyInfo.GetValue(row)).ToArray();
             db.ChangeTracker.Clear();
             object back = db.Find(type, key);

@@ -107,8 +107,7 @@ namespace DataManagerAPI.Helpers
         /// </summary>
         public static string getCurrentServerGUID()
         {
-            using var db = new RetailCamControlPanelContext();
-            return db.ServerIdentifications.Select(s => s.Guid).First();
+            return GetServerGuid();
         }
 
         /// <summary>
@@ -310,6 +309,31 @@ namespace DataManagerAPI.Helpers
             }
         }
 
+        /// <summary>
+        /// This server's GUID: the Guid of its ServerIdentifications row (null when the table has none).
+        /// </summary>
+        public static string GetServerGuid()
+        {
+            using (var db = new RetailCamControlPanelContext())
+            {
+                return db.ServerIdentifications.Select(s => s.Guid).FirstOrDefault();
+            }
+        }
+
+        /// <summary>
+        /// The message of the exception and of each inner one, outermost first, as a response's message;
+        /// called both as Utility.ProcessExceptionDetails(ex) and as ex.ProcessExceptionDetails().
+        /// </summary>
+        public static string ProcessExceptionDetails(this Exception exception)
+        {
+            var messages = new List<string>();
+            for (Exception e = exception; e != null; e = e.InnerException)
+            {
+                messages.Add(e.Message);
+            }
+            return string.Join(" --> ", messages);
+        }
+
         public static string ConvertModelToString(object model, bool isFormat = true)
         {
             return JsonConvert.SerializeObject(model, isFormat ? Formatting.Indented : Formatting.None);
@@ -336,11 +360,6 @@ namespace DataManagerAPI.Helpers
             string path = Path.Combine(dir, fileName + "." + extension);
             File.WriteAllText(path, content);
             return path;
-        }
-
-        public static string ProcessExceptionDetails(this Exception exception)
-        {
-            return exception.GetExceptionDetails();
         }
 
         /// <summary>
