@@ -171,5 +171,52 @@ namespace DataManagerAPI.Tests
             request.Headers.Add("AccessToken", "not-hex");
             Assert.Equal(HttpStatusCode.OK, program.Client.SendAsync(request).Result.StatusCode);
         }
-    }
+    
+        private HttpRequestMessage GatewayRequest(HttpMethod method, string path, string accessToken, string json = null)
+        {
+            var request = new HttpRequestMessage(method, path);
+            request.Headers.Add("AccessToken", Convert.ToHexString(Encoding.Unicode.GetBytes(accessToken)));
+            if (json != null)
+            {
+                request.Content = new StringContent(json, Encoding.UTF8, "application/json");
+            }
+            return request;
+        }
+
+        [Fact]
+        public void GatewayReadsEveryRowForSuperadminAndTrimsOtherCompaniesForATenant()
+        {
+            long tenant = new Random().Next(1_000_000, 2_000_000_000), other = tenant + 1;
+            using (var db = new RetailCamControlPanelContext())
+            {
+                db.Ffbranches.AddRange(new Ffbranches { CompanyId = tenant, BranchName = "Mine" }, new Ffbranches { CompanyId = other, BranchName = "Theirs" });
+                db.SaveChanges();
+            }
+            string path = $"Odata/FFBranches?$filter=CompanyId eq {tenant} or CompanyId eq {other}&$orderby=CompanyId";
+            JObject all = Json(program.Client.SendAsync(GatewayRequest(HttpMethod.Get, path, "{\"Role\":\"superadmin\",\"CompanyID\":1}")).Result);
+            Assert.Equal(new[] { "Mine", "Theirs" }, all["value"].Select(v => (string)v["BranchName"]));
+            JObject mine = Json(program.Client.SendAsync(GatewayRequest(HttpMethod.Get, path, $"{{\"Role\":\"user\",\"CompanyID\":{tenant}}}")).Result);
+            Assert.Equal(new[] { "Mine" }, mine["value"].Select(v => (string)v["BranchName"]));
+        }
+
+        [Fact]
+        public void GatewayWritesThroughTheOdataRoute()
+        {
+            string token = "{\"Role\":\"superadmin\",\"CompanyID\":1}";
+            long id = (long)Json(program.Client.SendAsync(GatewayRequest(HttpMethod.Post, "Odata/PostProducts", token, "{\"CompanyId\": 51}")).Result)["value"][0]["Id"];
+            Assert.Equal(HttpStatusCode.NoContent, program.Client.SendAsync(GatewayRequest(HttpMethod.Patch, "Odata/UpdateProducts", token, $"{{\"Id\": {id}, \"CompanyId\": 52}}")).Result.StatusCode);
+            Assert.Equal(52, (int)Json(program.Client.SendAsync(GatewayRequest(HttpMethod.Get, $"Odata/GetProducts?$filter=Id eq {id}", token)).Result)["value"].Single()["CompanyId"]);
+            Assert.Equal(HttpStatusCode.NoContent, program.Client.SendAsync(GatewayRequest(HttpMethod.Delete, "Odata/DeleteProducts", token, $"{{\"Id\": {id}}}")).Result.StatusCode);
+            Assert.Empty(Json(program.Client.SendAsync(GatewayRequest(HttpMethod.Get, $"Odata/GetProducts?$filter=Id eq {id}", token)).Result)["value"]);
+        }
+
+        [Fact]
+        public void GatewayExportsTheSiteViewToAServedExcelFile()
+        {
+            string token = "{\"Role\":\"superadmin\",\"CompanyID\":1,\"CompanyName\":\"Export\",\"UserName\":\"exampleowner\"}";
+            JObject export = Json(program.Client.SendAsync(GatewayRequest(HttpMethod.Get, "Odata/AllServerBranchView?$top=5&export=true", token)).Result);
+            byte[] file = program.Client.GetByteArrayAsync((string)export["FilePath"]).Result;
+            Assert.Equal("PK", Encoding.ASCII.GetString(file, 0, 2));
+        }
+}
 }
