@@ -33,8 +33,13 @@ namespace DataManagerAPI.Helpers
         /// <summary>
         /// The program's own OData route (rccp_odi), at the address Config.json gives for this server.
         /// </summary>
-        public static string ThisDataManagerOdataInterface =>
-            GetThisServerDataManagerHostAddress(IsLocalDebug() ? "Data_Manager_API_Server_Local" : "Data_Manager_API_Server") + "/rccp_odi";
+        public static string ThisDataManagerOdataInterface => ThisDataManagerHost + "/rccp_odi";
+
+        /// <summary>
+        /// This server's address, as Config.json gives it.
+        /// </summary>
+        private static string ThisDataManagerHost =>
+            GetThisServerDataManagerHostAddress(IsLocalDebug() ? "Data_Manager_API_Server_Local" : "Data_Manager_API_Server");
 
         /// <summary>
         /// The program's folder with a trailing separator.
@@ -239,8 +244,7 @@ namespace DataManagerAPI.Helpers
             string authorization = request.Headers["Authorization"];
             if (string.IsNullOrEmpty(authorization))
             {
-                string host = GetThisServerDataManagerHostAddress(IsLocalDebug() ? "Data_Manager_API_Server_Local" : "Data_Manager_API_Server");
-                authorization = "Bearer " + GetModelFromAPICall<JwtTokenVM>(host + "/Account/AuthorizeUser?internalToken=INTERNAL_TOKEN_PLACEHOLDER")?.jwtToken;
+                authorization = "Bearer " + GetModelFromAPICall<JwtTokenVM>(ThisDataManagerHost + "/Account/AuthorizeUser?internalToken=INTERNAL_TOKEN_PLACEHOLDER")?.jwtToken;
             }
             var odataRequest = new RestRequest(method);
             odataRequest.AddHeader("Authorization", authorization);
@@ -355,9 +359,8 @@ namespace DataManagerAPI.Helpers
         /// </summary>
         public static string WriteToFile(string fileName, string content, string extension, string directory)
         {
-            string dir = directory.Replace('\\', '/');
-            Directory.CreateDirectory(dir);
-            string path = Path.Combine(dir, fileName + "." + extension);
+            CreateMultipleDirectoryIfNotExists(directory);
+            string path = Path.Combine(directory.Replace('\\', '/'), fileName + "." + extension);
             File.WriteAllText(path, content);
             return path;
         }
