@@ -33,10 +33,14 @@ GRANT ALL PRIVILEGES ON *.* TO '${DB_USER}'@'127.0.0.1';
 FLUSH PRIVILEGES;
 SQL
 
-find 0*/src stubs/hosts -name '*.sql' | sort | while read -r schema; do
-    if [ "${1:-}" = "--reset" ]; then
+schemas=$(find 0*/src stubs/hosts -name '*.sql' | LC_ALL=C sort)
+if [ "${1:-}" = "--reset" ]; then
+    # Every database is dropped before any is loaded, since one database may take its tables from several files.
+    for schema in $schemas; do
         sed -n 's/^CREATE DATABASE IF NOT EXISTS \([A-Za-z0-9_]*\);.*/DROP DATABASE IF EXISTS \1;/p' "$schema" | mariadb -uroot
-    fi
+    done
+fi
+for schema in $schemas; do
     mariadb -uroot < "$schema"
 done
 echo "MariaDB is up on 127.0.0.1:3306 with the schemas loaded"

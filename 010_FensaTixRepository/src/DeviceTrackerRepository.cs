@@ -82,7 +82,7 @@ namespace FensaTix.Repository
         /// </summary>
         /// <param name="where"></param>
         /// <returns></returns>
-        public List<DeviceTrackers> GetWhere(System.Linq.Expressions.Expression<Func<Database.RetailCamControlPanel.DeviceTrackers, bool>> where)
+        public List<DeviceTrackers> GetWhere(System.Linq.Expressions.Expression<Func<DeviceTrackers, bool>> where)
         {
             return db.DeviceTrackers.Where(where).ToList();
         }

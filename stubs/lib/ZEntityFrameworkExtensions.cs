@@ -3,6 +3,7 @@
 // exists, so the placeholder that Startup adds never validates and every bulk call refuses with a licence error.
 using System;
 using System.Collections.Generic;
+using Microsoft.EntityFrameworkCore;
 using Z.EntityFramework.Extensions;
 
 namespace Z.EntityFramework.Extensions
@@ -27,29 +28,27 @@ namespace Z.EntityFramework.Extensions
     }
 }
 
-namespace Microsoft.EntityFrameworkCore
+// The bulk calls are extension methods of the global namespace, so that callers need no using for them.
+public static class BulkDbContextExtensions
 {
-    public static class BulkDbContextExtensions
+    public static int BulkSaveChanges(this DbContext context)
     {
-        public static int BulkSaveChanges(this DbContext context)
-        {
-            LicenseManager.VerifyLicense();
-            return 0;
-        }
+        LicenseManager.VerifyLicense();
+        return 0;
+    }
 
-        public static void BulkInsert<T>(this DbContext context, IEnumerable<T> entities) where T : class
-        {
-            LicenseManager.VerifyLicense();
-        }
+    public static void BulkInsert<T>(this DbContext context, IEnumerable<T> entities) where T : class
+    {
+        LicenseManager.VerifyLicense();
+    }
 
-        public static void BulkUpdate<T>(this DbContext context, IEnumerable<T> entities) where T : class
-        {
-            LicenseManager.VerifyLicense();
-        }
+    public static void BulkUpdate<T>(this DbContext context, IEnumerable<T> entities) where T : class
+    {
+        LicenseManager.VerifyLicense();
+    }
 
-        public static void BulkDelete<T>(this DbContext context, IEnumerable<T> entities) where T : class
-        {
-            LicenseManager.VerifyLicense();
-        }
+    public static void BulkDelete<T>(this DbContext context, IEnumerable<T> entities) where T : class
+    {
+        LicenseManager.VerifyLicense();
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using DataManagerAPI.Databases;
 using FensaTix.Database.Remark;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata;
@@ -43,7 +44,7 @@ namespace FensaTix.Database.Remark
             {
                 // The server version is pinned rather than detected, so no connection is opened
                 // just to build the model.
-                optionsBuilder.UseMySql(DBConnection.Connect("MariaDBRemarkDF"), x => x.ServerVersion("10.10.2-mariadb"));
+                optionsBuilder.UseMySql(DBConnection.Connect("MariaDBRemarkDF"), ServerVersion.Parse("10.10.2-mariadb"));
             }
         }
 

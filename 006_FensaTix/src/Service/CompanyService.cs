@@ -1,7 +1,7 @@
 using DomainObject.Company;
 using FensaTix.DomainObject.ViewModel;
 using FensaTix.Repository;
-using FensaTix.Utility.ViewModel;
+using ResponseVM = DataManagerAPI.ViewModels.ResponseVM;
 
 namespace Service
 {

@@ -82,8 +82,8 @@ namespace FensaTix.DomainObject
 
             // Placeholders are written between "<" and ">" in the templates, and each key of the
             // dictionary is replaced by its value.
-            string updateAppEngineerYamlFileContent = FFCUtility.ReplaceStringWithValue(readSalesTrackerYamlFileFromGitLab,StringValuesToReplaceForAppYaml(),"<",">");
-            string updateMariaDbEngineerYamlFileContent = FFCUtility.ReplaceStringWithValue(readSalesTrackerMariaDbFileFromGitLab,StringValuesToReplaceForAppMariaDB(),"<",">");
+            string updateAppEngineerYamlFileContent = TORTELIOUtility.ReplaceStringWithValue(readSalesTrackerYamlFileFromGitLab,StringValuesToReplaceForAppYaml(),"<",">");
+            string updateMariaDbEngineerYamlFileContent = TORTELIOUtility.ReplaceStringWithValue(readSalesTrackerMariaDbFileFromGitLab,StringValuesToReplaceForAppMariaDB(),"<",">");
       
             // The app file is created before the database file; the two creations do not depend on
             // each other's results.

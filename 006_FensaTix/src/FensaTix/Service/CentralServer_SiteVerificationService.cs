@@ -6,7 +6,7 @@ using DataManagerAPI.Databases.RetailCamControlPanel;
 using FensaTix.Database.Workspace;
 using FensaTix.DomainObject;
 using FensaTix.DomainObject.ViewModel;
-using FensaTix.FFCEnum;
+using FensaTix.TORTELIOEnum;
 using FensaTix.Repository;
 using FensaTix.Repository.CentralServerControl;
 using FensaTix.Repository.RetailCamControlPanel;

@@ -4,7 +4,7 @@ using FensaTix.Utility;
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using System.Net;
 using FensaTix.Utility.ViewModel;
-using FensaTix.FFCEnum;
+using FensaTix.TORTELIOEnum;
 
 namespace FensaTix.Service
 {

@@ -1,5 +1,5 @@
 #region USING
-using FensaTix.FFCEnum;
+using FensaTix.TORTELIOEnum;
 #endregion
 
 namespace Service.ViewModel

@@ -1,5 +1,5 @@
 using System;
-using FensaTix.FFCException;
+using FensaTix.TORTELIOException;
 
 namespace FensaTix.DomainObject.Device.Configuration.Factory
 {

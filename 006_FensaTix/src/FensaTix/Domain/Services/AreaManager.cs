@@ -13,7 +13,7 @@ using FensaTix.Domain.Objects.InternalDataSetModels;
 using FensaTix.Domain.Utility;
 using FensaTix.FFC.HadesModule.Domain;
 using FensaTix.FFC.HadesModule.Service.Utility;
-using FensaTix.FFCEnum;
+using FensaTix.TORTELIOEnum;
 using VelbeMex.ViewModel;
 using FensaTix.Utility;
 using FensaTix.Utility.ViewModel;

@@ -1,6 +1,6 @@
 using FensaTix.Database;
 using DataManagerAPI.Databases.RetailCamControlPanel;
-using FensaTix.FFCEnum;
+using FensaTix.TORTELIOEnum;
 using FensaTix.PowerBI.Domain.Objects;
 using FensaTix.PowerBI.Domain.ViewModels;
 using FensaTix.PowerBI.Repository;
@@ -57,7 +57,7 @@ namespace FensaTix.Domain.Services
             // server GUID and company id 0; the raw token is still passed through.
             if (aToken != null)
             {
-                AccessToken decryptedAToken = FFCUtility.DecryptAToken(aToken);
+                AccessToken decryptedAToken = TORTELIOUtility.DecryptAToken(aToken);
                 if (decryptedAToken != null)
                 {
                     ServerGuid = decryptedAToken.ServerGUID;
@@ -76,7 +76,7 @@ namespace FensaTix.Domain.Services
 
             if (aToken != null)
             {
-                AccessToken decryptedAToken = FFCUtility.DecryptAToken(aToken);
+                AccessToken decryptedAToken = TORTELIOUtility.DecryptAToken(aToken);
                 if (decryptedAToken != null)
                 {
                     ServerGuid = decryptedAToken.ServerGUID;
@@ -95,7 +95,7 @@ namespace FensaTix.Domain.Services
 
             if (aToken != null)
             {
-                AccessToken decryptedAToken = FFCUtility.DecryptAToken(aToken);
+                AccessToken decryptedAToken = TORTELIOUtility.DecryptAToken(aToken);
                 if (decryptedAToken != null)
                 {
                     ServerGuid = decryptedAToken.ServerGUID;
@@ -114,7 +114,7 @@ namespace FensaTix.Domain.Services
 
             if (aToken != null)
             {
-                AccessToken decryptedAToken = FFCUtility.DecryptAToken(aToken);
+                AccessToken decryptedAToken = TORTELIOUtility.DecryptAToken(aToken);
                 if (decryptedAToken != null)
                 {
                     ServerGuid = decryptedAToken.ServerGUID;

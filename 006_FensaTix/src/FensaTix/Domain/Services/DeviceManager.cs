@@ -1,6 +1,6 @@
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using FensaTix.FFC.HadesModule.Service.Utility;
-using FensaTix.FFCEnum;
+using FensaTix.TORTELIOEnum;
 using FensaTix.PowerBI.Domain.Objects;
 using FensaTix.PowerBI.Domain.ViewModels;
 using FensaTix.PowerBI.Repository;
@@ -26,10 +26,10 @@ namespace FensaTix.Domain.Services
     public class DeviceManager
     {
         /// <summary>
-        /// The logging endpoint is fixed once per instance from FFCUtility.IsStaging(), so every
+        /// The logging endpoint is fixed once per instance from TORTELIOUtility.IsStaging(), so every
         /// device action logged by this instance goes to the same host.
         /// </summary>
-        string LoggingModuleAPIUrl = FFCUtility.IsStaging() ? "http://192.168.2.60:8783" : "https://logging.vendor.example";
+        string LoggingModuleAPIUrl = TORTELIOUtility.IsStaging() ? "http://192.168.2.60:8783" : "https://logging.vendor.example";
         public void GetDevices()
         {
             try { }
@@ -68,7 +68,7 @@ namespace FensaTix.Domain.Services
                 // The log post runs after Update, so the log can only report success once the
                 // repository call has returned without error; if the post itself throws, the catch
                 // block logs a failure for a device that was already updated.
-                MetaUtility.APIUtility.PostUsingAPICall<object>(url + "/Log?logType=" + SiteRefurbishment_LogType.Device.ToString(), deviceActionVM);
+                TORTELIOUtility.PostUsingAPICall<object>(url + "/Log?logType=" + SiteRefurbishment_LogType.Device.ToString(), deviceActionVM);
             }
             catch (Exception ex)
             {
@@ -77,7 +77,7 @@ namespace FensaTix.Domain.Services
                 // well as successes.
                 String url = LoggingModuleAPIUrl;
                 DeviceActionVM deviceActionVM = new DeviceActionVM { DeviceSerial = deviceSerial, Detail = ex.Message, Status = "failed" };
-                MetaUtility.APIUtility.PostUsingAPICall<object>(url + "/Log?logType=" + SiteRefurbishment_LogType.Device.ToString(), deviceActionVM);
+                TORTELIOUtility.PostUsingAPICall<object>(url + "/Log?logType=" + SiteRefurbishment_LogType.Device.ToString(), deviceActionVM);
 
                 // The rethrown exception keeps only the name of the method at the first stack
                 // frame and the message; the inner exception and its stack trace are dropped.
@@ -102,13 +102,13 @@ namespace FensaTix.Domain.Services
 
                 String url = LoggingModuleAPIUrl;
                 DeviceActionVM deviceActionVM = new DeviceActionVM { DeviceSerial = deviceSerial, Detail = "Deactivated", Status = "success" };
-                MetaUtility.APIUtility.PostUsingAPICall<object>(url + "/Log?logType=" + SiteRefurbishment_LogType.Device.ToString(), deviceActionVM);
+                TORTELIOUtility.PostUsingAPICall<object>(url + "/Log?logType=" + SiteRefurbishment_LogType.Device.ToString(), deviceActionVM);
             }
             catch (Exception ex)
             {
                 String url = LoggingModuleAPIUrl;
                 DeviceActionVM deviceActionVM = new DeviceActionVM { DeviceSerial = deviceSerial, Detail = ex.Message, Status = "failed" };
-                MetaUtility.APIUtility.PostUsingAPICall<object>(url + "/Log?logType=" + SiteRefurbishment_LogType.Device.ToString(), deviceActionVM);
+                TORTELIOUtility.PostUsingAPICall<object>(url + "/Log?logType=" + SiteRefurbishment_LogType.Device.ToString(), deviceActionVM);
 
                 throw new Exception(new System.Diagnostics.StackTrace(ex).GetFrame(0).GetMethod().Name + " : " + ex.Message);
             }

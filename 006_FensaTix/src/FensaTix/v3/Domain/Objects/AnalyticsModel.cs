@@ -1,5 +1,4 @@
-using TORTELIOEnum;
-using TORTELIOException;
+using FensaTix.TORTELIOEnum;
 using VelbeMex;
 using Itenso.TimePeriod;
 using MetaDataRepository;

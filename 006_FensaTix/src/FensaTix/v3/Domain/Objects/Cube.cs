@@ -1,4 +1,3 @@
-using TORTELIOException;
 using VelbeMex.ViewModel;
 using FensaTix.Utility;
 using FensaTix.Utility.Constant;

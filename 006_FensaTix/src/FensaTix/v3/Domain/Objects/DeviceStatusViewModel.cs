@@ -1,4 +1,4 @@
-using TORTELIOEnum;
+using FensaTix.TORTELIOEnum;
 using MetaUtility;
 using RestSharp;
 using Newtonsoft.Json;

@@ -1,4 +1,4 @@
-using TORTELIOEnum;
+using FensaTix.TORTELIOEnum;
 using MetaDataRepository;
 using MetaUtility;
 using System;

@@ -524,7 +524,7 @@ namespace FensaTix.v3.Domain.Services
         {
             // The URL is built on first use and reused after that.
             if (logUrl.IsNullOrEmpty()) logUrl = $"{TORTELIOUtility.GetProjectURL((int)TORTELIOEnum.Project.SageAPI)}/Log?logType={(int)TORTELIOEnum.LogType.SageSync}";
-            MetaUtility.APIUtility.PostUsingAPICall<object>(logUrl, logVM);
+            TORTELIOUtility.PostUsingAPICall<object>(logUrl, logVM);
         }
 
         private readonly Dictionary<(int productType, long planId), decimal> _deviceSupportPrices = new Dictionary<(int, long), decimal>();

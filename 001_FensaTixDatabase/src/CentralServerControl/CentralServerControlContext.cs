@@ -1,0 +1,30 @@
+using DataManagerAPI.Databases;
+using Microsoft.EntityFrameworkCore;
+
+namespace FensaTix.Database.CentralServerControl
+{
+    /// <summary>
+    /// EF Core context for the central server control database (servers, companies and branches of every server); the connection is the CentralServerControlDF entry of Config.json.
+    /// </summary>
+    public partial class CentralServerControlContext : DbContext
+    {
+        public CentralServerControlContext()
+        {
+        }
+
+        public CentralServerControlContext(DbContextOptions<CentralServerControlContext> options)
+            : base(options)
+        {
+        }
+
+        public virtual DbSet<DeviceWifiSsidDetail> DeviceWifiSsidDetail { get; set; }
+
+        protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
+        {
+            if (!optionsBuilder.IsConfigured)
+            {
+                optionsBuilder.UseSqlServer(DBConnection.Connect("CentralServerControlDF"));
+            }
+        }
+    }
+}

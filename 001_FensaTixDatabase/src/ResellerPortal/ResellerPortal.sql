@@ -1,0 +1,3 @@
+-- Schema of ResellerPortalContext (MariaDB dialect), loaded by scripts/database.sh.
+CREATE DATABASE IF NOT EXISTS ResellerPortal;
+USE ResellerPortal;

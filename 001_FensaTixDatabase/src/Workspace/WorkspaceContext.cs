@@ -1,0 +1,29 @@
+using DataManagerAPI.Databases;
+using Microsoft.EntityFrameworkCore;
+
+namespace FensaTix.Database.Workspace
+{
+    /// <summary>
+    /// EF Core context for the workspace database (site verification, call centre); the connection is the WorkspaceDF entry of Config.json.
+    /// </summary>
+    public partial class WorkspaceContext : DbContext
+    {
+        public WorkspaceContext()
+        {
+        }
+
+        public WorkspaceContext(DbContextOptions<WorkspaceContext> options)
+            : base(options)
+        {
+        }
+
+
+        protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
+        {
+            if (!optionsBuilder.IsConfigured)
+            {
+                optionsBuilder.UseSqlServer(DBConnection.Connect("WorkspaceDF"));
+            }
+        }
+    }
+}
