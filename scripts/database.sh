@@ -33,7 +33,9 @@ GRANT ALL PRIVILEGES ON *.* TO '${DB_USER}'@'127.0.0.1';
 FLUSH PRIVILEGES;
 SQL
 
-schemas=$(find 0*/src stubs/hosts -name '*.sql' | LC_ALL=C sort)
+# A database's own schema (the file named after its folder, e.g. RetailCamControlPanel/RetailCamControlPanel.sql)
+# loads before the other files of that folder, which add tables and rows to it.
+schemas=$(find 0*/src stubs/hosts -name '*.sql' | LC_ALL=C sort | awk -F/ '{ print ($(NF-1) ".sql" == $NF ? 0 : 1) "\t" $0 }' | LC_ALL=C sort -s -k1,1 | cut -f2-)
 if [ "${1:-}" = "--reset" ]; then
     # Every database is dropped before any is loaded, since one database may take its tables from several files.
     for schema in $schemas; do
