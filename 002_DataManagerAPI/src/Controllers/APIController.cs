@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using DataManagerAPI.Databases.RetailCamControlPanel;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 
 namespace DataManagerAPI.Controllers
 {
@@ -17,17 +18,19 @@ namespace DataManagerAPI.Controllers
     [Route("[controller]/[action]")]
     public class APIController : ControllerBase
     {
-        private readonly PrestoService prestoService;
-        private readonly ProcessManagerService processManagerService;
-        private readonly DataRetrieverService dataRetrieverService;
+        // Left out until PrestoService, ProcessManagerService and DataRetrieverService(context) compile (issues 11, 13);
+        // these three were built here and never used.
+        // private readonly PrestoService prestoService;
+        // private readonly ProcessManagerService processManagerService;
+        // private readonly DataRetrieverService dataRetrieverService;
         private readonly FileSystemDatabaseService fileSystemDatabaseService;
         private readonly IAirflowService _airflowService;
 
         public APIController(IAirflowService airflowService)
         {
-            prestoService = new PrestoService();
-            processManagerService = new ProcessManagerService();
-            dataRetrieverService = new DataRetrieverService(new Databases.RetailCamControlPanel.RetailCamControlPanelContext());
+            // prestoService = new PrestoService();
+            // processManagerService = new ProcessManagerService();
+            // dataRetrieverService = new DataRetrieverService(new Databases.RetailCamControlPanel.RetailCamControlPanelContext());
             fileSystemDatabaseService = new FileSystemDatabaseService();
             _airflowService = airflowService;
         }

@@ -4,7 +4,7 @@ using DataManagerAPI.ViewModels;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Authorization;
 using FensaTix.Service;
-using ApiResponse = FensaTix.Utility.ViewModel.ApiResponse;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 
 namespace DataManagerAPI.Controllers
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DataManagerAPI.Databases.RetailCamControlPanel;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 using DataManagerAPI.Helpers;
 using DataManagerAPI.Service;
 using DataManagerAPI.ViewModels;
@@ -17,9 +18,11 @@ namespace DataManagerAPI.Controllers {
     public class AreasController : ControllerBase {
         #region service provider
 
-        private readonly PrestoService prestoService;
-        private readonly ProcessManagerService processManagerService;
-        private readonly DataRetrieverService dataRetrieverService;
+        // Left out until PrestoService, ProcessManagerService and DataRetrieverService(context) compile (issues 11, 13);
+        // these three were built here and never used.
+        // private readonly PrestoService prestoService;
+        // private readonly ProcessManagerService processManagerService;
+        // private readonly DataRetrieverService dataRetrieverService;
         private readonly FileSystemDatabaseService fileSystemDatabaseService;
         #endregion
 
@@ -37,9 +40,9 @@ namespace DataManagerAPI.Controllers {
 
         #region constructor
         public AreasController (IAirflowService airflowService) {
-            this.prestoService = new PrestoService ();
-            this.processManagerService = new ProcessManagerService ();
-            this.dataRetrieverService = new DataRetrieverService (new RetailCamControlPanelContext ());
+            // this.prestoService = new PrestoService ();
+            // this.processManagerService = new ProcessManagerService ();
+            // this.dataRetrieverService = new DataRetrieverService (new RetailCamControlPanelContext ());
             this.fileSystemDatabaseService = new FileSystemDatabaseService ();
             this._airflowService = airflowService;
         }
@@ -161,8 +164,8 @@ namespace DataManagerAPI.Controllers {
         #region DELETE
         [AllowAnonymous]
         [HttpPost]
-        public FensaTix.Utility.ViewModel.ApiResponse DeleteAreaConfirmation(long AreaId, int AreaType = 3) {
-            FensaTix.Utility.ViewModel.ApiResponse response = new FensaTix.Utility.ViewModel.ApiResponse();
+        public VelbeMex.ViewModel.ApiResponse DeleteAreaConfirmation(long AreaId, int AreaType = 3) {
+            VelbeMex.ViewModel.ApiResponse response = new VelbeMex.ViewModel.ApiResponse();
             try {
                 string headerAToken = Request.Headers["AToken"];
                 AccessToken thisToken = DataManagerAPI.Helpers.Utility.DecryptHexAccessToken(null, headerAToken, "");

@@ -1,19 +1,17 @@
 using DataManagerAPI.Helpers;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using Repository;
 using System;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Net;
-using static DataManagerAPI.Helpers.Constants.CommonMessage;
 using DataManagerAPI.ViewModels;
 using DataManagerAPI.Databases.RetailCamControlPanel;
-using DataManagerAPI.Helpers.Constants;
 using Microsoft.EntityFrameworkCore;
 using Service;
 using Microsoft.AspNetCore.Authorization;
 using FensaTix.DomainObject.ViewModel;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 
 namespace DataManagerAPI.Controllers
 {

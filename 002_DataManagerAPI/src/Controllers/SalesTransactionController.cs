@@ -30,9 +30,9 @@ namespace DataManagerAPI.Controllers
         #region BulkImportSalesData
         [HttpPost]
         [AllowAnonymous]
-        public ViewModels.ApiResponse BulkImportSalesData(long CompanyId, [FromBody] object bodyJson)
+        public VelbeMex.ViewModel.ApiResponse BulkImportSalesData(long CompanyId, [FromBody] object bodyJson)
         {
-            ViewModels.ApiResponse response = new ViewModels.ApiResponse();
+            VelbeMex.ViewModel.ApiResponse response = new VelbeMex.ViewModel.ApiResponse();
 
             var body = bodyJson.Serialize(false);
             try

@@ -50,6 +50,14 @@ namespace DataManagerAPI.Helpers
         }
 
         /// <summary>
+        /// Utility.ConvertModelToString called as an extension (ex.ConvertModelToString()).
+        /// </summary>
+        public static string ConvertModelToString(this object model, bool isFormat = true)
+        {
+            return Utility.ConvertModelToString(model, isFormat);
+        }
+
+        /// <summary>
         /// The value as an action's JSON answer, written with the program's JSON settings.
         /// </summary>
         public static JsonResult ToJsonResult(this object value)

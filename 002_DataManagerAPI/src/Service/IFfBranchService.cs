@@ -6,7 +6,6 @@ using Microsoft.EntityFrameworkCore;
 using DataManagerAPI.Services;
 using DataManagerAPI.ViewModels;
 using DataManagerAPI.Databases.RetailCamControlPanel;
-using DataManagerAPI.Utility;
 
 namespace DataManagerAPI.Service
 {

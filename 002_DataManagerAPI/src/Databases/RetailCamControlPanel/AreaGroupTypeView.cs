@@ -1,6 +1,6 @@
 namespace DataManagerAPI.Databases.RetailCamControlPanel {
     public partial class AreaGroupTypeView {
-        public long AreaGroupTypeId { get; set; }
+        public System.Guid AreaGroupTypeId { get; set; }
         public long CompanyId { get; set; }
     }
 }

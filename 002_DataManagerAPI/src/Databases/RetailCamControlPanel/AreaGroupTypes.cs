@@ -1,6 +1,6 @@
 namespace DataManagerAPI.Databases.RetailCamControlPanel {
     public partial class AreaGroupTypes {
-        public long Id { get; set; }
+        public System.Guid Id { get; set; }
         public long CompanyId { get; set; }
     }
 }

@@ -7,7 +7,7 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel {
         public string Name { get; set; }
         public string AreaCode { get; set; }
         public int AreaType { get; set; }
-        public Nullable<long> AreaGroupTypeId { get; set; }
+        public Nullable<Guid> AreaGroupTypeId { get; set; }
         public bool FollowSiteOperatingHour { get; set; }
         public bool IsDeleted { get; set; }
     

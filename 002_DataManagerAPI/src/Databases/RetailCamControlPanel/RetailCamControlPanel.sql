@@ -281,7 +281,7 @@ CREATE TABLE IF NOT EXISTS `AreaConfigurationSettings` (
 );
 
 CREATE TABLE IF NOT EXISTS `AreaGroupTypes` (
-    `Id` BIGINT NOT NULL AUTO_INCREMENT,
+    `Id` CHAR(36) NOT NULL,
     `CompanyId` BIGINT NOT NULL,
     PRIMARY KEY (`Id`)
 );
@@ -786,7 +786,7 @@ CREATE TABLE IF NOT EXISTS `Ffareas` (
     `Name` VARCHAR(255) NULL,
     `AreaCode` VARCHAR(255) NULL,
     `AreaType` INT NOT NULL,
-    `AreaGroupTypeId` BIGINT NULL,
+    `AreaGroupTypeId` CHAR(36) NULL,
     `FollowSiteOperatingHour` TINYINT(1) NOT NULL,
     `IsDeleted` TINYINT(1) NOT NULL,
     PRIMARY KEY (`Id`)
