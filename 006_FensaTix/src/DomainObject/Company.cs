@@ -23,6 +23,11 @@ namespace DomainObject.Company
 
         public Company(CompanyVM companyVM)
         {
+            // CompanyController.GetCompanySettings hands over null for a company that has no CompanySettings row.
+            if (companyVM == null)
+            {
+                return;
+            }
             Id = companyVM.Id;
             IsUsingAD = companyVM.IsUsingAD;
             ADId = companyVM.ADId;
