@@ -1,22 +1,19 @@
 using System;
 using AutoMapper;
-using DataManagerAPI.Filters;
 using DataManagerAPI.Helpers;
-using DataManagerAPI.IService;
-using DataManagerAPI.Settings;
 using DataManagerAPI.ViewModels;
-using DataManagerAPI.ViewModels.CsvExport;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Options;
-using Repository.Abstract;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using System.Linq;
 using DataManagerAPI.Databases;
-using static DataManagerAPI.EnumItem;
+using DataManagerAPI.EnumItem;
 using System.Data;
 using Newtonsoft.Json.Linq;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
+using VariableExtension = LoggingManagers.Helper.VariableExtension;
 
 
 namespace DataManagerAPI.Controllers

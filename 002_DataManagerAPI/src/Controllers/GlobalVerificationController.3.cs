@@ -8,6 +8,8 @@ using DataManagerAPI.Service;
 using DataManagerAPI.ViewModels;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
+using VariableExtension = LoggingManagers.Helper.VariableExtension;
 
 namespace DataManagerAPI.Controllers
 {

@@ -8,17 +8,14 @@ using DataManagerAPI.Service;
 using DataManagerAPI.ViewModels;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 
 
 namespace DataManagerAPI.Controllers
 {
 
-    [ApiController]
-    [Route("[controller]/[action]")]
-    public class GlobalVerificationController : ControllerBase
+    public partial class GlobalVerificationController : ControllerBase
     {
-
-        private readonly GlobalVerificationService globalVerificationService;
 
         public ApiResponse Last5DaysTunedCountersbyTuner()
         {

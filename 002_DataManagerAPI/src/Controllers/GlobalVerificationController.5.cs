@@ -1,27 +1,20 @@
-using Database.Repository;
 using DataManagerAPI.EnumItem;
 using DataManagerAPI.Models;
-using DataManagerAPI.Repository;
 using DataManagerAPI.Service;
 using DataManagerAPI.ViewModels;
-using MessagingModel.ControllerParam;
-using MessagingModel.EnumParam;
-using MessagingModel.ViewModel;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Cors;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
-using EnumGlobalVerificationStatus = DataManagerAPI.EnumItem.GlobalVerificationStatus;
-using EnumGlobalVerificationWorkflowStep = DataManagerAPI.EnumItem.GlobalVerificationWorkflowStep;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using static System.Net.Mime.MediaTypeNames;
-using ReceivingModuleFlowDB = DataManagerAPI.Databases.ReceivingModule;
 using RetailCamControlPanelDB = DataManagerAPI.Databases.RetailCamControlPanel;
 using System.Text.Json.Serialization;
 using Microsoft.Extensions.Options;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 
 namespace DataManagerAPI.Controllers
 {

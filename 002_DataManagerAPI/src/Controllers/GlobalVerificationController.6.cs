@@ -5,22 +5,14 @@ using DataManagerAPI.ViewModels;
 using Microsoft.AspNetCore.Mvc;
 using DataManagerAPI.Service;
 using Newtonsoft.Json;
-using DataManagerAPI.Database;
 using System.Data;
-using System.Data.SqlClient;
 using Newtonsoft.Json.Linq;
 using DataManagerAPI.EnumItem;
 using Microsoft.EntityFrameworkCore;
 using DataManagerAPI.Databases.RetailCamControlPanel;
-using DataManagerAPI.Databases.Lookup;
-using DataManagerAPI.Databases.Xplore;
 using Microsoft.EntityFrameworkCore.ChangeTracking;
-using DataManagerAPI.Service.Sub;
-using RetailCamera.Common;
-using LinqKit;
-using OpenCvSharp;
 using RestSharp;
-using DataManagerAPI.Repository;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 namespace DataManagerAPI.Controllers
 {
     public partial class GlobalVerificationController : ControllerBase

@@ -11,12 +11,13 @@ using DataManagerAPI.EnumItem;
 using DataManagerAPI.ViewModels;
 using DataManagerAPI.Helpers;
 using static LoggingManagers.Helper.VariableExtension;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 
 namespace DataManagerAPI.Controllers
 {
     [ApiController]
     [Route("[controller]/[action]")]
-    public class GlobalVerificationController : ControllerBase
+    public partial class GlobalVerificationController : ControllerBase
     {
         private readonly GlobalVerificationService globalVerificationService;
 
@@ -38,13 +39,13 @@ namespace DataManagerAPI.Controllers
                 ApiResponse serviceResult = this.globalVerificationService.PullData(metricCodeList, DateOfConcern.AllocationDateTime);
                 var tempResult = JsonConvert.SerializeObject(serviceResult.Data);
                 // The service result is serialized and re-read so its loosely typed Data takes a
-                // concrete shape; this endpoint expects a list of lists of VerificationView,
-                // unlike the dictionary shape the other endpoints read.
-                List<List<Databases.RetailCamControlPanel.VerificationView>> data = JsonConvert.DeserializeObject<List<List<Databases.RetailCamControlPanel.VerificationView>>>(JsonConvert.SerializeObject(serviceResult.Data));
-                List<Databases.RetailCamControlPanel.VerificationView> allocated = data[0];
+                // concrete shape: the VR15 rows under the code's description, as the other
+                // endpoints read it.
+                List<Dictionary<string, List<Databases.RetailCamControlPanel.VerificationView>>> data = JsonConvert.DeserializeObject<List<Dictionary<string, List<Databases.RetailCamControlPanel.VerificationView>>>>(JsonConvert.SerializeObject(serviceResult.Data));
+                List<Databases.RetailCamControlPanel.VerificationView> allocated = data[0][MetricCode.VR15.GetEnumDescription()];
                 // Counts every row in the first list with no Distinct, so repeated rows are each
                 // counted, whereas the other endpoints count distinct entries.
-                result.Data = data[0].Count();
+                result.Data = allocated.Count();
             }
             catch (Exception e)
             {

@@ -9,11 +9,11 @@ using FensaTix.TORTELIOEnum;
 using FensaTix.Service;
 using FensaTix.Utility;
 using FensaTix.Utility.ViewModel;
-using LinqKit;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json.Linq;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 
 namespace DataManagerAPI.Controllers
 {
@@ -151,9 +151,9 @@ namespace DataManagerAPI.Controllers
 
         [HttpPost]
         [AllowAnonymous]
-        public DataManagerAPI.ViewModels.ApiResponse AggregateSiteDiscrepancySummaries([FromBody]JToken requestBody)
+        public ApiResponse AggregateSiteDiscrepancySummaries([FromBody]JToken requestBody)
         {
-            DataManagerAPI.ViewModels.ApiResponse ar = new DataManagerAPI.ViewModels.ApiResponse();
+            ApiResponse ar = new ApiResponse();
             try
             {
                 var internalToken = Request.Headers["InternalToken"];

@@ -3,5 +3,6 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel {
         public long Id { get; set; }
         public string ServerGuid { get; set; }
         public string DeviceSerial { get; set; }
+        public string DeviceProfileId { get; set; }
     }
 }

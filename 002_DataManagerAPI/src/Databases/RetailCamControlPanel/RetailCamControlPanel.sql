@@ -687,6 +687,7 @@ CREATE TABLE IF NOT EXISTS `DeviceProfileDetails` (
     `Id` BIGINT NOT NULL AUTO_INCREMENT,
     `ServerGuid` VARCHAR(255) NULL,
     `DeviceSerial` VARCHAR(255) NULL,
+    `DeviceProfileId` VARCHAR(255) NULL,
     PRIMARY KEY (`Id`)
 );
 
@@ -711,6 +712,11 @@ CREATE TABLE IF NOT EXISTS `DeviceUsages` (
 CREATE TABLE IF NOT EXISTS `DeviceVerificationDetails` (
     `Id` BIGINT NOT NULL AUTO_INCREMENT,
     `Serial` VARCHAR(255) NULL,
+    `AuditStage` INT NULL,
+    `AuditStageUpdateDateTime` DATETIME(6) NULL,
+    `Qualification` INT NULL,
+    `Readiness` INT NULL,
+    `TuningEndDateTime` DATETIME(6) NULL,
     PRIMARY KEY (`Id`)
 );
 

@@ -78,6 +78,7 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
         public virtual DbSet<DevicePathmapStatus> DevicePathmapStatus { get; set; }
         public virtual DbSet<DevicePlots> DevicePlots { get; set; }
         public virtual DbSet<DeviceProfileDetails> DeviceProfileDetails { get; set; }
+        public virtual DbSet<DeviceProfiles> DeviceProfiles { get; set; }
         public virtual DbSet<DeviceTrackerView> DeviceTrackerView { get; set; }
         public virtual DbSet<DeviceTrackers> DeviceTrackers { get; set; }
         public virtual DbSet<DeviceUsages> DeviceUsages { get; set; }
@@ -160,6 +161,7 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
         public virtual DbSet<SiteGroups> SiteGroups { get; set; }
         public virtual DbSet<SiteHealthChecks> SiteHealthChecks { get; set; }
         public virtual DbSet<SiteHourlyDataView> SiteHourlyDataView { get; set; }
+        public virtual DbSet<SiteDiscrepancySummaries> SiteDiscrepancySummaries { get; set; }
         public virtual DbSet<SiteProfileDetails> SiteProfileDetails { get; set; }
         public virtual DbSet<SiteTags> SiteTags { get; set; }
         public virtual DbSet<SupportServicePlans> SupportServicePlans { get; set; }
