@@ -6,6 +6,8 @@
 //   PurchaseOrderDate of its Serial from the MariaDB database "central" (stubs/hosts/central.sql), null when none.
 // - The Central Control Panel API's GET /api/Action/GetAccuracyAuditStage: the accuracy audit stages (StageValue,
 //   StageName) of the database "central".
+// - ThingsBoard (ThingsBoardHost.cs), Airbyte (AirbyteHost.cs), the knowledge base's WordPress (WordPressHost.cs) and a
+//   Presto coordinator (PrestoHost.cs): each file says what it answers.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -40,6 +42,10 @@ namespace Stubs.Hosts
                         endpoints.MapPost("/druid/v2/sql/", DruidSql);
                         endpoints.MapPost("/api/ResellerPortal/GetPurchaseOrderDate", GetPurchaseOrderDate);
                         endpoints.MapGet("/api/Action/GetAccuracyAuditStage", GetAccuracyAuditStage);
+                        ThingsBoardHost.Map(endpoints);
+                        AirbyteHost.Map(endpoints);
+                        WordPressHost.Map(endpoints);
+                        PrestoHost.Map(endpoints);
                     });
                 }));
         }

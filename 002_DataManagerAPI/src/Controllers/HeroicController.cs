@@ -7,10 +7,7 @@ using DataManagerAPI.EnumItem;
 using DataManagerAPI.Service;
 using DataManagerAPI.ViewModels;
 using Database;
-using SOLLEVIO.Helper;
-using MailChimp.Net.Utility;
 using Microsoft.AspNetCore.Mvc;
-using Service.Extension;
 using WordPressPCL;
 using WordPressPCL.Models;
 
@@ -26,7 +23,7 @@ namespace DataManagerAPI.Controllers
 
         static async Task<WordPressClient> GetClient()
         {
-            var client = new WordPressClient("https://www.kb-portal.example/people-counting/wp-json", "wp/v2/");
+            var client = new WordPressClient(Helpers.Utility.GetThisServerDataManagerHostAddress("HeroicKnowledgeBaseUrl"), "wp/v2/");
             client.AuthMethod = WordPressPCL.Models.AuthMethod.JWT;
             await client.RequestJWToken("<WP_USERNAME>", "<WP_PASSWORD>");
             return client;

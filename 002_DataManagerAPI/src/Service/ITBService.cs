@@ -2,7 +2,6 @@ using AutoMapper;
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.EnumItem;
 using DataManagerAPI.Services;
-using DataManagerAPI.Utility;
 using DataManagerAPI.ViewModels;
 using Newtonsoft.Json;
 using System.Collections.Generic;

@@ -7,6 +7,9 @@ using DataManagerAPI.ViewModels;
 using DataManagerAPI.Helpers;
 using Minio;
 using Minio.DataModel;
+using Minio.DataModel.Args;
+using Minio.DataModel.Encryption;
+using Minio.DataModel.Result;
 using Minio.Exceptions;
 
 namespace DataManagerAPI.Service
@@ -31,9 +34,9 @@ namespace DataManagerAPI.Service
             ResponseVM response = new ResponseVM();
             try
             {
-                string endpoint = "objectstore.example";
-                var accessKey = "<minio-access-key>";
-                var secretKey = "<minio-secret-key>";
+                string endpoint = Utility.GetThisServerDataManagerHostAddress("MinIOEndpoint");
+                var accessKey = Utility.GetThisServerDataManagerHostAddress("MinIOAccessKey");
+                var secretKey = Utility.GetThisServerDataManagerHostAddress("MinIOSecretKey");
                 var minioClient = new MinioClient()
                                      .WithEndpoint(endpoint)
                                      .WithCredentials(accessKey, secretKey)
@@ -62,7 +65,7 @@ namespace DataManagerAPI.Service
 
                     // The returned URL is built from the bucket and object names as given, not
                     // read from the server's reply.
-                    string MinIODownloadUrl = "https://objectstore.example/" + BucketName + "/" + DestinationFileName;
+                    string MinIODownloadUrl = Utility.GetThisServerDataManagerHostAddress("MinIOUrl") + BucketName + "/" + DestinationFileName;
 
                     response.Data = MinIODownloadUrl;
                     response.IsSuccessful = true;
@@ -90,9 +93,9 @@ namespace DataManagerAPI.Service
             ResponseVM response = new ResponseVM();
             try
             {
-                string endpoint = "objectstore.example";
-                var accessKey = "<minio-access-key>";
-                var secretKey = "<minio-secret-key>";
+                string endpoint = Utility.GetThisServerDataManagerHostAddress("MinIOEndpoint");
+                var accessKey = Utility.GetThisServerDataManagerHostAddress("MinIOAccessKey");
+                var secretKey = Utility.GetThisServerDataManagerHostAddress("MinIOSecretKey");
                 var minioClient = new MinioClient()
                                      .WithEndpoint(endpoint)
                                      .WithCredentials(accessKey, secretKey)
@@ -137,9 +140,9 @@ namespace DataManagerAPI.Service
             ResponseVM response = new ResponseVM();
             try
             {
-                string endpoint = "objectstore.example";
-                var accessKey = "<minio-access-key>";
-                var secretKey = "<minio-secret-key>";
+                string endpoint = Utility.GetThisServerDataManagerHostAddress("MinIOEndpoint");
+                var accessKey = Utility.GetThisServerDataManagerHostAddress("MinIOAccessKey");
+                var secretKey = Utility.GetThisServerDataManagerHostAddress("MinIOSecretKey");
                 var minioClient = new MinioClient()
                                      .WithEndpoint(endpoint)
                                      .WithCredentials(accessKey, secretKey)
@@ -163,7 +166,7 @@ namespace DataManagerAPI.Service
                                             .WithPrefix(Prefix)
                                             .WithRecursive(Recursive);
 
-                    IObservable<Item> ObjectListInThisBucket = minioClient.ListObjectsAsync(ThisListObjectsArgs);
+                    IObservable<Item> ObjectListInThisBucket = minioClient.ListObjectsEnumAsync(ThisListObjectsArgs).ToBlockingEnumerable().ToObservable();
 
                     IEnumerable<Item> EnumObjectListInThisBucket = ObjectListInThisBucket.ToEnumerable();
 
@@ -209,9 +212,9 @@ namespace DataManagerAPI.Service
             ResponseVM response = new ResponseVM();
             try
             {
-                string endpoint = "objectstore.example";
-                var accessKey = "<minio-access-key>";
-                var secretKey = "<minio-secret-key>";
+                string endpoint = Utility.GetThisServerDataManagerHostAddress("MinIOEndpoint");
+                var accessKey = Utility.GetThisServerDataManagerHostAddress("MinIOAccessKey");
+                var secretKey = Utility.GetThisServerDataManagerHostAddress("MinIOSecretKey");
                 var minioClient = new MinioClient()
                                      .WithEndpoint(endpoint)
                                      .WithCredentials(accessKey, secretKey)
@@ -238,9 +241,9 @@ namespace DataManagerAPI.Service
             ResponseVM response = new ResponseVM();
             try
             {
-                string endpoint = "objectstore.example";
-                var accessKey = "<minio-access-key>";
-                var secretKey = "<minio-secret-key>";
+                string endpoint = Utility.GetThisServerDataManagerHostAddress("MinIOEndpoint");
+                var accessKey = Utility.GetThisServerDataManagerHostAddress("MinIOAccessKey");
+                var secretKey = Utility.GetThisServerDataManagerHostAddress("MinIOSecretKey");
                 var minioClient = new MinioClient()
                                      .WithEndpoint(endpoint)
                                      .WithCredentials(accessKey, secretKey)
@@ -257,7 +260,7 @@ namespace DataManagerAPI.Service
                                                     .WithBucket(Payload.BucketName)
                                                     .WithObjects(Payload.FileNameList);
 
-                    IObservable<DeleteError> MinIOResponse = await minioClient.RemoveObjectsAsync(ThisRemoveObjectsArgs);
+                    IObservable<DeleteError> MinIOResponse = (await minioClient.RemoveObjectsAsync(ThisRemoveObjectsArgs)).ToObservable();
 
                     IEnumerable<DeleteError> EnumerableMinIOResponse = MinIOResponse.ToEnumerable();
 

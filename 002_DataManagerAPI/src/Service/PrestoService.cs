@@ -5,8 +5,6 @@ using BAMCIS.PrestoClient.Model;
 using BAMCIS.PrestoClient.Model.Statement;
 using DataManagerAPI.Helpers;
 using DataManagerAPI.ViewModels;
-using DomainObject.DataManager.DataObjects;
-using DomainObject.DataManager.Filters;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -24,8 +22,8 @@ namespace DataManagerAPI.Service
         {
             PulsarServerIPVM PulsarServerIP = Utility.GetConfigFromCentralServer<PulsarServerIPVM>("RetailCamModuleURL", "api/action/getsystemsettings?key=PulsarServerAddress");
 
-            var host = "203.0.113.10";
-            var port = 8081;
+            var host = Utility.GetThisServerDataManagerHostAddress("PrestoHost");
+            var port = int.Parse(Utility.GetThisServerDataManagerHostAddress("PrestoPort"));
             // The catalog is "pulsar" and the schema is "public/default", so unqualified table
             // names resolve against that namespace.
             var sessionConfig = new PrestoClientSessionConfig("pulsar", "public/default")

@@ -34,7 +34,7 @@ namespace DataManagerAPI.Service
                 AuthorizeVM thisLogin = new AuthorizeVM
                 {
                     username = "tenant@thingsboard.org",
-                    password = Utility.IsLocalDebug() ? "tenant" : Utility.IsStaging() ? "tenant" : "<TB_TENANT_PASSWORD>"
+                    password = Utility.IsLocalDebug() ? "tenant" : FensaTix.Utility.TORTELIOUtility.IsStaging() ? "tenant" : "<TB_TENANT_PASSWORD>"
                 };
 
                 // On success, Message holds the JSON body carrying the bearer token. Callers

@@ -7,6 +7,7 @@ using FensaTix.Database;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using DBConnection = DataManagerAPI.Databases.DBConnection;
 
 namespace FensaTix.v3.Domain.Services
 {
@@ -40,12 +41,15 @@ namespace FensaTix.v3.Domain.Services
                     JObject data = requestData[i] as JObject;
                     valuesBuilder.Append("(");
                     int j = 0;
-                    foreach (JProperty prop in data.Properties())
+                    // Each row's values follow the column list of the first row, whatever order its own keys
+                    // come in (taking them in the row's own order put values under the wrong columns).
+                    JObject columns = requestData.First().Value<JObject>();
+                    foreach (JProperty prop in columns.Properties())
                     {
                         string parameterName = $"@p{i}_{j}";
-                        cmd.Parameters.AddWithValue(parameterName, prop.Value.ToString());
+                        cmd.Parameters.AddWithValue(parameterName, data[prop.Name]?.ToString());
                         valuesBuilder.Append(parameterName);
-                        if (j < data.Properties().Count() - 1)
+                        if (j < columns.Properties().Count() - 1)
                         {
                             valuesBuilder.Append(", ");
                         }
