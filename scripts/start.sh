@@ -4,6 +4,8 @@
 set -euo pipefail
 cd "$(dirname "$0")/.."
 export RetailCamModulesConfigDir="$PWD/002_DataManagerAPI/RetailCamModulesConfig/"
+# The Presto client names the session's user after USER (or USERNAME) and refuses to start without one.
+export USER="${USER:-$(id -un)}"
 
 bash scripts/database.sh
 dotnet build stubs/hosts/Hosts.csproj -nologo -v q

@@ -404,7 +404,7 @@ namespace DataManagerAPI.Service
             try
             {
                 //Generate log file
-                string logFilePath = Utility.Root() + @"InfoLogs\";
+                string logFilePath = Utility.Root() + "InfoLogs" + Path.DirectorySeparatorChar; // was @"InfoLogs\": on Linux that wrote a file named "InfoLogs\..." beside the folder
                 string logFileName = "BulkImportMinimumDataToTB-" + DateTime.UtcNow.ToString("yyyy-MM-dd HH-mm-ss") + ".log";
 
                 Utility.CreateMultipleDirectoryIfNotExists(logFilePath);
