@@ -69,7 +69,14 @@ namespace Stubs.Hosts
         private static async Task<JObject> Body(HttpContext context)
         {
             string text = await new StreamReader(context.Request.Body).ReadToEndAsync();
-            return string.IsNullOrWhiteSpace(text) ? null : JObject.Parse(text);
+            try
+            {
+                return string.IsNullOrWhiteSpace(text) ? null : JObject.Parse(text);
+            }
+            catch (JsonReaderException)
+            {
+                return null;
+            }
         }
 
         private static async Task Login(HttpContext context)
@@ -92,8 +99,8 @@ namespace Stubs.Hosts
                 await Error(context, 401, "Authentication failed", 10);
                 return;
             }
-            JObject body = await Body(context);
-            string name = body?["name"]?.ToString();
+            JObject body = await Body(context) ?? new JObject();
+            string name = body["name"]?.ToString();
             if (string.IsNullOrEmpty(name))
             {
                 await Error(context, 400, (entityType == "ASSET" ? "Asset" : "Device") + " name should be specified!", 31);
