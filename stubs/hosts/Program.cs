@@ -7,6 +7,8 @@
 // - The Central Control Panel API's GET /api/Action/GetAccuracyAuditStage: the accuracy audit stages (StageValue,
 //   StageName) of the database "central".
 // - The ERP's (Odoo) GET /api/odoo/GetJobRoleDetails: see Odoo.cs.
+// - ThingsBoard (ThingsBoardHost.cs), Airbyte (AirbyteHost.cs), the knowledge base's WordPress (WordPressHost.cs) and a
+//   Presto coordinator (PrestoHost.cs): each file says what it answers.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -42,6 +44,10 @@ namespace Stubs.Hosts
                         endpoints.MapPost("/api/ResellerPortal/GetPurchaseOrderDate", GetPurchaseOrderDate);
                         endpoints.MapGet("/api/Action/GetAccuracyAuditStage", GetAccuracyAuditStage);
                         Odoo.Map(endpoints);
+                        ThingsBoardHost.Map(endpoints);
+                        AirbyteHost.Map(endpoints);
+                        WordPressHost.Map(endpoints);
+                        PrestoHost.Map(endpoints);
                     });
                 }));
         }

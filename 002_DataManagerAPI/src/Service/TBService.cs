@@ -34,7 +34,7 @@ namespace DataManagerAPI.Service
                 AuthorizeVM thisLogin = new AuthorizeVM
                 {
                     username = "tenant@thingsboard.org",
-                    password = Utility.IsLocalDebug() ? "tenant" : Utility.IsStaging() ? "tenant" : "<TB_TENANT_PASSWORD>"
+                    password = Utility.IsLocalDebug() ? "tenant" : FensaTix.Utility.TORTELIOUtility.IsStaging() ? "tenant" : "<TB_TENANT_PASSWORD>"
                 };
 
                 // On success, Message holds the JSON body carrying the bearer token. Callers
@@ -404,7 +404,7 @@ namespace DataManagerAPI.Service
             try
             {
                 //Generate log file
-                string logFilePath = Utility.Root() + @"InfoLogs\";
+                string logFilePath = Utility.Root() + "InfoLogs" + Path.DirectorySeparatorChar; // was @"InfoLogs\": on Linux that wrote a file named "InfoLogs\..." beside the folder
                 string logFileName = "BulkImportMinimumDataToTB-" + DateTime.UtcNow.ToString("yyyy-MM-dd HH-mm-ss") + ".log";
 
                 Utility.CreateMultipleDirectoryIfNotExists(logFilePath);
