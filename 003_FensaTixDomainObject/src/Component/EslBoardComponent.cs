@@ -1,5 +1,4 @@
 using DB = FensaTix.Database;
-using FensaTix.Enumeration;
 using FensaTix.DomainObject.ViewModel;
 
 namespace FensaTix.DomainObject.Component

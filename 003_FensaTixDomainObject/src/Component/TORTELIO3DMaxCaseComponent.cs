@@ -1,4 +1,3 @@
-using FensaTix.Enumeration;
 using FensaTix.DomainObject.ViewModel;
 using DB = FensaTix.Database;
 

@@ -1,0 +1,10 @@
+namespace FensaTix.DomainObject.Device
+{
+    /// <summary>
+    /// A device known by its company serial (the CompanySerial of its Ffcameras row).
+    /// </summary>
+    public class Device
+    {
+        public string Serial { get; set; }
+    }
+}
