@@ -98,7 +98,10 @@ namespace DataManagerAPI.Stubs
                     string file = MongoCollectionProxy<BsonDocument>.FileOf(Namespace.DatabaseName, (string)rest[0]);
                     lock (MongoDBStandIn.LockOf(file))
                     {
-                        File.Delete(file);
+                        if (File.Exists(file))
+                        {
+                            File.Delete(file);
+                        }
                     }
                     result = null;
                     break;
