@@ -1,4 +1,5 @@
 using DataManagerAPI.Databases;
+using DataManagerAPI.Databases.RetailCamControlPanel;
 using Microsoft.EntityFrameworkCore;
 
 namespace FensaTix.Database.CentralServerControl
@@ -18,6 +19,8 @@ namespace FensaTix.Database.CentralServerControl
         }
 
         public virtual DbSet<DeviceWifiSsidDetail> DeviceWifiSsidDetail { get; set; }
+        public virtual DbSet<AllServerCompanies> AllServerCompanies { get; set; }
+        public virtual DbSet<Ffservers> Ffservers { get; set; }
 
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
         {

@@ -17,6 +17,8 @@ namespace FensaTix.Database.ResellerPortal
         {
         }
 
+        public virtual DbSet<Companies> Companies { get; set; }
+        public virtual DbSet<Users> Users { get; set; }
 
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
         {

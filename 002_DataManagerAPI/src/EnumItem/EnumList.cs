@@ -649,7 +649,8 @@ namespace DataManagerAPI.EnumItem
         CentralServer = 7,
         CubeJs = 8,
         Druid = 9,
-        TB = 10
+        TB = 10,
+        Operations = 11
     }
     public enum PythonProcessDataType
     {

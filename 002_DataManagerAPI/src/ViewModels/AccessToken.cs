@@ -14,6 +14,7 @@ namespace DataManagerAPI.ViewModels
         public string CompanyCode { get; set; }
         public string CompanyName { get; set; }
         public string ServerGUID { get; set; }
+        public long ResellerID { get; set; }
         public string ParentCompanyCode { get; set; }
         public bool IsParentCompanyLogin { get; set; }
         public DateTime Expiration { get; set; }

@@ -7,5 +7,23 @@ namespace FensaTix.TORTELIOEnum
     /// </summary>
     public enum DeviceConfigurationJobStatus
     {
+        Pending = 0,
+    }
+
+    /// <summary>
+    /// The kind of owner of a contact or recipient group.
+    /// </summary>
+    public enum Entity
+    {
+        Customer = 1,
+        Reseller = 2,
+    }
+
+    /// <summary>
+    /// The logs of the logging module that device actions of site refurbishment go to.
+    /// </summary>
+    public enum SiteRefurbishment_LogType
+    {
+        Device = 1,
     }
 }

@@ -22,4 +22,14 @@ namespace FensaTix.TORTELIOException
         {
         }
     }
+
+    /// <summary>
+    /// A device's path map collection is still under way, so no other can start.
+    /// </summary>
+    public class PathmapCollectioninProgressException : TORTELIOException
+    {
+        public PathmapCollectioninProgressException() : base("Pathmap collection in progress")
+        {
+        }
+    }
 }

@@ -34,5 +34,8 @@ namespace VelbeMex.Enums
         
         [Description("Uploaded To Server Successfully")]
         UploadedToServerSuccessfully = 9,
+
+        [Description("Scheduled")]
+        Scheduled = 10,
     }
 }

@@ -18,5 +18,18 @@ namespace VelbeMex.Enums
 
         [Description("Disabled")]
         Disabled = 3,
+
+        // The detection a company's devices use (CompanyManager.UpdateWifi).
+        [Description("Detect floor")]
+        DETECTFLOOR = 4,
+
+        [Description("Detect shopper")]
+        DETECTSHOPPER = 5,
+
+        [Description("None")]
+        NONE = 6,
+
+        [Description("Wifi counting")]
+        WIFICOUNTING = 7,
     }
 }

@@ -201,7 +201,7 @@ CREATE TABLE IF NOT EXISTS `AllServerDeviceView` (
     `Dns1` VARCHAR(255) NULL,
     `Dns2` VARCHAR(255) NULL,
     `Mtu` VARCHAR(255) NULL,
-    PRIMARY KEY (`ServerGuid`)
+    KEY (`ServerGuid`)
 );
 
 CREATE TABLE IF NOT EXISTS `AllServerSiteGroups` (
@@ -960,7 +960,7 @@ CREATE TABLE IF NOT EXISTS `FfcounterCameraHcs` (
 CREATE TABLE IF NOT EXISTS `FfpageAccesses` (
     `Id` BIGINT NOT NULL AUTO_INCREMENT,
     `UserId` BIGINT NOT NULL,
-    `Page` VARCHAR(255) NULL,
+    `Page` BIGINT NOT NULL,
     `DefaultUserAccess` TINYINT(1) NOT NULL,
     PRIMARY KEY (`Id`)
 );

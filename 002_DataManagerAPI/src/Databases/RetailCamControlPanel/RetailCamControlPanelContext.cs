@@ -76,6 +76,7 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
         public virtual DbSet<DateCommentDetails> DateCommentDetails { get; set; }
         public virtual DbSet<DeviceListView> DeviceListView { get; set; }
         public virtual DbSet<DevicePathmapStatus> DevicePathmapStatus { get; set; }
+        public virtual DbSet<DeviceConfigurationJobRequests> DeviceConfigurationJobRequests { get; set; }
         public virtual DbSet<DevicePlots> DevicePlots { get; set; }
         public virtual DbSet<DeviceProfileDetails> DeviceProfileDetails { get; set; }
         public virtual DbSet<DeviceTrackerView> DeviceTrackerView { get; set; }
@@ -109,6 +110,7 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
         public virtual DbSet<Ffcorridors> Ffcorridors { get; set; }
         public virtual DbSet<FfcounterCameraHcs> FfcounterCameraHcs { get; set; }
         public virtual DbSet<FfpageAccesses> FfpageAccesses { get; set; }
+        public virtual DbSet<PageAccesses> PageAccesses { get; set; }
         public virtual DbSet<FfreportSummaryDailies> FfreportSummaryDailies { get; set; }
         public virtual DbSet<Ffservers> Ffservers { get; set; }
         public virtual DbSet<FfuserAccesses> FfuserAccesses { get; set; }

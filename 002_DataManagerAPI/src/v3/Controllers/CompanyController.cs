@@ -1,13 +1,11 @@
 using System;
 using System.ComponentModel.DataAnnotations;
 using FensaTix.v3.Domain.Objects;
-using DataManagerAPI.Framework.DM_Validations;
 using Microsoft.AspNetCore.Mvc;
 using FensaTix.Domain.Services;
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.Helpers;
 using FensaTix.Domain;
-using FensaTix.Framework;
 using Microsoft.AspNetCore.Authorization;
 using FensaTix.v3.Domain.Services;
 using VelbeMex.ViewModel;
@@ -80,6 +78,7 @@ namespace DataManagerAPI.v3.Controllers
 
         [HttpPost]
         [AllowAnonymous]
+        [Consumes("application/json")]
         [ActionName("Company/GetCompanySupportContractSubscription")]
         public IActionResult GetCompanySupportContractSubscription(CompanySupportContractSubscriptionPayload payload)
         {

@@ -1,28 +1,21 @@
 using FensaTix.Database;
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using FensaTix.TORTELIOEnum;
-using FensaTix.PowerBI.Domain.Objects;
-using FensaTix.PowerBI.Domain.ViewModels;
-using FensaTix.PowerBI.Repository;
 using FensaTix.Repository;
 using FensaTix.Repository.CentralServerControl;
 using FensaTix.Repository.ResellerPortal;
 using FensaTix.Repository.RetailCamControlPanel;
-using MetaUtility;
 using Microsoft.EntityFrameworkCore.Internal;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FensaTix.Domain.Objects.InternalDataSetModels;
 using FensaTix.Domain.Services;
-using FensaTix.Domain.Utility;
-using FensaTix.FFC.HadesModule.Domain;
 using VelbeMex.Enums;
 using VelbeMex.ViewModel;
 using FensaTix.Utility;
 using FensaTix.Utility.ViewModel;
+using AccessToken = DataManagerAPI.ViewModels.AccessToken;
 using FensaTix.v3.Domain.Objects;
-using Service.Utility;
 
 namespace FensaTix.Domain.Services
 {

@@ -1,23 +1,14 @@
 using DataManagerAPI.Databases.RetailCamControlPanel;
-using FensaTix.FFC.HadesModule.Service.Utility;
 using FensaTix.TORTELIOEnum;
-using FensaTix.PowerBI.Domain.Objects;
-using FensaTix.PowerBI.Domain.ViewModels;
-using FensaTix.PowerBI.Repository;
 using FensaTix.Repository;
 using FensaTix.Repository.CentralServerControl;
-using MetaUtility;
 using Microsoft.EntityFrameworkCore.Internal;
 using System;
 using FensaTix.Database;
-using FensaTix.Domain.Objects.InternalDataSetModels;
 using FensaTix.Domain.Services;
-using FensaTix.Domain.Utility;
-using FensaTix.FFC.HadesModule.Domain;
 using VelbeMex.ViewModel;
 using FensaTix.Utility;
 using FensaTix.Utility.ViewModel;
-using Service.Utility;
 using Service.ViewModel;
 using FensaTix.v3.Domain.Objects;
 
@@ -26,10 +17,11 @@ namespace FensaTix.Domain.Services
     public class DeviceManager
     {
         /// <summary>
-        /// The logging endpoint is fixed once per instance from TORTELIOUtility.IsStaging(), so every
-        /// device action logged by this instance goes to the same host.
+        /// The logging endpoint is fixed once per instance: Config.json's LoggingModuleAPIUrl, else the host
+        /// TORTELIOUtility.IsStaging() picks, so every device action logged by this instance goes to the same host.
         /// </summary>
-        string LoggingModuleAPIUrl = TORTELIOUtility.IsStaging() ? "http://192.168.2.60:8783" : "https://logging.vendor.example";
+        string LoggingModuleAPIUrl = DataManagerAPI.Helpers.Utility.GetThisServerDataManagerHostAddress("LoggingModuleAPIUrl",
+            TORTELIOUtility.IsStaging() ? "http://192.168.2.60:8783" : "https://logging.vendor.example");
         public void GetDevices()
         {
             try { }

@@ -1,19 +1,11 @@
 using DataManagerAPI.Databases.RetailCamControlPanel;
-using FensaTix.Domain.Objects.InternalDataSetModels;
-using FensaTix.Domain.Utility;
-using FensaTix.FFC.HadesModule.Domain;
 using VelbeMex.ViewModel;
 using FensaTix.Repository;
 using FensaTix.Repository.CentralServerControl;
 using FensaTix.Utility;
 using FensaTix.Utility.ViewModel;
 using FensaTix.v3.Domain.Objects;
-using MetaUtility;
-using MetaUtility.Encryption;
-using MetaUtility.Services;
 using Microsoft.EntityFrameworkCore.Internal;
-using Service.Utility;
-using static FFC_LicenseModuleService.ViewModels.PackageDetailViewModel;
 
 namespace FensaTix.Domain.Services
 {

@@ -1,9 +1,6 @@
 using FensaTix.TORTELIOEnum;
 using VelbeMex;
 using Itenso.TimePeriod;
-using MetaDataRepository;
-using MetaResponse;
-using Utility;
 using Newtonsoft.Json;
 
 namespace FensaTix.v3.Domain.Objects

@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
-using FensaTix.v3.Utility.Enums;
 using FensaTix.v3.Domain.Objects;
 using FensaTix.Utility;
-using FensaTix.v3.Domain.Objects.Custom;
 using DevExtreme.AspNet.Mvc;
-using FensaTix.v3.ViewModel.Queries;
-using FensaTix.v3.ViewModel.ViewModel;
 using MetaEnum = FensaTix.v3.Utility.MetaEnum;
 using FFCEnum = FensaTix.v3.Utility.FFCEnum;
 using Newtonsoft.Json;

@@ -3,6 +3,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using FensaTix.Utility;
+using FCEnum = FensaTix.TORTELIOEnum;
 
 namespace FensaTix.v3.Domain.Objects
 {
@@ -25,7 +26,7 @@ namespace FensaTix.v3.Domain.Objects
                 JArray companyFilter = new JArray();
                 JArray entityTypeFilter = new JArray();
 
-                FensaTix.Utility.ViewModel.AccessToken token = TORTELIOUtility.DecryptAToken(AToken);
+                DataManagerAPI.ViewModels.AccessToken token = TORTELIOUtility.DecryptAToken(AToken);
                 if (token != null)
                 {
                     #region Select Role
@@ -44,7 +45,7 @@ namespace FensaTix.v3.Domain.Objects
                         entityTypeFilter.Add(((int)FCEnum.Entity.Reseller).ToString());
 
                         _filter.Add(companyFilter);
-                        _filter.Add("add");
+                        _filter.Add("and");
                         _filter.Add(entityTypeFilter);
                     }
                     else
@@ -58,7 +59,7 @@ namespace FensaTix.v3.Domain.Objects
                         entityTypeFilter.Add(((int)FCEnum.Entity.Customer).ToString());
 
                         _filter.Add(companyFilter);
-                        _filter.Add("add");
+                        _filter.Add("and");
                         _filter.Add(entityTypeFilter);
                     }
                     #endregion
@@ -137,7 +138,7 @@ namespace FensaTix.v3.Domain.Objects
                 JArray companyFilter = new JArray();
                 JArray entityTypeFilter = new JArray();
 
-                FensaTix.Utility.ViewModel.AccessToken token = TORTELIOUtility.DecryptAToken(AToken);
+                DataManagerAPI.ViewModels.AccessToken token = TORTELIOUtility.DecryptAToken(AToken);
                 if (token != null)
                 {
                     #region Select Role
@@ -156,7 +157,7 @@ namespace FensaTix.v3.Domain.Objects
                         entityTypeFilter.Add(((int)FCEnum.Entity.Reseller).ToString());
 
                         _filter.Add(companyFilter);
-                        _filter.Add("add");
+                        _filter.Add("and");
                         _filter.Add(entityTypeFilter);
                     }
                     else
@@ -170,7 +171,7 @@ namespace FensaTix.v3.Domain.Objects
                         entityTypeFilter.Add(((int)FCEnum.Entity.Customer).ToString());
 
                         _filter.Add(companyFilter);
-                        _filter.Add("add");
+                        _filter.Add("and");
                         _filter.Add(entityTypeFilter);
                     }
                     #endregion
@@ -250,7 +251,7 @@ namespace FensaTix.v3.Domain.Objects
                 JArray companyFilter = new JArray();
                 JArray entityTypeFilter = new JArray();
 
-                FensaTix.Utility.ViewModel.AccessToken token = TORTELIOUtility.DecryptAToken(AToken);
+                DataManagerAPI.ViewModels.AccessToken token = TORTELIOUtility.DecryptAToken(AToken);
                 if (token != null)
                 {
                     #region Select Role
@@ -269,7 +270,7 @@ namespace FensaTix.v3.Domain.Objects
                         entityTypeFilter.Add(((int)FCEnum.Entity.Reseller).ToString());
 
                         _filter.Add(companyFilter);
-                        _filter.Add("add");
+                        _filter.Add("and");
                         _filter.Add(entityTypeFilter);
                     }
                     else
@@ -283,7 +284,7 @@ namespace FensaTix.v3.Domain.Objects
                         entityTypeFilter.Add(((int)FCEnum.Entity.Customer).ToString());
 
                         _filter.Add(companyFilter);
-                        _filter.Add("add");
+                        _filter.Add("and");
                         _filter.Add(entityTypeFilter);
                     }
                     #endregion
@@ -363,7 +364,7 @@ namespace FensaTix.v3.Domain.Objects
                 JArray companyFilter = new JArray();
                 JArray entityTypeFilter = new JArray();
 
-                FensaTix.Utility.ViewModel.AccessToken token = TORTELIOUtility.DecryptAToken(AToken);
+                DataManagerAPI.ViewModels.AccessToken token = TORTELIOUtility.DecryptAToken(AToken);
                 if (token != null)
                 {
                     #region Select Role

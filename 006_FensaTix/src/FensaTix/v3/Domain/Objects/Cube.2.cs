@@ -1,5 +1,5 @@
 using DevExtreme.AspNet.Data;
-using FFCEnum;
+using FensaTix.TORTELIOEnum;
 using VelbeMex;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -7,9 +7,6 @@ using Telegram.Bot;
 using System;
 using System.Collections.Generic;
 using System.Web;
-using LoggingModule;
-using FootFallV2_TaskWatcher;
-using MetaUtility;
 using VelbeMex.ViewModel;
 using FensaTix.Utility;
 using FensaTix.Utility.ViewModel;

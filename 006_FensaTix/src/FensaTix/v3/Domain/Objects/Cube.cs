@@ -1,12 +1,8 @@
 using VelbeMex.ViewModel;
 using FensaTix.Utility;
-using FensaTix.Utility.Constant;
 using FensaTix.Utility.ViewModel;
-using METAUtility;
-using MetaUtility;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Repository;
 using RestSharp;
 using System;
 using System.Collections.Generic;

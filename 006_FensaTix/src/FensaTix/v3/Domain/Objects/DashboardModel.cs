@@ -1,6 +1,4 @@
 using FensaTix.TORTELIOEnum;
-using MetaDataRepository;
-using MetaUtility;
 using RestSharp;
 using Newtonsoft.Json;
 

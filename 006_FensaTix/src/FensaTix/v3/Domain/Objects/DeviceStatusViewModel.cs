@@ -1,5 +1,4 @@
 using FensaTix.TORTELIOEnum;
-using MetaUtility;
 using RestSharp;
 using Newtonsoft.Json;
 

@@ -1,6 +1,4 @@
 using FensaTix.TORTELIOEnum;
-using MetaDataRepository;
-using MetaUtility;
 using System;
 
 namespace FensaTix.v3.Domain.Objects

@@ -1,6 +1,4 @@
 using FensaTix.TORTELIOEnum;
-using MetaDataRepository;
-using MetaUtility;
 
 namespace FensaTix.v3.Domain.Objects
 {

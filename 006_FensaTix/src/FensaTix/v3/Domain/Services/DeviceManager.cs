@@ -2,20 +2,15 @@ using AutoMapper;
 using VelbeMex.Enums;
 using VelbeMex.ViewModel;
 using FensaTix.Database;
-using FensaTix.Database.CamCellGateway;
 using DataManagerAPI.Databases.RetailCamControlPanel;
-using FensaTix.Database.RetailCamStream;
-using FensaTix.Database.FFSolutions.RE;
 using FensaTix.Database.Remark;
 using FensaTix.v3.Domain.Objects;
 using FensaTix.TORTELIOException;
-using FensaTix.Networking;
 using FensaTix.Repository;
 using FensaTix.Service;
 using FensaTix.Utility;
-using FensaTix.Utility.ExtensionMethods;
-using FensaTix.Utility.EnumClasses;
 using FensaTix.Utility.ViewModel;
+using ResponseVM = DataManagerAPI.ViewModels.ResponseVM;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -317,8 +312,8 @@ namespace FensaTix.v3.Domain.Services
             _devicePathmapStatusRepository.Upsert(newPathmapStatus);
 
             // push log notification to Ops
-            var opsUrl = TORTELIOUtility.GetProjectURL((int)BOTProject.Operations);
-            var opsUploadLogUrl = opsUrl + "/Log?LogType=" + LogType.DevicePathmapStatusUpdate.ToString();
+            var opsUrl = TORTELIOUtility.GetProjectURL((int)DataManagerAPI.EnumItem.ProjectURL.Operations);
+            var opsUploadLogUrl = opsUrl + "/Log?LogType=" + LogType.DevicePathmapUpdateActivity.ToString();
 
             TORTELIOUtility.PostUsingAPICall<object>(opsUploadLogUrl, statusUpdateRequestVM);
         }

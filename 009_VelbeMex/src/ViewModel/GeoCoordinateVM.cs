@@ -1,0 +1,11 @@
+namespace VelbeMex.ViewModel
+{
+    /// <summary>
+    /// Where a site stands.
+    /// </summary>
+    public class GeoCoordinateVM
+    {
+        public double Latitude { get; set; }
+        public double Longitude { get; set; }
+    }
+}

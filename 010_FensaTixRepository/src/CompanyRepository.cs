@@ -1,0 +1,11 @@
+using DataManagerAPI.Databases.RetailCamControlPanel;
+
+namespace FensaTix.Repository
+{
+    /// <summary>
+    /// The companies of this server.
+    /// </summary>
+    public class CompanyRepository : Repository<RetailCamControlPanelContext, Companies>
+    {
+    }
+}

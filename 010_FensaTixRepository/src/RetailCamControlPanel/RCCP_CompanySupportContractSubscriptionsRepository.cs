@@ -1,0 +1,11 @@
+using DataManagerAPI.Databases.RetailCamControlPanel;
+
+namespace FensaTix.Repository.RetailCamControlPanel
+{
+    /// <summary>
+    /// The support contract subscriptions of the companies.
+    /// </summary>
+    public class RCCP_CompanySupportContractSubscriptionsRepository : Repository<RetailCamControlPanelContext, CompanySupportContractSubscriptions>
+    {
+    }
+}
