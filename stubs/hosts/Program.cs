@@ -9,6 +9,7 @@
 // - The ERP's (Odoo) GET /api/odoo/GetJobRoleDetails: see Odoo.cs.
 // - ThingsBoard (ThingsBoardHost.cs), Airbyte (AirbyteHost.cs), the knowledge base's WordPress (WordPressHost.cs) and a
 //   Presto coordinator (PrestoHost.cs): each file says what it answers.
+// - Keycloak (KeycloakStandIn.cs) and the logging services (LogStandIn.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -48,6 +49,8 @@ namespace Stubs.Hosts
                         AirbyteHost.Map(endpoints);
                         WordPressHost.Map(endpoints);
                         PrestoHost.Map(endpoints);
+                        KeycloakStandIn.Map(endpoints);
+                        LogStandIn.Map(endpoints);
                     });
                 }));
         }
