@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using Microsoft.AspNetCore.Authorization;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 
 namespace DataManagerAPI.Controllers
 {

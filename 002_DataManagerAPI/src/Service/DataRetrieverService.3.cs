@@ -5,6 +5,7 @@ using Newtonsoft.Json;
 using System.Linq;
 using System.Collections.Generic;
 using System;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 
 namespace DataManagerAPI.Service
 {

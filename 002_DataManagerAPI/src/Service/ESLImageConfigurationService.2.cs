@@ -1,6 +1,5 @@
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.Helpers;
-using DataManagerAPI.Repositories.RetailCamControlPanel;
 using DataManagerAPI.Services;
 using DataManagerAPI.ViewModels;
 using System;

@@ -4,10 +4,6 @@ using System.Linq;
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.Helpers;
 using DataManagerAPI.ViewModels;
-using DataManagerAPI.ViewModels.POSModels;
-using DataManagerAPI.ViewModels.Request;
-using DataManagerAPI.ViewModels.Response;
-using DataManagerAPI.ViewModels.Response.RoomBooking;
 using Itenso.TimePeriod;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
@@ -51,7 +47,7 @@ namespace DataManagerAPI.Service
 
                 var getAllTenatWorkingHoursResult = dataRetrieverService.GetAreaOperatingHour(DecryptedAccessToken.CompanyID);
 
-                List<PulsarOperatingHour> operatingHoursTemp = new List<PulsarOperatingHour>(getAllTenatWorkingHoursResult.Data);
+                List<PulsarOperatingHour> operatingHoursTemp = new List<PulsarOperatingHour>((IEnumerable<PulsarOperatingHour>)getAllTenatWorkingHoursResult.Data);
 
                 var roomOperatingHour = operatingHoursTemp.Where(w => w.TypeId == roomBookingObj.RoomId && w.IsDayOff == false).ToList();
                 var temp = roomOperatingHour.Where(w => w.DayOfWeek == (int)bookingStartDateTime.DayOfWeek).ToList();

@@ -30,23 +30,23 @@ namespace DataManagerAPI.Service
                 // branches; superadmin reads every non-deleted row across companies.
                 if (DecryptedAccessToken.Role != "superadmin")
                 {
-                    Ffbranches = _ixroLinControlPanelContext.Ffbranches.Where(w => w.CompanyId == DecryptedAccessToken.CompanyID && Utility.AccessibleBranchIds(DecryptedAccessToken).Contains(w.Id) && w.IsDeleted == false).ToList();
+                    Ffbranches = _retailCamControlPanelContext.Ffbranches.Where(w => w.CompanyId == DecryptedAccessToken.CompanyID && Utility.AccessibleBranchIds(DecryptedAccessToken).Contains(w.Id) && w.IsDeleted == false).ToList();
                     Locations = locationsService.GetLocations(w => w.CompanyId == DecryptedAccessToken.CompanyID && w.IsDeleted == false).ToList();
                     List<long> accessibleBranchId = Ffbranches.Where(w => w.CompanyId == DecryptedAccessToken.CompanyID && !w.IsDeleted).Select(s => s.Id).ToList();
-                    AvailableFfareas = _ixroLinControlPanelContext.Ffareas.Where(s => accessibleBranchId.Contains(s.BranchId) && s.IsDeleted == false).ToList();
+                    AvailableFfareas = _retailCamControlPanelContext.Ffareas.Where(s => accessibleBranchId.Contains(s.BranchId) && s.IsDeleted == false).ToList();
                     List<long> accessibleAreaId = AvailableFfareas.Select(s => s.Id).ToList();
                     // Bookings are limited to areas in the user's accessible branches, so every
                     // later grouping only sees those areas.
                     Bookings = bookingSchedulesService.GetBookingSchedules(s => accessibleAreaId.Contains(s.AreaId)).ToList();
-                    Areaspaceconfigurations = _ixroLinControlPanelContext.AreaSpaceConfigurations.Where(w => accessibleAreaId.Contains(w.AreaId)).ToList();
+                    Areaspaceconfigurations = _retailCamControlPanelContext.AreaSpaceConfigurations.Where(w => accessibleAreaId.Contains(w.AreaId)).ToList();
                 }
                 else
                 {
-                    Ffbranches = _ixroLinControlPanelContext.Ffbranches.Where(w => w.IsDeleted == false).ToList();
+                    Ffbranches = _retailCamControlPanelContext.Ffbranches.Where(w => w.IsDeleted == false).ToList();
                     Locations = locationsService.GetLocations(s => s.IsDeleted == false).ToList();
-                    AvailableFfareas = _ixroLinControlPanelContext.Ffareas.Where(s => s.IsDeleted == false).ToList();
+                    AvailableFfareas = _retailCamControlPanelContext.Ffareas.Where(s => s.IsDeleted == false).ToList();
                     Bookings = bookingSchedulesService.GetAllBookingSchedules().ToList();
-                    Areaspaceconfigurations = _ixroLinControlPanelContext.AreaSpaceConfigurations.ToList();
+                    Areaspaceconfigurations = _retailCamControlPanelContext.AreaSpaceConfigurations.ToList();
                 }
                 // Inner join to space configurations drops areas without one, and the automation
                 // flag filter keeps only enabled areas. The left join to location links keeps

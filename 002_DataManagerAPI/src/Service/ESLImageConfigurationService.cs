@@ -1,9 +1,6 @@
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.Helpers;
-using DataManagerAPI.Model;
-using DataManagerAPI.Repository;
 using DataManagerAPI.ViewModels;
-using DomainObject;
 using Microsoft.Extensions.Configuration;
 using Renci.SshNet.Common;
 using System;
@@ -11,19 +8,16 @@ using System.Collections.Generic;
 using System.Linq;
 using DataManagerAPI.Services;
 using Microsoft.Extensions.Configuration.Json;
-using Microsoft.Extensions.Configuration.FileExtensions;
 using System.Collections.Concurrent;
 using RestSharp;
 using Minio;
 using Minio.DataModel;
 using Microsoft.AspNetCore.Mvc;
 using DataManagerAPI.Models;
-using DataManagerAPI.Model.GraphQL;
 using GraphQL.Utilities;
-using OpenCvSharp;
 using NodaTime;
-using FFCEnum;
 using Minio.Exceptions;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 
 namespace DataManagerAPI.Service
 {

@@ -2,11 +2,11 @@ using AutoMapper;
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.EnumItem;
 using DataManagerAPI.Services;
-using DataManagerAPI.Utility;
 using DataManagerAPI.ViewModels;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Linq;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 
 namespace DataManagerAPI.Service
 {
@@ -20,7 +20,7 @@ namespace DataManagerAPI.Service
     /// take an optional AreaId that defaults to 0 when the caller supplies none. DeleteRoomBooking
     /// takes the schedule id as a string, not a Guid, so callers pass it in its text form.
     /// </summary>
-    public interface IESLImageConfigurationService
+    public partial interface IESLImageConfigurationService
     {
         /// <summary>
         /// User Save Area Space Configuration

@@ -1,14 +1,14 @@
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.ViewModels;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 
 namespace DataManagerAPI.Service
 {
     /// <summary>
     /// Saves or removes the display-screen settings, amenities and images of one area.
     /// </summary>
-    public interface IESLImageConfigurationService
+    public partial interface IESLImageConfigurationService
     {
-        ApiResponse SaveAreaSpaceConfiguration(SaveObj areaSpaceConfigObj, AccessToken DecryptedAccessToken);
         ApiResponse DeleteAreaSpaceConfiguration(long AreaId, AccessToken DecryptedAccessToken);
     }
 }

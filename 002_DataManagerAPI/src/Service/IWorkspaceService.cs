@@ -3,7 +3,6 @@ using AutoMapper.Internal;
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.EnumItem;
 using DataManagerAPI.Services;
-using DataManagerAPI.Utility;
 using DataManagerAPI.ViewModels;
 using Microsoft.EntityFrameworkCore.Query.Internal;
 using Newtonsoft.Json;
@@ -11,6 +10,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 
 namespace DataManagerAPI.Service
 {

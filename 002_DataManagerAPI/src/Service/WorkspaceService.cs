@@ -17,7 +17,7 @@ namespace DataManagerAPI.Service
     /// ESL booking flow, each booking gets its Airflow runs (sync, occupancy and availability checks).
     /// Attendees are the entries marked IsSelected: users (WorkspaceUserType 1) or guests (2, UserId is the guest's Id).
     /// </summary>
-    public class WorkspaceService
+    public class WorkspaceService : IWorkspaceService
     {
         private readonly RetailCamControlPanelContext _retailCamControlPanelContext;
         private readonly LocationsService locationsService;
@@ -280,6 +280,95 @@ namespace DataManagerAPI.Service
             result.Message = "Guest created.";
             result.Data = guest;
             return result;
+        }
+
+        /// <summary>
+        /// The booking's attendees (OnlySelectedAttendee), or every user and guest of the caller's company, each marked
+        /// IsSelected (and IsHost) as it attends the booking.
+        /// </summary>
+        public List<WorkspaceAttendeeVM> GetWorkspaceAttendeeListByBookingId(AccessToken DecryptedAccessToken, Guid BookingId = new Guid(), bool OnlySelectedAttendee = true)
+        {
+            List<WorkspaceAttendeeVM> attendees = GetAttendees(BookingId);
+            if (OnlySelectedAttendee)
+            {
+                return attendees;
+            }
+            List<WorkspaceAttendeeVM> everyone = _retailCamControlPanelContext.Users
+                .Where(w => w.IsDeleted == false && w.CompanyCode == DecryptedAccessToken.CompanyCode)
+                .Select(s => new WorkspaceAttendeeVM { UserId = s.Id, WorkspaceUserType = (int)WorkspaceUserType.RCCP_User, Name = s.Name, Email = s.Email })
+                .ToList();
+            everyone.AddRange(_retailCamControlPanelContext.WorkspaceGuests
+                .Where(w => w.IsDeleted == false && w.CompanyId == DecryptedAccessToken.CompanyID)
+                .Select(s => new WorkspaceAttendeeVM { UserId = s.Id, WorkspaceUserType = (int)WorkspaceUserType.Guest, Name = s.Name, Email = s.Email })
+                .ToList());
+            everyone.ForEach(person =>
+            {
+                WorkspaceAttendeeVM attendee = attendees.FirstOrDefault(a => a.UserId == person.UserId && a.WorkspaceUserType == person.WorkspaceUserType);
+                person.IsSelected = attendee != null;
+                person.IsHost = attendee != null && attendee.IsHost;
+            });
+            return everyone;
+        }
+
+        /// <summary>
+        /// The bookings of the room, as GetRoomBookingDetails gives them; none for a room out of the caller's reach.
+        /// </summary>
+        public List<ReturnRoomBookingObj> GetRoomBookingDetailByAreaId(AccessToken DecryptedAccessToken, long areaId)
+        {
+            return _retailCamControlPanelContext.BookingSchedules.Where(w => w.AreaId == areaId).OrderBy(o => o.BookingStartDateTime).ToList()
+                .Select(s => ConvertBookingScheduleToReturnRoomBookingObj(DecryptedAccessToken, s))
+                .Where(w => w.BookingId != Guid.Empty)
+                .ToList();
+        }
+
+        public List<WorkspaceAttendees> GetWorkspaceAttendeeByBookingId(Guid BookingId)
+        {
+            return _retailCamControlPanelContext.WorkspaceAttendees.Where(w => w.BookingId == BookingId && w.IsDeleted == false).ToList();
+        }
+
+        /// <summary>
+        /// Makes the selected entries of the list the booking's attendees (see SaveAttendees); false for an unknown booking.
+        /// </summary>
+        public bool CreateOrUpdateWorkspaceAttendee(Guid BookingId, List<WorkspaceAttendeeVM> workspaceAttendeesList)
+        {
+            if (!_retailCamControlPanelContext.BookingSchedules.Any(w => w.Id == BookingId))
+            {
+                return false;
+            }
+            SaveAttendees(BookingId, workspaceAttendeesList ?? new List<WorkspaceAttendeeVM>());
+            return true;
+        }
+
+        /// <summary>
+        /// The rooms the caller can book, as the ESL booking flow gives them; for one room (getSpecificRoomId), only that
+        /// room, its branch, location and booked times, and the room as QR text.
+        /// </summary>
+        public AvailableRoom GetRoom(AccessToken DecryptedAccessToken, long getSpecificRoomId = 0)
+        {
+            AvailableRoom availableRoom = new ESLImageConfigurationService(_retailCamControlPanelContext).GetRoom(DecryptedAccessToken);
+            if (getSpecificRoomId != 0)
+            {
+                AllAreaDataReturn room = availableRoom.Allffarea.FirstOrDefault(w => w.Id == getSpecificRoomId);
+                availableRoom.Allffarea = availableRoom.Allffarea.Where(w => w.Id == getSpecificRoomId).ToList();
+                availableRoom.AllBranches = availableRoom.AllBranches.Where(w => room != null && w.Id == room.BranchId).ToList();
+                availableRoom.Location = availableRoom.Location.Where(w => room != null && w.Id == room.LocationId).ToList();
+                availableRoom.BookedRoom = availableRoom.BookedRoom.Where(w => w.Id == getSpecificRoomId).ToList();
+                availableRoom.QrDetails = room == null ? null : room.Serialize();
+            }
+            return availableRoom;
+        }
+
+        /// <summary>
+        /// The configured spaces with their ongoing and upcoming bookings, as the ESL booking flow gives them.
+        /// </summary>
+        public ConfiguredSpaceBooking GetConfiguredSpaceBookingList(AccessToken DecryptedAccessToken, long AreaId = 0)
+        {
+            return new ESLImageConfigurationService(_retailCamControlPanelContext).GetConfiguredSpaceBookingList(DecryptedAccessToken, AreaId);
+        }
+
+        public ReturnRoomBookingObj ConvertBookingScheduleToReturnRoomBookingObj(AccessToken DecryptedAccessToken, BookingSchedules bookingSchedules)
+        {
+            return GetRoomBookingDetails(DecryptedAccessToken, new BookingScheduleVM { BookingScheduleId = bookingSchedules.Id.ToString() });
         }
 
         /// <summary>

@@ -8,6 +8,7 @@ using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.Helpers;
 using DataManagerAPI.ViewModels;
 using DataManagerAPI.EnumItem;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 
 
 namespace DataManagerAPI.Services

@@ -760,6 +760,10 @@ CREATE TABLE IF NOT EXISTS `EslTags` (
 
 CREATE TABLE IF NOT EXISTS `EslactionLogs` (
     `Id` BIGINT NOT NULL AUTO_INCREMENT,
+    `EslActionId` INT NOT NULL DEFAULT 0,
+    `EslSerial` VARCHAR(255) NULL,
+    `UserId` BIGINT NOT NULL DEFAULT 0,
+    `ActionDateTime` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     PRIMARY KEY (`Id`)
 );
 
@@ -767,6 +771,10 @@ CREATE TABLE IF NOT EXISTS `Esltemplates` (
     `Id` BIGINT NOT NULL AUTO_INCREMENT,
     `CompanyCode` VARCHAR(255) NULL,
     `UserId` BIGINT NULL,
+    `TemplateName` VARCHAR(255) NULL,
+    `EslModel` INT NOT NULL DEFAULT 0,
+    `UsageType` INT NOT NULL DEFAULT 0,
+    `TemplateJsonObject` LONGTEXT NULL,
     PRIMARY KEY (`Id`)
 );
 
