@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Brings up the one MariaDB server that stands in for every database of the program (127.0.0.1:3306):
-# installs mariadb-server when it is missing, starts it, creates the program's user and loads every
+# installs mariadb-server (and libgdiplus, for drawing) when missing, starts it, creates the program's user and loads every
 # shipped schema (the *.sql files beside the contexts). Used by .ci/run and by the README's start command.
 # With --reset, the databases of the schemas are dropped first, so that they are loaded anew.
 set -euo pipefail
@@ -12,6 +12,12 @@ DB_PASSWORD="${DB_PASSWORD:-DataManager-Sample-1}"
 if ! command -v mariadbd >/dev/null 2>&1; then
     apt-get update -qq
     DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mariadb-server >/dev/null
+fi
+
+# libgdiplus: System.Drawing draws the shelf label bitmaps through it on Linux.
+if ! ldconfig -p | grep -q libgdiplus; then
+    apt-get update -qq
+    DEBIAN_FRONTEND=noninteractive apt-get install -y -qq libgdiplus >/dev/null
 fi
 
 if ! mariadb-admin ping --silent >/dev/null 2>&1; then

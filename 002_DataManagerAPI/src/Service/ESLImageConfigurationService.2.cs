@@ -238,6 +238,8 @@ namespace DataManagerAPI.Service
                         if(DecryptedAccessToken.Role != "superadmin" && accessibleBranchIdList.Contains(thisBookingSchedule.SiteId) == true || DecryptedAccessToken.Role == "superadmin")
                         {
                             bookingSchedulesService.DeleteBookingSchedules(thisBookingSchedule);
+                            // Mended: the booking's Airflow runs were left scheduled for a booking that no longer exists.
+                            new AirflowService(_retailCamControlPanelContext).DeleteWorkspaceAirflowDagTask(thisBookingSchedule.Id);
                         }
 
                     }
