@@ -10,6 +10,8 @@
 // - ThingsBoard (ThingsBoardHost.cs), Airbyte (AirbyteHost.cs), the knowledge base's WordPress (WordPressHost.cs) and a
 //   Presto coordinator (PrestoHost.cs): each file says what it answers.
 // - Keycloak (KeycloakStandIn.cs) and the logging services (LogStandIn.cs).
+// - Airflow's REST API (/api/v1/dags/…): AirflowStandIn.cs.
+// - The shelf labels' access points (/esl/…): EslAccessPointStandIn.cs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -51,6 +53,8 @@ namespace Stubs.Hosts
                         PrestoHost.Map(endpoints);
                         KeycloakStandIn.Map(endpoints);
                         LogStandIn.Map(endpoints);
+                        AirflowStandIn.Map(endpoints);
+                        EslAccessPointStandIn.Map(endpoints);
                     });
                 }));
         }
