@@ -51,4 +51,14 @@ public static class BulkDbContextExtensions
     {
         LicenseManager.VerifyLicense();
     }
+
+    public static void BulkInsert<T>(this DbSet<T> set, IEnumerable<T> entities) where T : class
+    {
+        LicenseManager.VerifyLicense();
+    }
+
+    public static void BulkDelete<T>(this DbSet<T> set, IEnumerable<T> entities) where T : class
+    {
+        LicenseManager.VerifyLicense();
+    }
 }

@@ -9,6 +9,7 @@ using Newtonsoft.Json;
 using System;
 using System.Net;
 using System.Security.Cryptography;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 
 namespace DataManagerAPI.Controllers
 {

@@ -9,6 +9,7 @@ using System.Net;
 using System.Security.Cryptography;
 using DataManagerAPI.Service;
 using DataManagerAPI.ViewModels;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 
 namespace DataManagerAPI.Controllers
 {

@@ -7,16 +7,10 @@ using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.Helpers;
 using DataManagerAPI.Service;
 using DataManagerAPI.ViewModels;
-using PrestoTesting;
-using DataManagerAPI.EnumExtension;
 using DataManagerAPI.EnumItem;
 using Microsoft.AspNetCore.SignalR;
-using Constant;
-using SOLLEVIO.Helper;
-using SOLLEVIO.DomainObject;
 using Microsoft.AspNetCore.Authorization;
-using Itenso.TimePeriod;
-using MailChimp.Net.Models;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 
 namespace DataManagerAPI.Controllers
 {

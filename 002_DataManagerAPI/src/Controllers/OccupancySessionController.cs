@@ -1,4 +1,3 @@
-using DataManagerAPI.Databases.Repositories.Transaction;
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.EnumItem;
 using DataManagerAPI.Helpers;
@@ -10,6 +9,7 @@ using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Security.Cryptography;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 
 namespace DataManagerAPI.Controllers
 {

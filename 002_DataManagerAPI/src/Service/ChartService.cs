@@ -9,6 +9,7 @@ using DataManagerAPI.Helpers;
 using DataManagerAPI.Databases;
 using DataManagerAPI.ViewModels;
 using System.Globalization;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 
 namespace DataManagerAPI.Service
 {
@@ -287,8 +288,8 @@ namespace DataManagerAPI.Service
                     {
                         new
                         {
-                            member = sourceCube + ".Time",
-                            values = timedimension,
+                            dimension = sourceCube + ".Time",
+                            compareDateRange = timedimension,
                             granularity = chartPayload.TimeInterval
                         }
                     };
@@ -345,8 +346,8 @@ namespace DataManagerAPI.Service
                         {
                             new
                             {
-                                member = sourceCube + ".Time",
-                                values = new List<string>(){ dateStartForPso.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"), dateEndForPso.ToString("yyyy-MM-ddTHH:mm:ss.fffZ") },
+                                dimension = sourceCube + ".Time",
+                                dateRange = new List<string>(){ dateStartForPso.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"), dateEndForPso.ToString("yyyy-MM-ddTHH:mm:ss.fffZ") },
                                 granularity = chartPayload.TimeInterval
                             }
                         };

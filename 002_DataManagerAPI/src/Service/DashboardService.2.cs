@@ -13,10 +13,6 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Hosting;
 
 using DataManagerAPI.Models;
-using CommonService.Common.Repository;
-using CommonService.Common.View_Model;
-using CommonService.Common.View_Model.File;
-using CommonService.Common.ViewModels;
 
 namespace DataManagerAPI.Service
 {

@@ -1,5 +1,4 @@
 using DataManagerAPI.Helpers;
-using DataManagerAPI.Models.ResponseFilter;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RestSharp;

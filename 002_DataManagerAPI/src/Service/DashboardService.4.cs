@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq.Dynamic.Core;
 using System.Linq;
 using System.Text.RegularExpressions;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 
 namespace DataManagerAPI.Service
 {

@@ -7,6 +7,7 @@ using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Linq.Dynamic.Core;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 
 namespace DataManagerAPI.Service
 {
@@ -115,7 +116,7 @@ namespace DataManagerAPI.Service
                 }
                 List<List<string>> dateRange = new List<List<string>>();
                 dateRange.Add(new List<string>(new string[] { startDatetime.ToString("yyyy-MM-dd HH:mm:ss.fff"), endDatetime.ToString("yyyy-MM-dd HH:mm:ss.fff") }));
-                rangeQuery = new List<object> { new { member = cubeSchema + ".Time", dateRange = dateRange } };
+                rangeQuery = new List<object> { new { dimension = cubeSchema + ".Time", compareDateRange = dateRange } };
                 filterQuery.Add(new { member = cubeSchema + ".IsOperating", @operator = "equals", values = new List<string>(new string[] { "1" }) });
                 filterQuery.Add(new { member = cubeSchema + ".CompanyId", @operator = "equals", values = new List<string>(new string[] { datasetPayload.CompanyId }) });
 

@@ -3,21 +3,9 @@ using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Linq;
 using RestSharp;
-using Database.Model;
 using DataManagerAPI.ViewModels;
 using Newtonsoft.Json.Linq;
-using Repository.Provider.MySqlProvider;
-using Utility;
-using LinqKit;
-using FFCEnum;
-using OpenCvSharp;
-using OpenCvSharp.Blob;
-using OpenCvSharp.Extensions;
 using Newtonsoft.Json;
-using Service.SharedService;
-using Service.DashboardProcessingService;
-using DomainObject.DeviceAPI;
-using DomainObject.Firebase;
 
 namespace DataManagerAPI.Service
 {

@@ -8,6 +8,7 @@ using Newtonsoft.Json;
 using DataManagerAPI.ViewModels;
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.Helpers;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 
 
 namespace DataManagerAPI.Service

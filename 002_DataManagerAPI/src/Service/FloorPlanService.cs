@@ -1,6 +1,4 @@
 using DataManagerAPI.Databases.RetailCamControlPanel;
-using DataManagerAPI.Databases.RetailCamControlPanel.CustomModels;
-using DataManagerAPI.Databases.RetailCamControlPanel.ViewModels;
 using DataManagerAPI.Helpers;
 using DataManagerAPI.ViewModels;
 using Microsoft.AspNetCore.Mvc;
@@ -14,6 +12,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Security.Cryptography;
 using System.Web;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 
 namespace DataManagerAPI.Service
 {
@@ -111,7 +110,7 @@ namespace DataManagerAPI.Service
                     areaSpotMaps = GetAreaSpotMap(encryptedAToken, floorplanId, footfallAreas, floorPlanAreas, isLive, start, end);
                 }
 
-                response.Status = (int)EnumHelper.HttpStatusCode.OK;
+                response.Status = (int)System.Net.HttpStatusCode.OK;
                 response.Message = "OK";
                 response.Data = new
                 {
@@ -166,7 +165,7 @@ namespace DataManagerAPI.Service
             {
                 // Any failure, including bad dates or an unexpected cube response, returns an
                 // error status instead of throwing to the caller.
-                response.Status = (int)EnumHelper.HttpStatusCode.InternalServerError;
+                response.Status = (int)System.Net.HttpStatusCode.InternalServerError;
                 response.Error = ex.Message;
                 response.Message = Utility.ProcessExceptionDetails(ex);
             }
@@ -230,7 +229,7 @@ namespace DataManagerAPI.Service
             List<AreaPolygonMap> AreaPolygonMaps = new List<AreaPolygonMap>();
             if (!isLive)
             {
-                var filteredResponse = DashboardService.CallCubeJsAPI(encryptedAToken, isLive: false, schemaName: cubeSchema,
+                var filteredResponse = DashboardService.CallCubeJsAPI(encryptedAToken, bypassToken: false, cubeSchema: cubeSchema,
                     dimensions: dimensionsOccupancyCnt, measures: measuresOccupancyCnt, filters: filtersOccupancyCnt, timeDimensions: timeDimensionsOccupancyCnt);
 
                 var floorPlanData = new List<AreaPolygonData>();
@@ -315,7 +314,7 @@ namespace DataManagerAPI.Service
                 dimensionsThreshold1 = new List<string>()
                 { cubeSchema + ".FloorplanId",cubeSchema + ".RotateDegree",cubeSchema + ".CompanyId",cubeSchema + ".BranchId",cubeSchema + ".AreaId",cubeSchema + ".AreaName",cubeSchema + ".FloorLevelAreaGroupId",cubeSchema + ".FloorLevelAreaGroupName",cubeSchema + ".SpaceTypeAreaGroupId",cubeSchema + ".SpaceTypeAreaGroupName",cubeSchema + ".PolygonId", cubeSchema + ".PolygonName", cubeSchema + ".PSO05_T2", cubeSchema + ".PSO05_T3"
                 };
-                var threshold1 = DashboardService.CallCubeJsAPI(encryptedAToken, isLive: false, schemaName: cubeSchema,
+                var threshold1 = DashboardService.CallCubeJsAPI(encryptedAToken, bypassToken: false, cubeSchema: cubeSchema,
                     dimensions: dimensionsThreshold1, measures: measuresThreshold1, filters: filtersThreshold1, timeDimensions: timeDimensionsThreshold1);
                 List<AreaPolygonData> filteredAreaThreshold = new List<AreaPolygonData>();
                 JToken results1 = JsonConvert.DeserializeObject<JToken>(threshold1.Content)["results"][0]["data"];
@@ -351,7 +350,7 @@ namespace DataManagerAPI.Service
                         @operator = "equals",
                         values = new List<string> { "1" }
                     });
-                    var liveData = DashboardService.CallCubeJsAPI(encryptedAToken, isLive: false, schemaName: cubeSchema,
+                    var liveData = DashboardService.CallCubeJsAPI(encryptedAToken, bypassToken: false, cubeSchema: cubeSchema,
                         dimensions: dimensionsOccupancyCnt, measures: measuresOccupancyCnt, filters: filtersOccupancyCnt, timeDimensions: timeDimensionsOccupancyCnt);
                     List<AreaPolygonData> filteredAreaLive = new List<AreaPolygonData>();
                     JToken results2 = JsonConvert.DeserializeObject<JToken>(liveData.Content)["results"][0]["data"];
@@ -438,7 +437,7 @@ namespace DataManagerAPI.Service
                 @operator = "equals",
                 values = new List<string> { "2" }
             });
-            var feetData = DashboardService.CallCubeJsAPI(encryptedAToken, isLive: false, schemaName: cubeSchema,
+            var feetData = DashboardService.CallCubeJsAPI(encryptedAToken, bypassToken: false, cubeSchema: cubeSchema,
                 dimensions: dimensionsFootfallCnt, measures: measuresFootfallCnt, filters: filtersFootfallCnt, timeDimensions: timeDimensionsFootfallCnt);
 
             var footfallData = new List<AreaSpotData>();

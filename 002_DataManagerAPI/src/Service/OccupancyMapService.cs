@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Net;
-using Itenso.TimePeriod;
 using RestSharp;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
@@ -13,6 +12,7 @@ using Newtonsoft.Json.Linq;
 using DataManagerAPI.ViewModels;
 using System.Threading;
 using System.Web;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 
 namespace DataManagerAPI.Service
 {
@@ -83,7 +83,7 @@ namespace DataManagerAPI.Service
                     end = dtE.AddDays(1);
                 }
 
-                var baseUrl = Utility.GetProjectURL(8);
+                var baseUrl = FensaTix.Utility.TORTELIOUtility.GetProjectURL(8);
                 List<OccupancyMap> occupanciesMap = new List<OccupancyMap>();
                 string floorplanAreasString = "";
 
@@ -135,7 +135,7 @@ namespace DataManagerAPI.Service
                 new
                 {
                     member = "site_area_occupancy_15minute.FloorplanId",
-                    operator_name = "equals",
+                    @operator = "equals",
                     values = new List<string>
                     {
                         floorplanId.ToString()
@@ -214,7 +214,7 @@ namespace DataManagerAPI.Service
                                 AboveCapacityDuration = data[i]["site_area_occupancy_15minute.AboveCapacityDuration"].ToObject<double>(),
                                 Occupiedduration = data[i]["site_area_occupancy_15minute.Occupiedduration"].ToObject<double>(),
                                 Duration = data[i]["site_area_occupancy_15minute.Duration"].ToObject<double>(),
-                                Time = data[i]["site_area_occupancy_15minute.Time"].ToString(Formatting.None).Replace("\"", "") + "Z"
+                                Time = DateTime.Parse(data[i]["site_area_occupancy_15minute.Time"].ToString(Formatting.None).Replace("\"", "")).ToString("yyyy-MM-ddTHH:mm:ss") + "Z"
                             });
                         }
                     }
@@ -308,7 +308,7 @@ namespace DataManagerAPI.Service
                             {
                                 new {
                                     member = "area_occupancy_threshold_view.FloorplanId",
-                                    operator_name = "equals",
+                                    @operator = "equals",
                                     values = new List<string>{floorplanId.ToString() }
                                 }
                             },
@@ -393,17 +393,17 @@ namespace DataManagerAPI.Service
                                         // "3" and RowNumber "1" are literal filter values sent as
                                         // they are.
                                         member = "site_area_occupancy_live.TypeId",
-                                        operator_name = "equals",
+                                        @operator = "equals",
                                         values = areaIds
                                     },
                                     new {
                                         member = "site_area_occupancy_live.Type",
-                                        operator_name = "equals",
+                                        @operator = "equals",
                                         values = new List<string>{"3"}
                                     },
                                     new {
                                         member = "site_area_occupancy_live.RowNumber",
-                                        operator_name = "equals",
+                                        @operator = "equals",
                                         values = new List<string>{"1"}
                                     }
                                 },

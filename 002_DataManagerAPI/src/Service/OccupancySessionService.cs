@@ -12,6 +12,7 @@ using RestSharp;
 using System.Net;
 using System.Threading;
 using System.Transactions;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 
 
 namespace DataManagerAPI.Service

@@ -2,7 +2,6 @@ using AutoMapper;
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.Helpers;
 using DataManagerAPI.ViewModels;
-using LinqKit;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
@@ -15,6 +14,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Transactions;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 
 namespace DataManagerAPI.Service
 {
@@ -374,8 +374,8 @@ namespace DataManagerAPI.Service
                                 SalesConversion = ((resData[i]["sales_conversion"].IsNullOrEmpty()) ? 0 : ((resData[i]["sales_conversion"]).Type == Newtonsoft.Json.Linq.JTokenType.Null ? 0 : (resData[i]["sales_conversion"]).ToObject<double>())),
                                 ShoppingDuration = ((resData[i]["shopping_duration"].IsNullOrEmpty() ? 0 : ((resData[i]["shopping_duration"]).Type == Newtonsoft.Json.Linq.JTokenType.Null ? 0 : (resData[i]["shopping_duration"]).ToObject<double>()))),
                                 PredictionMethod = ((resData[i]["predict_method"].IsNullOrEmpty() ? "" : ((resData[i]["predict_method"]).Type == Newtonsoft.Json.Linq.JTokenType.Null ? "" : (resData[i]["predict_method"]).ToString()))),
-                                PredictionQueueTime = ((resData[i]["predict_queue_length"].IsNullOrEmpty() ? 0 : ((resData[i]["predict_queue_length"]).Type == Newtonsoft.Json.Linq.JTokenType.Null ? 0 : (resData[i]["predict_queue_length"]).ToObject<double>()))),
-                                PredictionQueueLength = ((resData[i]["predict_queue_time"].IsNullOrEmpty() ? 0 : ((resData[i]["predict_queue_time"]).Type == Newtonsoft.Json.Linq.JTokenType.Null ? 0 : (resData[i]["predict_queue_time"]).ToObject<double>()))),
+                                PredictionQueueTime = ((resData[i]["predict_queue_time"].IsNullOrEmpty() ? 0 : ((resData[i]["predict_queue_time"]).Type == Newtonsoft.Json.Linq.JTokenType.Null ? 0 : (resData[i]["predict_queue_time"]).ToObject<double>()))),
+                                PredictionQueueLength = ((resData[i]["predict_queue_length"].IsNullOrEmpty() ? 0 : ((resData[i]["predict_queue_length"]).Type == Newtonsoft.Json.Linq.JTokenType.Null ? 0 : (resData[i]["predict_queue_length"]).ToObject<double>()))),
                                 PredictionQueueAndServeTime = ((resData[i]["predict_queue_and_serve_time"].IsNullOrEmpty() ? 0 : ((resData[i]["predict_queue_and_serve_time"]).Type == Newtonsoft.Json.Linq.JTokenType.Null ? 0 : (resData[i]["predict_queue_and_serve_time"]).ToObject<double>()))),
                             });
                         }

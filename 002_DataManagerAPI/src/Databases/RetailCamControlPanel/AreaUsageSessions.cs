@@ -4,7 +4,7 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel {
     public partial class AreaUsageSessions {
         public long SessionId { get; set; }
         public long AreaId { get; set; }
-        public System.DateTime SessionStartDateTime { get; set; }
+        public Nullable<System.DateTime> SessionStartDateTime { get; set; }
         public Nullable<System.DateTime> SessionEndDateTime { get; set; }
         public int SessionDuration { get; set; }
     }

@@ -353,7 +353,7 @@ CREATE TABLE IF NOT EXISTS `AreaSpaceImages` (
 CREATE TABLE IF NOT EXISTS `AreaUsageSessions` (
     `SessionId` BIGINT NOT NULL AUTO_INCREMENT,
     `AreaId` BIGINT NOT NULL,
-    `SessionStartDateTime` DATETIME(6) NOT NULL,
+    `SessionStartDateTime` DATETIME(6) NULL,
     `SessionEndDateTime` DATETIME(6) NULL,
     `SessionDuration` INT NOT NULL,
     PRIMARY KEY (`SessionId`)

@@ -42,6 +42,7 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
         public virtual DbSet<AreaSpaceConfigurations> AreaSpaceConfigurations { get; set; }
         public virtual DbSet<AreaSpaceImages> AreaSpaceImages { get; set; }
         public virtual DbSet<AreaUsageSessions> AreaUsageSessions { get; set; }
+        public virtual DbSet<ViewModels.ChartData> ChartData { get; set; }
         public virtual DbSet<AreaUsageSessionsSummaries> AreaUsageSessionsSummaries { get; set; }
         public virtual DbSet<BookingSchedules> BookingSchedules { get; set; }
         public virtual DbSet<BranchCurrentLocalTimeInfo> BranchCurrentLocalTimeInfo { get; set; }
@@ -759,6 +760,7 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
                     .OnDelete(DeleteBehavior.ClientSetNull);
             });
 
+            modelBuilder.Entity<ViewModels.ChartData>().HasNoKey().ToView("ChartData");
             OnModelCreatingPartial(modelBuilder);
         }
 
