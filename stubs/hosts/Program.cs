@@ -6,6 +6,7 @@
 //   PurchaseOrderDate of its Serial from the MariaDB database "central" (stubs/hosts/central.sql), null when none.
 // - The Central Control Panel API's GET /api/Action/GetAccuracyAuditStage: the accuracy audit stages (StageValue,
 //   StageName) of the database "central".
+// - Cube.js's POST /cubejs-api/v1/load (also /api/v1/load): see CubeJs.cs; cubes are tables of the database "cubejs".
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -40,6 +41,8 @@ namespace Stubs.Hosts
                         endpoints.MapPost("/druid/v2/sql/", DruidSql);
                         endpoints.MapPost("/api/ResellerPortal/GetPurchaseOrderDate", GetPurchaseOrderDate);
                         endpoints.MapGet("/api/Action/GetAccuracyAuditStage", GetAccuracyAuditStage);
+                        endpoints.MapPost("/cubejs-api/v1/load", CubeJs.Load);
+                        endpoints.MapPost("/api/v1/load", CubeJs.Load);
                     });
                 }));
         }
