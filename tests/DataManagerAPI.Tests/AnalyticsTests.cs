@@ -80,7 +80,7 @@ namespace DataManagerAPI.Tests
             HttpResponseMessage response = program.Authorized().SendAsync(request).Result;
             string answer = response.Content.ReadAsStringAsync().Result;
             Assert.True(response.IsSuccessStatusCode, response.StatusCode + " " + answer);
-            return JObject.Parse(answer);
+            return JsonConvert.DeserializeObject<JObject>(answer, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
         }
 
         private static object Query(params (string Member, object Value)[] filters)
@@ -90,7 +90,7 @@ namespace DataManagerAPI.Tests
 
         private static JObject Ok(JObject answer)
         {
-            Assert.True((int)answer["status"] == 200, answer.ToString());
+            Assert.True((int)answer["Status"] == 200, answer.ToString());
             return answer;
         }
 
@@ -124,7 +124,7 @@ namespace DataManagerAPI.Tests
                 JObject answer = Ok(Post("LoadChartData", Query(("timeinterval", "month"), ("startdatetime", "2024-03-01T00:00:00Z"), ("enddatetime", "2024-03-31T00:00:00Z"),
                     ("compareyears", new[] { "2023", "2024" }), ("metric", new[] { "pfc01" }),
                     ("entities", new[] { new { EntityGranularity = "company", AllEntity = false, EntityIds = new[] { company.ToString() } } }))));
-                var months = answer["data"]["data"].ToDictionary(t => ((DateTime)t["Time"]).ToString("yyyy-MM"), t => (double)t["pfc01"]);
+                var months = answer["Data"]["data"].ToDictionary(t => ((string)t["Time"]).Substring(0, 7), t => (double)((JObject)t).GetValue("pfc01", StringComparison.OrdinalIgnoreCase));
                 Assert.Equal(new Dictionary<string, double> { ["2023-03"] = 8, ["2024-03"] = 15 }, months);
             }
             finally
@@ -144,7 +144,7 @@ namespace DataManagerAPI.Tests
                 JObject answer = Ok(Post("LoadTimeSeriesComparisonData", Query(("timeinterval", "day"), ("startdatetime", "2024-03-04T00:00:00Z"), ("enddatetime", "2024-03-05T00:00:00Z"),
                     ("comparestartdatetime", "2024-02-05T00:00:00Z"), ("compareenddatetime", "2024-02-06T00:00:00Z"), ("metric", new[] { "pso05" }),
                     ("entities", new[] { new { EntityGranularity = "area", AllEntity = false, EntityIds = new[] { Area.ToString() } } }))));
-                var days = answer["data"]["data"].Select(t => ((string)t["Time"], (double)t["Value"], (double)t["CompareValue"])).ToList();
+                var days = answer["Data"]["data"].Select(t => ((string)t["Time"], (double)t["Value"], (double)t["CompareValue"])).ToList();
                 Assert.Equal(new[] { ("Day 1", 12.0, 0.0), ("Day 2", 3.0, 2.0) }, days);
             }
             finally
@@ -164,7 +164,7 @@ namespace DataManagerAPI.Tests
                 JObject answer = Ok(Post("LoadTimeSeriesComparisonData", Query(("timeinterval", "month"), ("startdatetime", "2024-01-01T00:00:00Z"), ("enddatetime", "2024-03-31T00:00:00Z"),
                     ("comparestartdatetime", "2023-01-01T00:00:00Z"), ("compareenddatetime", "2023-03-31T00:00:00Z"), ("metric", new[] { "pfc01" }), ("onlyoperating", true),
                     ("entities", new[] { new { EntityGranularity = "branch", AllEntity = false, EntityIds = new[] { Branch.ToString() } } }))));
-                var months = answer["data"]["data"].Select(t => ((string)t["Time"], (double)t["Value"], (double)t["CompareValue"])).ToList();
+                var months = answer["Data"]["data"].Select(t => ((string)t["Time"], (double)t["Value"], (double)t["CompareValue"])).ToList();
                 Assert.Equal(new[] { ("Month 1", 4.0, 0.0), ("Month 2", 0.0, 9.0), ("Month 3", 6.0, 0.0) }, months);
             }
             finally
@@ -184,7 +184,7 @@ namespace DataManagerAPI.Tests
                 var request = new HttpRequestMessage(HttpMethod.Get, "api/v1/GetDataset");
                 request.Headers.Add("AToken", AToken());
                 JObject answer = Ok(JObject.Parse(program.Authorized().SendAsync(request).Result.Content.ReadAsStringAsync().Result));
-                JToken dataset = answer["data"].Single();
+                JToken dataset = answer["Data"].Single();
                 Assert.Equal("site_footfall_counting_dataset", (string)dataset["DatasetCode"]);
                 Assert.Equal(new[] { "PFC01_11", "PFC02_11" }, dataset["Metric"].Select(m => (string)m["MetricCode"]));
             }
@@ -212,9 +212,9 @@ namespace DataManagerAPI.Tests
                 JObject answer = Ok(Post("LoadDatasetData", Query(("CompanyId", company.ToString()), ("DatasetCode", "site_footfall_counting_dataset"), ("Metric", new[] { "PFC01_11" }),
                     ("Granularity", new[] { new { Code = "3", GranularityIds = new[] { Area.ToString() } } }), ("TimeResolution", new[] { "2" }), ("ComparisonPeriod", new[] { "1", "2" }),
                     ("StartDateTime", "2024-03-04T00:00:00Z"), ("EndDateTime", "2024-03-05T23:59:59Z"))));
-                var pivot = answer["data"]["dataForPivotTable"].ToDictionary(t => ((string)t["Series"]).Split(' ')[0] + " " + ((string)t["Series"]).Split(' ')[1], t => (int)t["PFC01_11"]);
+                var pivot = answer["Data"]["dataForPivotTable"].ToDictionary(t => ((string)t["Series"]).Split(' ')[0] + " " + ((string)t["Series"]).Split(' ')[1], t => (int)t["PFC01_11"]);
                 Assert.Equal(new Dictionary<string, int> { ["Current Period"] = 16, ["Preceding Period"] = 4, ["Preceding Year"] = 7 }, pivot);
-                var currentDays = answer["data"]["dataForTimeSeriesGraph"].Where(t => ((string)t["Series"]).StartsWith("Current")).Select(t => ((string)t["Time"], (int)t["PFC01_11"]));
+                var currentDays = answer["Data"]["dataForTimeSeriesGraph"].Where(t => ((string)t["Series"]).StartsWith("Current")).Select(t => ((string)t["Time"], (int)t["PFC01_11"]));
                 Assert.Equal(new[] { ("04/03/2024", 10), ("05/03/2024", 6) }, currentDays);
             }
             finally
@@ -231,7 +231,7 @@ namespace DataManagerAPI.Tests
             {
                 JObject answer = Ok(Post("LoadPivotDatasetData", Query(("CompanyId", company.ToString()), ("DatasetCode", "site_footfall_counting_dataset"), ("Metric", new[] { "PFC01_11" }),
                     ("GranularityCode", new[] { "2" }), ("TimeResolution", new[] { "2" }), ("StartDateTime", "2024-03-01T00:00:00Z"), ("EndDateTime", "2024-03-31T00:00:00Z"))));
-                var rows = answer["data"]["query"].Select(t => ((string)t["Site"], (string)t["Day"], (int)t["PFC01_11"]));
+                var rows = answer["Data"]["query"].Select(t => ((string)t["Site"], (string)t["Day"], (int)t["PFC01_11"]));
                 Assert.Equal(new[] { ("North", "02/03/2024", 4), ("North", "04/03/2024", 10), ("North", "05/03/2024", 6) }, rows);
             }
             finally
@@ -251,7 +251,7 @@ namespace DataManagerAPI.Tests
                 new object[] { floorplanId, 2, company, spotArea, "Spot", "p2", 3, 5, new DateTime(2024, 3, 4, 10, 0, 0) });
             try
             {
-                JObject data = (JObject)Ok(Post("LoadFloorPlanData", Query(("floorplanid", floorplanId), ("startdatetime", "2024-03-04T10:00:00"), ("enddatetime", "2024-03-04T10:30:00"), ("islive", false))))["data"];
+                JObject data = (JObject)Ok(Post("LoadFloorPlanData", Query(("floorplanid", floorplanId), ("startdatetime", "2024-03-04T10:00:00"), ("enddatetime", "2024-03-04T10:30:00"), ("islive", false))))["Data"];
                 JToken[] maps = data["AreaPolygonMaps"].ToArray();
                 Assert.Equal(new[] { "1970-01-01T00:00:00Z", "2024-03-04T10:00:00Z", "2024-03-04T10:15:00Z" }, maps.Select(m => (string)m["DateTime"]));
                 Assert.Equal(5.0, (double)maps[0]["SumSpaceCount"]);
@@ -283,7 +283,7 @@ namespace DataManagerAPI.Tests
             try
             {
                 JObject answer = Ok(Post("FloorPlanHeatMapAggregation", new { dateTime = "2024-03-04T08:00:00Z" }));
-                JToken heatMap = answer["data"]["FloorPlanHeatMaps"].Single(t => (long)t["FloorplanId"] == floorplanId);
+                JToken heatMap = answer["Data"]["FloorPlanHeatMaps"].Single(t => (long)t["FloorplanId"] == floorplanId);
                 Assert.Equal(new[] { (1, 2, 7.0), (5, 5, 1.0) }, heatMap["HeatPoints"].Select(p => ((int)p["X"], (int)p["Y"], (double)p["Value"])).OrderBy(p => p.Item1));
                 Assert.Equal(7.0, (double)heatMap["MaxValue"]);
             }
@@ -298,7 +298,7 @@ namespace DataManagerAPI.Tests
         public void FloorPlanHeatMapAggregation_RefusesAnyoneButASuperadmin()
         {
             JObject answer = Post("FloorPlanHeatMapAggregation", new { dateTime = "2024-03-04T08:00:00Z" }, AToken("admin"));
-            Assert.Equal(401, (int)answer["status"]);
+            Assert.Equal(401, (int)answer["Status"]);
         }
 
         [Fact]
@@ -307,7 +307,7 @@ namespace DataManagerAPI.Tests
             long floorplanId = HeatMap();
             try
             {
-                JToken data = Ok(Post("LoadHeatmapDataV2", Query(("floorplanid", floorplanId), ("startdatetime", "2024-03-04T10:00:00Z"), ("enddatetime", "2024-03-04T11:00:00Z"))))["data"];
+                JToken data = Ok(Post("LoadHeatmapDataV2", Query(("floorplanid", floorplanId), ("startdatetime", "2024-03-04T10:00:00Z"), ("enddatetime", "2024-03-04T11:00:00Z"))))["Data"];
                 Assert.Equal(new[] { (1, 2, 7.0), (5, 5, 1.0) }, data["HeatPoints"].Select(p => ((int)p["X"], (int)p["Y"], (double)p["Value"])).OrderBy(p => p.Item1));
                 Assert.Contains("spots", (string)data["FloorPlanAreas"]);
             }
@@ -324,7 +324,7 @@ namespace DataManagerAPI.Tests
             long floorplanId = HeatMap();
             try
             {
-                JToken data = Ok(Post("LoadHeatmapData", new { floorPlanId = floorplanId, selectedDate = "2024-03-04", startTime = "10:00", endTime = "10:15" }))["data"];
+                JToken data = Ok(Post("LoadHeatmapData", new { floorPlanId = floorplanId, selectedDate = "2024-03-04", startTime = "10:00", endTime = "10:15" }))["Data"];
                 Assert.Equal((1, 2, 3.0), data["HeatPoints"].Select(p => ((int)p["X"], (int)p["Y"], (double)p["Value"])).Single());
             }
             finally
@@ -343,7 +343,7 @@ namespace DataManagerAPI.Tests
                 new object[] { floorplanId, 2, company, spotArea, "Spot", "p2", 1, 7, new DateTime(2024, 3, 4, 10, 15, 0) });
             try
             {
-                JToken data = Ok(Post("LoadFootfallCountingData", Query(("floorplanid", floorplanId), ("startdatetime", "2024-03-04T10:00:00"), ("enddatetime", "2024-03-04T10:30:00"))))["data"];
+                JToken data = Ok(Post("LoadFootfallCountingData", Query(("floorplanid", floorplanId), ("startdatetime", "2024-03-04T10:00:00"), ("enddatetime", "2024-03-04T10:30:00"))))["Data"];
                 Assert.Equal(6, (int)data["TotalFootfallCount"]);
                 Assert.Equal(new[] { 5.0, 7.0 }, data["AreaSpotMaps"].Skip(1).Select(m => (double)m["SumPFC02"]));
             }
@@ -363,7 +363,7 @@ namespace DataManagerAPI.Tests
                 new object[] { floorplanId, company, Area, "Desk", 1, 2, "p1", "P1", 6, 8, 9, 75, 0, 50, 900, 450, 0, new DateTime(2024, 3, 4, 10, 15, 0) });
             try
             {
-                JToken[] maps = Ok(Post("LoadOccupancyMapData", Query(("floorplanid", floorplanId), ("startdatetime", "2024-03-04T10:00:00"), ("enddatetime", "2024-03-04T10:30:00"), ("islive", false))))["data"]["OccupancyMap"].ToArray();
+                JToken[] maps = Ok(Post("LoadOccupancyMapData", Query(("floorplanid", floorplanId), ("startdatetime", "2024-03-04T10:00:00"), ("enddatetime", "2024-03-04T10:30:00"), ("islive", false))))["Data"]["OccupancyMap"].ToArray();
                 Assert.Equal(5.0, (double)maps[0]["SumPSO05"]);
                 Assert.Equal(75.0, (double)maps[0]["OccupancyData"].Single()["SSU03"]);
                 Assert.Equal(new[] { ("2024-03-04T10:00:00Z", 4.0), ("2024-03-04T10:15:00Z", 6.0) }, maps.Skip(1).Select(m => ((string)m["DateTime"], (double)m["SumPSO05"])));
@@ -387,7 +387,7 @@ namespace DataManagerAPI.Tests
                 new object[] { 3, Area, 4, new DateTime(2024, 3, 4, 10, 2, 0) }, new object[] { 3, Area, 9, new DateTime(2024, 3, 5, 10, 2, 0) });
             try
             {
-                JToken data = Ok(Post("LoadRawOccupancySessionData", SessionQuery()))["data"];
+                JToken data = Ok(Post("LoadRawOccupancySessionData", SessionQuery()))["Data"];
                 Assert.Equal(new[] { ("2024-03-04 10:01", 2.0), ("2024-03-04 10:02", 4.0) }, data.Select(t => ((string)t["time"], (double)t["pso05"])));
             }
             finally
@@ -407,7 +407,7 @@ namespace DataManagerAPI.Tests
             }
             try
             {
-                JToken data = Ok(Post("LoadOccupancySessionData", SessionQuery()))["data"];
+                JToken data = Ok(Post("LoadOccupancySessionData", SessionQuery()))["Data"];
                 Assert.Equal(("2024-03-04 10:01", "2024-03-04 10:30", 29), data["sessions"].Select(t => ((string)t["start"], (string)t["end"], (int)t["duration"])).Single());
                 Assert.Equal(2.0, (double)data["occupancyData"].Single()["pso05"]);
             }
@@ -424,8 +424,8 @@ namespace DataManagerAPI.Tests
         public void SaveOccupancySessionData_IsRefusedByTheBulkLibrarysLicence()
         {
             JObject answer = Post("SaveOccupancySessionData", new { areaid = Area, sessions = new[] { new { start = "2024-03-04 10:01", end = "2024-03-04 10:30", duration = 29 } } });
-            Assert.Equal(500, (int)answer["status"]);
-            Assert.Contains("licence is not valid", (string)answer["message"]);
+            Assert.Equal(500, (int)answer["Status"]);
+            Assert.Contains("licence is not valid", (string)answer["Message"]);
             using var db = new RetailCamControlPanelContext();
             Assert.False(db.AreaUsageSessions.Any(w => w.AreaId == Area));
         }
@@ -434,8 +434,8 @@ namespace DataManagerAPI.Tests
         public void SaveOccupancySessionSummaryData_IsRefusedByTheBulkLibrarysLicence()
         {
             JObject answer = Post("SaveOccupancySessionSummaryData", new { areaid = Area, meetings = new[] { new { session_id = 1, start = "2024-03-04 10:01", end = "2024-03-04 10:30", duration = 29, status = "ok", average_occupancy = 2 } } });
-            Assert.Equal(500, (int)answer["status"]);
-            Assert.Contains("licence is not valid", (string)answer["message"]);
+            Assert.Equal(500, (int)answer["Status"]);
+            Assert.Contains("licence is not valid", (string)answer["Message"]);
         }
 
         [Fact]
@@ -446,7 +446,7 @@ namespace DataManagerAPI.Tests
                 new object[] { company, Branch, Area, new DateTime(2024, 3, 4, 12, 0, 0), 8 });
             try
             {
-                JToken data = Ok(Post("LoadRawVisitorCountData", Query(("type", "company"), ("typeid", company), ("startdatetime", "2024-03-04T10:00:00Z"), ("enddatetime", "2024-03-04T11:00:00Z"))))["data"];
+                JToken data = Ok(Post("LoadRawVisitorCountData", Query(("type", "company"), ("typeid", company), ("startdatetime", "2024-03-04T10:00:00Z"), ("enddatetime", "2024-03-04T11:00:00Z"))))["Data"];
                 Assert.Equal(company, (long)data["CompanyId"]);
                 Assert.Equal(new[] { ("2024-03-04 10:01", 5.0), ("2024-03-04 10:02", 1.0) }, data["Data"].Select(t => ((string)t["Time"], (double)t["PFC01"])));
             }
@@ -461,16 +461,16 @@ namespace DataManagerAPI.Tests
         {
             JObject answer = Post("SavePredictiveAnalyzationData", new { companyid = company, branchid = Branch, areaid = Area, cameraSerial = "S1", timeGranularity = "hour", metricCode = "PFC01",
                 processdata = new[] { new { time = "2024-03-05 10:00", value = 3 } } });
-            Assert.Equal(500, (int)answer["status"]);
-            Assert.Contains("licence is not valid", (string)answer["message"]);
+            Assert.Equal(500, (int)answer["Status"]);
+            Assert.Contains("licence is not valid", (string)answer["Message"]);
         }
 
         [Fact]
         public void SaveQueuePredictionData_IsRefusedByTheBulkLibrarysLicence()
         {
             JObject answer = Post("SaveQueuePredictionData", new { companyid = company, branchid = Branch, areaid = Area, queuedata = new[] { new { time = "2024-03-05 10:00", arrival_rate = 1 } } });
-            Assert.Equal(500, (int)answer["status"]);
-            Assert.Contains("licence is not valid", (string)answer["message"]);
+            Assert.Equal(500, (int)answer["Status"]);
+            Assert.Contains("licence is not valid", (string)answer["Message"]);
         }
 
         private long OperatingHourBranch(RetailCamControlPanelContext db)
