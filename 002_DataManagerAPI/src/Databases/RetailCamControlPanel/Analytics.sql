@@ -1,4 +1,4 @@
--- Sample SystemSettings row of the analytics jobs: the Cube.js base address (the code appends "api/v1/load"), pointed
+-- The analytics jobs' table and sample SystemSettings row: the Cube.js base address (the code appends "api/v1/load"), pointed
 -- at the Cube.js stand-in on this machine (stubs/hosts). A row that is already there is kept.
 CREATE DATABASE IF NOT EXISTS RetailCamControlPanel;
 USE RetailCamControlPanel;
@@ -6,3 +6,65 @@ USE RetailCamControlPanel;
 INSERT INTO SystemSettings (SettingName, SettingValue)
 SELECT 'CubeJsURL', 'http://localhost:8901/' FROM DUAL
 WHERE NOT EXISTS (SELECT 1 FROM SystemSettings WHERE SettingName = 'CubeJsURL');
+
+-- The chart rows that DashboardService.GetDashboardAndTimes reads (DbSet ChartData, keyless).
+CREATE TABLE IF NOT EXISTS `ChartData` (
+    `ResponseIndex` INT NOT NULL,
+    `AreaId` VARCHAR(255) NULL,
+    `AreaName` VARCHAR(255) NULL,
+    `AreaGroupId` VARCHAR(255) NULL,
+    `AreaGroupName` VARCHAR(255) NULL,
+    `BranchId` VARCHAR(255) NULL,
+    `BranchName` VARCHAR(255) NULL,
+    `CompanyId` VARCHAR(255) NULL,
+    `CompanyName` VARCHAR(255) NULL,
+    `PFC01` DOUBLE NOT NULL,
+    `PFC01_1` DOUBLE NOT NULL,
+    `PFC01_11` DOUBLE NOT NULL,
+    `PFC01_12` DOUBLE NOT NULL,
+    `PFC01_21` DOUBLE NOT NULL,
+    `PFC02` DOUBLE NOT NULL,
+    `PFC02_1` DOUBLE NOT NULL,
+    `PFC02_11` DOUBLE NOT NULL,
+    `PFC02_12` DOUBLE NOT NULL,
+    `PFC02_21` DOUBLE NOT NULL,
+    `SFC03_1` DOUBLE NOT NULL,
+    `PFC05` DOUBLE NOT NULL,
+    `PFC05_11` DOUBLE NOT NULL,
+    `PSO01` DOUBLE NOT NULL,
+    `PSO01_1` DOUBLE NOT NULL,
+    `PSO01_11` DOUBLE NOT NULL,
+    `PSO01_12` DOUBLE NOT NULL,
+    `PSO01_21` DOUBLE NOT NULL,
+    `PSO05_1` DOUBLE NOT NULL,
+    `PSO05_11` DOUBLE NOT NULL,
+    `PSO05_12` DOUBLE NOT NULL,
+    `PSO05_21` DOUBLE NOT NULL,
+    `PSO05` DOUBLE NOT NULL,
+    `PSO05_T2` DOUBLE NOT NULL,
+    `SSO02` DOUBLE NOT NULL,
+    `PSO08` DOUBLE NOT NULL,
+    `SSU02` DOUBLE NOT NULL,
+    `SSU03` DOUBLE NOT NULL,
+    `SSU06` DOUBLE NOT NULL,
+    `SSU01` DOUBLE NOT NULL,
+    `SSU01_AVG` DOUBLE NOT NULL,
+    `SSU01_MAX` DOUBLE NOT NULL,
+    `OccupiedSpaceCount` DOUBLE NOT NULL,
+    `SpaceCount` DOUBLE NOT NULL,
+    `SSU05` DOUBLE NOT NULL,
+    `FullyOccupiedDuration` DOUBLE NOT NULL,
+    `Duration` DOUBLE NOT NULL,
+    `IsOperating` VARCHAR(255) NULL,
+    `IsSpecialOp` VARCHAR(255) NULL,
+    `IsWeekday` VARCHAR(255) NULL,
+    `OperateDate` VARCHAR(255) NULL,
+    `Time` DATETIME(6) NOT NULL,
+    `Week` VARCHAR(255) NULL,
+    `Year` VARCHAR(255) NULL,
+    `YearQuarter` VARCHAR(255) NULL,
+    `YearMonth` VARCHAR(255) NULL,
+    `YearMonthWeek` VARCHAR(255) NULL,
+    `YearMonthDay` VARCHAR(255) NULL,
+    `TempData` VARCHAR(255) NULL
+);
