@@ -11,7 +11,7 @@ using RestSharp;
 namespace FensaTix.Utility
 {
     /// <summary>
-    /// Reads from Cube.js (its REST API at Config.json's CubeJsUrl): a cube's rows as a data grid asks for them.
+    /// Reads from Cube.js (its load address is Config.json's CubeJsUrl): a cube's rows as a data grid asks for them.
     /// </summary>
     public static class CubeUtility
     {
@@ -49,10 +49,11 @@ namespace FensaTix.Utility
         /// </summary>
         private static JObject Load(JObject query)
         {
-            string url = TORTELIOUtility.GetProjectURL((int)ProjectURL.CubeJs).TrimEnd('/') + "/cubejs-api/v1/load";
+            string url = TORTELIOUtility.GetProjectURL((int)ProjectURL.CubeJs);
             for (int attempt = 0; ; attempt++)
             {
                 var request = new RestRequest(Method.POST);
+                request.AddHeader("Authorization", "Bearer " + DataManagerAPI.Helpers.Utility.CubeJSByPassToken);
                 request.AddParameter("application/json", new JObject { ["query"] = query }.ToString(), ParameterType.RequestBody);
                 IRestResponse response = new RestClient(url).Execute(request);
                 JObject answer = string.IsNullOrEmpty(response.Content) ? new JObject() : JObject.Parse(response.Content);

@@ -12,6 +12,7 @@
 // - Keycloak (KeycloakStandIn.cs) and the logging services (LogStandIn.cs).
 // - Airflow's REST API (/api/v1/dags/…): AirflowStandIn.cs.
 // - The shelf labels' access points (/esl/…): EslAccessPointStandIn.cs.
+// - Cube.js's POST /cubejs-api/v1/load (also /api/v1/load): see CubeJs.cs; cubes are tables of the database "cubejs".
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -55,6 +56,8 @@ namespace Stubs.Hosts
                         LogStandIn.Map(endpoints);
                         AirflowStandIn.Map(endpoints);
                         EslAccessPointStandIn.Map(endpoints);
+                        endpoints.MapPost("/cubejs-api/v1/load", CubeJs.Load);
+                        endpoints.MapPost("/api/v1/load", CubeJs.Load);
                     });
                 }));
         }
