@@ -6,6 +6,8 @@
 //   PurchaseOrderDate of its Serial from the MariaDB database "central" (stubs/hosts/central.sql), null when none.
 // - The Central Control Panel API's GET /api/Action/GetAccuracyAuditStage: the accuracy audit stages (StageValue,
 //   StageName) of the database "central".
+// - The data retriever's hosts (DataRetrieverHosts.cs): the RetailCam module heartbeat, the GraphQL server over Druid,
+//   the Central Control Panel API's device feature check and the Pinot broker.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -40,6 +42,11 @@ namespace Stubs.Hosts
                         endpoints.MapPost("/druid/v2/sql/", DruidSql);
                         endpoints.MapPost("/api/ResellerPortal/GetPurchaseOrderDate", GetPurchaseOrderDate);
                         endpoints.MapGet("/api/Action/GetAccuracyAuditStage", GetAccuracyAuditStage);
+                        endpoints.MapGet("/api/action/SendHeartBeatToDB", DataRetrieverHosts.SendHeartBeat);
+                        endpoints.MapGet("/api/action/GetHeartBeat", DataRetrieverHosts.GetHeartBeat);
+                        endpoints.MapPost("/graphql", DataRetrieverHosts.Graphql);
+                        endpoints.MapPost("/api/Action/CheckDeviceFeatureCompatibility", DataRetrieverHosts.CheckDeviceFeatureCompatibility);
+                        endpoints.MapPost("/query/sql", DataRetrieverHosts.PinotSql);
                     });
                 }));
         }

@@ -300,7 +300,7 @@ namespace DataManagerAPI.Controllers
                         {
                             using (WebClient webCli = new WebClient())
                             {
-                                string environment = Utility.IsLocalDebug() ? "http://localhost:53582/" : "https://central-host.example/";
+                                string environment = Utility.GetThisServerDataManagerHostAddress("CentralControlPanelAPIUrl"); // the Central Control Panel API of Config.json, not a fixed host
                             
                                 var url = environment + "api/Action/CheckDeviceFeatureCompatibility";
                                 webCli.Headers[HttpRequestHeader.ContentType] = "application/json";

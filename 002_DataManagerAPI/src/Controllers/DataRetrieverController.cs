@@ -8,6 +8,7 @@ using System.Linq.Expressions;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using DataManagerAPI.ViewModels;
+using VelbeMex.ViewModel;
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.EnumItem;
 using DataManagerAPI.Models;
@@ -248,6 +249,7 @@ namespace DataManagerAPI.Controllers
 
                 areas.ForEach(s =>
                 {
+                    if (!areaBranchPair.ContainsKey(s.Id)) return; // an area whose branch has no usable timezone has no pair
                     var LastHourTime = selectedEndTime;
 
                     // Get the last hour date time to start process branch occupancy data
@@ -422,7 +424,7 @@ namespace DataManagerAPI.Controllers
                         var data = allOccupancyData.Where(w => w.BranchId == branch.Id &&
                                                                 w.ValueDateTime.Date == branchLastHourDate[branch.Id].Date &&
                                                                 !(w.ValueDateTime.Hour <= s.StartTime.Hour && (w.ValueDateTime.Hour < s.StartTime.Hour || w.ValueDateTime.Minute < s.StartTime.Minute)) &&
-                                                                (w.ValueDateTime.Hour < s.EndTime.Hour || (w.ValueDateTime.Hour <= s.EndTime.Hour && s.EndTime.Minute == 0 ? w.ValueDateTime.Minute <= s.EndTime.AddMinutes(-1).Minute : w.ValueDateTime.Minute <= s.EndTime.Minute))).ToList();
+                                                                (w.ValueDateTime.Hour < s.EndTime.Hour || (w.ValueDateTime.Hour == s.EndTime.Hour && s.EndTime.Minute != 0 && w.ValueDateTime.Minute <= s.EndTime.Minute))).ToList();
                         occupancyData.AddRange(data);
                     });
                 });
@@ -658,7 +660,7 @@ namespace DataManagerAPI.Controllers
                                 filteredAreaOccupancyData.AddRange(allAreaOccupancyData
                                                             .Where(w => w.AreaId == x.AreaId && w.ValueDateTime.Date == x.LocalLastHourEndTime.Date && w.ValueDateTime <= x.LocalLastHourEndTime &&
                                                                         !(w.ValueDateTime.Hour <= y.StartTime.Hour && (w.ValueDateTime.Hour < y.StartTime.Hour || w.ValueDateTime.Minute < y.StartTime.Minute)) &&
-                                                                        (w.ValueDateTime.Hour < y.EndTime.Hour || (w.ValueDateTime.Hour <= y.EndTime.Hour && y.EndTime.Minute == 0 ? w.ValueDateTime.Minute <= y.EndTime.AddMinutes(-1).Minute : w.ValueDateTime.Minute <= y.EndTime.Minute)))
+                                                                        (w.ValueDateTime.Hour < y.EndTime.Hour || (w.ValueDateTime.Hour == y.EndTime.Hour && y.EndTime.Minute != 0 && w.ValueDateTime.Minute <= y.EndTime.Minute)))
                                                             .ToList().OrderBy(o => o.ValueDateTime));
                             });
                         });
@@ -713,7 +715,7 @@ namespace DataManagerAPI.Controllers
                                 filteredBranchOccupancyData.AddRange(allBranchOccupancyData
                                                             .Where(w => w.BranchId == x.BranchId && w.ValueDateTime <= x.LocalLastHourEndTime && w.ValueDateTime.Date == x.LocalLastHourEndTime.Date &&
                                                                         !(w.ValueDateTime.Hour <= y.StartTime.Hour && (w.ValueDateTime.Hour < y.StartTime.Hour || w.ValueDateTime.Minute < y.StartTime.Minute)) &&
-                                                                        (w.ValueDateTime.Hour < y.EndTime.Hour || (w.ValueDateTime.Hour <= y.EndTime.Hour && y.EndTime.Minute == 0 ? w.ValueDateTime.Minute <= y.EndTime.AddMinutes(-1).Minute : w.ValueDateTime.Minute <= y.EndTime.Minute)))
+                                                                        (w.ValueDateTime.Hour < y.EndTime.Hour || (w.ValueDateTime.Hour == y.EndTime.Hour && y.EndTime.Minute != 0 && w.ValueDateTime.Minute <= y.EndTime.Minute)))
                                                             .ToList().OrderBy(o => o.ValueDateTime));
                             });
                         });

@@ -6,14 +6,10 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using RestSharp;
 using DataManagerAPI.ViewModels;
-using Database;
-using Database.Database;
 using System.Collections.Concurrent;
 using DataManagerAPI.Service;
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.EnumItem;
-using DataManagerAPI.Databases.IxroLin;
-using Utility.Utility;
 using DataManagerAPI.Helpers;
 
 namespace DataManagerAPI.Controllers

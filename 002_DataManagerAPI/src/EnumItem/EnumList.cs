@@ -94,6 +94,9 @@ namespace DataManagerAPI.EnumItem
 
         [Description("SiteGroup")]
         SiteGroup = 7,
+
+        [Description("Store")]
+        Store = 8,
     }
     public enum DataRetrievalInterval
     {

@@ -1,16 +1,10 @@
-using DataManagerAPI.ActionFilters;
-using DataManagerAPI.Databases.Database;
-using DataManagerAPI.Databases.OdooWrite;
 using DataManagerAPI.Databases.RetailCamControlPanel;
-using DataManagerAPI.DomainObject;
 using DataManagerAPI.EnumItem;
-using DataManagerAPI.Filters;
 using DataManagerAPI.Helpers;
 using DataManagerAPI.ViewModels;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
-using OpenCvSharp;
 using RestSharp;
 using System;
 using System.Collections.Generic;

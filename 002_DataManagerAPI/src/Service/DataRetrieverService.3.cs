@@ -1,6 +1,7 @@
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.Helpers;
 using DataManagerAPI.ViewModels;
+using VelbeMex.ViewModel;
 using Newtonsoft.Json;
 using System.Linq;
 using System.Collections.Generic;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DataManagerAPI.Helpers;
 using DataManagerAPI.ViewModels;
+using VelbeMex.ViewModel;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RestSharp;

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Diagnostics;
 using DataManagerAPI.ViewModels;
+using VelbeMex.ViewModel;
 using System.IO;
 using Newtonsoft.Json;
 using DataManagerAPI.Helpers;
@@ -102,7 +103,7 @@ namespace DataManagerAPI.Service
                 {
                     // Create json input file
 
-                    string pythonInputDirectory = Utility.Root() + "PythonInputOccupancyFiles\\" + branchId.ToString() + "\\";
+                    string pythonInputDirectory = Utility.Root() + "PythonInputOccupancyFiles/" + branchId.ToString() + "/";
                     string pythonInputPath = pythonInputDirectory + "data.json";
                     Utility.CreateMultipleDirectoryIfNotExists(pythonInputDirectory);
                     File.WriteAllText(pythonInputPath, JsonConvert.SerializeObject(pastData, Formatting.Indented));
@@ -110,19 +111,19 @@ namespace DataManagerAPI.Service
                     ProcessImportedFileResponse readOutputObject = new ProcessImportedFileResponse();
                     // Setup Processes
                     string pythonProgramFilePath = "";
-                    string pythonOutputDirectory = Utility.Root() + "PythonOutputOccupancyFiles\\" + branchId.ToString() + "\\";
+                    string pythonOutputDirectory = Utility.Root() + "PythonOutputOccupancyFiles/" + branchId.ToString() + "/";
                     if (Debugger.IsAttached)
                     {
                         pythonProgramFilePath = @"C:\Python37\python.exe"; //Development
                     }
                     else
                     {
-                        pythonProgramFilePath = new DirectoryInfo(Utility.Root()).Parent.FullName + "\\ProgramFiles\\Python3\\python.exe";
+                        pythonProgramFilePath = Utility.PythonProgramPath(new DirectoryInfo(Utility.Root()).Parent.FullName + "/ProgramFiles/Python3/python.exe");
                     }
                     Utility.CreateMultipleDirectoryIfNotExists(pythonOutputDirectory);
                     string pythonOutputFileName = "response.json";
                     string pythonresponseFileName = "output.txt";
-                    string PythonScriptPath = Utility.CodeInjectionParentPath + "Python\\post_count.py";
+                    string PythonScriptPath = Utility.CodeInjectionParentPath + "Python/post_count.py";
                     List<string> runParameters = new List<string>{
                         "\"" + PythonScriptPath + "\"",
                         "\"" + pythonInputPath + "\"",
@@ -187,7 +188,7 @@ namespace DataManagerAPI.Service
         {
             var guid = Guid.NewGuid().ToString();
 
-            string sandboxDirectory = Utility.Root() + "PythonOutputFiles\\" + ((int)dataToObtain.ObtainLevel.Value).ToString() + "\\" + guid + "\\";
+            string sandboxDirectory = Utility.Root() + "PythonOutputFiles/" + ((int)dataToObtain.ObtainLevel.Value).ToString() + "/" + guid + "/";
             var obtainData = new List<DataRetrieverDataObject>();
             if (dataToObtain.StartDate.IsNullOrEmpty())
             {
@@ -213,20 +214,20 @@ namespace DataManagerAPI.Service
                 ProcessImportedFileResponse readOutputObject = new ProcessImportedFileResponse();
 
                 string pythonProgramFilePath = "";
-                string pythonOutputDirectory = Utility.Root() + "PythonOutputFiles\\" + ((int)dataToObtain.ObtainLevel.Value).ToString() + "\\" + dataToObtain.IDs.First() + "\\";
+                string pythonOutputDirectory = Utility.Root() + "PythonOutputFiles/" + ((int)dataToObtain.ObtainLevel.Value).ToString() + "/" + dataToObtain.IDs.First() + "/";
                 if (Debugger.IsAttached)
                 {
                     pythonProgramFilePath = @"C:\Python37\python.exe"; //Development
                 }
                 else
                 {
-                    pythonProgramFilePath = new DirectoryInfo(Utility.Root()).Parent.FullName + "\\ProgramFiles\\Python3\\python.exe";
+                    pythonProgramFilePath = Utility.PythonProgramPath(new DirectoryInfo(Utility.Root()).Parent.FullName + "/ProgramFiles/Python3/python.exe");
                 }
-                string PythonTriggerPath = Utility.CodeInjectionParentPath + "Python\\TriggerPython.py";
+                string PythonTriggerPath = Utility.CodeInjectionParentPath + "Python/TriggerPython.py";
                 Utility.CreateMultipleDirectoryIfNotExists(pythonOutputDirectory);
                 string pythonOutputFileName = "output.json";
                 string pythonOutputFilePath = pythonOutputDirectory + pythonOutputFileName;
-                string PythonScriptPath = Utility.CodeInjectionParentPath + "Python\\pinot\\pull_data.py";
+                string PythonScriptPath = Utility.CodeInjectionParentPath + "Python/pinot/pull_data.py";
                 List<string> runParameters = new List<string>{
                         "\"" + PythonTriggerPath + "\"",
                         "\"" + PythonScriptPath + "\"",
@@ -257,7 +258,7 @@ namespace DataManagerAPI.Service
         {
             var guid = Guid.NewGuid().ToString();
 
-            string sandboxDirectory = Utility.Root() + "PythonOutputFiles\\Pinot\\" + dataToObtain.Type.ToString() + "\\" + guid + "\\";
+            string sandboxDirectory = Utility.Root() + "PythonOutputFiles/Pinot/" + dataToObtain.Type.ToString() + "/" + guid + "/";
             var obtainData = new ResponseWithDataVM<object>();
             if (dataToObtain.StartDateTime.IsNullOrEmpty())
             {
@@ -282,20 +283,20 @@ namespace DataManagerAPI.Service
                 ProcessImportedFileResponse readOutputObject = new ProcessImportedFileResponse();
 
                 string pythonProgramFilePath = "";
-                string pythonOutputDirectory = Utility.Root() + "PythonOutputFiles\\Pinot\\" + dataToObtain.Type.ToString() + "\\" + dataToObtain.TypeIds.First() + "\\";
+                string pythonOutputDirectory = Utility.Root() + "PythonOutputFiles/Pinot/" + dataToObtain.Type.ToString() + "/" + dataToObtain.TypeIds.First() + "/";
                 if (Debugger.IsAttached)
                 {
                     pythonProgramFilePath = @"C:\Python37\python.exe"; //Development
                 }
                 else
                 {
-                    pythonProgramFilePath = new DirectoryInfo(Utility.Root()).Parent.FullName + "\\ProgramFiles\\Python3\\python.exe";
+                    pythonProgramFilePath = Utility.PythonProgramPath(new DirectoryInfo(Utility.Root()).Parent.FullName + "/ProgramFiles/Python3/python.exe");
                 }
-                string PythonTriggerPath = Utility.CodeInjectionParentPath + "Python\\TriggerPython.py";
+                string PythonTriggerPath = Utility.CodeInjectionParentPath + "Python/TriggerPython.py";
                 Utility.CreateMultipleDirectoryIfNotExists(pythonOutputDirectory);
                 string pythonOutputFileName = processName + "output.json";
                 string pythonOutputFilePath = pythonOutputDirectory + pythonOutputFileName;
-                string PythonScriptPath = Utility.CodeInjectionParentPath + "Python\\pinot\\pull_data.py";
+                string PythonScriptPath = Utility.CodeInjectionParentPath + "Python/pinot/pull_data.py";
                 List<string> runParameters = new List<string>{
                         "\"" + PythonTriggerPath + "\"",
                         "\"" + PythonScriptPath + "\"",
@@ -328,9 +329,9 @@ namespace DataManagerAPI.Service
             {
                 await Task.Run(() =>
                 {
-                    string pythonInputDirectory = Utility.Root() + "PythonInputOccupancyFiles\\" + branchid + "\\";
+                    string pythonInputDirectory = Utility.Root() + "PythonInputOccupancyFiles/" + branchid + "/";
                     string pythonInputPath = pythonInputDirectory + DataInputJson.MetricCode + "_" + processName + "DataInput.json";
-                    if (!IsPathInsideDirectory(pythonInputPath, Utility.Root() + "PythonInputOccupancyFiles\\"))
+                    if (!IsPathInsideDirectory(pythonInputPath, Utility.Root() + "PythonInputOccupancyFiles/"))
                     {
                         Utility.WriteLogs("Input path not valid", "MiscLogs\\", "Default.txt");
                         pythonResponse.Status = 500;
@@ -342,18 +343,18 @@ namespace DataManagerAPI.Service
                     ProcessImportedFileResponse readOutputObject = new ProcessImportedFileResponse();
                     // Setup Processes
                     string pythonProgramFilePath = "";
-                    string pythonOutputDirectory = Utility.Root() + "PythonOutputOccupancyFiles\\" + branchid + "\\";
+                    string pythonOutputDirectory = Utility.Root() + "PythonOutputOccupancyFiles/" + branchid + "/";
                     if (Debugger.IsAttached)
                     {
                         pythonProgramFilePath = @"C:\Python37\python.exe"; //Development
                     }
                     else
                     {
-                        pythonProgramFilePath = new DirectoryInfo(Utility.Root()).Parent.FullName + "\\ProgramFiles\\Python3\\python.exe";
+                        pythonProgramFilePath = Utility.PythonProgramPath(new DirectoryInfo(Utility.Root()).Parent.FullName + "/ProgramFiles/Python3/python.exe");
                     }
                     string pythonOutputFileName = processName + "_response.json";
                     string pythonresponseFileName = DataInputJson.MetricCode + "_" + processName + "DataOutput.txt";
-                    string pythonOutputBaseDirectory = Utility.Root() + "PythonOutputOccupancyFiles\\";
+                    string pythonOutputBaseDirectory = Utility.Root() + "PythonOutputOccupancyFiles/";
                     if (!IsPathInsideDirectory(pythonOutputDirectory + pythonOutputFileName, pythonOutputBaseDirectory)
                         || !IsPathInsideDirectory(pythonOutputDirectory + pythonresponseFileName, pythonOutputBaseDirectory))
                     {
@@ -363,7 +364,7 @@ namespace DataManagerAPI.Service
                         return;
                     }
                     Utility.CreateMultipleDirectoryIfNotExists(pythonOutputDirectory);
-                    string PythonScriptPath = Utility.CodeInjectionParentPath + "Python\\" + pythonFileName;
+                    string PythonScriptPath = Utility.CodeInjectionParentPath + "Python/" + pythonFileName;
                     List<string> runParameters = new List<string>{
                         QuoteArgument(PythonScriptPath),
                         QuoteArgument(pythonInputPath),
@@ -441,7 +442,7 @@ namespace DataManagerAPI.Service
                 string responseFilePath = pythonProcessDirectory + Granularity.ToString() + "_response.json";
                 Utility.CreateMultipleDirectoryIfNotExists(pythonProcessDirectory);
                 // Setup Processes
-                string PythonScriptPath = Utility.CodeInjectionParentPath + "Python\\" + pythonFileName;
+                string PythonScriptPath = Utility.CodeInjectionParentPath + "Python/" + pythonFileName;
                 string dbViewName = Utility.GetDBViewName(Granularity, Interval);
 
                 string pythonProgramFilePath = "";
@@ -451,7 +452,7 @@ namespace DataManagerAPI.Service
                 }
                 else
                 {
-                    pythonProgramFilePath = new DirectoryInfo(Utility.Root()).Parent.FullName + "\\ProgramFiles\\Python3\\python.exe";
+                    pythonProgramFilePath = Utility.PythonProgramPath(new DirectoryInfo(Utility.Root()).Parent.FullName + "/ProgramFiles/Python3/python.exe");
                 }
 
                 List<string> runParameters = new List<string>();
@@ -486,7 +487,7 @@ namespace DataManagerAPI.Service
         {
             ResponseWithDataVM<T> response = new ResponseWithDataVM<T>();
             string thisFunctionGUID = Guid.NewGuid().ToString();
-            string sandboxOutputDirectory = Utility.Root() + "PythonOutputFiles\\" + type + "\\" + thisFunctionGUID + "\\";
+            string sandboxOutputDirectory = Utility.Root() + "PythonOutputFiles/" + type + "/" + thisFunctionGUID + "/";
             try
             {
                 await Task.Run(() =>
@@ -500,10 +501,10 @@ namespace DataManagerAPI.Service
                     }
                     else
                     {
-                        pythonProgramFilePath = new DirectoryInfo(Utility.Root()).Parent.FullName + "\\ProgramFiles\\Python\\python.exe";
+                        pythonProgramFilePath = Utility.PythonProgramPath(new DirectoryInfo(Utility.Root()).Parent.FullName + "/ProgramFiles/Python/python.exe");
                     }
 
-                    string PythonTriggerPath = Utility.CodeInjectionParentPath + "\\Python\\TriggerPython.py";
+                    string PythonTriggerPath = Utility.CodeInjectionParentPath + "/Python/TriggerPython.py";
 
                     Utility.CreateMultipleDirectoryIfNotExists(sandboxOutputDirectory);
                     string thisPythonOutputFilename = "output.json";
@@ -543,10 +544,10 @@ namespace DataManagerAPI.Service
                 await Task.Run(() =>
                 {
                     var modelFile = Utility.Root() + payload.TrainedModelOutput.Replace("/", @"\");
-                    var assetPath = Utility.CodeInjectionParentPath + "Python\\train_precount.py";
+                    var assetPath = Utility.CodeInjectionParentPath + "Python/train_precount.py";
 
                     var logDirectory = Path.GetDirectoryName(modelFile);
-                    var logPath = logDirectory + "\\" + "response.json";
+                    var logPath = logDirectory + "/" + "response.json";
                     PythonPrecountTrainingResponse responsePoints = new PythonPrecountTrainingResponse();
                     Utility.CreateMultipleDirectoryIfNotExists(logDirectory);
                     List<string> runParameters = new List<string>
@@ -563,7 +564,7 @@ namespace DataManagerAPI.Service
                     }
                     else
                     {
-                        programPath = new DirectoryInfo(Utility.Root()).Parent.FullName + "\\ProgramFiles\\Python3\\python.exe";
+                        programPath = Utility.PythonProgramPath(new DirectoryInfo(Utility.Root()).Parent.FullName + "/ProgramFiles/Python3/python.exe");
                     }
                     ProcessManagerVM startInfo = new ProcessManagerVM()
                     {

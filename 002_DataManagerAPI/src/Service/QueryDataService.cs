@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
+using Microsoft.EntityFrameworkCore;
 
 namespace DataManagerAPI.Service
 {
@@ -206,7 +207,7 @@ namespace DataManagerAPI.Service
             var ffareas = new List<Ffareas>();
             using (var db = new RetailCamControlPanelContext())
             {
-                ffareas = db.Ffareas.Where(predicate).ToList();
+                ffareas = db.Ffareas.Include(i => i.Branch).Where(predicate).ToList();
             }
             return ffareas;
         }
