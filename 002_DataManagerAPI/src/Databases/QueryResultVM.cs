@@ -126,7 +126,7 @@ namespace DataManagerAPI.Databases
             {
                 var resultList = new List<Dictionary<string, object>>();
                 string connectionString;
-                connectionString = "server=192.168.2.20;uid=dbuser;pwd=<password>;database=asteriskcdrdb";
+                connectionString = DBConnection.Connect("CDRdbDF"); // the asteriskcdrdb connection of Config.json, not a fixed private host
 
                 MySql.Data.MySqlClient.MySqlConnection conn;
                 conn = new MySql.Data.MySqlClient.MySqlConnection(connectionString);
