@@ -393,9 +393,9 @@ namespace DataManagerAPI.Tests
                 db.SaveChanges();
             }
             string output = Utility.GetPythonProcessDirectory(EnumItem.PythonProcessDataType.SiteHealthCheck) + "BranchDataOutput.json";
-            if (File.Exists(output)) File.Delete(output);
             try
             {
+                if (File.Exists(output)) File.Delete(output);
                 var answer = Json(Post("HealthCheck/SiteHealthCheck", new { Type = 2, TypeIds = new[] { branch.Id.ToString() }, StartDateTime = Day, EndDateTime = Day, DataInterval = 1 }));
                 Assert.True(answer["IsSuccessful"].Value<bool>(), answer.ToString());
                 var written = Eventually(() => File.Exists(output) ? JArray.Parse(File.ReadAllText(output)) : null, r => r != null);
