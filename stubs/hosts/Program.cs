@@ -13,6 +13,8 @@
 // - Airflow's REST API (/api/v1/dags/…): AirflowStandIn.cs.
 // - The shelf labels' access points (/esl/…): EslAccessPointStandIn.cs.
 // - Cube.js's POST /cubejs-api/v1/load (also /api/v1/load): see CubeJs.cs; cubes are tables of the database "cubejs".
+// - The data retriever's hosts (DataRetrieverHosts.cs): the RetailCam module heartbeat, the GraphQL server over Druid,
+//   the Central Control Panel API's device feature check and the Pinot broker.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -58,6 +60,11 @@ namespace Stubs.Hosts
                         EslAccessPointStandIn.Map(endpoints);
                         endpoints.MapPost("/cubejs-api/v1/load", CubeJs.Load);
                         endpoints.MapPost("/api/v1/load", CubeJs.Load);
+                        endpoints.MapGet("/api/action/SendHeartBeatToDB", DataRetrieverHosts.SendHeartBeat);
+                        endpoints.MapGet("/api/action/GetHeartBeat", DataRetrieverHosts.GetHeartBeat);
+                        endpoints.MapPost("/graphql", DataRetrieverHosts.Graphql);
+                        endpoints.MapPost("/api/Action/CheckDeviceFeatureCompatibility", DataRetrieverHosts.CheckDeviceFeatureCompatibility);
+                        endpoints.MapPost("/query/sql", DataRetrieverHosts.PinotSql);
                     });
                 }));
         }
