@@ -6,6 +6,8 @@
 //   PurchaseOrderDate of its Serial from the MariaDB database "central" (stubs/hosts/central.sql), null when none.
 // - The Central Control Panel API's GET /api/Action/GetAccuracyAuditStage: the accuracy audit stages (StageValue,
 //   StageName) of the database "central".
+// - Airflow's REST API (/api/v1/dags/…): AirflowStandIn.cs.
+// - The message gateways Novu (/novu/…) and Rocket.Chat (/rocketchat/…): MessageGatewayStandIn.cs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -40,6 +42,8 @@ namespace Stubs.Hosts
                         endpoints.MapPost("/druid/v2/sql/", DruidSql);
                         endpoints.MapPost("/api/ResellerPortal/GetPurchaseOrderDate", GetPurchaseOrderDate);
                         endpoints.MapGet("/api/Action/GetAccuracyAuditStage", GetAccuracyAuditStage);
+                        AirflowStandIn.Map(endpoints);
+                        MessageGatewayStandIn.Map(endpoints);
                     });
                 }));
         }

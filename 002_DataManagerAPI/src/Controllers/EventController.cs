@@ -1,4 +1,5 @@
 using VelbeMex.ViewModel;
+using Service.ViewModel;
 using DataManagerAPI.Service;
 using FensaTix.v3.Domain.Services;
 using Microsoft.AspNetCore.Authorization;

@@ -8,15 +8,14 @@ using Microsoft.AspNetCore.Mvc;
 using DataManagerAPI.ViewModels;
 using DataManagerAPI.Service;
 using DataManagerAPI.Databases.RetailCamControlPanel;
-using IxroLin.EntityFramework.Entities;
 using Microsoft.EntityFrameworkCore;
 using DataManagerAPI.Helpers;
-using DataManagerAPI.EnumExtension;
 using DataManagerAPI.EnumItem;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Microsoft.AspNetCore.Authorization;
 using JsonSerializer = System.Text.Json.JsonSerializer;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 
 namespace DataManagerAPI.Controllers
 {

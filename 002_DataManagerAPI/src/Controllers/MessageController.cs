@@ -1,18 +1,15 @@
 using System;
 using System.Collections.Generic;
-using DataManagerAPI.Databases.IxroLin;
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.Helpers;
 using DataManagerAPI.Service;
 using FensaTix.DomainObject.ViewModel;
 using FensaTix.Service;
 using FensaTix.Utility.ViewModel;
-using SOLLEVIO.DomainObject;
-using SOLLEVIO.DomainObject.ViewModels;
+using ResponseVM = DataManagerAPI.ViewModels.ResponseVM;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using IxroLin.EntityFramework.Entities;
 
 namespace DataManagerAPI.Controllers
 {

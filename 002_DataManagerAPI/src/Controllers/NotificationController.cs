@@ -1,5 +1,6 @@
 using DataManagerAPI.Helpers;
 using DataManagerAPI.ViewModels;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 using FensaTix.DomainObject;
 using FensaTix.DomainObject.ViewModel;
 using FensaTix.Service;

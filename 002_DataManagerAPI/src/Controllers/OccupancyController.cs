@@ -56,11 +56,11 @@ namespace DataManagerAPI.Controllers
                 var branch = queryDataService.GetFfbranchesWhere(w => w.Id == branchID && w.IsDeleted == false).FirstOrDefault();
 
                 // Checking branch timezone:
-                TimeZoneInfo branchTimezone = Utility.OlsonTimeZoneToTimeZoneInfo(branch.Timezone);
+                TimeZoneInfo branchTimezone = FensaTix.Utility.TORTELIOUtility.OlsonTimeZoneToTimeZoneInfo(branch.Timezone);
                 bool useOffset = false;
                 if (branchTimezone == null)
                 {
-                    branchTimezone = Utility.NodaTimeZoneToTimeZoneInfo(branch.Timezone);
+                    branchTimezone = FensaTix.Utility.TORTELIOUtility.NodaTimeZoneToTimeZoneInfo(branch.Timezone);
                 }
                 if (branchTimezone == null)
                 {

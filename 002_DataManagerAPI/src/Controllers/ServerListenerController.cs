@@ -6,6 +6,7 @@ using DataManagerAPI.EnumItem;
 using DataManagerAPI.Helpers;
 using DataManagerAPI.Service;
 using DataManagerAPI.ViewModels;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 

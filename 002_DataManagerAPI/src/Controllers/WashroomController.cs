@@ -8,7 +8,6 @@ using FensaTix.Utility;
 using FensaTix.Utility.ViewModel;
 using VelbeMex.Enums;
 using VelbeMex.Utility;
-using DataManagerAPI.Helpers;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;

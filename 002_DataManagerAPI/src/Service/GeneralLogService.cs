@@ -153,24 +153,24 @@ namespace DataManagerAPI.Service
             {
                 switch (type)
                 {
-                    case LoggingManagers.Helper.LogType.UserActivity:
+                    case LoggingManagers.Helper.LogType.UserActivityLog:
                         var userActivityLogRepository = new FensaTix.Repository.UserActivityLogsRepository();
-                        var userActivityLog = JsonConvert.DeserializeObject<FensaTix.Database.UserActivityLog>(payload);
+                        var userActivityLog = JsonConvert.DeserializeObject<FensaTix.Utility.UserActivityLog>(payload);
                         userActivityLogRepository.Create(userActivityLog);
                         return true;
 
-                    case LoggingManagers.Helper.LogType.DeviceActivity:
+                    case LoggingManagers.Helper.LogType.DeviceActivityLog:
                         // The payload is first read as a generic device activity only to inspect
                         // its Action.
-                        FensaTix.Models.DeviceActivityLog deviceActivityLog = JsonConvert.DeserializeObject<FensaTix.Models.DeviceActivityLog>(payload);
+                        FensaTix.Utility.DeviceActivityLog deviceActivityLog = JsonConvert.DeserializeObject<FensaTix.Utility.DeviceActivityLog>(payload);
 
                         // Allocation records are deserialized a second time, into the allocation
                         // model, and stored in their own repository. All other device actions are
                         // stored as they were first read.
-                        if (deviceActivityLog.Action == LoggingManagers.Helper.LogAction.DeviceAllocation)
+                        if (deviceActivityLog.Action == LoggingManagers.Helper.Action.DeviceAllocation)
                         {
                             var deviceAllocationLogsRespository = new FensaTix.Repository.DeviceAllocationActivityLogsRepository();
-                            FensaTix.Models.DeviceAllocationLog deviceAllocationLog = JsonConvert.DeserializeObject<FensaTix.Models.DeviceAllocationLog>(payload);
+                            FensaTix.Utility.DeviceAllocationLog deviceAllocationLog = JsonConvert.DeserializeObject<FensaTix.Utility.DeviceAllocationLog>(payload);
                             deviceAllocationLogsRespository.Create(deviceAllocationLog);
                             return true;
                         }

@@ -10,7 +10,6 @@ using Microsoft.EntityFrameworkCore;
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using System.Threading.Tasks;
 using System.Web.Http;
-using DataManagerAPI.Utility;
 using Microsoft.Extensions.Hosting;
 using System.Web.Http.Routing;
 using Microsoft.AspNetCore.Mvc.Controllers;

@@ -25,11 +25,8 @@ namespace DataManagerAPI.ViewModels
     /// <summary>
     /// A ResponseVM whose data has a known type.
     /// </summary>
-    public class ResponseWithDataVM<T>
+    public class ResponseWithDataVM<T> : ResponseVM
     {
-        public bool IsSuccessful { get; set; }
-        public T Data { get; set; }
-        public string ErrorMessage { get; set; }
-        public object ExtraInformation { get; set; }
+        public new T Data { get; set; }
     }
 }

@@ -7,5 +7,6 @@ namespace VelbeMex.Enums
     {
         Auto = 0,
         Manual = 1,
+        QR = 2,
     }
 }

@@ -201,6 +201,11 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
         public virtual DbSet<WorkspaceAttendees> WorkspaceAttendees { get; set; }
         public virtual DbSet<WorkspaceGuests> WorkspaceGuests { get; set; }
         public virtual DbSet<WorkspacePeriods> WorkspacePeriods { get; set; }
+        public virtual DbSet<WashroomTasks> WashroomTasks { get; set; }
+        public virtual DbSet<WashroomAreaMetrics> WashroomAreaMetrics { get; set; }
+        public virtual DbSet<Events> Events { get; set; }
+        public virtual DbSet<EventTypes> EventTypes { get; set; }
+        public virtual DbSet<MessageJobs> MessageJobs { get; set; }
 
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
         {

@@ -20,6 +20,10 @@ namespace LoggingManagers.Helper
     /// </summary>
     public enum Action
     {
+        /// <summary>
+        /// A device given to a company or site; GeneralLogService keeps these apart from the other device actions.
+        /// </summary>
+        DeviceAllocation = 1,
     }
 
     /// <summary>

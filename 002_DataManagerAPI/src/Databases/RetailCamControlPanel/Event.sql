@@ -1,0 +1,16 @@
+CREATE DATABASE IF NOT EXISTS RetailCamControlPanel;
+USE RetailCamControlPanel;
+
+CREATE TABLE IF NOT EXISTS `EventTypes` (
+    `Id` BIGINT NOT NULL AUTO_INCREMENT,
+    `Name` VARCHAR(255) NULL,
+    PRIMARY KEY (`Id`)
+);
+
+CREATE TABLE IF NOT EXISTS `Events` (
+    `Id` BIGINT NOT NULL AUTO_INCREMENT,
+    `Name` VARCHAR(255) NULL,
+    `StartDate` DATETIME(6) NOT NULL,
+    `EndDate` DATETIME(6) NOT NULL,
+    PRIMARY KEY (`Id`)
+);
