@@ -1,10 +1,10 @@
 // Stands in for Airflow's REST API (no Airflow runs here), at the address of the SystemSettings row AirflowDetails:
 // the DAG runs that the program creates, lists and deletes (POST/GET /api/v1/dags/{dagId}/dagRuns,
 // DELETE /api/v1/dags/{dagId}/dagRuns/{dagRunId}), kept while it runs. Basic sign-in as AIRFLOW_USER/AIRFLOW_PASSWORD
-// (airflow/airflow unless set). As Airflow 2.2+ does, a second run of a DAG with the same logical date or the same run
-// id is refused with 409 Conflict, and a missing run with 404. Nothing is executed.
+// (airflow/airflow unless set); a repeated run id or logical date of a DAG is refused with 409, as Airflow 2.2+ does.
+// Nothing is executed.
 using System;
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -20,9 +20,9 @@ namespace Stubs.Hosts
 {
     public static class AirflowStandIn
     {
-        private static readonly object Lock = new object();
-        // DAG id -> the DAG's runs, in the order they were created
-        private static readonly Dictionary<string, List<JObject>> Runs = new Dictionary<string, List<JObject>>();
+        // DAG id -> run id -> run
+        private static readonly ConcurrentDictionary<string, ConcurrentDictionary<string, JObject>> Runs =
+            new ConcurrentDictionary<string, ConcurrentDictionary<string, JObject>>();
 
         public static void Map(IEndpointRouteBuilder endpoints)
         {
@@ -49,57 +49,47 @@ namespace Stubs.Hosts
                 return;
             }
 
-            DateTimeOffset logicalDate = DateTimeOffset.UtcNow;
-            string givenDate = (body["logical_date"] ?? body["execution_date"])?.ToString(Formatting.None).Trim('"');
-            if (!string.IsNullOrEmpty(givenDate)
-                && !DateTimeOffset.TryParse(givenDate, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out logicalDate))
+            string dagRunId = body["dag_run_id"]?.ToString();
+            string executionDate = (body["execution_date"] ?? body["logical_date"])?.ToString();
+            if (string.IsNullOrEmpty(dagRunId))
             {
-                await Problem(context, StatusCodes.Status400BadRequest, "Bad Request", "logical_date is not a date: " + givenDate);
+                dagRunId = "manual__" + DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.ffffffZ", CultureInfo.InvariantCulture);
+            }
+            DateTime logicalDate = DateTime.UtcNow;
+            if (!string.IsNullOrEmpty(executionDate)
+                && !DateTime.TryParse(executionDate, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out logicalDate))
+            {
+                await Problem(context, StatusCodes.Status400BadRequest, "Bad Request", "execution_date is not a date: " + executionDate);
                 return;
             }
-            logicalDate = logicalDate.ToUniversalTime();
-            // Airflow's isoformat(sep=' '): microseconds only when there are any.
-            string isoDate = logicalDate.ToString(logicalDate.Ticks % TimeSpan.TicksPerSecond == 0 ? "yyyy-MM-dd HH:mm:ss" : "yyyy-MM-dd HH:mm:ss.ffffff", CultureInfo.InvariantCulture) + "+00:00";
-            string dagRunId = body["dag_run_id"]?.ToString() ?? "manual__" + logicalDate.ToString("yyyy-MM-ddTHH:mm:ss.ffffff+00:00", CultureInfo.InvariantCulture);
 
-            JObject run;
-            lock (Lock)
+            JObject run = new JObject
             {
-                if (!Runs.TryGetValue(dagId, out List<JObject> dagRuns))
-                {
-                    Runs[dagId] = dagRuns = new List<JObject>();
-                }
-                JObject existing = dagRuns.FirstOrDefault(r => (string)r["dag_run_id"] == dagRunId || (string)r["_logical_date"] == isoDate);
-                if (existing == null)
-                {
-                    run = new JObject
-                    {
-                        ["dag_id"] = dagId,
-                        ["dag_run_id"] = dagRunId,
-                        ["logical_date"] = logicalDate.ToString("yyyy-MM-ddTHH:mm:ss.ffffff+00:00", CultureInfo.InvariantCulture),
-                        ["execution_date"] = logicalDate.ToString("yyyy-MM-ddTHH:mm:ss.ffffff+00:00", CultureInfo.InvariantCulture),
-                        ["state"] = "queued",
-                        ["external_trigger"] = true,
-                        ["conf"] = body["conf"] as JObject ?? new JObject(),
-                        ["_logical_date"] = isoDate,
-                    };
-                    dagRuns.Add(run);
-                }
-                else
-                {
-                    run = null;
-                    string detail = (string)existing["_logical_date"] == isoDate
-                        ? $"DAGRun with DAG ID: '{dagId}' and DAGRun logical date: '{isoDate}' already exists"
-                        : $"DAGRun with DAG ID: '{dagId}' and DAGRun ID: '{dagRunId}' already exists";
-                    body = new JObject { ["detail"] = detail };
-                }
-            }
-            if (run == null)
+                ["dag_id"] = dagId,
+                ["dag_run_id"] = dagRunId,
+                ["execution_date"] = logicalDate.ToString("yyyy-MM-ddTHH:mm:ss.ffffff+00:00", CultureInfo.InvariantCulture),
+                ["logical_date"] = logicalDate.ToString("yyyy-MM-ddTHH:mm:ss.ffffff+00:00", CultureInfo.InvariantCulture),
+                ["state"] = "queued",
+                ["external_trigger"] = true,
+                ["run_type"] = "manual",
+                ["conf"] = body["conf"] as JObject ?? new JObject(),
+                ["start_date"] = null,
+                ["end_date"] = null
+            };
+            ConcurrentDictionary<string, JObject> dagRuns = Runs.GetOrAdd(dagId, _ => new ConcurrentDictionary<string, JObject>());
+            // Airflow 2.2+ also refuses a second run of the DAG at the same logical date (its isoformat(sep=' ')).
+            if (dagRuns.Values.Any(r => (string)r["logical_date"] == (string)run["logical_date"]))
             {
-                await Problem(context, StatusCodes.Status409Conflict, "Conflict", (string)body["detail"]);
+                await Problem(context, StatusCodes.Status409Conflict, "Conflict", $"DAGRun with DAG ID: '{dagId}' and DAGRun logical date: '{logicalDate.ToString("yyyy-MM-dd HH:mm:ss.ffffff+00:00", CultureInfo.InvariantCulture)}' already exists");
                 return;
             }
-            await Json(context, Visible(run));
+            if (!dagRuns.TryAdd(dagRunId, run))
+            {
+                await Problem(context, StatusCodes.Status409Conflict, "Conflict", $"DAGRun with DAG ID: '{dagId}' and DAGRun ID: '{dagRunId}' already exists");
+                return;
+            }
+            context.Response.ContentType = "application/json";
+            await context.Response.WriteAsync(run.ToString(Formatting.None));
         }
 
         private static async Task ListRuns(HttpContext context)
@@ -109,12 +99,11 @@ namespace Stubs.Hosts
                 return;
             }
             string dagId = (string)context.Request.RouteValues["dagId"];
-            JArray runs;
-            lock (Lock)
-            {
-                runs = new JArray(Runs.TryGetValue(dagId, out List<JObject> dagRuns) ? dagRuns.Select(Visible) : Enumerable.Empty<JObject>());
-            }
-            await Json(context, new JObject { ["dag_runs"] = runs, ["total_entries"] = runs.Count });
+            JObject[] runs = Runs.TryGetValue(dagId, out var dagRuns)
+                ? dagRuns.Values.OrderBy(o => (string)o["execution_date"], StringComparer.Ordinal).ToArray()
+                : new JObject[0];
+            context.Response.ContentType = "application/json";
+            await context.Response.WriteAsync(new JObject { ["dag_runs"] = new JArray(runs), ["total_entries"] = runs.Length }.ToString(Formatting.None));
         }
 
         private static async Task DeleteRun(HttpContext context)
@@ -125,24 +114,12 @@ namespace Stubs.Hosts
             }
             string dagId = (string)context.Request.RouteValues["dagId"];
             string dagRunId = (string)context.Request.RouteValues["dagRunId"];
-            int removed;
-            lock (Lock)
+            if (!Runs.TryGetValue(dagId, out var dagRuns) || !dagRuns.TryRemove(dagRunId, out _))
             {
-                removed = Runs.TryGetValue(dagId, out List<JObject> dagRuns) ? dagRuns.RemoveAll(r => (string)r["dag_run_id"] == dagRunId) : 0;
-            }
-            if (removed == 0)
-            {
-                await Problem(context, StatusCodes.Status404NotFound, "Not Found", $"DAGRun with DAG ID: '{dagId}' and DagRun ID: '{dagRunId}' not found");
+                await Problem(context, StatusCodes.Status404NotFound, "DAGRun not found", $"DAGRun with DAG ID: '{dagId}' and DagRun ID: '{dagRunId}' not found");
                 return;
             }
             context.Response.StatusCode = StatusCodes.Status204NoContent;
-        }
-
-        private static JObject Visible(JObject run)
-        {
-            var copy = (JObject)run.DeepClone();
-            copy.Remove("_logical_date");
-            return copy;
         }
 
         private static async Task<bool> SignedIn(HttpContext context)
@@ -155,12 +132,6 @@ namespace Stubs.Hosts
             }
             await Problem(context, StatusCodes.Status401Unauthorized, "Unauthorized", "Invalid credentials");
             return false;
-        }
-
-        private static async Task Json(HttpContext context, JObject body)
-        {
-            context.Response.ContentType = "application/json";
-            await context.Response.WriteAsync(body.ToString(Formatting.None));
         }
 
         private static async Task Problem(HttpContext context, int status, string title, string detail)

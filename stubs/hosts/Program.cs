@@ -6,7 +6,12 @@
 //   PurchaseOrderDate of its Serial from the MariaDB database "central" (stubs/hosts/central.sql), null when none.
 // - The Central Control Panel API's GET /api/Action/GetAccuracyAuditStage: the accuracy audit stages (StageValue,
 //   StageName) of the database "central".
+// - The ERP's (Odoo) GET /api/odoo/GetJobRoleDetails: see Odoo.cs.
+// - ThingsBoard (ThingsBoardHost.cs), Airbyte (AirbyteHost.cs), the knowledge base's WordPress (WordPressHost.cs) and a
+//   Presto coordinator (PrestoHost.cs): each file says what it answers.
+// - Keycloak (KeycloakStandIn.cs) and the logging services (LogStandIn.cs).
 // - Airflow's REST API (/api/v1/dags/…): AirflowStandIn.cs.
+// - The shelf labels' access points (/esl/…): EslAccessPointStandIn.cs.
 // - The message gateways Novu (/novu/…) and Rocket.Chat (/rocketchat/…): MessageGatewayStandIn.cs.
 using System;
 using System.Collections.Generic;
@@ -42,7 +47,15 @@ namespace Stubs.Hosts
                         endpoints.MapPost("/druid/v2/sql/", DruidSql);
                         endpoints.MapPost("/api/ResellerPortal/GetPurchaseOrderDate", GetPurchaseOrderDate);
                         endpoints.MapGet("/api/Action/GetAccuracyAuditStage", GetAccuracyAuditStage);
+                        Odoo.Map(endpoints);
+                        ThingsBoardHost.Map(endpoints);
+                        AirbyteHost.Map(endpoints);
+                        WordPressHost.Map(endpoints);
+                        PrestoHost.Map(endpoints);
+                        KeycloakStandIn.Map(endpoints);
+                        LogStandIn.Map(endpoints);
                         AirflowStandIn.Map(endpoints);
+                        EslAccessPointStandIn.Map(endpoints);
                         MessageGatewayStandIn.Map(endpoints);
                     });
                 }));

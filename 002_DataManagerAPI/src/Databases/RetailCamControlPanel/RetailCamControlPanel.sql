@@ -201,7 +201,7 @@ CREATE TABLE IF NOT EXISTS `AllServerDeviceView` (
     `Dns1` VARCHAR(255) NULL,
     `Dns2` VARCHAR(255) NULL,
     `Mtu` VARCHAR(255) NULL,
-    PRIMARY KEY (`ServerGuid`)
+    KEY (`ServerGuid`)
 );
 
 CREATE TABLE IF NOT EXISTS `AllServerSiteGroups` (
@@ -281,7 +281,7 @@ CREATE TABLE IF NOT EXISTS `AreaConfigurationSettings` (
 );
 
 CREATE TABLE IF NOT EXISTS `AreaGroupTypes` (
-    `Id` BIGINT NOT NULL AUTO_INCREMENT,
+    `Id` CHAR(36) NOT NULL,
     `CompanyId` BIGINT NOT NULL,
     PRIMARY KEY (`Id`)
 );
@@ -687,6 +687,7 @@ CREATE TABLE IF NOT EXISTS `DeviceProfileDetails` (
     `Id` BIGINT NOT NULL AUTO_INCREMENT,
     `ServerGuid` VARCHAR(255) NULL,
     `DeviceSerial` VARCHAR(255) NULL,
+    `DeviceProfileId` VARCHAR(255) NULL,
     PRIMARY KEY (`Id`)
 );
 
@@ -711,6 +712,11 @@ CREATE TABLE IF NOT EXISTS `DeviceUsages` (
 CREATE TABLE IF NOT EXISTS `DeviceVerificationDetails` (
     `Id` BIGINT NOT NULL AUTO_INCREMENT,
     `Serial` VARCHAR(255) NULL,
+    `AuditStage` INT NULL,
+    `AuditStageUpdateDateTime` DATETIME(6) NULL,
+    `Qualification` INT NULL,
+    `Readiness` INT NULL,
+    `TuningEndDateTime` DATETIME(6) NULL,
     PRIMARY KEY (`Id`)
 );
 
@@ -760,6 +766,10 @@ CREATE TABLE IF NOT EXISTS `EslTags` (
 
 CREATE TABLE IF NOT EXISTS `EslactionLogs` (
     `Id` BIGINT NOT NULL AUTO_INCREMENT,
+    `EslActionId` INT NOT NULL DEFAULT 0,
+    `EslSerial` VARCHAR(255) NULL,
+    `UserId` BIGINT NOT NULL DEFAULT 0,
+    `ActionDateTime` DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
     PRIMARY KEY (`Id`)
 );
 
@@ -767,6 +777,10 @@ CREATE TABLE IF NOT EXISTS `Esltemplates` (
     `Id` BIGINT NOT NULL AUTO_INCREMENT,
     `CompanyCode` VARCHAR(255) NULL,
     `UserId` BIGINT NULL,
+    `TemplateName` VARCHAR(255) NULL,
+    `EslModel` INT NOT NULL DEFAULT 0,
+    `UsageType` INT NOT NULL DEFAULT 0,
+    `TemplateJsonObject` LONGTEXT NULL,
     PRIMARY KEY (`Id`)
 );
 
@@ -786,7 +800,7 @@ CREATE TABLE IF NOT EXISTS `Ffareas` (
     `Name` VARCHAR(255) NULL,
     `AreaCode` VARCHAR(255) NULL,
     `AreaType` INT NOT NULL,
-    `AreaGroupTypeId` BIGINT NULL,
+    `AreaGroupTypeId` CHAR(36) NULL,
     `FollowSiteOperatingHour` TINYINT(1) NOT NULL,
     `IsDeleted` TINYINT(1) NOT NULL,
     PRIMARY KEY (`Id`)
@@ -960,7 +974,7 @@ CREATE TABLE IF NOT EXISTS `FfcounterCameraHcs` (
 CREATE TABLE IF NOT EXISTS `FfpageAccesses` (
     `Id` BIGINT NOT NULL AUTO_INCREMENT,
     `UserId` BIGINT NOT NULL,
-    `Page` VARCHAR(255) NULL,
+    `Page` BIGINT NOT NULL,
     `DefaultUserAccess` TINYINT(1) NOT NULL,
     PRIMARY KEY (`Id`)
 );

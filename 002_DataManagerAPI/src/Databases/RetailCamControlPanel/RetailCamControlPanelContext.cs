@@ -76,8 +76,10 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
         public virtual DbSet<DateCommentDetails> DateCommentDetails { get; set; }
         public virtual DbSet<DeviceListView> DeviceListView { get; set; }
         public virtual DbSet<DevicePathmapStatus> DevicePathmapStatus { get; set; }
+        public virtual DbSet<DeviceConfigurationJobRequests> DeviceConfigurationJobRequests { get; set; }
         public virtual DbSet<DevicePlots> DevicePlots { get; set; }
         public virtual DbSet<DeviceProfileDetails> DeviceProfileDetails { get; set; }
+        public virtual DbSet<DeviceProfiles> DeviceProfiles { get; set; }
         public virtual DbSet<DeviceTrackerView> DeviceTrackerView { get; set; }
         public virtual DbSet<DeviceTrackers> DeviceTrackers { get; set; }
         public virtual DbSet<DeviceUsages> DeviceUsages { get; set; }
@@ -109,6 +111,7 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
         public virtual DbSet<Ffcorridors> Ffcorridors { get; set; }
         public virtual DbSet<FfcounterCameraHcs> FfcounterCameraHcs { get; set; }
         public virtual DbSet<FfpageAccesses> FfpageAccesses { get; set; }
+        public virtual DbSet<PageAccesses> PageAccesses { get; set; }
         public virtual DbSet<FfreportSummaryDailies> FfreportSummaryDailies { get; set; }
         public virtual DbSet<Ffservers> Ffservers { get; set; }
         public virtual DbSet<FfuserAccesses> FfuserAccesses { get; set; }
@@ -160,6 +163,7 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
         public virtual DbSet<SiteGroups> SiteGroups { get; set; }
         public virtual DbSet<SiteHealthChecks> SiteHealthChecks { get; set; }
         public virtual DbSet<SiteHourlyDataView> SiteHourlyDataView { get; set; }
+        public virtual DbSet<SiteDiscrepancySummaries> SiteDiscrepancySummaries { get; set; }
         public virtual DbSet<SiteProfileDetails> SiteProfileDetails { get; set; }
         public virtual DbSet<SiteTags> SiteTags { get; set; }
         public virtual DbSet<SupportServicePlans> SupportServicePlans { get; set; }
