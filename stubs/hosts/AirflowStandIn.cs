@@ -116,7 +116,7 @@ namespace Stubs.Hosts
             string dagRunId = (string)context.Request.RouteValues["dagRunId"];
             if (!Runs.TryGetValue(dagId, out var dagRuns) || !dagRuns.TryRemove(dagRunId, out _))
             {
-                await Problem(context, StatusCodes.Status404NotFound, "DAGRun not found", $"DAGRun with DAG ID: '{dagId}' and DagRun ID: '{dagRunId}' not found");
+                await Problem(context, StatusCodes.Status404NotFound, "Not Found", $"DAGRun with DAG ID: '{dagId}' and DagRun ID: '{dagRunId}' not found");
                 return;
             }
             context.Response.StatusCode = StatusCodes.Status204NoContent;
