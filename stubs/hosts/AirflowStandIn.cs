@@ -1,7 +1,8 @@
 // Stands in for Airflow's REST API (no Airflow runs here), at the address of the SystemSettings row AirflowDetails:
 // the DAG runs that the program creates, lists and deletes (POST/GET /api/v1/dags/{dagId}/dagRuns,
 // DELETE /api/v1/dags/{dagId}/dagRuns/{dagRunId}), kept while it runs. Basic sign-in as AIRFLOW_USER/AIRFLOW_PASSWORD
-// (airflow/airflow unless set); a repeated run id of a DAG is refused with 409, as Airflow does. Nothing is executed.
+// (airflow/airflow unless set); a repeated run id or logical date of a DAG is refused with 409, as Airflow 2.2+ does.
+// Nothing is executed.
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
@@ -76,6 +77,12 @@ namespace Stubs.Hosts
                 ["end_date"] = null
             };
             ConcurrentDictionary<string, JObject> dagRuns = Runs.GetOrAdd(dagId, _ => new ConcurrentDictionary<string, JObject>());
+            // Airflow 2.2+ also refuses a second run of the DAG at the same logical date (its isoformat(sep=' ')).
+            if (dagRuns.Values.Any(r => (string)r["logical_date"] == (string)run["logical_date"]))
+            {
+                await Problem(context, StatusCodes.Status409Conflict, "Conflict", $"DAGRun with DAG ID: '{dagId}' and DAGRun logical date: '{logicalDate.ToString("yyyy-MM-dd HH:mm:ss.ffffff+00:00", CultureInfo.InvariantCulture)}' already exists");
+                return;
+            }
             if (!dagRuns.TryAdd(dagRunId, run))
             {
                 await Problem(context, StatusCodes.Status409Conflict, "Conflict", $"DAGRun with DAG ID: '{dagId}' and DAGRun ID: '{dagRunId}' already exists");
@@ -109,7 +116,7 @@ namespace Stubs.Hosts
             string dagRunId = (string)context.Request.RouteValues["dagRunId"];
             if (!Runs.TryGetValue(dagId, out var dagRuns) || !dagRuns.TryRemove(dagRunId, out _))
             {
-                await Problem(context, StatusCodes.Status404NotFound, "DAGRun not found", $"DAGRun with DAG ID: '{dagId}' and DagRun ID: '{dagRunId}' not found");
+                await Problem(context, StatusCodes.Status404NotFound, "Not Found", $"DAGRun with DAG ID: '{dagId}' and DagRun ID: '{dagRunId}' not found");
                 return;
             }
             context.Response.StatusCode = StatusCodes.Status204NoContent;

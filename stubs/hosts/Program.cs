@@ -15,6 +15,7 @@
 // - Cube.js's POST /cubejs-api/v1/load (also /api/v1/load): see CubeJs.cs; cubes are tables of the database "cubejs".
 // - The data retriever's hosts (DataRetrieverHosts.cs): the RetailCam module heartbeat, the GraphQL server over Druid,
 //   the Central Control Panel API's device feature check and the Pinot broker.
+// - The message gateways Novu (/novu/…) and Rocket.Chat (/rocketchat/…): MessageGatewayStandIn.cs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -65,6 +66,7 @@ namespace Stubs.Hosts
                         endpoints.MapPost("/graphql", DataRetrieverHosts.Graphql);
                         endpoints.MapPost("/api/Action/CheckDeviceFeatureCompatibility", DataRetrieverHosts.CheckDeviceFeatureCompatibility);
                         endpoints.MapPost("/query/sql", DataRetrieverHosts.PinotSql);
+                        MessageGatewayStandIn.Map(endpoints);
                     });
                 }));
         }
