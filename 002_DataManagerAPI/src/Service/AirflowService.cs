@@ -161,7 +161,7 @@ namespace DataManagerAPI.Service
             {
                 dag_run_id = syncBookingDetailId
             ,
-                execution_date = bookingSchedule.ScheduleStartDateTimeUTC.AddMinutes(-2).ToString("yyyy-MM-ddTHH:mm:ss." + DateTime.UtcNow.Millisecond.ToString() + "Z")
+                execution_date = bookingSchedule.ScheduleStartDateTimeUTC.AddMinutes(-2).ToString("yyyy-MM-ddTHH:mm:ss." + DateTime.UtcNow.Millisecond.ToString("D3") + "Z")
             ,
                 conf = new TriggerDagConfigPayload { BookingScheduleId = bookingSchedule.BookingId.ToString() }
             };
@@ -176,7 +176,7 @@ namespace DataManagerAPI.Service
             {
                 dag_run_id = checkBookedOccupancyId
             ,
-                execution_date = bookingSchedule.ScheduleStartDateTimeUTC.ToString("yyyy-MM-ddTHH:mm:ss." + DateTime.UtcNow.Millisecond.ToString() + "Z")
+                execution_date = bookingSchedule.ScheduleStartDateTimeUTC.ToString("yyyy-MM-ddTHH:mm:ss." + DateTime.UtcNow.Millisecond.ToString("D3") + "Z")
             ,
                 conf = new TriggerDagConfigPayload { BookingScheduleId = bookingSchedule.BookingId.ToString(), AreaId = bookingSchedule.RoomId }
             };
@@ -197,7 +197,7 @@ namespace DataManagerAPI.Service
             {
                 dag_run_id = checkRoomAvailabilityId
                                 ,
-                execution_date = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss." + DateTime.UtcNow.Millisecond.ToString() + "Z")
+                execution_date = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss." + DateTime.UtcNow.Millisecond.ToString("D3") + "Z")
                                 ,
                 conf = new TriggerDagConfigPayload { AreaId = bookingSchedule.RoomId, EslSerial = bookingSchedule.EslSerial, FfcSerial = bookingSchedule.FfcSerial }
             };

@@ -106,7 +106,7 @@ namespace DataManagerAPI.Service
                             var triggerDagPayload = new TriggerDagPayload
                             {
                                 dag_run_id = dagRunId,
-                                execution_date = bookingStartDatetimeUtc.AddMinutes(-2).ToString($"yyyy-MM-ddTHH:mm:ss.{DateTime.UtcNow.Millisecond}Z"),
+                                execution_date = bookingStartDatetimeUtc.AddMinutes(-2).ToString($"yyyy-MM-ddTHH:mm:ss.{DateTime.UtcNow.Millisecond:D3}Z"),
                                 conf = new TriggerDagConfigPayload
                                 {
                                     BookingScheduleId = bookingSchedules.Id.ToString()
@@ -116,7 +116,7 @@ namespace DataManagerAPI.Service
                             var triggerDagPayload2 = new TriggerDagPayload
                             {
                                 dag_run_id = dagRunId2,
-                                execution_date = bookingStartDatetimeUtc.ToString($"yyyy-MM-ddTHH:mm:ss.{DateTime.UtcNow.Millisecond}Z"),
+                                execution_date = bookingStartDatetimeUtc.ToString($"yyyy-MM-ddTHH:mm:ss.{DateTime.UtcNow.Millisecond:D3}Z"),
                                 conf = new TriggerDagConfigPayload
                                 {
                                     BookingScheduleId = bookingSchedules.Id.ToString(),
@@ -148,7 +148,7 @@ namespace DataManagerAPI.Service
                                 var triggerDagPayload3 = new TriggerDagPayload
                                 {
                                     dag_run_id = dagRunId3,
-                                    execution_date = DateTime.UtcNow.ToString($"yyyy-MM-ddTHH:mm:ss.{DateTime.UtcNow.Millisecond}Z"),
+                                    execution_date = DateTime.UtcNow.ToString($"yyyy-MM-ddTHH:mm:ss.{DateTime.UtcNow.Millisecond:D3}Z"),
                                     conf = new TriggerDagConfigPayload
                                     {
                                         AreaId = bookingSchedules.AreaId,
@@ -302,7 +302,7 @@ namespace DataManagerAPI.Service
                                 var triggerDagPayload = new TriggerDagPayload
                                 {
                                     dag_run_id = dagRunId,
-                                    execution_date = bookingStartDatetimeUtc.AddMinutes(-2).ToString($"yyyy-MM-ddTHH:mm:ss.{DateTime.UtcNow.Millisecond}Z"),
+                                    execution_date = bookingStartDatetimeUtc.AddMinutes(-2).ToString($"yyyy-MM-ddTHH:mm:ss.{DateTime.UtcNow.Millisecond:D3}Z"),
                                     conf = new TriggerDagConfigPayload
                                     {
                                         BookingScheduleId = bookingSchedules.Id.ToString()
@@ -312,7 +312,7 @@ namespace DataManagerAPI.Service
                                 var triggerDagPayload2 = new TriggerDagPayload
                                 {
                                     dag_run_id = dagRunId2,
-                                    execution_date = bookingStartDatetimeUtc.ToString($"yyyy-MM-ddTHH:mm:ss.{DateTime.UtcNow.Millisecond}Z"),
+                                    execution_date = bookingStartDatetimeUtc.ToString($"yyyy-MM-ddTHH:mm:ss.{DateTime.UtcNow.Millisecond:D3}Z"),
                                     conf = new TriggerDagConfigPayload
                                     {
                                         BookingScheduleId = bookingSchedules.Id.ToString(),
@@ -344,7 +344,7 @@ namespace DataManagerAPI.Service
                                     var triggerDagPayload3 = new TriggerDagPayload
                                     {
                                         dag_run_id = dagRunId3,
-                                        execution_date = DateTime.UtcNow.ToString($"yyyy-MM-ddTHH:mm:ss.{DateTime.UtcNow.Millisecond}Z"),
+                                        execution_date = DateTime.UtcNow.ToString($"yyyy-MM-ddTHH:mm:ss.{DateTime.UtcNow.Millisecond:D3}Z"),
                                         conf = new TriggerDagConfigPayload
                                         {
                                             AreaId = bookingSchedules.AreaId,
