@@ -57,6 +57,8 @@ namespace FensaTix.Utility
                 request.AddParameter("application/json", new JObject { ["query"] = query }.ToString(), ParameterType.RequestBody);
                 IRestResponse response = new RestClient(url).Execute(request);
                 JObject answer = string.IsNullOrEmpty(response.Content) ? new JObject() : JObject.Parse(response.Content);
+                // A multi-query answer holds the result in its first "results" entry.
+                answer = answer["results"] is JArray results && results.Count > 0 ? (JObject)results[0] : answer;
                 if ((string)answer["error"] == "Continue wait" && attempt < 30)
                 {
                     Thread.Sleep(1000);

@@ -425,3 +425,54 @@ CREATE TABLE IF NOT EXISTS `site_footfall_counting_dataset` (
 INSERT IGNORE INTO `_measures` (CubeName, MemberName, Aggregation) VALUES
     ('site_area_occupancy_metric_data', 'PSO05_T2', 'max'),
     ('areagroup_occupancy_15minute', 'SSU01', 'avg');
+
+-- Recipient groups, their contacts and actions, and the v9 users (the recipient lists of CentralContactControl).
+CREATE TABLE IF NOT EXISTS `recipient_group_list` (
+    ContactId BIGINT NULL,
+    Name VARCHAR(255) NULL,
+    Email VARCHAR(255) NULL,
+    ContactTypeId BIGINT NULL,
+    ContactType VARCHAR(255) NULL,
+    GroupId BIGINT NULL,
+    GroupTypeId BIGINT NULL,
+    GroupType VARCHAR(255) NULL,
+    EntityType BIGINT NULL,
+    Category BIGINT NULL,
+    CompanyId VARCHAR(64) NULL
+);
+
+CREATE TABLE IF NOT EXISTS `recipient_contact_group` (
+    Id BIGINT NULL,
+    Name VARCHAR(255) NULL,
+    Type BIGINT NULL,
+    IsDeleted INT NULL,
+    EntityType INT NULL,
+    CompanyId VARCHAR(64) NULL,
+    Category INT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `recipient_group_action_log` (
+    ContactGroupId BIGINT NULL,
+    ContactGroupName VARCHAR(255) NULL,
+    CreatedUtcDateTime DATETIME(3) NULL,
+    Message VARCHAR(1024) NULL,
+    CreatedByUserId BIGINT NULL,
+    Username VARCHAR(255) NULL,
+    EntityType BIGINT NULL,
+    EntityTypeId BIGINT NULL
+);
+
+CREATE TABLE IF NOT EXISTS `user_list` (
+    UserId BIGINT NULL,
+    UserName VARCHAR(255) NULL,
+    Name VARCHAR(255) NULL,
+    LastLoginDateTime DATETIME(3) NULL,
+    UserRole VARCHAR(64) NULL,
+    Email VARCHAR(255) NULL,
+    CompanyId BIGINT NULL,
+    CompanyCode VARCHAR(64) NULL,
+    CompanyName VARCHAR(255) NULL,
+    PatchToKCState BIGINT NULL,
+    ResellerId BIGINT NULL,
+    EntityTypeId BIGINT NULL
+);
