@@ -8,6 +8,8 @@ using System.Threading.Tasks;
 using FensaTix.Utility.ViewModel;
 using System.Collections.Generic;
 using FensaTix.Database;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
+using ResponseVM = DataManagerAPI.ViewModels.ResponseVM;
 
 namespace DataManagerAPI.Controllers.v2
 {
