@@ -21,6 +21,8 @@ namespace FensaTix.Database.CentralServerControl
         public virtual DbSet<DeviceWifiSsidDetail> DeviceWifiSsidDetail { get; set; }
         public virtual DbSet<AllServerCompanies> AllServerCompanies { get; set; }
         public virtual DbSet<Ffservers> Ffservers { get; set; }
+        public virtual DbSet<AllServerSiteDailyFootfallData> AllServerSiteDailyFootfallData { get; set; }
+        public virtual DbSet<DevexpressDashboardReportQueries> DevexpressDashboardReportQueries { get; set; }
 
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
         {

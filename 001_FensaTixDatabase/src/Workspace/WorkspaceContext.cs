@@ -17,6 +17,9 @@ namespace FensaTix.Database.Workspace
         {
         }
 
+        public virtual DbSet<SiteVerificationDetails> SiteVerificationDetails { get; set; }
+        public virtual DbSet<SiteVerificationVideoLink> SiteVerificationVideoLink { get; set; }
+        public virtual DbSet<SiteReport> SiteReport { get; set; }
 
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
         {

@@ -13,10 +13,13 @@ using FensaTix.Repository.RetailCamControlPanel;
 using FensaTix.Repository.Workspace;
 using FensaTix.Utility;
 using FensaTix.Utility.ViewModel;
-using Meta.Utility;
 using Meta.Response;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using AccessToken = DataManagerAPI.ViewModels.AccessToken;
+using CSC_AllServerBranchesRepository = FensaTix.Repository.AllServerBranchesRepository;
+using PrestoUtility = DataManagerAPI.Helper.PrestoHelper;
+using SiteVerificationActivityLogsRepository = FensaTix.Repository.DeviceVerificationActivityLogsRepository;
 
 namespace FensaTix.Service
 {
@@ -334,7 +337,7 @@ namespace FensaTix.Service
             // Single quotes in the server guid are doubled so the value stays inside the string
             // literal. The branch id is a long and is appended as a number.
             var query = "select * from hive.default.allserversitedailyfootfalldata_last14d_view where serverguid = '" + _serverGuid?.Replace("'", "''") + "' and BranchId = " + siteId.ToString();
-            FensaTix.Utility.ViewModel.MethodResponse responsePresto = PrestoUtility.QueryPrestoDB(query, true);
+            DataManagerAPI.ViewModels.MethodResponse responsePresto = PrestoUtility.QueryPrestoDB(query, true, false);
 
             // If the query fails or returns an empty message, both counts stay 0. The accuracy and
             // discrepancy are still computed and the report is still saved with those zeros.
@@ -414,7 +417,7 @@ namespace FensaTix.Service
 
                     // Single quotes are escaped here the same way as in the footfall query.
                     var AccuracyQuery = "select * from hive.default.site_accuracy_report_url_view where serverguid = '" + serverGuid?.Replace("'", "''") + "' and branchId = " + SiteId.ToString();
-                    FensaTix.Utility.ViewModel.MethodResponse responseData = PrestoUtility.QueryPrestoDB(AccuracyQuery, true);
+                    DataManagerAPI.ViewModels.MethodResponse responseData = PrestoUtility.QueryPrestoDB(AccuracyQuery, true, false);
 
                     // When the URL query fails or returns nothing, Url stays empty while the
                     // metadata lookup still runs.

@@ -1,12 +1,13 @@
 using FensaTix.DomainObject;
 using FensaTix.DomainObject.ViewModel;
 using FensaTix.TORTELIOEnum;
-using FensaTix.VelbeMex.Validation;
 using FensaTix.Utility;
 using FensaTix.Utility.ViewModel;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
+using MethodResponse = DataManagerAPI.ViewModels.MethodResponse;
+using PrestoUtility = DataManagerAPI.Helper.PrestoHelper;
 
 namespace FensaTix.Service
 {
@@ -63,7 +64,7 @@ namespace FensaTix.Service
                     sql = "select * from " + sqlView + ";";
                     // On a failed query or an empty message the limit stays -1 instead of
                     // throwing.
-                    queryResponse = PrestoUtility.QueryPrestoDB(sql, true);
+                    queryResponse = PrestoUtility.QueryPrestoDB(sql, false, false);
                     if (queryResponse.IsSuccessful && !String.IsNullOrEmpty(queryResponse.Message))
                     {
                         // The message is JSON with the row under "data"; it is re-serialized
@@ -78,7 +79,7 @@ namespace FensaTix.Service
                     queryResponse = new MethodResponse();
                     string sqlView2 = "hive.default.vr_verification_sla_view";
                     sql = "select * from " + sqlView2 + ";";
-                    queryResponse = PrestoUtility.QueryPrestoDB(sql, true);
+                    queryResponse = PrestoUtility.QueryPrestoDB(sql, false, false);
                     if (queryResponse.IsSuccessful && !String.IsNullOrEmpty(queryResponse.Message))
                     {
                         var dataRow = JObject.Parse(queryResponse.Message)["data"]
@@ -105,7 +106,7 @@ namespace FensaTix.Service
                     MethodResponse queryResponse = new MethodResponse();
                     string sqlView = "hive.default.vr_verification_sla_view";
                     sql = "select * from " + sqlView + ";";
-                    queryResponse = PrestoUtility.QueryPrestoDB(sql, true);
+                    queryResponse = PrestoUtility.QueryPrestoDB(sql, false, false);
                     if (queryResponse.IsSuccessful && !String.IsNullOrEmpty(queryResponse.Message))
                     {
                         var dataRow = JObject.Parse(queryResponse.Message)["data"]
@@ -118,7 +119,7 @@ namespace FensaTix.Service
                     MethodResponse queryResponse2 = new MethodResponse();
                     string sqlView2 = "hive.default.vr_verification_sla_view";
                     sql = "select * from " + sqlView2 + ";";
-                    queryResponse2 = PrestoUtility.QueryPrestoDB(sql, true);
+                    queryResponse2 = PrestoUtility.QueryPrestoDB(sql, false, false);
 
                     if (queryResponse2.IsSuccessful && !String.IsNullOrEmpty(queryResponse2.Message))
                     {
