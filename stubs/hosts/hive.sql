@@ -12,11 +12,12 @@ CREATE TABLE IF NOT EXISTS `vr_verification_sla_view` (
     `vr33` BIGINT NOT NULL
 );
 
--- The last 14 days of each site's in (pfc01) and out (pfc02) counts.
+-- The last 14 days of each site's in (pfc01) and out (pfc02) counts; the day is text ('yyyy-MM-dd HH:mm:ss'), as the
+-- Presto client (PrestoClient 0.351) reads no date or timestamp column.
 CREATE TABLE IF NOT EXISTS `allserversitedailyfootfalldata_last14d_view` (
     `serverguid` VARCHAR(255) NULL,
     `branchid` BIGINT NOT NULL,
-    `valuedatetime` DATETIME NOT NULL,
+    `valuedatetime` VARCHAR(32) NOT NULL,
     `pfc01` DOUBLE NOT NULL,
     `pfc02` DOUBLE NOT NULL
 );
