@@ -51,7 +51,7 @@ namespace DataManagerAPI.Helpers
         /// <summary>
         /// A Unix timestamp (seconds) as a UTC time.
         /// </summary>
-        public static DateTime ConvertToDateTime(long timestamp)
+        public static DateTime ConvertToDateTime(this long timestamp)
         {
             return DateTimeOffset.FromUnixTimeSeconds(timestamp).UtcDateTime;
         }

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.ViewModels;
 using FensaTix.DomainObject.ViewModel;
+using VelbeMex.Enums;
 using FensaTix.Service;
 
 namespace DataManagerAPI.Service

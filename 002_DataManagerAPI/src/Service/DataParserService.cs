@@ -1,6 +1,7 @@
 using DataManagerAPI.Helpers;
 using DataManagerAPI.ViewModels;
 using FensaTix.DomainObject.ViewModel;
+using VelbeMex.Enums;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -168,7 +168,7 @@ namespace DataManagerAPI.Service
 
                     // The window covers the whole trip, not this stop. As a result, every stop of
                     // a trip gets the same FC sums.
-                    var fc012 = busCountingDatas.Where(w => w.BranchId == busSiteID.BranchId && w.LocalDateTime >= thisTripStartTime && w.LocalDateTime < thisTripEndTime).ToList();
+                    var fc012 = busCountingDatas.Where(w => w.BranchId == busSiteID.BranchId.ToString() && w.LocalDateTime >= thisTripStartTime && w.LocalDateTime < thisTripEndTime).ToList();
                     var dbBusTicketSalesData = dbBusTicketSalesDatas.Where(w => w.BusStationId == busStation.BusStationId).ToList();
 
                     gpsInfo.BusId = busSiteID.BusId.ToString().ToUpper();

@@ -19,6 +19,25 @@ namespace DataManagerAPI.Service
     {
         private readonly RetailCamControlPanelContext retailCamControlPanelContext;
         private readonly QueryDataService queryDataService;
+        private readonly MinIOService minIOService = new MinIOService();
+        private FensaTix.Service.SiteService _siteService;
+
+        /// <summary>
+        /// The Druid data type DataRetrieverMain gathers (DruidDataTypeEnum; BusData the bus counting rows).
+        /// </summary>
+        public int DruidDataType { get; set; }
+
+        /// <summary>
+        /// Created on first access and reused for the lifetime of this instance.
+        /// </summary>
+        public FensaTix.Service.SiteService SiteService
+        {
+            get
+            {
+                if (_siteService == null) _siteService = new FensaTix.Service.SiteService();
+                return _siteService;
+            }
+        }
 
         public DataRetrieverService(RetailCamControlPanelContext retailCamControlPanelContext)
         {

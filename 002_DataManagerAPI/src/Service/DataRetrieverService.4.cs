@@ -1,20 +1,12 @@
-using CCTVAppServer.Repository;
-using CoreObject.Request;
-using DataManagerAPI.Attributes;
 using DataManagerAPI.Controllers;
 using DataManagerAPI.Databases.RetailCamControlPanel;
-using DataManagerAPI.Exceptionss;
+using DataManagerAPI.EnumItem;
 using DataManagerAPI.Helpers;
-using DataManagerAPI.Middlewares;
 using DataManagerAPI.Models;
-using DataManagerAPI.Request;
 using DataManagerAPI.Service;
-using DataManagerAPI.Services.Interfaces;
 using DataManagerAPI.ViewModels;
 using DomainObject;
-using DomainObject.Const;
-using Enum;
-using FFCEnum;
+using FensaTix.TORTELIOEnum;
 using FensaTix.Service;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Hosting;
@@ -24,12 +16,8 @@ using Microsoft.EntityFrameworkCore;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NodaTime;
-using Presto;
 using QRCoder;
-using Repository.Base;
 using RestSharp;
-using Service;
-using Service.Helpers;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -87,7 +75,7 @@ namespace DataManagerAPI.Service
             // At this point, the serials in healthCheckData are configured for Site Entrance usage.
 
             var allocatedSerials = queryDataService
-                .GetAreaCameraLinkageViewWhere(w => w.AreaType == (int)EAreaType.SiteEntrance && w.CameraSerial != null 
+                .GetAreaCameraLinkageViewWhere(w => w.AreaType == (int)AreaType.SiteEntrance && w.CameraSerial != null 
                     && branchIds.Contains(w.BranchId))
                 .Select(s => s.CameraSerial).ToList();
 

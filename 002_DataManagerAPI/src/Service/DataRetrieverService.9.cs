@@ -37,7 +37,7 @@ namespace DataManagerAPI.Service
 
                 // For any other data type DataRetrieved stays false, and the result is "Data
                 // Retrieving Failed."
-                if (DruidDataType == (int)RetailCamControl.DruidDataType.Bus)
+                if (DruidDataType == (int)DruidDataTypeEnum.BusData)
                 {
                     List<BusGPSData> BusGPSDatas = new List<BusGPSData>();
                     List<BusCountingData> BusCountingDatas = new List<BusCountingData>();
@@ -130,8 +130,8 @@ namespace DataManagerAPI.Service
                                 {
                                     ThisTripAreaCumulativeCount.Add(new TripAreaCumulativeCount()
                                     {
-                                        AreaID = area.AreaId,
-                                        AreaCumulativeOccupancyForThisBusTrip = 0
+                                        AreaId = area.Id,
+                                        CumulativeCount = 0
                                     });
                                 });
                             }
@@ -220,7 +220,7 @@ namespace DataManagerAPI.Service
                                 // Both bounds are inclusive, so a row stamped exactly at the
                                 // leaving time is counted. Rows are matched by branch, so every
                                 // area of the bus's branch produces its own row.
-                                List<BusCountingData> eachBusCountingDataLists = BusCountingDatas.Where(w => w.BranchId == busSiteID.BranchId && w.LocalDateTime >= actualArrivingTime && w.LocalDateTime <= actualLeavingTime).ToList();
+                                List<BusCountingData> eachBusCountingDataLists = BusCountingDatas.Where(w => w.BranchId == busSiteID.BranchId.ToString() && w.LocalDateTime >= actualArrivingTime && w.LocalDateTime <= actualLeavingTime).ToList();
                                 //check existing data first inside interval
 
                                 if (eachBusCountingDataLists.Count > 0)
@@ -311,7 +311,7 @@ namespace DataManagerAPI.Service
                     //Upload to minio
                     int ExportDataType = DruidDataType;
 
-                    if (ExportDataType == (int)RetailCamControl.DruidDataType.Bus)
+                    if (ExportDataType == (int)DruidDataTypeEnum.BusData)
                     {
                         if (AreaLevelBusDataCombined.Count() > 0)
                         {
@@ -364,7 +364,7 @@ namespace DataManagerAPI.Service
                                         try
                                         {
                                             var fileContent = File.ReadAllBytes(filepath);
-                                            var bucket = DataManagerAPI.Helpers.VariableExtension.GetEnumDescription(DataManagerAPI.EnumItem.MinIOBucketName.bus_counting);
+                                            var bucket = LoggingManagers.Helper.VariableExtension.GetEnumDescription(DataManagerAPI.EnumItem.MinIOBucketName.bus_counting);
                                             var objectName = ThisCompanyToProcess.CompanyId.ToString() + "/" + filename;
 
                                             //upload file to given bucket

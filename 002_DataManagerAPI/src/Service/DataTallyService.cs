@@ -1,6 +1,5 @@
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.Helpers;
-using DataManagerAPI.Settings;
 using DataManagerAPI.ViewModels;
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Http;
@@ -206,7 +205,7 @@ namespace DataManagerAPI.Service
                  */
                 var allareaIdListOfSpecifiedBranch = retailCamControlPanelContext
                     .Ffareas
-                    .Where(w => branchIdList_with_areagroup.Contains(w.BranchId) && w.AreaType == (long)Enum_FFarea_types.Site_Entrance_Area && w.IsDeleted == false)
+                    .Where(w => branchIdList_with_areagroup.Contains(w.BranchId) && w.AreaType == (long)EnumItem.AreaType.SiteEntrance && w.IsDeleted == false)
                     .Select(s => s.Id)
                     .ToList();
 

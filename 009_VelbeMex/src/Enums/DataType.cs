@@ -1,10 +1,11 @@
 namespace VelbeMex.Enums
 {
     /// <summary>
-    /// Values start at 2; 1 is not a member of this type.
+    /// The kinds of data a file brings in.
     /// </summary>
     public enum DataType
     {
+        SiteInOutData = 1,
         SalesData = 2,
         CompanyData = 3,
     }

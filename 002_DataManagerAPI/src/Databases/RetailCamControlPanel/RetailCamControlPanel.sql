@@ -395,6 +395,9 @@ CREATE TABLE IF NOT EXISTS `BranchCurrentLocalTimeInfo` (
     `CurrentLocalTime` DATETIME(6) NULL,
     `CurrentUtcTime` DATETIME(6) NULL,
     `CompletedValueTimestamp` DATETIME(6) NULL,
+    `CompletedDay` INT NOT NULL DEFAULT 0,
+    `LastHourEndTime` DATETIME(6) NULL,
+    `EndTime` VARCHAR(32) NULL,
     PRIMARY KEY (`BranchId`)
 );
 

@@ -33,6 +33,7 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
         public virtual DbSet<AreaCameraLinkageView> AreaCameraLinkageView { get; set; }
         public virtual DbSet<AreaCameraLinks> AreaCameraLinks { get; set; }
         public virtual DbSet<AreaConfigurationSettings> AreaConfigurationSettings { get; set; }
+        public virtual DbSet<AreaStaffHours> AreaStaffHours { get; set; }
         public virtual DbSet<AreaGroupTypeView> AreaGroupTypeView { get; set; }
         public virtual DbSet<AreaGroupTypes> AreaGroupTypes { get; set; }
         public virtual DbSet<AreaGroupView> AreaGroupView { get; set; }

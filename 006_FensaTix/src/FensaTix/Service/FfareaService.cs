@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using VelbeMex.ViewModel;
@@ -40,6 +41,43 @@ namespace FensaTix.Service
             }
             response.Message = "Area can be deleted";
             response.Data = new { area.Id, area.Name };
+            return response;
+        }
+
+        /// <summary>
+        /// Stores the staff hours of each area and day (a day already held is replaced): 404 with the unknown area
+        /// ids, storing nothing, when an area does not stand; else 200 with the number of rows stored.
+        /// </summary>
+        public ApiResponse ImportAreaStaffHours(List<AreaStaffHours> areaStaffHourList, string aTokenString)
+        {
+            ApiResponse response = new ApiResponse();
+            using var db = new RetailCamControlPanelContext();
+            var areaIds = areaStaffHourList.Select(s => s.AreaId).Distinct().ToList();
+            var knownAreaIds = db.Ffareas.Where(w => areaIds.Contains(w.Id) && !w.IsDeleted).Select(s => s.Id).ToList();
+            var unknownAreaIds = areaIds.Except(knownAreaIds).ToList();
+            if (unknownAreaIds.Count > 0)
+            {
+                response.Status = 404;
+                response.Message = "Area not found";
+                response.Data = unknownAreaIds;
+                return response;
+            }
+            foreach (var item in areaStaffHourList)
+            {
+                var date = item.Date.Date;
+                var row = db.AreaStaffHours.FirstOrDefault(f => f.AreaId == item.AreaId && f.Date == date);
+                if (row == null)
+                {
+                    db.AreaStaffHours.Add(new AreaStaffHours { AreaId = item.AreaId, Date = date, StaffHours = item.StaffHours });
+                }
+                else
+                {
+                    row.StaffHours = item.StaffHours;
+                }
+            }
+            db.SaveChanges();
+            response.Message = "Staff hours imported";
+            response.Data = areaStaffHourList.Count;
             return response;
         }
     }
