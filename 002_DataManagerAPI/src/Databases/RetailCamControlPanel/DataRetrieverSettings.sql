@@ -10,3 +10,9 @@ WHERE NOT EXISTS (SELECT 1 FROM SystemSettings WHERE SettingName = 'GraphqlServe
 INSERT INTO SystemSettings (SettingName, SettingValue)
 SELECT 'GraphqlServerURL_Local', 'http://localhost:8901/graphql' FROM DUAL
 WHERE NOT EXISTS (SELECT 1 FROM SystemSettings WHERE SettingName = 'GraphqlServerURL_Local');
+
+-- The Kafka server the bus facts and the imported in/out data are produced to (kept on this machine by the producer
+-- stand-in, stubs/lib/KafkaProducerStandIn.cs).
+INSERT INTO SystemSettings (SettingName, SettingValue)
+SELECT 'KafkaServerUrl', 'localhost:9092' FROM DUAL
+WHERE NOT EXISTS (SELECT 1 FROM SystemSettings WHERE SettingName = 'KafkaServerUrl');
