@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using DataManagerAPI.EnumItem;
 using DevExtreme.AspNet.Mvc;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RestSharp;
 
@@ -22,10 +23,10 @@ namespace FensaTix.Utility
         };
 
         /// <summary>
-        /// The rows of the cube with a dimension for each property of T, filtered by the grid's filter; each row has the
-        /// properties' names. totalCount is the number of rows the filter matches.
+        /// The rows of the cube with a dimension for each property of T, filtered by the grid's filter, each as a T
+        /// (its properties filled by name). totalCount is the number of rows the filter matches.
         /// </summary>
-        public static IEnumerable<dynamic> GetData<T>(DataSourceLoadOptions loadOptions, string cube, out int totalCount, string aToken = null)
+        public static IEnumerable<T> GetData<T>(DataSourceLoadOptions loadOptions, string cube, out int totalCount, string aToken = null)
         {
             var query = new JObject
             {
@@ -37,11 +38,39 @@ namespace FensaTix.Utility
                 query["filters"] = new JArray(ToCubeFilter(loadOptions.Filter, cube));
             }
             JObject answer = Load(query);
-            List<JObject> rows = ((JArray)answer["data"]).OfType<JObject>()
-                .Select(row => new JObject(row.Properties().Select(p => new JProperty(p.Name.Substring(p.Name.IndexOf('.') + 1), p.Value))))
+            List<T> rows = ((JArray)answer["data"]).OfType<JObject>()
+                .Select(row => new JObject(row.Properties().Select(p => new JProperty(p.Name.Substring(p.Name.IndexOf('.') + 1), p.Value))).ToObject<T>())
                 .ToList();
             totalCount = (int?)answer["total"] ?? rows.Count;
             return rows;
+        }
+
+        /// <summary>
+        /// Runs a Cube.js query and gives back Cube.js's answer as it came ({"data": [...]} or {"error": "..."}),
+        /// waiting while Cube.js answers that the result is still being built.
+        /// </summary>
+        public static JObject CallApi(CubeQuery query)
+        {
+            string url = TORTELIOUtility.GetProjectURL((int)ProjectURL.CubeJs);
+            var settings = new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore };
+            for (int attempt = 0; ; attempt++)
+            {
+                var request = new RestRequest(Method.POST);
+                request.AddHeader("Authorization", "Bearer " + DataManagerAPI.Helpers.Utility.CubeJSByPassToken);
+                request.AddParameter("application/json", JsonConvert.SerializeObject(new { query }, settings), ParameterType.RequestBody);
+                IRestResponse response = new RestClient(url).Execute(request);
+                if (string.IsNullOrEmpty(response.Content))
+                {
+                    throw new Exception($"Cube.js query failed: {(int)response.StatusCode} {response.ErrorMessage}");
+                }
+                JObject answer = JObject.Parse(response.Content);
+                if ((string)answer["error"] == "Continue wait" && attempt < 30)
+                {
+                    Thread.Sleep(1000);
+                    continue;
+                }
+                return answer;
+            }
         }
 
         /// <summary>

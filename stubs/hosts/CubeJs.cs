@@ -82,6 +82,12 @@ namespace Stubs.Hosts
                         results.Add(Run(connection, one, range));
                     }
                 }
+                // A single query posted without queryType "multi" is answered by its one result set, as Cube.js does.
+                if (!compare && query is JObject && (string)body["queryType"] != "multi")
+                {
+                    await context.Response.WriteAsync(results[0].ToString(Formatting.None));
+                    return;
+                }
                 await context.Response.WriteAsync(new JObject
                 {
                     ["queryType"] = compare ? "compareDateRangeQuery" : "regularQuery",

@@ -425,3 +425,48 @@ CREATE TABLE IF NOT EXISTS `site_footfall_counting_dataset` (
 INSERT IGNORE INTO `_measures` (CubeName, MemberName, Aggregation) VALUES
     ('site_area_occupancy_metric_data', 'PSO05_T2', 'max'),
     ('areagroup_occupancy_15minute', 'SSU01', 'avg');
+
+-- Billing accounts with their company, financial entity and Odoo partner (Billing, BillingManager).
+CREATE TABLE IF NOT EXISTS `company_billing_address` (
+    BillingAccountId VARCHAR(64) NULL,
+    ServerGuid VARCHAR(255) NULL,
+    CompanyId BIGINT NULL,
+    CompanyName VARCHAR(255) NULL,
+    AccountBalance DOUBLE NULL,
+    IsActive VARCHAR(8) NULL,
+    ActivationDate DATETIME(3) NULL,
+    BillingCycle VARCHAR(32) NULL,
+    PaymentMode VARCHAR(32) NULL,
+    NextBillingDate DATETIME(3) NULL,
+    Currency VARCHAR(8) NULL,
+    TaxCode VARCHAR(32) NULL,
+    FinancialEntityId BIGINT NULL,
+    FinancialEntityName VARCHAR(255) NULL,
+    TaxRate DOUBLE NULL,
+    CurrencyRate DOUBLE NULL,
+    SageReferenceId VARCHAR(64) NULL,
+    OdooPartnerId BIGINT NULL,
+    ResellerId BIGINT NULL,
+    LastStatementDate DATETIME(3) NULL
+);
+
+-- The Odoo price list of each partner, per product and currency (Cube.GetBasicPricingList).
+CREATE TABLE IF NOT EXISTS `odoo_pricing_setting_rule_3` (
+    PartnerName VARCHAR(255) NULL,
+    OdooPartnerId BIGINT NULL,
+    SageAccountRef VARCHAR(64) NULL,
+    ProductTemplateId BIGINT NULL,
+    ProductTemplateName VARCHAR(255) NULL,
+    ProductId BIGINT NULL,
+    ProductName VARCHAR(255) NULL,
+    CurrencyName VARCHAR(8) NULL,
+    Price DOUBLE NULL
+);
+
+-- The devices each Odoo partner bought, by Sage reference (BillingManager.GetOdooSagePurchasedDevice).
+CREATE TABLE IF NOT EXISTS `odoo_sage_purchased_device` (
+    SageReferenceId VARCHAR(64) NULL,
+    CompanySerial VARCHAR(255) NULL,
+    PurchaseDate DATETIME(3) NULL,
+    OdooPartnerId BIGINT NULL
+);

@@ -17,6 +17,15 @@ namespace FensaTix.Database.Billing
         {
         }
 
+        public virtual DbSet<UsageDetails> UsageDetails { get; set; }
+        public virtual DbSet<BillingAccounts> BillingAccounts { get; set; }
+        public virtual DbSet<Plans> Plans { get; set; }
+        public virtual DbSet<SubscriptionDetails> SubscriptionDetails { get; set; }
+        public virtual DbSet<FinancialEntities> FinancialEntities { get; set; }
+        public virtual DbSet<FinancialEntitySiteLinks> FinancialEntitySiteLinks { get; set; }
+        public virtual DbSet<Transactions> Transactions { get; set; }
+        public virtual DbSet<BillingSummaries> BillingSummaries { get; set; }
+        public virtual DbSet<Credits> Credits { get; set; }
 
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
         {

@@ -26,4 +26,12 @@ namespace FensaTix.TORTELIOEnum
     {
         Device = 1,
     }
+
+    /// <summary>
+    /// The logs of the Sage service (its /Log route) that billing activity goes to.
+    /// </summary>
+    public enum LogType
+    {
+        SageSync = 1,
+    }
 }

@@ -21,5 +21,17 @@ namespace VelbeMex.Enums
 
         [Description("Credit Purchase")]
         CREDIT_PURCHASE = 5,
+
+        // How an account pays (BillingManager.GenerateReferenceName, from the account's PaymentMode).
+        [Description("Prepaid")]
+        Prepaid = 6,
+        [Description("Postpaid")]
+        Postpaid = 7,
+        [Description("Direct Sales Prepaid")]
+        Direct_Sales_Prepaid = 8,
+        [Description("Direct Sales Postpaid")]
+        Direct_Sales_Postpaid = 9,
+        [Description("Trial")]
+        Trial = 10,
     }
 }

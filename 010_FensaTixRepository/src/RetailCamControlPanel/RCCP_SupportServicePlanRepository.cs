@@ -7,5 +7,9 @@ namespace FensaTix.Repository.RetailCamControlPanel
     /// </summary>
     public class RCCP_SupportServicePlanRepository : Repository<RetailCamControlPanelContext, SupportServicePlans>
     {
+        public SupportServicePlans GetById(long id)
+        {
+            return GetOne(w => w.Id == id);
+        }
     }
 }

@@ -1371,6 +1371,7 @@ CREATE TABLE IF NOT EXISTS `SupportServicePlans` (
     `Id` BIGINT NOT NULL AUTO_INCREMENT,
     `ServerGuid` VARCHAR(255) NULL,
     `CompanyId` BIGINT NOT NULL,
+    `Name` VARCHAR(255) NULL,
     `BasePlanId` BIGINT NOT NULL,
     PRIMARY KEY (`Id`)
 );

@@ -34,7 +34,7 @@ namespace DataManagerAPI.v3.Controllers
             try
             {
 
-                var billing = new FensaTix.v3.Domain.Objects.Billing(gbilling.billingAccountId, EntityType.Billing);
+                var billing = new FensaTix.v3.Domain.Objects.Billing(gbilling.billingAccountId, EntityType.BillingAccount);
                 return Ok(_billingManager.GenerateBillingSummary(billing, gbilling.startDate, gbilling.endDate, gbilling.isActual));
             }
             catch (TORTELIOException nfex)
@@ -50,7 +50,7 @@ namespace DataManagerAPI.v3.Controllers
         {
             try
             {
-                var billing = new FensaTix.v3.Domain.Objects.Billing(transaction.billingAccountId, EntityType.Billing);
+                var billing = new FensaTix.v3.Domain.Objects.Billing(transaction.billingAccountId, EntityType.BillingAccount);
                 return Ok(_billingManager.AddTransaction(transaction.transactionType, billing, transaction.PaymentAmount, transaction.Description, transaction.Reference));
             }
             catch (TORTELIOException nfex)
@@ -66,7 +66,7 @@ namespace DataManagerAPI.v3.Controllers
         {
             try
             {
-                var billing = new FensaTix.v3.Domain.Objects.Billing(statement.billingAccountId, EntityType.Billing);
+                var billing = new FensaTix.v3.Domain.Objects.Billing(statement.billingAccountId, EntityType.BillingAccount);
                 return Ok(_billingManager.GenerateStatement(billing, statement.StartDate, statement.EndDate));
             }
             catch (TORTELIOException nfex)

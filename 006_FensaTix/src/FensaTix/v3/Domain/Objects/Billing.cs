@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using FensaTix.v3.Domain.Objects;
 using FensaTix.Utility;
 using DevExtreme.AspNet.Mvc;
-using MetaEnum = FensaTix.v3.Utility.MetaEnum;
-using FFCEnum = FensaTix.v3.Utility.FFCEnum;
 using Newtonsoft.Json;
 using VelbeMex.Enums;
+using VelbeMex.ViewModel;
 
 namespace FensaTix.v3.Domain.Objects
 {
@@ -42,7 +41,9 @@ namespace FensaTix.v3.Domain.Objects
         {
             List<object> filters = new List<object>();
 
-            if (EntityType == EntityType.Hardware)
+            // A billing account id (the controller's EntityType.BillingAccount) is matched against BillingAccountId;
+            // compared with a member named Hardware that no caller passes, it fell through to OdooPartnerId.
+            if (EntityType == EntityType.BillingAccount)
             {
                 filters.Add(new And<String, String, List<String>>("company_billing_address.BillingAccountId", "equals", new List<String>() { EntityId.ToString() }));
             }
@@ -51,7 +52,7 @@ namespace FensaTix.v3.Domain.Objects
                 // Company IDs are matched against the FinancialEntityId column, not CompanyId.
                 filters.Add(new And<String, String, List<String>>("company_billing_address.FinancialEntityId", "equals", new List<String>() { EntityId.ToString() }));
             }
-            else if (EntityType == EntityType.Reseller)
+            else if (EntityType == EntityType.ResellerCompany)
             {
                 filters.Add(new And<String, String, List<String>>("company_billing_address.ResellerId", "equals", new List<String>() { EntityId.ToString() }));
             }

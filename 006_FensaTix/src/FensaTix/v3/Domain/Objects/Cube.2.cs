@@ -3,7 +3,6 @@ using FensaTix.TORTELIOEnum;
 using VelbeMex;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Telegram.Bot;
 using System;
 using System.Collections.Generic;
 using System.Web;

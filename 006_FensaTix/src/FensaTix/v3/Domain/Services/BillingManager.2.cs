@@ -5,7 +5,6 @@ using FensaTix.Repository.RetailCamControlPanel;
 using FensaTix.Utility;
 using FensaTix.Repository;
 using AutoMapper;
-using Telegram.Bot;
 using FensaTix.Database.Billing;
 using FensaTix.v3.Domain.Objects;
 using VelbeMex.ViewModel;
@@ -17,7 +16,7 @@ using DataManagerAPI.Databases.RetailCamControlPanel;
 
 namespace FensaTix.v3.Domain.Services
 {
-    public class BillingManager
+    public partial class BillingManager
     {
 
         #region Private variable
@@ -113,10 +112,10 @@ namespace FensaTix.v3.Domain.Services
         {
             switch (cycleType)
             {
-                case BillingCycleType.Yearly:
+                case BillingCycleType.ANNUALLY:
                     return startDate.AddYears(1).AddDays(1); // Add 1 day to include the last day of the cycle
 
-                case BillingCycleType.Quarterly:
+                case BillingCycleType.QUARTERLY:
                     return startDate.AddMonths(3).AddDays(1); // Add 1 day to include the last day of the cycle
 
                 default:
@@ -130,10 +129,10 @@ namespace FensaTix.v3.Domain.Services
         {
             switch (cycleType)
             {
-                case BillingCycleType.Yearly:
+                case BillingCycleType.ANNUALLY:
                     return SplitIntoBillingCyclesByYear(dateRange, billingType);
 
-                case BillingCycleType.Quarterly:
+                case BillingCycleType.QUARTERLY:
                     return SplitIntoBillingCyclesByQuarter(dateRange, billingType);
 
                 default:
@@ -327,11 +326,11 @@ namespace FensaTix.v3.Domain.Services
 
                     // A postpaid bill that is neither estimated nor actual falls back to the same
                     // "-INV" form as the default case.
-                    if (estimated == EstimatedEnum.Estimated)
+                    if (estimated == EstimatedEnum.ESTIMATED)
                     {
                         refName = billing.SageReferenceId + "-PF" + Counter.ToString("D6");
                     }
-                    else if (estimated == EstimatedEnum.Actual)
+                    else if (estimated == EstimatedEnum.ACTUAL)
                     {
                         refName = billing.SageReferenceId + "-AF" + Counter.ToString("D6");
                     }
@@ -523,7 +522,7 @@ namespace FensaTix.v3.Domain.Services
         private void Log(BillingActivityLogVM logVM)
         {
             // The URL is built on first use and reused after that.
-            if (logUrl.IsNullOrEmpty()) logUrl = $"{TORTELIOUtility.GetProjectURL((int)TORTELIOEnum.Project.SageAPI)}/Log?logType={(int)TORTELIOEnum.LogType.SageSync}";
+            if (logUrl.IsNullOrEmpty()) logUrl = $"{TORTELIOUtility.GetProjectURL((int)DataManagerAPI.EnumItem.ProjectURL.Sage)}/Log?logType={(int)TORTELIOEnum.LogType.SageSync}";
             TORTELIOUtility.PostUsingAPICall<object>(logUrl, logVM);
         }
 

@@ -2,16 +2,10 @@ using FensaTix.Database.Billing;
 using FensaTix.Database.ResellerPortal;
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using FensaTix.Repository.Billing;
-using FensaTix.Repository.ControlPanel;
-using FensaTix.Repository.FensaTix_Cloud;
-using FensaTix.Repository.GeneralDataManagement;
 using FensaTix.Repository.ResellerPortal;
 using FensaTix.Repository.RetailCamControlPanel;
-using FensaTix.v3.Domain.Utils;
-using FFCException;
 using VelbeMex.Enums;
 using VelbeMex.ViewModel;
-using LinqKit;
 using Microsoft.EntityFrameworkCore.Internal;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
@@ -20,8 +14,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
-using static FensaTix.v3.Domain.Services.CounterRegistrationManager;
-using static FensaTix.v3.Domain.Utils.ModelBinders;
 
 namespace FensaTix.v3.Domain.Services
 {
@@ -212,7 +204,7 @@ namespace FensaTix.v3.Domain.Services
                             _usageDetailRepository.DeleteRange(getUsageDetail);
                         }
 
-                        var getFromIsReseller = VelbeMex.Enums.CustomerPriceType.EndUser;
+                        var getFromIsReseller = VelbeMex.Enums.CustomerPriceType.EndCustomer;
 
                         if (reseller)
                         {
@@ -222,7 +214,7 @@ namespace FensaTix.v3.Domain.Services
                         #region Estimated
                         // Estimated rows charge every known device for the full requested period,
                         // with no allocation-pair split.
-                        if (usageDetailVM.IsActual == EstimatedEnum.Estimated)
+                        if (usageDetailVM.IsActual == EstimatedEnum.ESTIMATED)
                         {
                             #region Get The List Of Empty Devices no AXS
                             var wantFinancialEntities = _financialEntitiesRepository.GetWhere(s => s.Id.ToString() == billingAccount.EntityId).FirstOrDefault();
@@ -244,7 +236,7 @@ namespace FensaTix.v3.Domain.Services
 
                                 // Reseller accounts skip the unallocated devices and are charged
                                 // only for allocated serials.
-                                if (getFromIsReseller == CustomerPriceType.EndUser)
+                                if (getFromIsReseller == CustomerPriceType.EndCustomer)
                                 {
                                     foreach (var x in unAllocatedDevices)
                                     {
@@ -415,7 +407,7 @@ namespace FensaTix.v3.Domain.Services
                         #endregion
 
                         #region Actual
-                        if (usageDetailVM.IsActual == EstimatedEnum.Actual)
+                        if (usageDetailVM.IsActual == EstimatedEnum.ACTUAL)
                         {
                             // Actual pricing matches the account currency as stored, with no USD
                             // fallback. Estimated pricing falls back to USD.

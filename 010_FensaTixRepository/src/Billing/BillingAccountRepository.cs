@@ -1,0 +1,11 @@
+using FensaTix.Database.Billing;
+
+namespace FensaTix.Repository.Billing
+{
+    /// <summary>
+    /// The billing accounts.
+    /// </summary>
+    public class BillingAccountRepository : Repository<BillingContext, BillingAccounts>
+    {
+    }
+}

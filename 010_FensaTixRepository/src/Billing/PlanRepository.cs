@@ -1,0 +1,11 @@
+using FensaTix.Database.Billing;
+
+namespace FensaTix.Repository.Billing
+{
+    /// <summary>
+    /// The billing plans.
+    /// </summary>
+    public class PlanRepository : Repository<BillingContext, Plans>
+    {
+    }
+}

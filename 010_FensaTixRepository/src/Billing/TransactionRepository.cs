@@ -1,0 +1,11 @@
+using FensaTix.Database.Billing;
+
+namespace FensaTix.Repository.Billing
+{
+    /// <summary>
+    /// The debits and credits of the billing accounts.
+    /// </summary>
+    public class TransactionRepository : Repository<BillingContext, Transactions>
+    {
+    }
+}
