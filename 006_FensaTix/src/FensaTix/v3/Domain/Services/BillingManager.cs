@@ -422,7 +422,8 @@ namespace FensaTix.v3.Domain.Services
                                 int TotalDays = 0;
                                 double totalPrice = 0;
 
-                                var deviceHistories = totalAllocationListData.Where(s => s.CounterCompanySerial == newAllocatedDevice[i]).ToList();
+                                // GeneratePair walks the history in occurrence order; the rows come in storage order, so they are ordered here.
+                                var deviceHistories = totalAllocationListData.Where(s => s.CounterCompanySerial == newAllocatedDevice[i]).OrderBy(s => s.OccuredDateTime).ToList();
 
                                 // Each pair from the device's history becomes its own row, so one
                                 // device can be charged several times over split spans, each
