@@ -148,7 +148,7 @@ namespace Stubs.Hosts
             for (int i = 0; i < reader.FieldCount; i++)
             {
                 string type = reader.GetDataTypeName(i);
-                answer.Columns.Add((reader.GetName(i), PrestoType(type, type == "BIT" || type == "TINYINT" && reader.GetFieldType(i) == typeof(bool) ? "tinyint(1)" : type, "", 38, 10).Replace("varchar()", "varchar")));
+                answer.Columns.Add((ColumnName(reader.GetName(i), i), PrestoType(type, type == "BIT" || type == "TINYINT" && reader.GetFieldType(i) == typeof(bool) ? "tinyint(1)" : type, "", 38, 10).Replace("varchar()", "varchar")));
             }
             while (reader.Read())
             {
@@ -161,6 +161,15 @@ namespace Stubs.Hosts
                 answer.Rows.Add(row);
             }
             return answer;
+        }
+
+        /// <summary>
+        /// Presto names an expression that has no alias "_col" and its position (count(*) → _col0); MariaDB names it by
+        /// its text.
+        /// </summary>
+        private static string ColumnName(string name, int position)
+        {
+            return Regex.IsMatch(name, "^[A-Za-z_][A-Za-z0-9_]*$") ? name : "_col" + position;
         }
 
         private static async Task Statement(HttpContext context)

@@ -3,5 +3,7 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel {
     
     public partial class BusStations {
         public System.Guid Id { get; set; }
+        public long CompanyId { get; set; }
+        public string Name { get; set; }
     }
 }

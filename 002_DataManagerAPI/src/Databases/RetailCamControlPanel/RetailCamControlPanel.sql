@@ -429,6 +429,8 @@ CREATE TABLE IF NOT EXISTS `BusSiteIdView` (
 
 CREATE TABLE IF NOT EXISTS `BusStations` (
     `Id` CHAR(36) NOT NULL,
+    `CompanyId` BIGINT NOT NULL DEFAULT 0,
+    `Name` VARCHAR(255) NULL,
     PRIMARY KEY (`Id`)
 );
 

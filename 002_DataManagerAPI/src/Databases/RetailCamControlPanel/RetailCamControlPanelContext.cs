@@ -200,6 +200,13 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
         public virtual DbSet<VirtualReceptionVisitationPurposes> VirtualReceptionVisitationPurposes { get; set; }
         public virtual DbSet<VisitorCapacities> VisitorCapacities { get; set; }
         public virtual DbSet<WidgetInstances> WidgetInstances { get; set; }
+        public virtual DbSet<Staffs> Staffs { get; set; }
+        public virtual DbSet<ShiftPreferences> ShiftPreferences { get; set; }
+        public virtual DbSet<ShiftWages> ShiftWages { get; set; }
+        public virtual DbSet<StaffRelationLinks> StaffRelationLinks { get; set; }
+        public virtual DbSet<StaffSchedules> StaffSchedules { get; set; }
+        public virtual DbSet<Dashboards> Dashboards { get; set; }
+        public virtual DbSet<DataPreparationJobs> DataPreparationJobs { get; set; }
         public virtual DbSet<WidgetMetricSets> WidgetMetricSets { get; set; }
         public virtual DbSet<WidgetSsiTemplates> WidgetSsiTemplates { get; set; }
         public virtual DbSet<WorkWeekConfigurations> WorkWeekConfigurations { get; set; }

@@ -1,4 +1,5 @@
 using VelbeMex.ViewModel;
+using Service.ViewModel;
 using FensaTix.Domain.Service;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;

@@ -1,6 +1,6 @@
-using TORTELIOModel.DataModel;
 using System;
 using VelbeMex.ViewModel;
+using Service.ViewModel;
 
 namespace FensaTix.Service
 {

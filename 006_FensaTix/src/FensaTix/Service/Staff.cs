@@ -1,7 +1,5 @@
 using System;
 using VelbeMex.ViewModel;
-using TORTELIOModel.DataModel;
-using TORTELIOModel;
 using Microsoft.EntityFrameworkCore;
 
 namespace FensaTix.Service

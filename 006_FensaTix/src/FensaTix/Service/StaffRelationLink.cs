@@ -1,8 +1,7 @@
 using System;
 
 using VelbeMex.ViewModel;
-using TORTELIOModel.DataModel;
-using TORTELIOModel;
+using Service.ViewModel;
 using Microsoft.EntityFrameworkCore;
 
 namespace FensaTix.Service

@@ -1,0 +1,11 @@
+using DataManagerAPI.Databases.RetailCamControlPanel;
+
+namespace FensaTix.Repository
+{
+    /// <summary>
+    /// The dashboard templates and instances.
+    /// </summary>
+    public class DashboardsRepository : Repository<RetailCamControlPanelContext, Dashboards>
+    {
+    }
+}
