@@ -223,7 +223,7 @@ namespace DataManagerAPI.Tests
                 using (var db = new RetailCamControlPanelContext())
                 {
                     Assert.Single(db.ShiftPreferences.Where(w => w.CompanyId == companyId));
-                    Assert.Equal(12.5f, db.ShiftWages.Single(w => w.CompanyId == companyId).Wage);
+                    Assert.Equal(12.5, db.ShiftWages.Single(w => w.CompanyId == companyId).Wage);
                     Assert.Single(db.StaffRelationLinks.Where(w => w.CompanyId == companyId));
                 }
                 Ok(Send(HttpMethod.Delete, "ShiftPreference", preference));

@@ -29,7 +29,7 @@ CREATE TABLE IF NOT EXISTS `ShiftWages` (
     `GranularityType` INT NOT NULL,
     `GranularityID` VARCHAR(255) NULL,
     `SolutionId` INT NOT NULL,
-    `Wage` FLOAT NOT NULL,
+    `Wage` DOUBLE NOT NULL,
     `WageType` INT NOT NULL,
     `ShiftID` VARCHAR(255) NULL,
     PRIMARY KEY (`Id`)

@@ -8,7 +8,7 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel {
         public int GranularityType { get; set; }
         public string GranularityID { get; set; }
         public int SolutionId { get; set; }
-        public float Wage { get; set; }
+        public double Wage { get; set; }
         public int WageType { get; set; }
         public string ShiftID { get; set; }
     }
