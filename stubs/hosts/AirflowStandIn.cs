@@ -18,7 +18,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Stubs.Hosts
 {
-    public static class AirflowStandIn
+    public static partial class AirflowStandIn
     {
         // DAG id -> run id -> run
         private static readonly ConcurrentDictionary<string, ConcurrentDictionary<string, JObject>> Runs =
@@ -29,6 +29,7 @@ namespace Stubs.Hosts
             endpoints.MapPost("/api/v1/dags/{dagId}/dagRuns", CreateRun);
             endpoints.MapGet("/api/v1/dags/{dagId}/dagRuns", ListRuns);
             endpoints.MapDelete("/api/v1/dags/{dagId}/dagRuns/{dagRunId}", DeleteRun);
+            MapDags(endpoints);
         }
 
         private static async Task CreateRun(HttpContext context)

@@ -17,7 +17,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Stubs.Hosts
 {
-    public static class ThingsBoardHost
+    public static partial class ThingsBoardHost
     {
         private const string Prefix = "/thingsboard/api/";
 
@@ -46,6 +46,7 @@ namespace Stubs.Hosts
             endpoints.MapPost(Prefix + "relation", SaveRelation);
             endpoints.MapGet(Prefix + "relations", FindRelations);
             endpoints.MapDelete(Prefix + "relations", DeleteRelations);
+            MapRuleChains(endpoints);
         }
 
         private static Task Answer(HttpContext context, int status, object body)

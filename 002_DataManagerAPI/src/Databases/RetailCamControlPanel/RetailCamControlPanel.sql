@@ -1286,6 +1286,7 @@ CREATE TABLE IF NOT EXISTS `Rules` (
     `CompanyId` BIGINT NOT NULL,
     `IsActive` TINYINT(1) NOT NULL,
     `Params` LONGTEXT NULL,
+    `RuleType` INT NOT NULL DEFAULT 0,
     PRIMARY KEY (`Id`)
 );
 

@@ -211,6 +211,7 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
         public virtual DbSet<Events> Events { get; set; }
         public virtual DbSet<EventTypes> EventTypes { get; set; }
         public virtual DbSet<MessageJobs> MessageJobs { get; set; }
+        public virtual DbSet<MessageTemplates> MessageTemplates { get; set; }
 
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
         {

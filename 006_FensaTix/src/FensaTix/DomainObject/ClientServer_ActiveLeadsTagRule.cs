@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using FensaTix.Constant;
 using DataManagerAPI.Databases.RetailCamControlPanel;
-using FensaTix.HttpService;
 using FensaTix.Repository;
 using FensaTix.Service;
 using FensaTix.Utility;

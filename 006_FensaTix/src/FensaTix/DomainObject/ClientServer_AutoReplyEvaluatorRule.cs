@@ -3,8 +3,6 @@ using FensaTix.Service;
 using FensaTix.Utility;
 using System;
 using System.Collections.Generic;
-using LogServerProxy = LoggingModule.ProxyClient;
-using LogClientLib = LoggingModule.ClientLibrary;
 
 namespace FensaTix.DomainObject
 {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using FensaTix.Service;
 using FensaTix.Utility;
-using LogServerProxy = LoggingModule.ProxyClient;
-using LogClientLib = LoggingModule.ClientLibrary;
 
 namespace FensaTix.DomainObject
 {

@@ -13,7 +13,7 @@ namespace FensaTix.DomainObject
         /// </summary>
         protected string DeviceWifiCountingActivationProcessingRuleTemplate { get; set; } = "device_wifi_counting_activation_processing_rule_template";
 
-        public ClientServer_DeviceWifiCountingActivationProcessingRule(Database.RetailCamControlPanel.Rules ruleEntity) : base(ruleEntity)
+        public ClientServer_DeviceWifiCountingActivationProcessingRule(DataManagerAPI.Databases.RetailCamControlPanel.Rules ruleEntity) : base(ruleEntity)
         {
             try
             {

@@ -13,7 +13,7 @@ namespace FensaTix.DomainObject
         /// </summary>
         protected string DeviceWifiModuleActivationProcessingRuleTemplate { get; set; } = "device_wifi_module_activation_processing_rule_template";
 
-        public ClientServer_DeviceWifiModuleActivationProcessingRule(Database.RetailCamControlPanel.Rules ruleEntity) : base(ruleEntity)
+        public ClientServer_DeviceWifiModuleActivationProcessingRule(DataManagerAPI.Databases.RetailCamControlPanel.Rules ruleEntity) : base(ruleEntity)
         {
             try
             {

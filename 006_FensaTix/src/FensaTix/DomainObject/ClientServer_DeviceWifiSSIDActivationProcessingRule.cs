@@ -13,7 +13,7 @@ namespace FensaTix.DomainObject
         /// </summary>
         protected string DeviceWifiSSIDActivationProcessingRuleTemplate { get; set; } = "device_wifi_ssid_activation_processing_rule_template";
 
-        public ClientServer_DeviceWifiSSIDActivationProcessingRule(Database.RetailCamControlPanel.Rules ruleEntity) : base(ruleEntity)
+        public ClientServer_DeviceWifiSSIDActivationProcessingRule(DataManagerAPI.Databases.RetailCamControlPanel.Rules ruleEntity) : base(ruleEntity)
         {
             try
             {

@@ -1,0 +1,11 @@
+using DataManagerAPI.Databases.RetailCamControlPanel;
+
+namespace FensaTix.Repository
+{
+    /// <summary>
+    /// The rules of the rule engine.
+    /// </summary>
+    public class RulesRepository : Repository<RetailCamControlPanelContext, Rules>
+    {
+    }
+}
