@@ -8,7 +8,7 @@ namespace FensaTix.Utility
     {
         public static IRestResponse SendMessageToDevice(string serverKey, string senderId, string deviceToken, object notification = null, IReadOnlyDictionary<string, string> data = null)
         {
-            var body = ConstructBody(deviceToken, notification);
+            var body = ConstructBody(deviceToken, notification, data);
 
             return SendMessage(serverKey, senderId, body);
         }
@@ -17,7 +17,7 @@ namespace FensaTix.Utility
         {
             // The "/topics/" prefix in the "to" field addresses every device subscribed to the
             // topic rather than a single token.
-            var body = ConstructBody($"/topics/{topic}", notification);
+            var body = ConstructBody($"/topics/{topic}", notification, data);
 
             return SendMessage(serverKey, senderId, body);
         }
@@ -36,14 +36,16 @@ namespace FensaTix.Utility
             return notification;
         }
 
-        private static object ConstructBody(string to, object notification)
+        // The data given was never sent (a slip): it goes in the "data" key of the body now.
+        private static object ConstructBody(string to, object notification, IReadOnlyDictionary<string, string> data)
         {
             // The key "to" and the nested "notification" object form the request shape the service
             // expects. A null notification is serialized as null.
             var body = new
             {
                 to,
-                notification
+                notification,
+                data
             };
 
             return body;
@@ -51,7 +53,8 @@ namespace FensaTix.Utility
 
         private static IRestResponse SendMessage(string serverKey, string senderId, object body)
         {
-            string url = "https://fcm.googleapis.com/fcm/send";
+            // Config.json's FCMUrl (this machine's stand-in) replaces the fixed push address.
+            string url = DataManagerAPI.Helpers.Utility.GetThisServerDataManagerHostAddress("FCMUrl", "https://fcm.googleapis.com/fcm/send");
 
             var request = new RestRequest(Method.POST);
             request.AddHeader("Content-Type", "application/json");

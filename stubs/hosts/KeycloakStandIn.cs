@@ -1,11 +1,17 @@
 // Stand-in for Keycloak (not had here): the realm token endpoint (client credentials) and the admin REST calls the
 // program makes on users, realm roles, composite roles and users' realm role mappings, kept in memory while it runs.
 // Any client id and secret sign in; admin calls need a token it issued.
+// The UMA grant (grant_type urn:ietf:params:oauth:grant-type:uma-ticket, with an audience, the caller's token as bearer)
+// gives a requesting party token (a JWT signed HS256 with a key made at start) whose "authorization" claim grants the
+// resource AllResources the scopes of a role-based policy: each realm role of the caller (for a client token, its
+// service account user "service-account-<client id>", roles of composites included) is a scope. No scope: 403.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
@@ -16,7 +22,9 @@ namespace Stubs.Hosts
 {
     public static class KeycloakStandIn
     {
-        private static readonly ConcurrentDictionary<string, bool> Tokens = new ConcurrentDictionary<string, bool>();
+        // token -> the client id it was issued to
+        private static readonly ConcurrentDictionary<string, string> Tokens = new ConcurrentDictionary<string, string>();
+        private static readonly byte[] RptKey = RandomNumberGenerator.GetBytes(32);
         private static readonly List<JObject> Users = new List<JObject>();
         private static readonly List<JObject> Roles = new List<JObject>();
         private static readonly Dictionary<string, List<string>> Composites = new Dictionary<string, List<string>>();
@@ -39,6 +47,11 @@ namespace Stubs.Hosts
         private static async Task Token(HttpContext context)
         {
             IFormCollection form = await context.Request.ReadFormAsync();
+            if (form["grant_type"] == "urn:ietf:params:oauth:grant-type:uma-ticket")
+            {
+                await UmaTicket(context, form);
+                return;
+            }
             if (form["grant_type"] != "client_credentials" || string.IsNullOrEmpty(form["client_id"]) || string.IsNullOrEmpty(form["client_secret"]))
             {
                 context.Response.StatusCode = 401;
@@ -46,8 +59,91 @@ namespace Stubs.Hosts
                 return;
             }
             string token = Guid.NewGuid().ToString("N");
-            Tokens[token] = true;
+            Tokens[token] = form["client_id"];
             await Json(context, new JObject { ["access_token"] = token, ["token_type"] = "Bearer", ["expires_in"] = 300 });
+        }
+
+        private static async Task UmaTicket(HttpContext context, IFormCollection form)
+        {
+            string authorization = context.Request.Headers["Authorization"];
+            if (authorization == null || !authorization.StartsWith("Bearer ") || !Tokens.TryGetValue(authorization.Substring(7), out string clientId))
+            {
+                context.Response.StatusCode = 401;
+                await context.Response.WriteAsync("{\"error\":\"invalid_grant\",\"error_description\":\"Invalid bearer token\"}");
+                return;
+            }
+            string audience = form["audience"];
+            if (string.IsNullOrEmpty(audience))
+            {
+                context.Response.StatusCode = 400;
+                await context.Response.WriteAsync("{\"error\":\"invalid_request\",\"error_description\":\"You must provide the audience\"}");
+                return;
+            }
+            List<string> scopes = RealmRolesOf("service-account-" + clientId.ToLowerInvariant());
+            if (scopes.Count == 0)
+            {
+                context.Response.StatusCode = 403;
+                await context.Response.WriteAsync("{\"error\":\"access_denied\",\"error_description\":\"not_authorized\"}");
+                return;
+            }
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            var claims = new JObject
+            {
+                ["exp"] = now + 300,
+                ["iat"] = now,
+                ["jti"] = Guid.NewGuid().ToString(),
+                ["iss"] = $"{context.Request.Scheme}://{context.Request.Host}/realms/{context.Request.RouteValues["realm"]}",
+                ["aud"] = audience,
+                ["azp"] = clientId,
+                ["authorization"] = new JObject
+                {
+                    ["permissions"] = new JArray(new JObject { ["rsname"] = "AllResources", ["scopes"] = new JArray(scopes.ToArray()) })
+                }
+            };
+            string unsigned = Base64Url(Encoding.UTF8.GetBytes("{\"alg\":\"HS256\",\"typ\":\"JWT\"}")) + "." + Base64Url(Encoding.UTF8.GetBytes(claims.ToString(Newtonsoft.Json.Formatting.None)));
+            string rpt = unsigned + "." + Base64Url(HMACSHA256.HashData(RptKey, Encoding.ASCII.GetBytes(unsigned)));
+            await Json(context, new JObject { ["access_token"] = rpt, ["token_type"] = "Bearer", ["expires_in"] = 300, ["upgraded"] = false });
+        }
+
+        /// <summary>
+        /// The realm roles mapped to the user of that name, with the roles of composite roles.
+        /// </summary>
+        private static List<string> RealmRolesOf(string username)
+        {
+            string id;
+            lock (Users)
+            {
+                id = (string)Users.FirstOrDefault(u => string.Equals((string)u["username"], username, StringComparison.OrdinalIgnoreCase))?["id"];
+            }
+            var roles = new List<string>();
+            if (id == null)
+            {
+                return roles;
+            }
+            var pending = new Queue<string>();
+            lock (RoleMappings)
+            {
+                (RoleMappings.TryGetValue(id, out var mapped) ? mapped : new List<string>()).ForEach(pending.Enqueue);
+            }
+            lock (Composites)
+            {
+                while (pending.Count > 0)
+                {
+                    string role = pending.Dequeue();
+                    if (roles.Contains(role))
+                    {
+                        continue;
+                    }
+                    roles.Add(role);
+                    (Composites.TryGetValue(role, out var children) ? children : new List<string>()).ForEach(pending.Enqueue);
+                }
+            }
+            return roles;
+        }
+
+        private static string Base64Url(byte[] bytes)
+        {
+            return Convert.ToBase64String(bytes).TrimEnd('=').Replace('+', '-').Replace('/', '_');
         }
 
         private static Task CreateUser(HttpContext context) => Admin(context, async () =>

@@ -12,6 +12,8 @@
 // - Keycloak (KeycloakStandIn.cs) and the logging services (LogStandIn.cs).
 // - Airflow's REST API (/api/v1/dags/…): AirflowStandIn.cs.
 // - The shelf labels' access points (/esl/…): EslAccessPointStandIn.cs.
+// - GitLab's repository files API (GitLabStandIn.cs), Argo CD's API server (ArgoCdStandIn.cs), a mail server
+//   (SmtpStandIn.cs, SMTP on localhost:8925) and FCM's legacy send API (FcmStandIn.cs).
 // - Cube.js's POST /cubejs-api/v1/load (also /api/v1/load): see CubeJs.cs; cubes are tables of the database "cubejs".
 // - The data retriever's hosts (DataRetrieverHosts.cs): the RetailCam module heartbeat, the GraphQL server over Druid,
 //   the Central Control Panel API's device feature check and the Pinot broker.
@@ -58,6 +60,10 @@ namespace Stubs.Hosts
                         LogStandIn.Map(endpoints);
                         AirflowStandIn.Map(endpoints);
                         EslAccessPointStandIn.Map(endpoints);
+                        GitLabStandIn.Map(endpoints);
+                        ArgoCdStandIn.Map(endpoints);
+                        SmtpStandIn.Map(endpoints);
+                        FcmStandIn.Map(endpoints);
                         endpoints.MapPost("/cubejs-api/v1/load", CubeJs.Load);
                         endpoints.MapPost("/api/v1/load", CubeJs.Load);
                         endpoints.MapGet("/api/action/SendHeartBeatToDB", DataRetrieverHosts.SendHeartBeat);

@@ -17,6 +17,7 @@ namespace FensaTix.Database.Workspace
         {
         }
 
+        public virtual DbSet<FensaTix.Database.Module.IncidentModule.Call> FensaTixCallCentre { get; set; }
 
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
         {

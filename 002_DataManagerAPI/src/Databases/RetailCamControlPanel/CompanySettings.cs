@@ -10,5 +10,12 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel {
         public int AccType { get; set; }
         public bool IsUsingAd { get; set; }
         public string Adid { get; set; }
+        public string SmtpServer { get; set; }
+        public int? SmtpPort { get; set; }
+        public bool? SmtpRequiredAuthentication { get; set; }
+        public int? SmtpUseSsl { get; set; }
+        public string SmtpFrom { get; set; }
+        public string SmtpUsername { get; set; }
+        public string SmtpPassword { get; set; }
     }
 }

@@ -532,6 +532,13 @@ CREATE TABLE IF NOT EXISTS `CompanySettings` (
     `AccType` INT NOT NULL,
     `IsUsingAd` TINYINT(1) NOT NULL,
     `Adid` VARCHAR(255) NULL,
+    `SmtpServer` VARCHAR(255) NULL,
+    `SmtpPort` INT NULL,
+    `SmtpRequiredAuthentication` TINYINT(1) NULL,
+    `SmtpUseSsl` INT NULL,
+    `SmtpFrom` VARCHAR(255) NULL,
+    `SmtpUsername` VARCHAR(255) NULL,
+    `SmtpPassword` VARCHAR(255) NULL,
     PRIMARY KEY (`CompanyId`)
 );
 

@@ -4,6 +4,7 @@ using FensaTix.Utility;
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using System.Net;
 using FensaTix.Utility.ViewModel;
+using ResponseVM = DataManagerAPI.ViewModels.ResponseVM;
 using FensaTix.TORTELIOEnum;
 
 namespace FensaTix.Service

@@ -1,6 +1,4 @@
-using TORTELIOModel;
 
-using Repository;
 
 namespace FensaTix.Service
 {

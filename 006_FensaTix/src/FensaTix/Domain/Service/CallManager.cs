@@ -6,6 +6,7 @@ using FensaTix.Database.Workspace;
 using System.Diagnostics;
 using VelbeMex.ViewModel;
 using FensaTix.Utility;
+using FensaTixCallCentre = FensaTix.Database.Module.IncidentModule.Call;
 
 namespace FensaTix.Domain.Service
 {
@@ -16,7 +17,8 @@ namespace FensaTix.Domain.Service
     public class CallManager
     {
         private readonly Workspace_FensaTixCallCentreRepository _fensaTixCentreRepository;
-        private string LoggingModuleAPIUrl = (TORTELIOUtility.IsLocalDebug()) ? "https://localhost:61608" : (TORTELIOUtility.IsStaging()) ? "http://192.168.2.60:8783" : "https://logging.example";
+        // The logging address is Config.json's LoggingModuleAPIUrl (this machine); the fixed hosts are the fallback.
+        private string LoggingModuleAPIUrl = DataManagerAPI.Helpers.Utility.GetThisServerDataManagerHostAddress("LoggingModuleAPIUrl", (TORTELIOUtility.IsLocalDebug()) ? "https://localhost:61608" : (TORTELIOUtility.IsStaging()) ? "http://192.168.2.60:8783" : "https://logging.example");
 
         public CallManager()
         {

@@ -1,9 +1,9 @@
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using FensaTix.DomainObject;
 using FensaTix.Repository.RetailCamControlPanel;
-using FensaTix.Repository.Utility;
 using FensaTix.Utility;
 using FensaTix.Utility.ViewModel;
+using AccessToken = DataManagerAPI.ViewModels.AccessToken;
 using System;
 using System.Collections.Generic;
 
