@@ -20,6 +20,7 @@ namespace FensaTix.Database.Workspace
         public virtual DbSet<SiteVerificationDetails> SiteVerificationDetails { get; set; }
         public virtual DbSet<SiteVerificationVideoLink> SiteVerificationVideoLink { get; set; }
         public virtual DbSet<SiteReport> SiteReport { get; set; }
+        public virtual DbSet<FensaTix.Database.Module.IncidentModule.Call> FensaTixCallCentre { get; set; }
 
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
         {
