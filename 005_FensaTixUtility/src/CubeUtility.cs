@@ -22,10 +22,10 @@ namespace FensaTix.Utility
         };
 
         /// <summary>
-        /// The rows of the cube with a dimension for each property of T, filtered by the grid's filter; each row has the
-        /// properties' names. totalCount is the number of rows the filter matches.
+        /// The rows of the cube with a dimension for each property of T, filtered by the grid's filter; each row a T.
+        /// totalCount is the number of rows the filter matches.
         /// </summary>
-        public static IEnumerable<dynamic> GetData<T>(DataSourceLoadOptions loadOptions, string cube, out int totalCount, string aToken = null)
+        public static IEnumerable<T> GetData<T>(DataSourceLoadOptions loadOptions, string cube, out int totalCount, string aToken = null)
         {
             var query = new JObject
             {
@@ -41,7 +41,7 @@ namespace FensaTix.Utility
                 .Select(row => new JObject(row.Properties().Select(p => new JProperty(p.Name.Substring(p.Name.IndexOf('.') + 1), p.Value))))
                 .ToList();
             totalCount = (int?)answer["total"] ?? rows.Count;
-            return rows;
+            return rows.Select(row => row.ToObject<T>()).ToList();
         }
 
         /// <summary>

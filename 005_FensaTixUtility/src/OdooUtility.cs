@@ -8,7 +8,7 @@ namespace FensaTix.Utility
     /// <summary>
     /// Calls to the Odoo bridge, the web API in front of the ERP (Config.json's OdooWebAPIUrl).
     /// </summary>
-    public static partial class OdooUtility
+    public partial class OdooUtility
     {
         /// <summary>
         /// Calls the bridge's route (e.g. "api/odoo/GetManufacturingBomList?...") and gives the answer's body, the JSON

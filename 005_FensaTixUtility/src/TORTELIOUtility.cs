@@ -13,7 +13,7 @@ namespace FensaTix.Utility
     /// The FensaTix utility, also called FFCUtility and MetaUtility.APIUtility: outside addresses, tokens, HTTP calls
     /// and time zones.
     /// </summary>
-    public static class TORTELIOUtility
+    public static partial class TORTELIOUtility
     {
         /// <summary>
         /// The address of a project (a ProjectURL value): the {name}Url setting of Config.json, e.g. DataManagerApiUrl.

@@ -7,7 +7,8 @@
 // beforeDate, afterDate, and, or) become WHERE (HAVING on measures), order/limit/offset as Cube.js reads them. Values
 // come back as Cube.js gives them: numbers as strings, times as "yyyy-MM-ddTHH:mm:ss.fff". A query with a member or
 // key that Cube.js would reject is answered 400 with {"error": ...}; a call without Authorization header 403. The
-// answer is never "Continue wait": it comes at once.
+// answer is never "Continue wait": it comes at once. A single query not sent with queryType "multi" is answered with
+// its own result ({query, data, annotation}, and total when asked), as Cube.js answers it.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -81,6 +82,21 @@ namespace Stubs.Hosts
                     {
                         results.Add(Run(connection, one, range));
                     }
+                }
+                if ((string)body["queryType"] != "multi" && !compare && results.Count == 1)
+                {
+                    // A single query not sent as "multi" is answered as Cube.js does: its result itself, with the
+                    // number of rows that limit and offset leave out counted in when it asks for the total.
+                    JObject single = (JObject)results[0];
+                    if ((bool?)queries[0]["total"] == true)
+                    {
+                        JObject all = (JObject)queries[0].DeepClone();
+                        all.Remove("limit");
+                        all.Remove("offset");
+                        single["total"] = ((JArray)Run(connection, all, null)["data"]).Count;
+                    }
+                    await context.Response.WriteAsync(single.ToString(Formatting.None));
+                    return;
                 }
                 await context.Response.WriteAsync(new JObject
                 {

@@ -1,5 +1,7 @@
 // Stand-in for the logging services the program posts logs to (the logging module, the Operations log): POST /Log
 // keeps each log with its logType (?logType= or ?LogType=) while it runs; GET /Log?logType= gives back those of a type.
+// The logging module's (008 LoggingModule) POST /Logging/CreateKafkaLog?topic= and POST /api/v2/Logging/Log?type= keep
+// theirs the same way, the topic or type standing for the logType.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -19,14 +21,21 @@ namespace Stubs.Hosts
         {
             endpoints.MapPost("/Log", Keep);
             endpoints.MapGet("/Log", List);
+            endpoints.MapPost("/Logging/CreateKafkaLog", context => Keep(context, context.Request.Query["topic"]));
+            endpoints.MapPost("/api/v2/Logging/Log", context => Keep(context, context.Request.Query["type"]));
         }
 
-        private static async Task Keep(HttpContext context)
+        private static Task Keep(HttpContext context)
+        {
+            return Keep(context, LogType(context));
+        }
+
+        private static async Task Keep(HttpContext context, string logType)
         {
             JToken log = JToken.Parse(await new StreamReader(context.Request.Body).ReadToEndAsync());
             lock (Logs)
             {
-                Logs.Add((LogType(context), log));
+                Logs.Add((logType, log));
             }
             context.Response.ContentType = "application/json";
             await context.Response.WriteAsync("{\"status\":200}");

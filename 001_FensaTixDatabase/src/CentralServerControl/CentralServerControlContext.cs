@@ -21,6 +21,9 @@ namespace FensaTix.Database.CentralServerControl
         public virtual DbSet<DeviceWifiSsidDetail> DeviceWifiSsidDetail { get; set; }
         public virtual DbSet<AllServerCompanies> AllServerCompanies { get; set; }
         public virtual DbSet<Ffservers> Ffservers { get; set; }
+        public virtual DbSet<PreDeliveryDetails> PreDeliveryDetails { get; set; }
+        public virtual DbSet<DeviceFinalQcdetail> DeviceFinalQcdetail { get; set; }
+        public virtual DbSet<DeviceHardwareTestDetail> DeviceHardwareTestDetail { get; set; }
 
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
         {

@@ -111,6 +111,8 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
         public virtual DbSet<Ffcommissions> Ffcommissions { get; set; }
         public virtual DbSet<Ffcorridors> Ffcorridors { get; set; }
         public virtual DbSet<FfcounterCameraHcs> FfcounterCameraHcs { get; set; }
+        public virtual DbSet<ComponentConsumptionDetails> ComponentConsumptionDetails { get; set; }
+        public virtual DbSet<ComponentList> ComponentList { get; set; }
         public virtual DbSet<FfpageAccesses> FfpageAccesses { get; set; }
         public virtual DbSet<PageAccesses> PageAccesses { get; set; }
         public virtual DbSet<FfreportSummaryDailies> FfreportSummaryDailies { get; set; }

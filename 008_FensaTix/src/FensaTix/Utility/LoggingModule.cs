@@ -104,7 +104,7 @@ namespace FensaTix.Utility
                 tmpData["MessageType"] = 0;
                 tmpData["ChannelDetails"] = "";
 
-                var client_csm = new RestClient("https://central.example/api/action/SendMessageV2");
+                var client_csm = new RestClient(DataManagerAPI.Helpers.Utility.GetThisServerDataManagerHostAddress("CentralControlPanelAPIUrl").TrimEnd('/') + "/api/action/SendMessageV2");
                 client_csm.Timeout = -1;
                 var request_csm = new RestRequest(Method.GET);
                 request_csm.AddHeader("Content-Type", "application/json");
@@ -148,7 +148,7 @@ namespace FensaTix.Utility
                 tmpData["MessageType"] = 0;
                 tmpData["ChannelDetails"] = "";
 
-                var client_csm = new RestClient("https://central.example/api/action/SendMessageV2");
+                var client_csm = new RestClient(DataManagerAPI.Helpers.Utility.GetThisServerDataManagerHostAddress("CentralControlPanelAPIUrl").TrimEnd('/') + "/api/action/SendMessageV2");
                 client_csm.Timeout = -1;
                 var request_csm = new RestRequest(Method.GET);
                 request_csm.AddHeader("Content-Type", "application/json");

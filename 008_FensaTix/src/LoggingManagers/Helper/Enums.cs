@@ -1,3 +1,5 @@
+using System.ComponentModel;
+
 namespace LoggingManagers.Helper
 {
     /// <summary>
@@ -20,6 +22,27 @@ namespace LoggingManagers.Helper
     /// </summary>
     public enum Action
     {
+        /// <summary>
+        /// Where a commissioned unit (an Ffcommissions row, ProductionStage 0) enters the production line.
+        /// </summary>
+        [Description("Unit Commissioned")]
+        UnitCommissioned = 0,
+        [Description("Black Box Test Start")]
+        BlackBoxTestStart = 1,
+        [Description("Black Box Test End")]
+        BlackBoxTestEnd = 2,
+        [Description("Final QC Start")]
+        FinalQCStart = 3,
+        [Description("Final QC End")]
+        FinalQCEnd = 4,
+        [Description("Device Commission Start")]
+        DeviceCommissionStart = 5,
+        [Description("Device Commission End")]
+        DeviceCommissionEnd = 6,
+        [Description("Device Commission End Fail")]
+        DeviceCommissionEndFail = 7,
+        [Description("Commission Remark Updated")]
+        CommissionRemarkUpdated = 8,
     }
 
     /// <summary>

@@ -16,6 +16,7 @@ using Action = LoggingManagers.Helper.Action;
 using LoggingManagers.Helper;
 using FensaTix.DomainObject.Device.Factory;
 using FensaTix.DomainObject.Device;
+using ApiResponse = VelbeMex.ViewModel.ApiResponse;
 
 namespace FensaTix.Service.DomainObject
 {

@@ -1,0 +1,11 @@
+using DataManagerAPI.Databases.RetailCamControlPanel;
+
+namespace FensaTix.Repository
+{
+    /// <summary>
+    /// The counter cameras' health checks (FfcounterCameraHcs).
+    /// </summary>
+    public class FfcounterCameraHcsRepository : Repository<RetailCamControlPanelContext, FfcounterCameraHcs>
+    {
+    }
+}
