@@ -1,5 +1,5 @@
 // Stand-in for Meta.Response.MethodResponse of the internal Meta library (no package serves it): the outcome of a
-// domain step as an HTTP-like status code.
+// domain step as an HTTP-like status code and a message.
 namespace Meta.Response
 {
     /// <summary>
@@ -8,5 +8,6 @@ namespace Meta.Response
     public class MethodResponse
     {
         public int StatusCode { get; set; }
+        public string Message { get; set; }
     }
 }

@@ -23,6 +23,9 @@ namespace FensaTix.Database.CentralServerControl
         public virtual DbSet<Ffservers> Ffservers { get; set; }
         public virtual DbSet<AllServerSiteDailyFootfallData> AllServerSiteDailyFootfallData { get; set; }
         public virtual DbSet<DevexpressDashboardReportQueries> DevexpressDashboardReportQueries { get; set; }
+        public virtual DbSet<PreDeliveryDetails> PreDeliveryDetails { get; set; }
+        public virtual DbSet<DeviceFinalQcdetail> DeviceFinalQcdetail { get; set; }
+        public virtual DbSet<DeviceHardwareTestDetail> DeviceHardwareTestDetail { get; set; }
 
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
         {

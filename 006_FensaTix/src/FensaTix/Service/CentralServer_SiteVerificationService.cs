@@ -296,7 +296,7 @@ namespace FensaTix.Service
             }
             // This query is deferred, so the workspace factory runs while the loop below
             // enumerates it.
-            var allWorkspaces = allCounters.Select(c => DomainObject.Factory.VerificationWorkspaceFactory.CreateInstance(c.CompanySerial));
+            var allWorkspaces = allCounters.Select(c => FensaTix.DomainObject.Factory.VerificationWorkspaceFactory.CreateInstance(c.CompanySerial));
             // Disabled counters are dropped before the stage test, so a disabled counter never
             // blocks a site step.
             allWorkspaces = allWorkspaces.Where(w => w.IsCounterDisabled == false);
