@@ -475,6 +475,8 @@ CREATE TABLE IF NOT EXISTS `user_list` (
     PatchToKCState BIGINT NULL,
     ResellerId BIGINT NULL,
     EntityTypeId BIGINT NULL
+);
+
 -- Billing accounts with their company, financial entity and Odoo partner (Billing, BillingManager).
 CREATE TABLE IF NOT EXISTS `company_billing_address` (
     BillingAccountId VARCHAR(64) NULL,
