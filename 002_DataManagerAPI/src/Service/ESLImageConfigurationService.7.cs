@@ -122,38 +122,9 @@ namespace DataManagerAPI.Service
 
                 foreach (ConfigurationChange change in bookingScheduleObj.configurationChanges ?? new List<ConfigurationChange>())
                 {
-                    string value = change.SelectedValue;
-                    switch (change.ConfigName)
+                    if (!WorkspaceService.ApplyBookingChange(booking, change) && change.ConfigName == "IsPushedToEsl")
                     {
-                        case "BookingTitle":
-                            booking.BookingTitle = value;
-                            break;
-                        case "BookingStartDateTime":
-                            booking.BookingStartDateTime = DateTime.Parse(value, CultureInfo.InvariantCulture);
-                            break;
-                        case "BookingDuration":
-                            booking.BookingDuration = long.Parse(value);
-                            break;
-                        case "BookingTypeEnum":
-                            booking.BookingTypeEnum = int.Parse(value);
-                            break;
-                        case "BookingStatus":
-                            booking.BookingStatus = int.Parse(value);
-                            break;
-                        case "LocationId":
-                            booking.LocationId = long.Parse(value);
-                            break;
-                        case "AreaId":
-                            booking.AreaId = long.Parse(value);
-                            break;
-                        case "UserId":
-                            booking.UserId = long.Parse(value);
-                            break;
-                        case "IsPushedToEsl":
-                            booking.IsPushedToEsl = value == "True";
-                            break;
-                        default:
-                            break;
+                        booking.IsPushedToEsl = change.SelectedValue == "True";
                     }
                 }
 

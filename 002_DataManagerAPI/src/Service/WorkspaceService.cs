@@ -129,38 +129,9 @@ namespace DataManagerAPI.Service
                 List<WorkspaceAttendeeVM> attendees = null;
                 foreach (ConfigurationChange change in bookingScheduleObj.configurationChanges ?? new List<ConfigurationChange>())
                 {
-                    string value = change.SelectedValue;
-                    switch (change.ConfigName)
+                    if (!ApplyBookingChange(booking, change) && change.ConfigName == "Attendees")
                     {
-                        case "BookingTitle":
-                            booking.BookingTitle = value;
-                            break;
-                        case "BookingStartDateTime":
-                            booking.BookingStartDateTime = DateTime.Parse(value, CultureInfo.InvariantCulture);
-                            break;
-                        case "BookingDuration":
-                            booking.BookingDuration = long.Parse(value);
-                            break;
-                        case "BookingTypeEnum":
-                            booking.BookingTypeEnum = int.Parse(value);
-                            break;
-                        case "BookingStatus":
-                            booking.BookingStatus = int.Parse(value);
-                            break;
-                        case "LocationId":
-                            booking.LocationId = long.Parse(value);
-                            break;
-                        case "AreaId":
-                            booking.AreaId = long.Parse(value);
-                            break;
-                        case "UserId":
-                            booking.UserId = long.Parse(value);
-                            break;
-                        case "Attendees":
-                            attendees = value.Deserialize<List<WorkspaceAttendeeVM>>();
-                            break;
-                        default:
-                            break;
+                        attendees = change.SelectedValue.Deserialize<List<WorkspaceAttendeeVM>>();
                     }
                 }
 
@@ -477,6 +448,44 @@ namespace DataManagerAPI.Service
                     IsSelected = true
                 };
             }).ToList();
+        }
+
+        /// <summary>
+        /// Sets the booking's field that the change names (its ConfigName) to the change's value; false when the change
+        /// names no such field.
+        /// </summary>
+        internal static bool ApplyBookingChange(BookingSchedules booking, ConfigurationChange change)
+        {
+            string value = change.SelectedValue;
+            switch (change.ConfigName)
+            {
+                case "BookingTitle":
+                    booking.BookingTitle = value;
+                    return true;
+                case "BookingStartDateTime":
+                    booking.BookingStartDateTime = DateTime.Parse(value, CultureInfo.InvariantCulture);
+                    return true;
+                case "BookingDuration":
+                    booking.BookingDuration = long.Parse(value);
+                    return true;
+                case "BookingTypeEnum":
+                    booking.BookingTypeEnum = int.Parse(value);
+                    return true;
+                case "BookingStatus":
+                    booking.BookingStatus = int.Parse(value);
+                    return true;
+                case "LocationId":
+                    booking.LocationId = long.Parse(value);
+                    return true;
+                case "AreaId":
+                    booking.AreaId = long.Parse(value);
+                    return true;
+                case "UserId":
+                    booking.UserId = long.Parse(value);
+                    return true;
+                default:
+                    return false;
+            }
         }
     }
 }

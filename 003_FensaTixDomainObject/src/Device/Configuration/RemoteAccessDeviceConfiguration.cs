@@ -1,34 +1,12 @@
-using FensaTix.TORTELIOEnum;
-
 namespace FensaTix.DomainObject.Device.Configuration
 {
     /// <summary>
     /// Handler for the remote-access key through Teleport (RemoteAccess.Goteleport).
     /// </summary>
-    public class RemoteAccessDeviceConfiguration : DeviceConfiguration
+    public class RemoteAccessDeviceConfiguration : DeviceOnlyConfiguration
     {
         public RemoteAccessDeviceConfiguration(Device device, string configKey) : base(device, configKey)
         {
-        }
-
-        public override bool Validate()
-        {
-            return true;
-        }
-
-        public override void SaveConfigurationValue(string configValue)
-        {
-        }
-
-        public override object GetConfigurationValue()
-        {
-            // The device alone holds this setting: the control panel keeps no copy of it.
-            return null;
-        }
-
-        public override string CreateMessage(DeviceConfigurationJobStatus status)
-        {
-            return "";
         }
     }
 }
