@@ -42,7 +42,9 @@ namespace Stubs.Hosts
             JObject body;
             try
             {
-                body = JObject.Parse(await new StreamReader(context.Request.Body).ReadToEndAsync());
+                // Dates stay the text they were sent as, so that their fraction of a second is kept.
+                body = JsonConvert.DeserializeObject<JObject>(await new StreamReader(context.Request.Body).ReadToEndAsync(),
+                    new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
             }
             catch (JsonException exception)
             {
