@@ -2,33 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data;
-using Database.DataBaseContext.IxroLin;
-using DataManagerAPI.DataCache;
 using DataManagerAPI.Databases.RetailCamControlPanel;
-using DataManagerAPI.Databases.IxroLinControlPanel_v3;
-using DataManagerAPI.Databases.IxroLinDataContext.MysqlDb;
-using DataManagerAPI.Databases.IxroLinDataContext.MysqlDb.IxroLinmodels;
-using DataManagerAPI.Enums;
+using DataManagerAPI.EnumItem;
 using DataManagerAPI.Models;
-using DataManagerAPI.Utils;
 using DataManagerAPI.ViewModels;
-using DomainObject.Models;
 using Microsoft.EntityFrameworkCore;
-using Repository.IxroLin;
-using Service.Data;
-using Utility;
 using Enum = System.Enum;
-using DataManagerAPI.Utils.CrossApi;
 using System.Net.Sockets;
 using System.Web.Http;
-using DomainObject.Models.Enum;
-using Service;
-using Database.DataBaseContext.IxroLinControlPanel;
 using System.Net.Mail;
-using MailChimp.Net.Models;
-using OpenCvSharp.ML;
 using Microsoft.Extensions.Primitives;
-using DataManagerAPI.Databases.IxroLinDataContext.MysqlDb.IxroLinmodels.Exp;
 namespace DataManagerAPI.Service
 {
     public partial class DataRetrieverService
@@ -38,16 +21,16 @@ namespace DataManagerAPI.Service
             bool success = false;
             // Branches are de-duplicated so that timezones and operating hours are loaded once per
             // branch, not once per area.
-            var distinctBranches = AreaList.Select(s => s.FkFloorAreasBranchAreaId).Distinct().ToList();
+            var distinctBranches = AreaList.Select(s => s.BranchId).Distinct().ToList();
             var branchWiseTimezone = GetBranchWiseTimezone(distinctBranches);
 
             // The operating hours for all involved branches are fetched in one query and then
             // split per area in memory.
-            var branchOperatingHourList = _control_context.FfbranchOperatingHours.Where(w => distinctBranches.Contains(w.FkBranchOperatingHourBranchId)).ToList();
+            var branchOperatingHourList = _control_context.FfbranchOperatingHours.Where(w => distinctBranches.Contains(w.BranchId)).ToList();
 
             // Areas are keyed by Id, so duplicate area rows collapse into one key. Each key takes
             // the operating hours of the branch of its first row.
-            var areaOperatingHourList = AreaList.GroupBy(g => g.Id).ToDictionary(s => s.Key, e => branchOperatingHourList.Where(w => w.FkBranchOperatingHourBranchId == e.FirstOrDefault().FkFloorAreasBranchAreaId).ToList());
+            var areaOperatingHourList = AreaList.GroupBy(g => g.Id).ToDictionary(s => s.Key, e => branchOperatingHourList.Where(w => w.BranchId == e.FirstOrDefault().BranchId).ToList());
 
             Dictionary<long, DateTime> areaLastHourDate = new Dictionary<long, DateTime>();
 

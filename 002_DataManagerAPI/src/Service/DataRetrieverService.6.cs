@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DataManagerAPI.Helpers;
+using Database;
 
 namespace DataManagerAPI.Service
 {
@@ -87,7 +88,7 @@ namespace DataManagerAPI.Service
                             // back to the default set just below.
                             var tempThresholdViewList = Shared.queryDataService.GetThresholdConfigurationViewWhere(w => w.CompanyId == 4 && w.MetricCode == "PR02").ToList();
 
-                            var StorageThreshold = tempThresholdViewList.Where(w => w.ConfigCode == "StorageThreshold").Select(w => w.Value).FirstOrDefault();
+                            var StorageThreshold = tempThresholdViewList.Where(w => w.ThresholdDefinition == "StorageThreshold").Select(w => w.ThresholdValue).FirstOrDefault();
                             // When no row has this ConfigCode, FirstOrDefault yields the default
                             // value, and the fallback replaces it.
                             if (StorageThreshold.IsNullOrEmpty())
@@ -100,13 +101,13 @@ namespace DataManagerAPI.Service
                             // factor expects.
                             StorageThreshold = StorageThreshold * 1000000;
 
-                            var RebootCountThreshold = tempThresholdViewList.Where(w => w.ConfigCode == "RebootThreshold").Select(w => w.Value).FirstOrDefault();
+                            var RebootCountThreshold = tempThresholdViewList.Where(w => w.ThresholdDefinition == "RebootThreshold").Select(w => w.ThresholdValue).FirstOrDefault();
                             if (RebootCountThreshold.IsNullOrEmpty())
                             {
                                 RebootCountThreshold = 3;
                             }
 
-                            var MemoryThreshold = tempThresholdViewList.Where(w => w.ConfigCode == "MemoryThreshold").Select(w => w.Value).FirstOrDefault();
+                            var MemoryThreshold = tempThresholdViewList.Where(w => w.ThresholdDefinition == "MemoryThreshold").Select(w => w.ThresholdValue).FirstOrDefault();
                             if (MemoryThreshold.IsNullOrEmpty())
                             {
                                 MemoryThreshold = 200;
@@ -117,7 +118,7 @@ namespace DataManagerAPI.Service
                             // scale in step with the stored memory size.
                             MemoryThreshold = MemoryThreshold / 0.000128;
 
-                            var TemperatureThreshold = tempThresholdViewList.Where(w => w.ConfigCode == "TempThreshold").Select(w => w.Value).FirstOrDefault();
+                            var TemperatureThreshold = tempThresholdViewList.Where(w => w.ThresholdDefinition == "TempThreshold").Select(w => w.ThresholdValue).FirstOrDefault();
                             if (TemperatureThreshold.IsNullOrEmpty())
                             {
                                 TemperatureThreshold = 75;

@@ -17,7 +17,7 @@ namespace DataManagerAPI.Service
     /// </summary>
     public class HeatMapService
     {
-        private const string HeatMapCube = "floor_heatmap_15minute";
+        internal const string HeatMapCube = "floor_heatmap_15minute";
 
         private readonly QueryDataService queryDataService;
 
@@ -211,7 +211,7 @@ namespace DataManagerAPI.Service
         /// <summary>
         /// The heat points of each floor plan the filters select, summed over [start, end).
         /// </summary>
-        private static List<FloorPlanHeatMap> GetHeatMaps(string aToken, bool bypassToken, List<object> filters, DateTime start, DateTime end)
+        internal static List<FloorPlanHeatMap> GetHeatMaps(string aToken, bool bypassToken, List<object> filters, DateTime start, DateTime end)
         {
             var dimensions = new List<string>
             {

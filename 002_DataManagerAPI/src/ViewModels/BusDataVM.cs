@@ -50,11 +50,21 @@ namespace DataManagerAPI.ViewModels
     {
         public int IssueType { get; set; }
         public long Count { get; set; }
+        /// <summary>
+        /// The issue's name and its device count, as GetData's PR02 groups them.
+        /// </summary>
+        public string Issue { get; set; }
+        public int DeviceCount { get; set; }
     }
     public class PR06_Output
     {
         public string diff { get; set; }
         public long Count { get; set; }
+        /// <summary>
+        /// The branch alias and its count of offline devices, as GetData's PR06 groups them.
+        /// </summary>
+        public string BranchAlias { get; set; }
+        public int TidakAktif { get; set; }
     }
     public class PR07_Output
     {

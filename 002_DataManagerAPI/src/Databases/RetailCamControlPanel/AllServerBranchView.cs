@@ -55,6 +55,7 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
         public DateTime UpdatedDateTime { get; set; }
         public double OccupancyQualityScore { get; set; }
         public int CountingAggregationStatus { get; set; }
+        public int ServerStatus { get; set; }
 
         //Those values require calculation
         public long? FeId { get; set; }

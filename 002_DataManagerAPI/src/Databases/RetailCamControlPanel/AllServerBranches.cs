@@ -19,6 +19,7 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
         public string CompanyCode { get; set; }
         public string ServerAddress { get; set; }
         public string ServerName { get; set; }
+        public int ServerStatus { get; set; }
         public string BranchName { get; set; }
         public string BranchCode { get; set; }
         public string OperatingHour { get; set; }

@@ -19,6 +19,7 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel {
         public long BranchId { get; set; }
         public string BranchCode { get; set; }
         public string BranchName { get; set; }
+        public string Alias { get; set; }
         public string CameraName { get; set; }
         public string ProductCode { get; set; }
         public Nullable<int> Active { get; set; }

@@ -222,6 +222,7 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel
         public virtual DbSet<EventTypes> EventTypes { get; set; }
         public virtual DbSet<MessageJobs> MessageJobs { get; set; }
         public virtual DbSet<MessageTemplates> MessageTemplates { get; set; }
+        public virtual DbSet<QueryOutputs> QueryOutputs { get; set; }
 
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
         {
