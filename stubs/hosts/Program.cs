@@ -73,6 +73,7 @@ namespace Stubs.Hosts
                         endpoints.MapPost("/api/Action/CheckDeviceFeatureCompatibility", DataRetrieverHosts.CheckDeviceFeatureCompatibility);
                         endpoints.MapPost("/query/sql", DataRetrieverHosts.PinotSql);
                         MessageGatewayStandIn.Map(endpoints);
+                        PlywoodStandIn.Map(endpoints);
                     });
                 }));
         }

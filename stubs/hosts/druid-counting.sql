@@ -34,7 +34,8 @@ CREATE TABLE IF NOT EXISTS `site-area-1m-data` (
     OperateDate VARCHAR(10) NULL,
     FC01_1 BIGINT NULL,
     FC02_1 BIGINT NULL,
-    SO01_1 BIGINT NULL
+    SO01_1 BIGINT NULL,
+    FC05 BIGINT NULL
 );
 
 CREATE TABLE IF NOT EXISTS `pinot-busgpsprocesseddatanew` (

@@ -113,7 +113,7 @@ namespace DataManagerAPI.Service
                             {
                                 string ResetTimeDataJsonPathSyntax = Layer1JsonPathSyntax + "[0].start";
                                 ResetTime = PayloadToken.SelectToken(ResetTimeDataJsonPathSyntax).ToString();
-                                var ConvertedDate = Utility.ConvertToDate(ResetTime);
+                                var ConvertedDate = Utility.ConvertToDateTIme(ResetTime);
                                 DruidQuery = DruidQuery.Replace("ResetTime", ConvertedDate.ToString("yyyy-MM-dd 00:00:00"));
                             }
                         }
@@ -238,7 +238,7 @@ namespace DataManagerAPI.Service
                             dataJObj = new JObject();
                             var Layer1DataJsonPathSyntax = Layer1JsonPathSyntax + "." + Layer1Key + ".start";
                             var Layer1Token = JObj.SelectToken(Layer1DataJsonPathSyntax);
-                            dataJObj[Layer1Key] = Layer1Token != null ? Utility.ConvertToDate(Layer1Token.ToString()) : Utility.ConvertToDate(JObj.SelectToken(Layer1DataJsonPathSyntax.Replace(".start", "")).ToString());
+                            dataJObj[Layer1Key] = Layer1Token != null ? Utility.ConvertToDateTIme(Layer1Token.ToString()) : Utility.ConvertToDateTIme(JObj.SelectToken(Layer1DataJsonPathSyntax.Replace(".start", "")).ToString());
                             dataJObj[Layer2Key] = JObj.SelectToken(Layer2JsonPathSyntax + "." + Layer2Key);
                             dataJObj[Layer3Key] = JObj.SelectToken(Layer3JsonPathSyntax + "." + Layer3Key);
                             NeedIntercept.ForEach(x => { dataJObj[x] = JObj.SelectToken(Layer3JsonPathSyntax + "." + x); });
@@ -362,7 +362,7 @@ namespace DataManagerAPI.Service
                     // The reset row's time goes under the layer-1 key. BranchId and AreaId use the
                     // lookup name when there is one, otherwise the raw id, so they compare equal
                     // to the looked-up split values.
-                    stringFun += "dataJObj[Layer1Key] = Utility.ConvertToDate(x[\"__time\"].ToString());" + Environment.NewLine;
+                    stringFun += "dataJObj[Layer1Key] = Utility.ConvertToDateTIme(x[\"__time\"].ToString());" + Environment.NewLine;
                     stringFun += "dataJObj[\"BranchId\"] = string.IsNullOrEmpty(x[\"BranchName\"].ToString()) ? x[\"BranchId\"].ToString() : x[\"BranchName\"].ToString();" + Environment.NewLine;
                     stringFun += "dataJObj[\"AreaId\"] = string.IsNullOrEmpty(x[\"AreaName\"].ToString()) ? x[\"AreaId\"].ToString() : x[\"AreaName\"].ToString();" + Environment.NewLine;
                     stringFun += "dataJObj[\"PeopleTypeId\"] = x[\"PeopleTypeId\"].ToString();" + Environment.NewLine;
@@ -391,7 +391,7 @@ namespace DataManagerAPI.Service
                     // An existing seeded row with the same time, branch and area gets this
                     // measure's value instead of a new row being added. This keeps several
                     // people-type measures for one place in a single row.
-                    stringFun += "if (z[Layer1Key].ToString() == Utility.ConvertToDate(x[\"__time\"].ToString()).ToString() && z[\"BranchId\"].ToString() == xBranchId && z[\"AreaId\"].ToString() == xAreaId)" + Environment.NewLine;
+                    stringFun += "if (z[Layer1Key].ToString() == Utility.ConvertToDateTIme(x[\"__time\"].ToString()).ToString() && z[\"BranchId\"].ToString() == xBranchId && z[\"AreaId\"].ToString() == xAreaId)" + Environment.NewLine;
                     stringFun += "{" + Environment.NewLine;
                     stringFun += "AddIntoList = false;" + Environment.NewLine;
                     stringFun += "ExistInDataJArray = true;" + Environment.NewLine;
@@ -458,7 +458,7 @@ namespace DataManagerAPI.Service
                                     // The layer-1 value is read from its ".start" field for
                                     // time-range keys, falling back to the key's own value when
                                     // there is no start.
-                                    stringFun += "dataJObj[Layer1Key] = Layer1Token != null ? Utility.ConvertToDate(Layer1Token.ToString()) : Utility.ConvertToDate(JObj.SelectToken(Layer1DataJsonPathSyntax.Replace(\".start\", \"\")).ToString());" + Environment.NewLine;
+                                    stringFun += "dataJObj[Layer1Key] = Layer1Token != null ? Utility.ConvertToDateTIme(Layer1Token.ToString()) : Utility.ConvertToDateTIme(JObj.SelectToken(Layer1DataJsonPathSyntax.Replace(\".start\", \"\")).ToString());" + Environment.NewLine;
                                 }
                                 else
                                 {
