@@ -152,9 +152,20 @@ namespace Stubs.Hosts
             private PlyDataset CubeRows;
             private readonly Dictionary<string, Dictionary<string, string>> Lookups = new Dictionary<string, Dictionary<string, string>>();
 
+            /// <summary>
+            /// The evaluation over the data cube: a table of the database "druid" (an unknown one is refused).
+            /// </summary>
             public Evaluator(string cubeName)
             {
                 CubeName = cubeName;
+                using var connection = new MySqlConnection(DruidConnectionString);
+                connection.Open();
+                using var exists = new MySqlCommand("SELECT COUNT(*) FROM information_schema.TABLES WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = @name", connection);
+                exists.Parameters.AddWithValue("@name", CubeName);
+                if (Convert.ToInt64(exists.ExecuteScalar()) == 0 || CubeName.Contains('`'))
+                {
+                    throw new PlywoodException("unknown data cube: " + CubeName);
+                }
             }
 
             /// <summary>
@@ -168,14 +179,6 @@ namespace Stubs.Hosts
                 }
                 using var connection = new MySqlConnection(DruidConnectionString);
                 connection.Open();
-                using (var exists = new MySqlCommand("SELECT COUNT(*) FROM information_schema.TABLES WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = @name", connection))
-                {
-                    exists.Parameters.AddWithValue("@name", CubeName);
-                    if (Convert.ToInt64(exists.ExecuteScalar()) == 0 || CubeName.Contains('`'))
-                    {
-                        throw new PlywoodException("unknown data cube: " + CubeName);
-                    }
-                }
                 var dataset = new PlyDataset { Raw = true };
                 using var command = new MySqlCommand("SELECT * FROM `" + CubeName + "`", connection);
                 using var reader = command.ExecuteReader();

@@ -499,6 +499,8 @@ namespace DataManagerAPI.Service
                     {
                         stringFun += "}" + Environment.NewLine;
                     }
+                    // The script ends in the rewritten response, which is what Utility.Eval gives back.
+                    stringFun += "JObj.ToString()" + Environment.NewLine;
 
                     // The generated source is run through Utility.Eval. Its result replaces the
                     // Plywood response text; an empty result keeps the original (see
