@@ -18,6 +18,7 @@
 // - The data retriever's hosts (DataRetrieverHosts.cs): the RetailCam module heartbeat, the GraphQL server over Druid,
 //   the Central Control Panel API's device feature check and the Pinot broker.
 // - The message gateways Novu (/novu/…) and Rocket.Chat (/rocketchat/…): MessageGatewayStandIn.cs.
+// - The bus data API of the data retriever's bus jobs (/busdata/…): BusDataApiStandIn.cs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -73,6 +74,7 @@ namespace Stubs.Hosts
                         endpoints.MapPost("/api/Action/CheckDeviceFeatureCompatibility", DataRetrieverHosts.CheckDeviceFeatureCompatibility);
                         endpoints.MapPost("/query/sql", DataRetrieverHosts.PinotSql);
                         MessageGatewayStandIn.Map(endpoints);
+                        BusDataApiStandIn.Map(endpoints);
                     });
                 }));
         }

@@ -3,6 +3,8 @@
 // exists, so the placeholder that Startup adds never validates and every bulk call refuses with a licence error.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Linq.Expressions;
 using Microsoft.EntityFrameworkCore;
 using Z.EntityFramework.Extensions;
 
@@ -60,5 +62,23 @@ public static class BulkDbContextExtensions
     public static void BulkDelete<T>(this DbSet<T> set, IEnumerable<T> entities) where T : class
     {
         LicenseManager.VerifyLicense();
+    }
+
+    /// <summary>
+    /// Deletes the rows of the query in the database (a batch call of the library).
+    /// </summary>
+    public static int Delete<T>(this IQueryable<T> query) where T : class
+    {
+        LicenseManager.VerifyLicense();
+        return 0;
+    }
+
+    /// <summary>
+    /// Sets the rows of the query to the values the expression gives (a batch call of the library).
+    /// </summary>
+    public static int Update<T>(this IQueryable<T> query, Expression<Func<T, T>> updateFactory) where T : class
+    {
+        LicenseManager.VerifyLicense();
+        return 0;
     }
 }

@@ -23,6 +23,14 @@ namespace DataManagerAPI.Helpers
             return Convert.ToInt32(value);
         }
 
+        /// <summary>
+        /// The value as an int (Convert.ToInt32).
+        /// </summary>
+        public static int ToInt(this object value)
+        {
+            return Convert.ToInt32(value);
+        }
+
         public static string EmptyStringIfNull(this string value)
         {
             return value ?? string.Empty;

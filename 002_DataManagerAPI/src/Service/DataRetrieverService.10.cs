@@ -1,5 +1,4 @@
 using DataManagerAPI.Databases.DataManager;
-using DataManagerAPI.Databases.FileProcessManager;
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using DataManagerAPI.ViewModels;
 using Microsoft.EntityFrameworkCore;
@@ -14,7 +13,9 @@ using System.Collections.Generic;
 using System.Drawing.Imaging;
 using System.Linq;
 using System.Threading.Tasks;
-using static DataManagerAPI.Utility.Helpers.Enums;
+using DataManagerAPI.Helpers;
+using static DataManagerAPI.EnumItem.Enums;
+using BusData = DataManagerAPI.Databases.DataManager.BusData;
 using DbContext = DataManagerAPI.Databases.DataManager.DBContext;
 
 

@@ -6,7 +6,7 @@ using DataManagerAPI.Databases.TimeseriesDB.PMInfluxDBContextMigrations;
 using DataManagerAPI.Helpers;
 using DataManagerAPI.ViewModels;
 using DomainObject.Repository;
-using FFCEnum;
+using FensaTix.TORTELIOEnum;
 using Minio;
 using Minio.DataModel;
 using Minio.Exceptions;
@@ -18,7 +18,6 @@ using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
-using Utility;
 
 namespace DataManagerAPI.Service
 {
@@ -96,7 +95,7 @@ namespace DataManagerAPI.Service
                             var getRouteArray = retailCamControlPanelContext.BusRoutes.Where(w => w.IsActive && w.IsDeleted == 0).Select(s => s.Id).ToArray();
                             for (int i = 0; i <= getRouteArray.Length - 1; i++)
                             {
-                                int routeId = 0;
+                                Guid routeId = Guid.Empty;
                                 var a = getRouteArray[i];
                                 routeId = a;
                                 var proceedIfRouteExists = retailCamControlPanelContext.BusRoutes.Where(w => w.IsActive && w.Id == routeId && w.IsDeleted == 0).ToList();
@@ -116,7 +115,7 @@ namespace DataManagerAPI.Service
                                             {
                                                 try
                                                 {
-                                                    var check = RetailCamControlPanelContext.BusTripStations.Where(x => x.IsActive).Skip(v * 999).Take(999).ToList();
+                                                    var check = retailCamControlPanelContext.BusTripStations.Where(x => x.IsActive).Skip(v * 999).Take(999).ToList();
                                                     if (check.Count == 0)
                                                         break;
                                                     streamWriter.WriteLine("Ready to push: BusTripStations");
@@ -144,7 +143,7 @@ namespace DataManagerAPI.Service
                                         // pages, until a page comes back empty.
                                         for (int listOf3000Area = 0; listOf3000Area <= 200; listOf3000Area++)
                                         {
-                                            var CurrentTicketSalesId = RetailCamControlPanelContext.BusTicketSalesDatas.Where(x => x.IsActive).Skip(listOf3000Area * 3000)
+                                            var CurrentTicketSalesId = retailCamControlPanelContext.BusTicketSalesDatas.Where(x => x.IsActive).Skip(listOf3000Area * 3000)
                                             .Take(3000).Select(x => x.Id).ToList();
                                             streamWriter.WriteLine("CurrentTicketSalesId: " + CurrentTicketSalesId.Count.ToString());
                                             if (CurrentTicketSalesId.Count == 0)
@@ -156,7 +155,7 @@ namespace DataManagerAPI.Service
                                             // pass finds an empty batch and breaks.
                                             for (int listOf50Area = 0; listOf50Area <= 60; listOf50Area++)
                                             {
-                                                var BusTickSalesInBatchOf50 = RetailCamControlPanelContext.BusTicketSalesDatas.Where(x => CurrentTicketSalesId.Contains(x.Id))
+                                                var BusTickSalesInBatchOf50 = retailCamControlPanelContext.BusTicketSalesDatas.Where(x => CurrentTicketSalesId.Contains(x.Id))
                                                     .Skip(listOf50Area * 50).Take(50).ToList();
                                                 streamWriter.WriteLine("BusTickSalesInBatchOf50: " + BusTickSalesInBatchOf50.Count.ToString());
                                                 if (BusTickSalesInBatchOf50.Count == 0)

@@ -74,6 +74,16 @@ namespace DataManagerAPI.ViewModels
         public string NearestStationId { get; set; }
         public DateTime LocalDateTime { get; set; }
         public double NearestStationDist { get; set; }
+        /// <summary>
+        /// The bus's own reading (the bus data API's GPS rows): serial, position, speeds, odometer and its date.
+        /// </summary>
+        public string serial { get; set; }
+        public double lat { get; set; }
+        public double @long { get; set; }
+        public double averageSpeed { get; set; }
+        public double maxSpeed { get; set; }
+        public double odometer { get; set; }
+        public DateTime modDate { get; set; }
     }
 
     /// <summary>
@@ -94,6 +104,15 @@ namespace DataManagerAPI.ViewModels
         public long FC02_1 { get; set; }
         public long SO01_1 { get; set; }
         public DateTime LocalDateTime { get; set; }
+        /// <summary>
+        /// The bus's own count (the bus data API's counting rows): its trip link id, serial, passengers in
+        /// (counting1) and out (counting2) and its date.
+        /// </summary>
+        public long id { get; set; }
+        public string serial { get; set; }
+        public int counting1 { get; set; }
+        public int counting2 { get; set; }
+        public DateTime modDate { get; set; }
     }
 
     /// <summary>

@@ -8,5 +8,6 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel {
         public System.Guid BusStationId { get; set; }
         public System.DateTime TicketSoldDateTime { get; set; }
         public bool IsActive { get; set; }
+        public Nullable<System.DateTime> CalDate { get; set; }
     }
 }

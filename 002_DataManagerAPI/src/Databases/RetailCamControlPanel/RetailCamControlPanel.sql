@@ -444,6 +444,7 @@ CREATE TABLE IF NOT EXISTS `BusTicketSalesDatas` (
     `BusStationId` CHAR(36) NOT NULL,
     `TicketSoldDateTime` DATETIME(6) NOT NULL,
     `IsActive` TINYINT(1) NOT NULL,
+    `CalDate` DATETIME(6) NULL,
     PRIMARY KEY (`Id`)
 );
 
