@@ -29,7 +29,7 @@ namespace DataManagerAPI.Service
         /// <summary>
         /// The GPS and counting rows of the buses with these serials from the bus data API (Config.json's BusDataAPIUrl):
         /// [0] the GPS list and [1] the counting list as JSON, both in the order of the serials; empty when there is no
-        /// serial or the API does not answer.
+        /// serial, the API does not answer or it has neither of them.
         /// </summary>
         private string[] GetBusVinOdometerSpeedData(List<string> serials, List<Databases.DataManager.BranchCurrentLocalTimeInfo> lastItemsFromEachBranch)
         {
@@ -43,7 +43,11 @@ namespace DataManagerAPI.Service
                 return new string[0];
 
             var answer = JObject.Parse(response.Content);
-            return new[] { (answer["gps"] ?? new JArray()).ToString(Formatting.None), (answer["counting"] ?? new JArray()).ToString(Formatting.None) };
+            var gps = answer["gps"] as JArray ?? new JArray();
+            var counting = answer["counting"] as JArray ?? new JArray();
+            if (gps.Count == 0 && counting.Count == 0)
+                return new string[0];
+            return new[] { gps.ToString(Formatting.None), counting.ToString(Formatting.None) };
         }
     }
 }
