@@ -12,6 +12,7 @@
 //   a text in a list of texts), is, and, or, not.
 // The rows a dataset holds of the cube (its "main" and each split group's rows) are not part of the answer, as in
 // Plywood. Times are UTC; a time range is {start, end} with end excluded. An expression it cannot evaluate gets 400.
+// The flattened export form that the DataObject metrics post is answered by PlywoodStandIn.Export.cs.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -28,7 +29,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Stubs.Hosts
 {
-    public static class PlywoodStandIn
+    public static partial class PlywoodStandIn
     {
         private static string DruidConnectionString =>
             Environment.GetEnvironmentVariable("DRUID_STANDIN_DB") ?? "Server=127.0.0.1;Database=druid;Uid=dbuser;Pwd=DataManager-Sample-1";
@@ -45,6 +46,11 @@ namespace Stubs.Hosts
             try
             {
                 JObject query = JObject.Parse(body);
+                if (query["Metrics"] != null)
+                {
+                    await Export(context, query);
+                    return;
+                }
                 string cube = (query["dataCube"] ?? query["op"])?.ToString();
                 JToken expression = query["expression"] ?? query["context"];
                 if (string.IsNullOrEmpty(cube) || expression == null || expression.Type != JTokenType.Object)

@@ -167,5 +167,34 @@ dataCubes:
                 Clean(branch, other);
             }
         }
+
+        [Fact]
+        public void FootfallOfCompanies_ComesFromPlywoodsFlattenedExport_PerDay()
+        {
+            string company = "plyco" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            try
+            {
+                foreach (var (time, branch, count) in new[] { ("2032-03-04 09:00", "1", 3), ("2032-03-04 10:00", "2", 4), ("2032-03-05 09:00", "1", 5), ("2032-03-07 09:00", "1", 100) })
+                {
+                    Sql("druid", "INSERT INTO `site-area-1m-data` (__time, CompanyId, BranchId, AreaId, IsOperating, FC01_1) VALUES (@time, @company, @branch, '1', 1, @count)",
+                        ("@time", DateTime.Parse(time)), ("@company", company), ("@branch", branch), ("@count", count));
+                }
+                var payload = new ObjectPayload
+                {
+                    Dimension = new ObjectDimension { Company = new List<string> { company } },
+                    Split = new ObjectSplit { Company = true, TimeResolution = "Daily" },
+                    Time = new ObjectTime { Start = Day, End = Day.AddDays(2) },
+                    MetricCodes = new List<MetricCodeVM> { new MetricCodeVM { MetricCode = "FC01_1", AggregationMode = new List<string> { "SUM" } } }
+                };
+                var metric = new DataManagerAPI.DataObject.FC01_1();
+                metric.pullData(payload, new AccessToken { Role = "superadmin" });
+                Assert.Equal(new[] { (Day, 7), (Day.AddDays(1), 5) }, metric.Data.Select(d => (d.DateTime.Value.ToUniversalTime(), d.FC01_1_SUM.Value)).OrderBy(d => d.Item1));
+                Assert.All(metric.Data, d => Assert.Equal(company, d.CompanyName));
+            }
+            finally
+            {
+                Sql("druid", "DELETE FROM `site-area-1m-data` WHERE CompanyId = @company", ("@company", company));
+            }
+        }
     }
 }
