@@ -68,14 +68,7 @@ namespace FensaTix.DomainObject
 
         private void Save()
         {
-            if (details.Id == 0)
-            {
-                repository.Create(details);
-            }
-            else
-            {
-                repository.Update(details);
-            }
+            repository.Upsert(details);
         }
     }
 }

@@ -155,14 +155,7 @@ namespace FensaTix.Domain.Service
             schedule.BreakStartTime = vm.BreakStartTime;
             schedule.BreakEndTime = vm.BreakEndTime;
             schedule.Wage = vm.Wage;
-            if (schedule.Id == 0)
-            {
-                _staffSchedulesRepository.Create(schedule);
-            }
-            else
-            {
-                _staffSchedulesRepository.Update(schedule);
-            }
+            _staffSchedulesRepository.Upsert(schedule);
         }
 
         private void Delete(int scheduleType, long id)

@@ -34,14 +34,7 @@ namespace FensaTix.Domain.Service
             staff.FirstName = staffVM.FirstName;
             staff.LastName = staffVM.LastName;
             staff.EmployeeId = staffVM.EmployeeId;
-            if (staff.Id == 0)
-            {
-                _staffsRepository.Create(staff);
-            }
-            else
-            {
-                _staffsRepository.Update(staff);
-            }
+            _staffsRepository.Upsert(staff);
         }
 
         public void DeleteStaff(long staffId)
@@ -67,14 +60,7 @@ namespace FensaTix.Domain.Service
             preference.StartTime = shiftPreferenceVM.StartTime;
             preference.EndTime = shiftPreferenceVM.EndTime;
             preference.ShiftID = shiftPreferenceVM.ShiftID;
-            if (preference.Id == 0)
-            {
-                _shiftPreferencesRepository.Create(preference);
-            }
-            else
-            {
-                _shiftPreferencesRepository.Update(preference);
-            }
+            _shiftPreferencesRepository.Upsert(preference);
         }
 
         public void DeleteShiftPreference(ShiftPreferenceVM shiftPreferenceVM)
@@ -96,14 +82,7 @@ namespace FensaTix.Domain.Service
             wage.Wage = shiftWageVM.Wage;
             wage.WageType = shiftWageVM.WageType;
             wage.ShiftID = shiftWageVM.ShiftID;
-            if (wage.Id == 0)
-            {
-                _shiftWagesRepository.Create(wage);
-            }
-            else
-            {
-                _shiftWagesRepository.Update(wage);
-            }
+            _shiftWagesRepository.Upsert(wage);
         }
 
         public void DeleteShiftWage(ShiftWageVM shiftWageVM)
@@ -122,14 +101,7 @@ namespace FensaTix.Domain.Service
             link.GranularityType = staffRelationLinkVM.GranularityType;
             link.GranularityID = staffRelationLinkVM.GranularityID;
             link.StaffEmployeeId = staffRelationLinkVM.StaffEmployeeId;
-            if (link.Id == 0)
-            {
-                _staffRelationLinksRepository.Create(link);
-            }
-            else
-            {
-                _staffRelationLinksRepository.Update(link);
-            }
+            _staffRelationLinksRepository.Upsert(link);
         }
 
         public void DeleteStaffRelationLink(StaffRelationLinkVM staffRelationLinkVM)
