@@ -34,6 +34,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using VelbeMex.ViewModel;
 using Xunit;
+using static DataManagerAPI.Tests.TestDatabase;
 
 namespace DataManagerAPI.Tests
 {
@@ -55,18 +56,6 @@ namespace DataManagerAPI.Tests
         private static long NewId()
         {
             return 918000000L + Random.Shared.Next(1000000);
-        }
-
-        private static void Sql(string database, string sql, params (string Name, object Value)[] parameters)
-        {
-            using var connection = new MySqlConnection($"Server=127.0.0.1;Database={database};Uid=dbuser;Pwd=DataManager-Sample-1");
-            connection.Open();
-            using var command = new MySqlCommand(sql, connection);
-            foreach (var (name, value) in parameters)
-            {
-                command.Parameters.AddWithValue(name, value);
-            }
-            command.ExecuteNonQuery();
         }
 
         // ---- GitLab and Argo CD (the app deployment) ----

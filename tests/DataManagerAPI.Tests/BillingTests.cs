@@ -68,14 +68,7 @@ namespace DataManagerAPI.Tests
 
         private static void Sql(string sql, params (string, object)[] parameters)
         {
-            using var connection = new MySqlConnection(CubeDb);
-            connection.Open();
-            using var command = new MySqlCommand(sql, connection);
-            foreach (var (name, value) in parameters)
-            {
-                command.Parameters.AddWithValue(name, value);
-            }
-            command.ExecuteNonQuery();
+            TestDatabase.Run(CubeDb, sql, parameters);
         }
 
         private (HttpStatusCode Status, string Body) Post(string job, object body)

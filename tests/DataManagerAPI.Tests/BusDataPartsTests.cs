@@ -9,6 +9,7 @@ using DataManagerAPI.ViewModels;
 using MySql.Data.MySqlClient;
 using Xunit;
 using DataManagerDb = DataManagerAPI.Databases.DataManager;
+using static DataManagerAPI.Tests.TestDatabase;
 
 namespace DataManagerAPI.Tests
 {
@@ -25,15 +26,6 @@ namespace DataManagerAPI.Tests
         }
 
         private static DataRetrieverService Service() => new DataRetrieverService(new RetailCamControlPanelContext());
-
-        private static void Sql(string database, string sql, params (string, object)[] values)
-        {
-            using var connection = new MySqlConnection("Server=127.0.0.1;Database=" + database + ";Uid=dbuser;Pwd=DataManager-Sample-1");
-            connection.Open();
-            var command = new MySqlCommand(sql, connection);
-            foreach (var (name, value) in values) command.Parameters.AddWithValue(name, value);
-            command.ExecuteNonQuery();
-        }
 
         private static string NewSerial() => "BDP" + Guid.NewGuid().ToString("N").Substring(0, 12);
 

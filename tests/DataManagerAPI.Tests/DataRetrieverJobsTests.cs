@@ -10,6 +10,7 @@ using MySql.Data.MySqlClient;
 using Newtonsoft.Json.Linq;
 using VelbeMex.Enums;
 using Xunit;
+using static DataManagerAPI.Tests.TestDatabase;
 
 namespace DataManagerAPI.Tests
 {
@@ -36,15 +37,6 @@ namespace DataManagerAPI.Tests
             db.Ffbranches.Add(branch);
             db.SaveChanges();
             return branch;
-        }
-
-        private static void Sql(string database, string sql, params (string, object)[] values)
-        {
-            using var connection = new MySqlConnection("Server=127.0.0.1;Database=" + database + ";Uid=dbuser;Pwd=DataManager-Sample-1");
-            connection.Open();
-            var command = new MySqlCommand(sql, connection);
-            foreach (var (name, value) in values) command.Parameters.AddWithValue(name, value);
-            command.ExecuteNonQuery();
         }
 
         private static List<JObject> KafkaMessages(string topic)

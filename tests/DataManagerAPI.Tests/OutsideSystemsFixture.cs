@@ -54,14 +54,7 @@ namespace DataManagerAPI.Tests
 
         public static void Sql(string sql, params (string Name, object Value)[] parameters)
         {
-            using var connection = new MySqlConnection("Server=127.0.0.1;Uid=dbuser;Pwd=DataManager-Sample-1;AllowUserVariables=true");
-            connection.Open();
-            using var command = new MySqlCommand(sql, connection);
-            foreach (var (name, value) in parameters)
-            {
-                command.Parameters.AddWithValue(name, value);
-            }
-            command.ExecuteNonQuery();
+            TestDatabase.Run("Server=127.0.0.1;Uid=dbuser;Pwd=DataManager-Sample-1;AllowUserVariables=true", sql, parameters);
         }
 
         public static object Scalar(string sql, params (string Name, object Value)[] parameters)

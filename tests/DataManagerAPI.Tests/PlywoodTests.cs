@@ -8,6 +8,7 @@ using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static DataManagerAPI.Tests.TestDatabase;
 
 namespace DataManagerAPI.Tests
 {
@@ -47,15 +48,6 @@ dataCubes:
             metricCode: FC05
             formulaKey: sum
 ";
-
-        private static void Sql(string database, string sql, params (string, object)[] values)
-        {
-            using var connection = new MySqlConnection("Server=127.0.0.1;Database=" + database + ";Uid=dbuser;Pwd=DataManager-Sample-1");
-            connection.Open();
-            var command = new MySqlCommand(sql, connection);
-            foreach (var (name, value) in values) command.Parameters.AddWithValue(name, value);
-            command.ExecuteNonQuery();
-        }
 
         /// <summary>
         /// The expression a caller builds with PlywoodService from the Turnilo configuration: the day's rows of the

@@ -62,14 +62,7 @@ namespace DataManagerAPI.Tests
 
         private static void Sql(string connectionString, string sql, params (string, object)[] parameters)
         {
-            using var connection = new MySqlConnection(connectionString);
-            connection.Open();
-            using var command = new MySqlCommand(sql, connection);
-            foreach (var (name, value) in parameters)
-            {
-                command.Parameters.AddWithValue(name, value);
-            }
-            command.ExecuteNonQuery();
+            TestDatabase.Run(connectionString, sql, parameters);
         }
 
         /// <summary>

@@ -81,14 +81,7 @@ namespace DataManagerAPI.Tests
 
         private static void Sql(string sql, params (string, object)[] parameters)
         {
-            using var connection = new MySqlConnection(Hive);
-            connection.Open();
-            using var command = new MySqlCommand(sql, connection);
-            foreach (var (name, value) in parameters)
-            {
-                command.Parameters.AddWithValue(name, value);
-            }
-            command.ExecuteNonQuery();
+            TestDatabase.Run(Hive, sql, parameters);
         }
 
         // ---- rows ----

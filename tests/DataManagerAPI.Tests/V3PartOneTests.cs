@@ -22,6 +22,7 @@ using VelbeMex.ViewModel;
 using Xunit;
 using RccpCompanies = DataManagerAPI.Databases.RetailCamControlPanel.Companies;
 using RccpUsers = DataManagerAPI.Databases.RetailCamControlPanel.Users;
+using static DataManagerAPI.Tests.TestDatabase;
 
 namespace DataManagerAPI.Tests
 {
@@ -62,13 +63,6 @@ namespace DataManagerAPI.Tests
             string text = Text(response);
             Assert.True(response.StatusCode == HttpStatusCode.OK, path + ": " + text);
             return text.Length == 0 ? null : JToken.Parse(text);
-        }
-
-        private static void Sql(string database, string sql)
-        {
-            using var connection = new MySqlConnection($"Server=127.0.0.1;Database={database};Uid=dbuser;Pwd=DataManager-Sample-1");
-            connection.Open();
-            new MySqlCommand(sql, connection).ExecuteNonQuery();
         }
 
         /// <summary>
