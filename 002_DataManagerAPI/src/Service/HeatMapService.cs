@@ -64,26 +64,8 @@ namespace DataManagerAPI.Service
             ApiResponse response = new ApiResponse();
             try
             {
-                long floorplanId = -1;
-                string startDatestr = "";
-                string endDatestr = "";
-                JToken filters = requestBody["query"]["filters"];
-                for (int i = 0; i < filters.Count(); i++)
-                {
-                    switch (filters[i]["member"].ToString().Trim().ToLower())
-                    {
-                        case "floorplanid":
-                            floorplanId = filters[i]["values"][0].ToObject<long>();
-                            break;
-                        case "startdatetime":
-                            startDatestr = filters[i]["values"][0].ToString(Formatting.None).Replace("\"", "").Replace("T", " ").Replace("Z", "");
-                            break;
-                        case "enddatetime":
-                            endDatestr = filters[i]["values"][0].ToString(Formatting.None).Replace("\"", "").Replace("T", " ").Replace("Z", "");
-                            break;
-                    }
-                }
-                response = LoadFloorPlanHeatMap(aToken, floorplanId, Convert.ToDateTime(startDatestr), Convert.ToDateTime(endDatestr));
+                var (floorplanId, start, end, _) = ReadFilters(requestBody);
+                response = LoadFloorPlanHeatMap(aToken, floorplanId, start, end);
             }
             catch (Exception ex)
             {
@@ -126,31 +108,7 @@ namespace DataManagerAPI.Service
             ApiResponse response = new ApiResponse();
             try
             {
-                long floorplanId = -1;
-                string startDatestr = "";
-                string endDatestr = "";
-                bool isLive = false;
-                JToken filters = requestBody["query"]["filters"];
-                for (int i = 0; i < filters.Count(); i++)
-                {
-                    switch (filters[i]["member"].ToString().Trim().ToLower())
-                    {
-                        case "floorplanid":
-                            floorplanId = filters[i]["values"][0].ToObject<long>();
-                            break;
-                        case "startdatetime":
-                            startDatestr = filters[i]["values"][0].ToString(Formatting.None).Replace("\"", "").Replace("T", " ").Replace("Z", "");
-                            break;
-                        case "enddatetime":
-                            endDatestr = filters[i]["values"][0].ToString(Formatting.None).Replace("\"", "").Replace("T", " ").Replace("Z", "");
-                            break;
-                        case "islive":
-                            isLive = (bool)filters[i]["values"][0];
-                            break;
-                    }
-                }
-                DateTime start = Convert.ToDateTime(startDatestr);
-                DateTime end = Convert.ToDateTime(endDatestr);
+                var (floorplanId, start, end, isLive) = ReadFilters(requestBody);
                 List<string> footfallAreas = queryDataService.GetAreaPlotsWhere(w => w.FloorplanId == floorplanId && w.PlotType == 2).Select(s => s.AreaId.ToString()).Distinct().ToList();
                 List<AreaSpotMap> areaSpotMaps = new List<AreaSpotMap>();
                 if (footfallAreas.Any())
@@ -249,6 +207,38 @@ namespace DataManagerAPI.Service
                 MaxValue = s.Max(m => m.Point.Value),
                 HeatPoints = s.Select(p => p.Point).ToList()
             }).OrderBy(o => o.FloorplanId).ToList();
+        }
+
+        /// <summary>
+        /// The floor plan, time range and islive of a request's query filters (floorplanid, startdatetime, enddatetime,
+        /// islive), as FloorPlanService reads them: the first value of each, a floor plan not given is -1.
+        /// </summary>
+        private static (long FloorplanId, DateTime Start, DateTime End, bool IsLive) ReadFilters(JToken requestBody)
+        {
+            long floorplanId = -1;
+            string startDatestr = "";
+            string endDatestr = "";
+            bool isLive = false;
+            JToken filters = requestBody["query"]["filters"];
+            for (int i = 0; i < filters.Count(); i++)
+            {
+                switch (filters[i]["member"].ToString().Trim().ToLower())
+                {
+                    case "floorplanid":
+                        floorplanId = filters[i]["values"][0].ToObject<long>();
+                        break;
+                    case "startdatetime":
+                        startDatestr = filters[i]["values"][0].ToString(Formatting.None).Replace("\"", "").Replace("T", " ").Replace("Z", "");
+                        break;
+                    case "enddatetime":
+                        endDatestr = filters[i]["values"][0].ToString(Formatting.None).Replace("\"", "").Replace("T", " ").Replace("Z", "");
+                        break;
+                    case "islive":
+                        isLive = (bool)filters[i]["values"][0];
+                        break;
+                }
+            }
+            return (floorplanId, Convert.ToDateTime(startDatestr), Convert.ToDateTime(endDatestr), isLive);
         }
     }
 }
