@@ -36,8 +36,7 @@ namespace DataManagerAPI.Service
         /// </summary>
         public ResponseVM GetImageByteString(EslPayload eslPayload)
         {
-            ResponseVM result = new ResponseVM();
-            try
+            return Drawn(() =>
             {
                 string templateId = eslPayload.TemplateId;
                 if (templateId.IsNullOrEmpty())
@@ -47,22 +46,8 @@ namespace DataManagerAPI.Service
                         templateId = context.EslTags.Where(w => w.Serial == eslPayload.EslSerial).Select(s => s.EsltemplateId).FirstOrDefault()?.ToString();
                     }
                 }
-                using (Bitmap bitmap = DrawTemplate(templateId, null, eslPayload.DrawingEslImagePayload, out string error))
-                {
-                    if (bitmap == null)
-                    {
-                        result.ErrorMessage = error;
-                        return result;
-                    }
-                    result.Data = ToByteString(bitmap);
-                    result.IsSuccessful = true;
-                }
-            }
-            catch (Exception ex)
-            {
-                result.ErrorMessage = ex.GetExceptionDetails();
-            }
-            return result;
+                return templateId;
+            }, null, eslPayload.DrawingEslImagePayload, ToByteString);
         }
 
         /// <summary>
@@ -71,25 +56,7 @@ namespace DataManagerAPI.Service
         /// </summary>
         public ResponseVM PreviewEslTemplate(EslPreviewPayload eslPreviewPayload)
         {
-            ResponseVM result = new ResponseVM();
-            try
-            {
-                using (Bitmap bitmap = DrawTemplate(eslPreviewPayload.TemplateId, eslPreviewPayload.TemplateJsonObject, null, out string error))
-                {
-                    if (bitmap == null)
-                    {
-                        result.ErrorMessage = error;
-                        return result;
-                    }
-                    result.Data = ToPngBase64(bitmap);
-                    result.IsSuccessful = true;
-                }
-            }
-            catch (Exception ex)
-            {
-                result.ErrorMessage = ex.GetExceptionDetails();
-            }
-            return result;
+            return Drawn(() => eslPreviewPayload.TemplateId, eslPreviewPayload.TemplateJsonObject, null, ToPngBase64);
         }
 
         /// <summary>
@@ -98,25 +65,7 @@ namespace DataManagerAPI.Service
         /// </summary>
         public ResponseVM DrawEslBitmapImage(EslPayload eslPayload)
         {
-            ResponseVM result = new ResponseVM();
-            try
-            {
-                using (Bitmap bitmap = DrawTemplate(eslPayload.TemplateId, null, eslPayload.DrawingEslImagePayload, out string error))
-                {
-                    if (bitmap == null)
-                    {
-                        result.ErrorMessage = error;
-                        return result;
-                    }
-                    result.Data = ToPngBase64(bitmap);
-                    result.IsSuccessful = true;
-                }
-            }
-            catch (Exception ex)
-            {
-                result.ErrorMessage = ex.GetExceptionDetails();
-            }
-            return result;
+            return Drawn(() => eslPayload.TemplateId, null, eslPayload.DrawingEslImagePayload, ToPngBase64);
         }
 
         /// <summary>
@@ -240,6 +189,33 @@ namespace DataManagerAPI.Service
                 context.SaveChanges();
             }
             result.IsSuccessful = true;
+            return result;
+        }
+
+        /// <summary>
+        /// The template (its id read first) drawn as DrawTemplate draws it and turned into the answer's Data; the
+        /// drawing's error, or an exception's details, in ErrorMessage.
+        /// </summary>
+        private ResponseVM Drawn(Func<string> templateId, string templateJsonObject, EslImagePayload eslImagePayload, Func<Bitmap, object> convert)
+        {
+            ResponseVM result = new ResponseVM();
+            try
+            {
+                using (Bitmap bitmap = DrawTemplate(templateId(), templateJsonObject, eslImagePayload, out string error))
+                {
+                    if (bitmap == null)
+                    {
+                        result.ErrorMessage = error;
+                        return result;
+                    }
+                    result.Data = convert(bitmap);
+                    result.IsSuccessful = true;
+                }
+            }
+            catch (Exception ex)
+            {
+                result.ErrorMessage = ex.GetExceptionDetails();
+            }
             return result;
         }
 
