@@ -39,6 +39,11 @@ GRANT ALL PRIVILEGES ON *.* TO '${DB_USER}'@'127.0.0.1';
 FLUSH PRIVILEGES;
 SQL
 
+# The zone tables, so that CONVERT_TZ knows a branch's named time zone (OperatingSiteView).
+if [ "$(mariadb -uroot -N -e 'SELECT COUNT(*) FROM mysql.time_zone_name')" = "0" ]; then
+    mariadb-tzinfo-to-sql /usr/share/zoneinfo 2>/dev/null | mariadb -uroot mysql
+fi
+
 # A database's own schema (the file named after its folder, e.g. RetailCamControlPanel/RetailCamControlPanel.sql)
 # loads before the other files of that folder, which add tables and rows to it.
 schemas=$(find 0*/src stubs/hosts -name '*.sql' | LC_ALL=C sort | awk -F/ '{ print ($(NF-1) ".sql" == $NF ? 0 : 1) "\t" $0 }' | LC_ALL=C sort -s -k1,1 | cut -f2-)

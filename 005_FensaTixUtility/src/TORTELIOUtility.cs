@@ -62,23 +62,29 @@ namespace FensaTix.Utility
         }
 
         /// <summary>
-        /// The zone of an Olson (IANA) id such as "Asia/Kuala_Lumpur".
+        /// The zone of an Olson (IANA) id such as "Asia/Kuala_Lumpur"; null where this machine does not know the id.
         /// </summary>
         public static TimeZoneInfo OlsonTimeZoneToTimeZoneInfo(string olsonTimeZoneId)
         {
-            return TimeZoneInfo.FindSystemTimeZoneById(olsonTimeZoneId);
+            return olsonTimeZoneId != null && TimeZoneInfo.TryFindSystemTimeZoneById(olsonTimeZoneId, out TimeZoneInfo zone) ? zone : null;
         }
 
         /// <summary>
-        /// The zone of a NodaTime (tzdb) id, built from its current offset where this machine does not know the id.
+        /// The zone of a NodaTime (tzdb) id, built from its current offset where this machine does not know the id;
+        /// null where tzdb does not know it either.
         /// </summary>
         public static TimeZoneInfo NodaTimeZoneToTimeZoneInfo(string nodaTimeZoneId)
         {
-            if (TimeZoneInfo.TryFindSystemTimeZoneById(nodaTimeZoneId, out TimeZoneInfo zone))
+            TimeZoneInfo zone = OlsonTimeZoneToTimeZoneInfo(nodaTimeZoneId);
+            if (zone != null)
             {
                 return zone;
             }
-            DateTimeZone noda = DateTimeZoneProviders.Tzdb[nodaTimeZoneId];
+            DateTimeZone noda = nodaTimeZoneId == null ? null : DateTimeZoneProviders.Tzdb.GetZoneOrNull(nodaTimeZoneId);
+            if (noda == null)
+            {
+                return null;
+            }
             TimeSpan offset = noda.GetUtcOffset(SystemClock.Instance.GetCurrentInstant()).ToTimeSpan();
             return TimeZoneInfo.CreateCustomTimeZone(nodaTimeZoneId, offset, nodaTimeZoneId, nodaTimeZoneId);
         }

@@ -216,9 +216,15 @@ namespace Stubs.Hosts
 
         private static Task GetComposites(HttpContext context) => Admin(context, () =>
         {
+            string role = (string)context.Request.RouteValues["role"];
+            if (FindRole(role) == null)
+            {
+                context.Response.StatusCode = 404;
+                return Task.CompletedTask;
+            }
             lock (Composites)
             {
-                var names = Composites.TryGetValue((string)context.Request.RouteValues["role"], out var list) ? list : new List<string>();
+                var names = Composites.TryGetValue(role, out var list) ? list : new List<string>();
                 return Json(context, new JArray(names.Select(FindRole).Where(r => r != null)));
             }
         });

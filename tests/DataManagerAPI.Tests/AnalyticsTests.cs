@@ -134,6 +134,25 @@ namespace DataManagerAPI.Tests
         }
 
         [Fact]
+        public void LoadChartData_OrdersTheWeeksOfAMetricByNumber()
+        {
+            Cube("site_area_week_counting_data", "AreaId, BranchId, CompanyId, Time, Week, PFC01",
+                new object[] { Area, Branch, company, new DateTime(2024, 3, 4), "2024 Week 10", 7 });
+            try
+            {
+                JObject answer = Ok(Post("LoadChartData", Query(("timeinterval", "week"), ("startdatetime", "9"), ("enddatetime", "10"),
+                    ("compareyears", new[] { "2024" }), ("metric", new[] { "pfc01" }),
+                    ("entities", new[] { new { EntityGranularity = "company", AllEntity = false, EntityIds = new[] { company.ToString() } } }))));
+                var weeks = answer["Data"]["data"].Select(t => ((string)t["Time"], (double)((JObject)t).GetValue("pfc01", StringComparison.OrdinalIgnoreCase))).ToList();
+                Assert.Equal(new[] { ("2024 Week 9 - (26/02/2024)", 0.0), ("2024 Week 10 - (04/03/2024)", 7.0) }, weeks);
+            }
+            finally
+            {
+                Clean("site_area_week_counting_data", "CompanyId", company);
+            }
+        }
+
+        [Fact]
         public void LoadTimeSeriesComparisonData_PutsEachRangeOnTheSameDayLabels()
         {
             Cube("site_area_occupancy_metric_data", "AreaId, BranchId, CompanyId, IsOperating, Time, PSO05",

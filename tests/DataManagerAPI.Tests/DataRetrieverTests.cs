@@ -338,7 +338,7 @@ namespace DataManagerAPI.Tests
         }
 
         [Fact]
-        public void OperatingSiteView_CountsTheDevices_AndNamesTheOnlineButUnsyncedOnes()
+        public void OperatingSiteView_CountsTheDevices_NamesTheOnlineButUnsyncedOnes_AndTellsWhetherTheSiteIsOpen()
         {
             var branch = Branch();
             string synced = "DRS" + Guid.NewGuid().ToString("N").Substring(0, 8), unsynced = "DRU" + Guid.NewGuid().ToString("N").Substring(0, 8), off = "DRO" + Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -361,6 +361,18 @@ namespace DataManagerAPI.Tests
             }
             try
             {
+                bool IsOutOfOperatingHour() => Json(Post("DataIntegrity/OperatingSiteView", new[] { new { TypeId = new { Type = 2, TypeId = branch.Id } } }))[0]["TypeId"]["IsOutOfOperatingHour"].Value<bool>();
+                // Open all day today (UTC, the branch's zone), first as a day off, then as a working day.
+                var allDay = new FfbranchOperatingHours { BranchId = branch.Id, Day = (int)DateTime.UtcNow.DayOfWeek, StartTime = Day, EndTime = Day.AddMinutes(1439), IsDayOff = true };
+                Assert.True(IsOutOfOperatingHour());
+                using (var db = new RetailCamControlPanelContext())
+                {
+                    db.FfbranchOperatingHours.Add(allDay);
+                    db.SaveChanges();
+                    Assert.True(IsOutOfOperatingHour());
+                    allDay.IsDayOff = false;
+                    db.SaveChanges();
+                }
                 var result = Json(Post("DataIntegrity/OperatingSiteView", new[] { new { TypeId = new { Type = 2, TypeId = branch.Id } } }));
                 var typeId = result[0]["TypeId"];
                 Assert.Equal(3, typeId["TotalDevice"].Value<int>());
@@ -379,7 +391,7 @@ namespace DataManagerAPI.Tests
                     command.Parameters.AddWithValue("@o", off);
                     command.ExecuteNonQuery();
                 }
-                Delete($"DELETE FROM Ffcameras WHERE BranchId = {branch.Id}; DELETE FROM Ffbranches WHERE Id = {branch.Id}");
+                Delete($"DELETE FROM Ffcameras WHERE BranchId = {branch.Id}; DELETE FROM FfbranchOperatingHours WHERE BranchId = {branch.Id}; DELETE FROM Ffbranches WHERE Id = {branch.Id}");
             }
         }
 

@@ -332,11 +332,13 @@ namespace DataManagerAPI.Tests
             }
         }
 
-        [Fact]
-        public void AddGroundTruthManualOccupancy_SendsTheValueInTheBranchTime_AndLogsIt()
+        [Theory]
+        [InlineData("Asia/Singapore", null, 8)]
+        [InlineData("Nowhere/Atlantis", "tmz+5", 5)] // a zone id no system knows: the branch's offset
+        public void AddGroundTruthManualOccupancy_SendsTheValueInTheBranchTime_AndLogsIt(string timezone, string offset, int hours)
         {
             long companyId = UniqueId();
-            var branch = new Ffbranches { CompanyId = companyId, BranchCode = "OC" + companyId, BranchName = "Occupancy site", Timezone = "Asia/Singapore" };
+            var branch = new Ffbranches { CompanyId = companyId, BranchCode = "OC" + companyId, BranchName = "Occupancy site", Timezone = timezone, Offset = offset };
             using (var db = new RetailCamControlPanelContext())
             {
                 db.Ffbranches.Add(branch);
@@ -360,7 +362,7 @@ namespace DataManagerAPI.Tests
                 Assert.Equal("GROUND_TRUTH", (string)data["DataType"]);
                 Assert.Equal(17, (int)data["InValue"]);
                 DateTime utc = DateTime.Parse((string)data["UploadedUTCDateTime"]);
-                Assert.Equal(utc.AddHours(8), DateTime.Parse((string)data["UploadedLocalDateTime"]));
+                Assert.Equal(utc.AddHours(hours), DateTime.Parse((string)data["UploadedLocalDateTime"]));
 
                 using var db = new RetailCamControlPanelContext();
                 var log = db.OccupancyDataManualLogs.Single(l => l.DataId == branch.Id.ToString() && l.BranchId == branch.Id);

@@ -162,6 +162,10 @@ namespace DataManagerAPI.Tests
 
                 Ok(HttpMethod.Post, $"Company/{companyId}/Settings/WifiCounting", new { CompanyId = companyId, IsWifiCountingEnabled = true });
                 Assert.False(Read().DisabledWifiCounting);
+                Ok(HttpMethod.Post, $"Company/{companyId}/Settings/WifiCounting", new { CompanyId = companyId, IsWifiCountingEnabled = false });
+                Assert.True(Read().DisabledWifiCounting);
+                refused = Send(HttpMethod.Post, $"Company/{companyId}/Settings/WifiCounting", new { CompanyId = 0, IsWifiCountingEnabled = false });
+                Assert.Contains("Value for CompanyId and isWifiCountingEnabled is required!", Text(refused));
             }
             finally
             {
@@ -463,6 +467,7 @@ namespace DataManagerAPI.Tests
             try
             {
                 Assert.Equal(new[] { role + ".view" }, Ok(HttpMethod.Get, $"Role/{role}/Permissions").Select(p => (string)p));
+                Assert.Equal(HttpStatusCode.BadRequest, Send(HttpMethod.Get, $"Role/{role}.unknown/Permissions").StatusCode);
                 Ok(HttpMethod.Get, $"User/{userId}/PatchRole");
                 Assert.Equal(string.Join(",", new[] { "admin", role }.OrderBy(n => n)), KeycloakRoles(admin, username));
             }

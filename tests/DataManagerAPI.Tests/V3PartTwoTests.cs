@@ -409,11 +409,12 @@ namespace DataManagerAPI.Tests
             try
             {
                 InsertCountingData(companyId, companyId, 2);
-                Ok(Send(HttpMethod.Post, "DataPreparation/PrepareData", new { JobId = jobId, Metric = "FC01", TimeGranularity = 60, Data = new[] { new { EntityType = 3, EntityTypeId = companyId, ScaledValues = new[] { new { } } } } }));
+                Ok(Send(HttpMethod.Post, "DataPreparation/PrepareData", new { JobId = jobId, Metric = "FC01", TimeGranularity = 60, Data = new[] { new { EntityType = 3, EntityTypeId = companyId, ScaledValues = new[] { new { Time = "2026-12-01T09:00:00", Value = 6.5 } } } } }));
                 Ok(Send(HttpMethod.Post, "DataPreparation/PatchData/" + jobId));
                 JObject message = Assert.Single(PatchingMessages(companyId.ToString()));
                 Assert.Equal("2 rows to patch", (string)message["Message"]);
                 Assert.Equal(jobId, (string)JObject.Parse((string)message["Detail"])["JobId"]);
+                Assert.Equal(6.5, (double)JObject.Parse((string)message["Detail"])["ScaledValues"][0]["Value"]);
                 using (var db = new RetailCamControlPanelContext())
                 {
                     Assert.NotNull(db.DataPreparationJobs.Single(w => w.JobId == jobId).PatchedUtcDateTime);
@@ -436,11 +437,12 @@ namespace DataManagerAPI.Tests
             string name = "Report " + reportId;
             try
             {
-                var schedule = new { Name = name, ReportId = reportId, Schedule = "2024-07-01T08:00:00", Active = true, OutputTemplate = "PDF", Frequency = 2, FrequencyValue = "Every Day", Recipients = new[] { "a@example.test", "b@example.test" } };
+                var schedule = new { Name = name, ReportId = reportId, Schedule = "2024-07-01T08:00:00", Active = true, OutputTemplate = "PDF", Frequency = 2, FrequencyValue = "Every Day", ReportPeriod = 3, CompanyId = reportId, Recipients = new[] { "a@example.test", "b@example.test" } };
                 long id = long.Parse(Ok(Send(HttpMethod.Post, "CreateReportSchedule", schedule)));
-                Ok(Send(HttpMethod.Post, "UpdateReportSchedule", new { Id = id, Name = name, ReportId = reportId, Schedule = "2024-07-01T09:00:00", Active = true, OutputTemplate = "CSV", Frequency = 2, Recipients = new[] { "a@example.test" } }));
+                Ok(Send(HttpMethod.Post, "UpdateReportSchedule", new { Id = id, Name = name, ReportId = reportId, Schedule = "2024-07-01T09:00:00", Active = true, OutputTemplate = "CSV", Frequency = 2, ReportPeriod = 4, CompanyId = reportId, Recipients = new[] { "a@example.test" } }));
                 var read = JObject.Parse(Ok(Send(HttpMethod.Post, "GetReportSchedule?Id=" + id)));
                 Assert.Equal("CSV", (string)read["OutputTemplate"]);
+                Assert.Equal((4, reportId), ((long)read["ReportPeriod"], (long)read["CompanyId"]));
                 Assert.Equal(new[] { "a@example.test" }, read["Recipients"].Select(s => (string)s));
                 var scheduler = JObject.Parse(Ok(Send(HttpMethod.Get, "GetReportScheduler?Id=" + id)));
                 Assert.Equal(reportId, (long)scheduler["Report"]);
@@ -482,8 +484,13 @@ namespace DataManagerAPI.Tests
             Assert.Equal(identity["PermissionList"].ToString(), authorization["PermissionList"].ToString());
             Assert.Equal("Unknown requestLibrary", Read(Send(HttpMethod.Get, "Test/TestIAMModule?requestLibrary=2")));
 
+            // Both logs reach the logging service's stand-in (Config.json's LoggingModuleAPIUrl).
+            JArray Logs(string logType) => JArray.Parse(new HttpClient().GetStringAsync("http://localhost:8901/Log?logType=" + logType).Result);
+            int exceptionLogs = Logs("ExceptionLog").Count(l => (string)l["ActionDetails"] == "TestLoggingModule");
             Assert.Equal("TestLoggingModule", (string)JObject.Parse(Ok(Send(HttpMethod.Get, "Test/TestLoggingModule")))["ActionDetails"]);
-            Assert.Equal("TestLoggingModule", (string)JObject.Parse(Ok(Send(HttpMethod.Get, "Test/TestLoggingModule?requestLibrary=1")))["ActionDetails"]);
+            Assert.Equal(exceptionLogs + 1, Logs("ExceptionLog").Count(l => (string)l["ActionDetails"] == "TestLoggingModule"));
+            var userActivityLog = JObject.Parse(Ok(Send(HttpMethod.Get, "Test/TestLoggingModule?requestLibrary=1")));
+            Assert.Contains(Logs("UserActivityLog"), l => (string)l["Id"] == (string)userActivityLog["Id"]);
         }
     }
 }

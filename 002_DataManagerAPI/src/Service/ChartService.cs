@@ -15,6 +15,11 @@ namespace DataManagerAPI.Service
 {
     public class ChartService
     {
+        /// <summary>
+        /// Lets the weekly sort order by an expression (Int32.Parse of a part of Time), not only by a property.
+        /// </summary>
+        private static readonly ParsingConfig OrderByExpression = new ParsingConfig { RestrictOrderByToPropertyOrField = false };
+
         public ChartService(Databases.RetailCamControlPanel.RetailCamControlPanelContext retailCamControlPanelContext)
         {
             queryDataService = new QueryDataService(retailCamControlPanelContext);
@@ -567,7 +572,7 @@ namespace DataManagerAPI.Service
                     {
                         sortedData = new
                         {
-                            data = combinedOccupancyData.AsQueryable().Select("new (Week as Time, " + checkedColumns + ")").OrderBy(@"Int32.Parse(Time.Substring(0, Time.IndexOf("" "")))").ThenBy(@"Int32.Parse(Time.Substring(Time.IndexOf("" "", Time.IndexOf("" "") + 1) + 1, Time.IndexOf("" "", Time.IndexOf("" "", Time.IndexOf("" "") + 1) + 1) - (Time.IndexOf("" "", Time.IndexOf("" "") + 1) + 1)))")
+                            data = combinedOccupancyData.AsQueryable().Select("new (Week as Time, " + checkedColumns + ")").OrderBy(OrderByExpression, @"Int32.Parse(Time.Substring(0, Time.IndexOf("" "")))").ThenBy(OrderByExpression, @"Int32.Parse(Time.Substring(Time.IndexOf("" "", Time.IndexOf("" "") + 1) + 1, Time.IndexOf("" "", Time.IndexOf("" "", Time.IndexOf("" "") + 1) + 1) - (Time.IndexOf("" "", Time.IndexOf("" "") + 1) + 1)))")
                         };
                     }
                 }

@@ -11,5 +11,7 @@ namespace DataManagerAPI.Databases.RetailCamControlPanel {
         public bool Active { get; set; }
         public string OutputTemplate { get; set; }
         public string Recipients { get; set; }
+        public long ReportPeriod { get; set; }
+        public long CompanyId { get; set; }
     }
 }

@@ -1267,6 +1267,8 @@ CREATE TABLE IF NOT EXISTS `ReportSchedulerSettings` (
     `Active` TINYINT(1) NOT NULL,
     `OutputTemplate` LONGTEXT NULL,
     `Recipients` LONGTEXT NULL,
+    `ReportPeriod` BIGINT NOT NULL DEFAULT 0,
+    `CompanyId` BIGINT NOT NULL DEFAULT 0,
     PRIMARY KEY (`Id`)
 );
 
@@ -1900,13 +1902,29 @@ SELECT
     `Serial`
 FROM DeviceTrackers;
 
--- Branches that are not deleted.
+-- Branches that are not deleted and are open now: an operating-hour row (not a day off) of the branch's local weekday
+-- (Day 0 = Sunday, as .NET's DayOfWeek) holds its local time, to the minute, ends included; an end before the start
+-- runs past midnight. Local time is read in the branch's Timezone, else from its Offset (hours, "tmz" prefix allowed).
 CREATE OR REPLACE VIEW `OperatingSiteView` AS
 SELECT
-    Id AS `BranchId`,
-    `BranchName`
-FROM Ffbranches
-WHERE IsDeleted = 0;
+    b.Id AS `BranchId`,
+    b.`BranchName`
+FROM (
+    SELECT Id, `BranchName`, TIME_FORMAT(LocalNow, '%H:%i') AS LocalHourMinute, DAYOFWEEK(LocalNow) - 1 AS LocalDay
+    FROM (
+        SELECT Id, `BranchName`, COALESCE(CONVERT_TZ(UTC_TIMESTAMP(), '+00:00', `Timezone`),
+            UTC_TIMESTAMP() + INTERVAL ROUND(60 * CAST(REPLACE(TRIM(IFNULL(`Offset`, '')), 'tmz', '') AS DECIMAL(6, 2))) MINUTE) AS LocalNow
+        FROM Ffbranches
+        WHERE IsDeleted = 0
+    ) l
+) b
+WHERE EXISTS (
+    SELECT 1 FROM FfbranchOperatingHours h
+    WHERE h.BranchId = b.Id AND h.IsDayOff = 0 AND h.Day = b.LocalDay
+      AND IF(TIME_FORMAT(h.StartTime, '%H:%i') <= TIME_FORMAT(h.EndTime, '%H:%i'),
+             b.LocalHourMinute BETWEEN TIME_FORMAT(h.StartTime, '%H:%i') AND TIME_FORMAT(h.EndTime, '%H:%i'),
+             b.LocalHourMinute >= TIME_FORMAT(h.StartTime, '%H:%i') OR b.LocalHourMinute <= TIME_FORMAT(h.EndTime, '%H:%i'))
+);
 
 -- Report dashboard tag types with their company.
 CREATE OR REPLACE VIEW `ReportDashboardTagTypeView` AS

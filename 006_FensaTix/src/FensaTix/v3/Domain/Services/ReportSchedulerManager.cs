@@ -48,6 +48,8 @@ namespace FensaTix.v3.Domain.Services
                 OutputTemplate = setting.OutputTemplate,
                 Frequency = setting.Frequency,
                 FrequencyValue = setting.FrequencyValue,
+                ReportPeriod = setting.ReportPeriod,
+                CompanyId = setting.CompanyId,
                 Recipients = string.IsNullOrEmpty(setting.Recipients) ? new List<string>() : setting.Recipients.Split(',').ToList()
             };
         }
@@ -79,7 +81,9 @@ namespace FensaTix.v3.Domain.Services
                     Schedule = setting.Schedule,
                     Active = setting.Active,
                     OutputTemplate = setting.OutputTemplate,
-                    Recipients = setting.Recipients
+                    Recipients = setting.Recipients,
+                    ReportPeriod = setting.ReportPeriod,
+                    CompanyId = setting.CompanyId
                 });
             }
             setting.ReportId = dashboardIds[0];
@@ -133,6 +137,8 @@ namespace FensaTix.v3.Domain.Services
             setting.Schedule = vm.Schedule;
             setting.Active = vm.Active;
             setting.OutputTemplate = vm.OutputTemplate;
+            setting.ReportPeriod = vm.ReportPeriod;
+            setting.CompanyId = vm.CompanyId;
             setting.Recipients = vm.Recipients == null ? null : string.Join(",", vm.Recipients);
         }
     }

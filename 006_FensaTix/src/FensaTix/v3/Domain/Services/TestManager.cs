@@ -10,7 +10,7 @@ namespace FensaTix.v3.Domain.Services
 {
     /// <summary>
     /// Tries the shared libraries from a running server: the IAM module (007) and the logging module (008), which posts
-    /// to this program's own Logging routes (Config.json's Data_Manager_API_Server). requestLibrary picks the part of
+    /// to the logging service (Config.json's LoggingModuleAPIUrl). requestLibrary picks the part of
     /// the library tried (0 or 1); any other value is refused.
     /// </summary>
     public class TestManager
@@ -45,8 +45,7 @@ namespace FensaTix.v3.Domain.Services
         /// </summary>
         public object TestLoggingModule(int requestLibrary)
         {
-            string baseUrl = HelperUtility.GetThisServerDataManagerHostAddress("Data_Manager_API_Server").TrimEnd('/') + "/";
-            var loggingModule = new LoggingModule(baseUrl);
+            var loggingModule = TORTELIOUtility.LoggingModule;
             switch (requestLibrary)
             {
                 case 0:
