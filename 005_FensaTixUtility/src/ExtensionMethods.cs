@@ -12,6 +12,11 @@ namespace FensaTix.Utility
     {
         public static bool IsNullOrEmpty(this object value) => VariableExtension.IsNullOrEmpty(value);
 
+        /// <summary>
+        /// A bool always holds a value: false is not empty (CompanyManager.UpdateWifiCounting's switch-off).
+        /// </summary>
+        public static bool IsNullOrEmpty(this bool value) => false;
+
         public static bool IsNotNullOrEmpty(this object value) => VariableExtension.IsNotNullOrEmpty(value);
 
         public static string Serialize(this object value, bool format = true) => VariableExtension.Serialize(value, format);

@@ -17,8 +17,7 @@ namespace DataManagerAPI.Helpers
         }
 
         /// <summary>
-        /// True for null, an empty or white-space string, an empty collection or JSON value, and a value type's default
-        /// other than false (a bool is always a value).
+        /// True for null, an empty or white-space string, an empty collection or JSON value, and a value type's default.
         /// </summary>
         public static bool IsNullOrEmpty(this object value)
         {
@@ -36,7 +35,7 @@ namespace DataManagerAPI.Helpers
                     return collection.Count == 0;
             }
             Type type = value.GetType();
-            return type.IsValueType && !(value is bool) && value.Equals(Activator.CreateInstance(type));
+            return type.IsValueType && value.Equals(Activator.CreateInstance(type));
         }
 
         public static bool IsNotNullOrEmpty(this object value)
