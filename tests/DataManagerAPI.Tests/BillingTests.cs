@@ -78,12 +78,6 @@ namespace DataManagerAPI.Tests
             return (response.StatusCode, response.Content.ReadAsStringAsync().Result);
         }
 
-        private static JArray Logs(int logType)
-        {
-            using var client = new HttpClient();
-            return JArray.Parse(client.GetStringAsync("http://localhost:8901/Log?logType=" + logType).Result);
-        }
-
         // ---- rows ----
 
         /// <summary>
@@ -188,7 +182,7 @@ namespace DataManagerAPI.Tests
                 Assert.Equal(2, db.UsageDetails.Count(w => w.CompanySerial.StartsWith(tag) && w.IsActual == "ACTUAL"));
                 Assert.Single(db.BillingSummaries.Where(w => w.BillingAccountId == tag));
             }
-            Assert.Contains(Logs(1), l => ((string)l["Message"]).Contains((string)summary["Summary"]["ReferenceName"]));
+            Assert.Contains(ProgramFixture.StandInLogs("1"), l => ((string)l["Message"]).Contains((string)summary["Summary"]["ReferenceName"]));
         }
 
         [Fact]
@@ -285,7 +279,7 @@ namespace DataManagerAPI.Tests
             Assert.Equal(2, subscriptions.Count);
             Assert.Equal(subscriptions[1].StartedUtcDateTime, subscriptions[0].EndedUtcDateTime);
             Assert.Equal(newPlan, Assert.Single(subscriptions, s => s.EndedUtcDateTime == null).PlanId);
-            Assert.Contains(Logs(23), l => (long)l["SubscriptionPlanId"] == newPlan && (int)l["SubscriptionAction"] == 1);
+            Assert.Contains(ProgramFixture.StandInLogs("23"), l => (long)l["SubscriptionPlanId"] == newPlan && (int)l["SubscriptionAction"] == 1);
         }
 
         [Fact]
@@ -345,7 +339,7 @@ namespace DataManagerAPI.Tests
                 var transaction = db.Transactions.Single(w => w.BillingAccountId == tag);
                 Assert.Equal((2, 25.5, tag + "-P1"), (transaction.TransactionType, transaction.Amount, transaction.Reference));
             }
-            Assert.Contains(Logs(21), l => (string)l["TransactionNumber"] == tag + "-P1" && (string)l["TransactionStatus"] == "Success");
+            Assert.Contains(ProgramFixture.StandInLogs("21"), l => (string)l["TransactionNumber"] == tag + "-P1" && (string)l["TransactionStatus"] == "Success");
         }
 
         // ---- the rules the jobs rest on ----
@@ -433,7 +427,7 @@ namespace DataManagerAPI.Tests
             Assert.Contains("Billing account not found", summaryBody);
             Assert.Equal(HttpStatusCode.BadRequest, transaction);
             Assert.Equal(HttpStatusCode.BadRequest, payment);
-            Assert.Contains(Logs(21), l => (string)l["TransactionNumber"] == tag + "-P2" && (string)l["TransactionStatus"] == "Failed");
+            Assert.Contains(ProgramFixture.StandInLogs("21"), l => (string)l["TransactionNumber"] == tag + "-P2" && (string)l["TransactionStatus"] == "Failed");
         }
 
         [Fact]

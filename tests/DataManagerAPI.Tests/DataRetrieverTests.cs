@@ -361,7 +361,8 @@ namespace DataManagerAPI.Tests
             }
             try
             {
-                bool IsOutOfOperatingHour() => Json(Post("DataIntegrity/OperatingSiteView", new[] { new { TypeId = new { Type = 2, TypeId = branch.Id } } }))[0]["TypeId"]["IsOutOfOperatingHour"].Value<bool>();
+                JToken TypeId() => Json(Post("DataIntegrity/OperatingSiteView", new[] { new { TypeId = new { Type = 2, TypeId = branch.Id } } }))[0]["TypeId"];
+                bool IsOutOfOperatingHour() => TypeId()["IsOutOfOperatingHour"].Value<bool>();
                 // Open all day today (UTC, the branch's zone), first as a day off, then as a working day.
                 var allDay = new FfbranchOperatingHours { BranchId = branch.Id, Day = (int)DateTime.UtcNow.DayOfWeek, StartTime = Day, EndTime = Day.AddMinutes(1439), IsDayOff = true };
                 Assert.True(IsOutOfOperatingHour());
@@ -373,8 +374,7 @@ namespace DataManagerAPI.Tests
                     allDay.IsDayOff = false;
                     db.SaveChanges();
                 }
-                var result = Json(Post("DataIntegrity/OperatingSiteView", new[] { new { TypeId = new { Type = 2, TypeId = branch.Id } } }));
-                var typeId = result[0]["TypeId"];
+                var typeId = TypeId();
                 Assert.Equal(3, typeId["TotalDevice"].Value<int>());
                 Assert.False(typeId["IsOutOfOperatingHour"].Value<bool>());
                 Assert.Equal("DR test", typeId["TypeName"].ToString());

@@ -121,8 +121,7 @@ namespace DataManagerAPI.Tests
         /// </summary>
         private List<JObject> ProductionLogs()
         {
-            string logs = new HttpClient().GetStringAsync("http://localhost:8901/Log?logType=DeviceProductionLog").Result;
-            return JArray.Parse(logs).OfType<JObject>().Where(l => (string)l["CompanySerial"] == Serial).ToList();
+            return ProgramFixture.StandInLogs("DeviceProductionLog").OfType<JObject>().Where(l => (string)l["CompanySerial"] == Serial).ToList();
         }
 
         private JObject Stock()

@@ -7,6 +7,7 @@ using System.Text;
 using DataManagerAPI.Databases;
 using Microsoft.Extensions.Hosting;
 using Microsoft.IdentityModel.Tokens;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace DataManagerAPI.Tests
@@ -41,6 +42,15 @@ namespace DataManagerAPI.Tests
                 expires: DateTime.UtcNow.AddMinutes(30),
                 signingCredentials: new SigningCredentials(new SymmetricSecurityKey(Encoding.UTF8.GetBytes(jwt.Secret)), SecurityAlgorithms.HmacSha256));
             return new JwtSecurityTokenHandler().WriteToken(token);
+        }
+
+        /// <summary>
+        /// The logs of a type that the log stand-in (stubs/hosts/LogStandIn.cs) has been sent while it runs.
+        /// </summary>
+        public static JArray StandInLogs(string logType)
+        {
+            using var client = new HttpClient();
+            return JArray.Parse(client.GetStringAsync("http://localhost:8901/Log?logType=" + logType).Result);
         }
 
         public HttpClient Authorized()

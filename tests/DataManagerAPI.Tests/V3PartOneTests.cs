@@ -269,11 +269,6 @@ namespace DataManagerAPI.Tests
                 $"DELETE FROM DevicePathmapStatus WHERE DeviceSerial='{serial}'");
         }
 
-        private static JArray Logs(string logType)
-        {
-            return JArray.Parse(new HttpClient().GetStringAsync("http://localhost:8901/Log?logType=" + logType).Result);
-        }
-
         [Fact]
         public void Device_IsReadDeactivatedAndActivated_EachActionLogged_AndTheHeartbeatKept()
         {
@@ -287,7 +282,7 @@ namespace DataManagerAPI.Tests
                     Assert.True(db.Ffcameras.Single(c => c.CompanySerial == serial).IsDisabled);
                 }
                 Ok(HttpMethod.Post, $"Device/{serial}/Activate");
-                Assert.Equal(new[] { "Deactivated", "Activated" }, Logs("Device").Where(l => (string)l["DeviceSerial"] == serial).Select(l => (string)l["Detail"]));
+                Assert.Equal(new[] { "Deactivated", "Activated" }, ProgramFixture.StandInLogs("Device").Where(l => (string)l["DeviceSerial"] == serial).Select(l => (string)l["Detail"]));
 
                 Ok(HttpMethod.Post, "Device/Heartbeat", new { CompanySerial = serial, DataTimestamp = 1765600000, UploadedLocalDateTime = "2026-12-13T10:00:00", UploadedUTCDateTime = "2026-12-13T02:00:00" });
                 using (var db = new RetailCamControlPanelContext())
@@ -353,7 +348,7 @@ namespace DataManagerAPI.Tests
                 {
                     Assert.Equal(7, db.DevicePathmapStatus.Single(s => s.DeviceSerial == serial).State);
                 }
-                Assert.Equal(new[] { "collecting", "done" }, Logs("DevicePathmapUpdateActivity").Where(l => (string)l["DeviceSerial"] == serial).Select(l => (string)l["Remark"]));
+                Assert.Equal(new[] { "collecting", "done" }, ProgramFixture.StandInLogs("DevicePathmapUpdateActivity").Where(l => (string)l["DeviceSerial"] == serial).Select(l => (string)l["Remark"]));
             }
             finally
             {

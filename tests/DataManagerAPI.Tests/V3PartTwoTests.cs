@@ -485,12 +485,11 @@ namespace DataManagerAPI.Tests
             Assert.Equal("Unknown requestLibrary", Read(Send(HttpMethod.Get, "Test/TestIAMModule?requestLibrary=2")));
 
             // Both logs reach the logging service's stand-in (Config.json's LoggingModuleAPIUrl).
-            JArray Logs(string logType) => JArray.Parse(new HttpClient().GetStringAsync("http://localhost:8901/Log?logType=" + logType).Result);
-            int exceptionLogs = Logs("ExceptionLog").Count(l => (string)l["ActionDetails"] == "TestLoggingModule");
+            int exceptionLogs = ProgramFixture.StandInLogs("ExceptionLog").Count(l => (string)l["ActionDetails"] == "TestLoggingModule");
             Assert.Equal("TestLoggingModule", (string)JObject.Parse(Ok(Send(HttpMethod.Get, "Test/TestLoggingModule")))["ActionDetails"]);
-            Assert.Equal(exceptionLogs + 1, Logs("ExceptionLog").Count(l => (string)l["ActionDetails"] == "TestLoggingModule"));
+            Assert.Equal(exceptionLogs + 1, ProgramFixture.StandInLogs("ExceptionLog").Count(l => (string)l["ActionDetails"] == "TestLoggingModule"));
             var userActivityLog = JObject.Parse(Ok(Send(HttpMethod.Get, "Test/TestLoggingModule?requestLibrary=1")));
-            Assert.Contains(Logs("UserActivityLog"), l => (string)l["Id"] == (string)userActivityLog["Id"]);
+            Assert.Contains(ProgramFixture.StandInLogs("UserActivityLog"), l => (string)l["Id"] == (string)userActivityLog["Id"]);
         }
     }
 }
