@@ -49,7 +49,7 @@ namespace DataManagerAPI.App_Start
             List<string> Scopes = new List<string>();
             try
             {
-                string BearerTokenString = accessToken;
+                string BearerTokenString = accessToken != null && accessToken.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase) ? accessToken.Substring(7).Trim() : accessToken;
 
                 string token_url = Utility.GetKeyCloakUserFrontUrl() + "protocol/openid-connect/token";
                 //Get RPT token
