@@ -146,7 +146,8 @@ namespace DataManagerAPI.Controllers
             }
             catch (Exception ex)
             {
-
+                apiResponse.Status = (int)HttpStatusCode.InternalServerError;
+                apiResponse.Error = ex.GetExceptionDetails();
             }
             return apiResponse;
 
@@ -294,7 +295,7 @@ namespace DataManagerAPI.Controllers
             }
             catch (Exception ex)
             {
-
+                Response.StatusCode = (int)HttpStatusCode.InternalServerError;
             }
             return bookingReturn;
         }
