@@ -270,7 +270,7 @@ namespace DataManagerAPI.Controllers
                                 counterSerial = ffcamerasList.Where(w => w.Id == counter.CameraId).FirstOrDefault();
                                 if( counterSerial != null)
                                 {
-                                    if (serialList.Where(w => w.Contains(counterSerial.Serial)).Count() == 0)
+                                    if (counterSerial.Serial != null && serialList.Where(w => w == counterSerial.Serial).Count() == 0)
                                     {
                                         serialList.Add(counterSerial.Serial);
                                     }
