@@ -349,12 +349,23 @@ namespace DataManagerAPI.Tests
                     new { heartbeatcount = 40, serial, currentlocaltime = "2024-01-01 11:00:00", companyid = 30, branchid = 20, areaid = 10 }
                 }
             };
+            string token = HexToken(new AccessToken { UserID = 1, Role = "admin" });
+            HttpResponseMessage Insert(object rows, string accessToken)
+            {
+                var request = new HttpRequestMessage(HttpMethod.Post, "doris/InsertDataIntoDoris") { Content = Body(rows) };
+                if (accessToken != null)
+                {
+                    request.Headers.Add("AccessToken", accessToken);
+                }
+                return program.Client.SendAsync(request).Result;
+            }
             try
             {
-                Assert.Equal(HttpStatusCode.OK, program.Client.PostAsync("doris/InsertDataIntoDoris", Body(body)).Result.StatusCode);
+                Assert.Equal(HttpStatusCode.Unauthorized, Insert(body, null).StatusCode);
+                Assert.Equal(HttpStatusCode.OK, Insert(body, token).StatusCode);
                 Assert.Equal("1,2,3,4|10,20,30,40", Scalar("SELECT GROUP_CONCAT(CONCAT_WS(',', areaid, branchid, companyid, heartbeatcount) ORDER BY areaid SEPARATOR '|') FROM Doris.DeviceHourlyAutoCountData WHERE serial = @s", ("@s", serial)));
 
-                HttpResponseMessage refused = program.Client.PostAsync("doris/InsertDataIntoDoris", Body(new { TableName = "NoSuchTable", Data = body.Data })).Result;
+                HttpResponseMessage refused = Insert(new { TableName = "NoSuchTable", Data = body.Data }, token);
                 Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
             }
             finally

@@ -147,6 +147,16 @@ namespace DataManagerAPI.Controllers
         {
             try
             {
+                string aT = (string)this.Request.Headers["AccessToken"];
+                string aTT = (string)this.Request.Headers["AToken"];
+
+                AccessToken accesstoken = Utility.DecryptHexAccessToken(aT, aTT, "");
+
+                if (accesstoken == null)
+                {
+                    return Unauthorized("Invalid Access Token.");
+                }
+
                 _dorisManager.InsertDataIntoDoris(requestBody);
                 return Ok();
             }
