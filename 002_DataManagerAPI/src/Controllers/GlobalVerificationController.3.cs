@@ -178,11 +178,11 @@ namespace DataManagerAPI.Controllers
 
                                 GraphData unassignedCallTask = new GraphData();
                                 string vr01 = VariableExtension.GetEnumDescription(StageName.Unassigned);
-                                // A row counts as first verification when either
-                                // ReverifyStartTimestamp or ReverificationFrequency is 0. The
-                                // reverification filters below take rows where either one is
-                                // greater than 0.
-                                var unassignedCallTaskData = data3[0].Where(w => w.VrMetricCode == "VR01" && (w.ReverifyStartTimestamp == 0 || w.ReverificationFrequency == 0)).ToList();
+                                // A row counts as first verification when neither
+                                // ReverifyStartTimestamp nor ReverificationFrequency is greater
+                                // than 0. The reverification filters below take rows where either
+                                // one is greater than 0.
+                                var unassignedCallTaskData = data3[0].Where(w => w.VrMetricCode == "VR01" && !(w.ReverifyStartTimestamp > 0 || w.ReverificationFrequency > 0)).ToList();
 
                                 unassignedCallTask.Name = vr01;
                                 // GroupData turns the filtered rows into the values for one
@@ -208,7 +208,7 @@ namespace DataManagerAPI.Controllers
 
                                 GraphData newCallTask = new GraphData();
                                 string vr02 = VariableExtension.GetEnumDescription(StageName.New);
-                                var newCallTaskData = data3[0].Where(w => w.VrMetricCode == "VR02" && (w.ReverifyStartTimestamp == 0 || w.ReverificationFrequency == 0)).ToList();
+                                var newCallTaskData = data3[0].Where(w => w.VrMetricCode == "VR02" && !(w.ReverifyStartTimestamp > 0 || w.ReverificationFrequency > 0)).ToList();
 
                                 newCallTask.Name = vr02;
                                 newCallTask.Data = GroupData(newCallTaskData);
@@ -227,7 +227,7 @@ namespace DataManagerAPI.Controllers
 
                                 GraphData firstLineTuningCallTask = new GraphData();
                                 string vr03 = VariableExtension.GetEnumDescription(StageName.FirstLineTuning);
-                                var firstLineTuningCallTaskData = data3[0].Where(w => w.VrMetricCode == "VR03" && (w.ReverifyStartTimestamp == 0 || w.ReverificationFrequency == 0)).ToList();
+                                var firstLineTuningCallTaskData = data3[0].Where(w => w.VrMetricCode == "VR03" && !(w.ReverifyStartTimestamp > 0 || w.ReverificationFrequency > 0)).ToList();
 
                                 firstLineTuningCallTask.Name = vr03;
                                 firstLineTuningCallTask.Data = GroupData(firstLineTuningCallTaskData);
@@ -246,7 +246,7 @@ namespace DataManagerAPI.Controllers
 
                                 GraphData secondLineTuningCallTask = new GraphData();
                                 string vr04 = VariableExtension.GetEnumDescription(StageName.SecondLineTuning);
-                                var secondLineTuningCallTaskData = data3[0].Where(w => w.VrMetricCode == "VR04" && (w.ReverifyStartTimestamp == 0 || w.ReverificationFrequency == 0)).ToList();
+                                var secondLineTuningCallTaskData = data3[0].Where(w => w.VrMetricCode == "VR04" && !(w.ReverifyStartTimestamp > 0 || w.ReverificationFrequency > 0)).ToList();
 
                                 secondLineTuningCallTask.Name = vr04;
                                 secondLineTuningCallTask.Data = GroupData(secondLineTuningCallTaskData);
@@ -265,7 +265,7 @@ namespace DataManagerAPI.Controllers
 
                                 GraphData ticketRaisedCallTask = new GraphData();
                                 string vr05 = VariableExtension.GetEnumDescription(StageName.TicketRaised);
-                                var ticketRaisedCallTaskData = data3[0].Where(w => w.VrMetricCode == "VR05" && (w.ReverifyStartTimestamp == 0 || w.ReverificationFrequency == 0)).ToList();
+                                var ticketRaisedCallTaskData = data3[0].Where(w => w.VrMetricCode == "VR05" && !(w.ReverifyStartTimestamp > 0 || w.ReverificationFrequency > 0)).ToList();
 
                                 ticketRaisedCallTask.Name = vr05;
                                 ticketRaisedCallTask.Data = GroupData(ticketRaisedCallTaskData);
@@ -284,7 +284,7 @@ namespace DataManagerAPI.Controllers
 
                                 GraphData tunedCallTask = new GraphData();
                                 string vr06 = VariableExtension.GetEnumDescription(StageName.Tuned);
-                                var tunedCallTaskData = data3[0].Where(w => w.VrMetricCode == "VR06" && (w.ReverifyStartTimestamp == 0 || w.ReverificationFrequency == 0)).ToList();
+                                var tunedCallTaskData = data3[0].Where(w => w.VrMetricCode == "VR06" && !(w.ReverifyStartTimestamp > 0 || w.ReverificationFrequency > 0)).ToList();
 
                                 tunedCallTask.Name = vr06;
                                 tunedCallTask.Data = GroupData(tunedCallTaskData);
