@@ -79,14 +79,14 @@ namespace DataManagerAPI.Controllers
 
                                     // first
                                     dictVerifyN1_0_3Days = n1Data
-                                                        .Where(w => (w.ReverifyStartTimestamp == 0 || w.ReverificationFrequency == 0) && odooUserActiveList.Contains(w.VerificationTuner))
+                                                        .Where(w => !(w.ReverifyStartTimestamp > 0 || w.ReverificationFrequency > 0) && odooUserActiveList.Contains(w.VerificationTuner))
                                                         .GroupBy(g => g.VerificationTuner)
                                                         .ToDictionary(d => d.Key.ToString(), d => d.ToList().Count());
 
                                     // The two conditions are complements of each other. An item
                                     // counts as a reverification when either reverify field is
-                                    // positive, and as a verification only when one of them is
-                                    // zero, so each item lands in exactly one of the pair.
+                                    // positive, and as a verification only when neither of them
+                                    // is positive, so each item lands in exactly one of the pair.
                                     dictReverifyN1_0_3Days = n1Data
                                                     .Where(w => (w.ReverifyStartTimestamp > 0 || w.ReverificationFrequency > 0) && odooUserActiveList.Contains(w.VerificationTuner))
                                                     .GroupBy(g => g.VerificationTuner)
@@ -98,7 +98,7 @@ namespace DataManagerAPI.Controllers
                                     n2Data = globalVerificationService.InsertOdooTunerName(n2Data, list);
                                     // 2nd
                                     dictVerifyN1_4_7Days = n2Data
-                                                .Where(w => (w.ReverifyStartTimestamp == 0 || w.ReverificationFrequency == 0) && odooUserActiveList.Contains(w.VerificationTuner))
+                                                .Where(w => !(w.ReverifyStartTimestamp > 0 || w.ReverificationFrequency > 0) && odooUserActiveList.Contains(w.VerificationTuner))
                                                 .GroupBy(g => g.VerificationTuner)
                                                 .ToDictionary(d => d.Key.ToString(), d => d.ToList().Count());
 
@@ -112,7 +112,7 @@ namespace DataManagerAPI.Controllers
                                     n3Data = globalVerificationService.InsertOdooTunerName(n3Data, list);
                                     // 3rd
                                     dictVerifyN1_7Above = n3Data
-                                                    .Where(w => (w.ReverifyStartTimestamp == 0 || w.ReverificationFrequency == 0) && odooUserActiveList.Contains(w.VerificationTuner))
+                                                    .Where(w => !(w.ReverifyStartTimestamp > 0 || w.ReverificationFrequency > 0) && odooUserActiveList.Contains(w.VerificationTuner))
                                                     .GroupBy(g => g.VerificationTuner)
                                                     .ToDictionary(d => d.Key.ToString(), d => d.ToList().Count());
 
