@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using DataManagerAPI.Databases.CDRdb;
 using DataManagerAPI.EnumItem;
@@ -27,6 +28,11 @@ namespace DataManagerAPI.Controllers
             client.AuthMethod = WordPressPCL.Models.AuthMethod.JWT;
             await client.RequestJWToken("<WP_USERNAME>", "<WP_PASSWORD>");
             return client;
+        }
+
+        private static bool HasCode(string name, string code)
+        {
+            return Regex.IsMatch(name, @"\b" + Regex.Escape(code) + @"\b");
         }
 
         [HttpGet]
@@ -95,19 +101,19 @@ namespace DataManagerAPI.Controllers
                                                 {
                                                     product = "TORTELIO";
                                                 }
-                                                else if (category.name.ToLower().Contains("magic mirror") || category.name.ToLower().Contains("mm"))
+                                                else if (category.name.ToLower().Contains("magic mirror") || HasCode(category.name.ToLower(), "mm"))
                                                 {
                                                     product = "MM";
                                                 }
-                                                else if (category.name.ToLower().Contains("labelnest") || category.name.ToLower().Contains("ln"))
+                                                else if (category.name.ToLower().Contains("labelnest") || HasCode(category.name.ToLower(), "ln"))
                                                 {
                                                     product = "LN";
                                                 }
-                                                else if (category.name.ToLower().Contains("nurseryweb") || category.name.ToLower().Contains("nw"))
+                                                else if (category.name.ToLower().Contains("nurseryweb") || HasCode(category.name.ToLower(), "nw"))
                                                 {
                                                     product = "NW";
                                                 }
-                                                else if (category.name.ToLower().Contains("nurserycam") || category.name.ToLower().Contains("nc"))
+                                                else if (category.name.ToLower().Contains("nurserycam") || HasCode(category.name.ToLower(), "nc"))
                                                 {
                                                     product = "NC";
                                                 }
@@ -174,19 +180,19 @@ namespace DataManagerAPI.Controllers
                                                 {
                                                     product = "TORTELIO";
                                                 }
-                                                else if (category.name.ToLower().Contains("magic mirror") || category.name.ToLower().Contains("mm"))
+                                                else if (category.name.ToLower().Contains("magic mirror") || HasCode(category.name.ToLower(), "mm"))
                                                 {
                                                     product = "MM";
                                                 }
-                                                else if (category.name.ToLower().Contains("labelnest") || category.name.ToLower().Contains("ln"))
+                                                else if (category.name.ToLower().Contains("labelnest") || HasCode(category.name.ToLower(), "ln"))
                                                 {
                                                     product = "LN";
                                                 }
-                                                else if (category.name.ToLower().Contains("nurseryweb") || category.name.ToLower().Contains("nw"))
+                                                else if (category.name.ToLower().Contains("nurseryweb") || HasCode(category.name.ToLower(), "nw"))
                                                 {
                                                     product = "NW";
                                                 }
-                                                else if (category.name.ToLower().Contains("nurserycam") || category.name.ToLower().Contains("nc"))
+                                                else if (category.name.ToLower().Contains("nurserycam") || HasCode(category.name.ToLower(), "nc"))
                                                 {
                                                     product = "NC";
                                                 }
