@@ -112,7 +112,12 @@ namespace DataManagerAPI.Controllers
                 if (jsonString != null)
                 {
                     var newJsonString = jsonString.Replace("\n", "").Replace("\r", "");
-                    Task<bool> result = generalLogService.CreateJob(topic, newJsonString);
+                    bool result = generalLogService.CreateJob(topic, newJsonString).GetAwaiter().GetResult();
+                    if (!result)
+                    {
+                        apiResponse.Status = (int)System.Net.HttpStatusCode.InternalServerError;
+                        apiResponse.Error = "Job creation failed.";
+                    }
                 }
                 else
                 {
