@@ -297,11 +297,15 @@ namespace DataManagerAPI.Tests
             }
         }
 
-        private List<string> Upload(string saveDirectory, bool isGuidFilename)
+        private HttpResponseMessage Upload(string saveDirectory, bool isGuidFilename)
         {
             var form = new MultipartFormDataContent();
             form.Add(new ByteArrayContent(Encoding.UTF8.GetBytes("file body")), "uploadedFileCollection", "note.txt");
-            var response = program.Client.PostAsync($"Message/SaveUploadedMultipleFiles?saveDirectory={Uri.EscapeDataString(saveDirectory)}&isGuidFilename={isGuidFilename}", form).Result;
+            return program.Client.PostAsync($"Message/SaveUploadedMultipleFiles?saveDirectory={Uri.EscapeDataString(saveDirectory)}&isGuidFilename={isGuidFilename}", form).Result;
+        }
+
+        private List<string> Saved(HttpResponseMessage response)
+        {
             Assert.True(response.IsSuccessStatusCode);
             return JsonConvert.DeserializeObject<List<string>>(response.Content.ReadAsStringAsync().Result);
         }
@@ -312,15 +316,14 @@ namespace DataManagerAPI.Tests
             string folder = Unique("upload");
             try
             {
-                string saved = Assert.Single(Upload(folder + "/", false));
+                string saved = Assert.Single(Saved(Upload(folder + "/", false)));
                 Assert.Equal(Path.Combine(Utility.Root() + folder + "/", "note.txt"), saved);
                 Assert.Equal("file body", File.ReadAllText(saved));
 
-                string guidNamed = Assert.Single(Upload(folder + "/", true));
+                string guidNamed = Assert.Single(Saved(Upload(folder + "/", true)));
                 Assert.True(Guid.TryParse(Path.GetFileNameWithoutExtension(guidNamed), out _));
 
-                string refused = Assert.Single(Upload(folder + "/../../" + folder, false));
-                Assert.Contains("Invalid directory", refused);
+                Assert.Equal(HttpStatusCode.InternalServerError, Upload(folder + "/../../" + folder, false).StatusCode);
                 Assert.False(Directory.Exists(Path.GetFullPath(Utility.Root() + folder + "/../../" + folder)));
             }
             finally

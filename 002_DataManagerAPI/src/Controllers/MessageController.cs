@@ -60,9 +60,9 @@ namespace DataManagerAPI.Controllers
                 MessageService messageService = new MessageService();
                 savedFiles = messageService.SaveUploadedMultipleFiles(saveDirectory, uploadedFileCollection, isGuidFilename);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                savedFiles.Add(ex.ToString());
+                throw;
             }
             return savedFiles;
         }
