@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using DataManagerAPI.Databases.RetailCamControlPanel;
 using Microsoft.AspNetCore.Mvc;
@@ -164,6 +165,10 @@ namespace DataManagerAPI.Controllers
                 }
 
 
+                if (accessToken.Role != "superadmin" && !HasAccessibleEntityId(_retailCamControlPanelContext.ReportDashboardTagView.Where(w => w.CompanyId == accessToken.CompanyID).Select(s => s.Id).ToList().Select(s => s.ToString()), entity))
+                {
+                    return Unauthorized();
+                }
                 var response = Utility.PatchOdataEntity(Request, "ReportDashboardTags", entity);
                 if (response.StatusCode != System.Net.HttpStatusCode.NoContent)
                 {
@@ -195,6 +200,10 @@ namespace DataManagerAPI.Controllers
                 {
                     return Unauthorized();
                 }
+                if (accessToken.Role != "superadmin" && !HasAccessibleEntityId(_retailCamControlPanelContext.ReportDashboardTagView.Where(w => w.CompanyId == accessToken.CompanyID).Select(s => s.Id).ToList().Select(s => s.ToString()), entity))
+                {
+                    return Unauthorized();
+                }
                 var response = Utility.DeleteOdataEntity(Request, "ReportDashboardTags", entity.Serialize());
                 if (response.StatusCode != System.Net.HttpStatusCode.NoContent)
                 {
@@ -214,6 +223,12 @@ namespace DataManagerAPI.Controllers
         }
 
         #endregion
+
+        private static bool HasAccessibleEntityId(IEnumerable<string> accessibleIds, object entity)
+        {
+            var id = JObject.Parse(entity.Serialize()).GetValue("Id", StringComparison.OrdinalIgnoreCase);
+            return id != null && accessibleIds.Contains(id.ToString(), StringComparer.OrdinalIgnoreCase);
+        }
 
         #region Report Dashboard Tag Types
         [HttpGet]
@@ -316,6 +331,10 @@ namespace DataManagerAPI.Controllers
                 }
 
 
+                if (accessToken.Role != "superadmin" && !HasAccessibleEntityId(_retailCamControlPanelContext.ReportDashboardTagTypeView.Where(w => w.CompanyId == accessToken.CompanyID).Select(s => s.Id).ToList().Select(s => s.ToString()), entity))
+                {
+                    return Unauthorized();
+                }
                 var response = Utility.PatchOdataEntity(Request, "ReportDashboardTagTypes", entity);
                 if (response.StatusCode != System.Net.HttpStatusCode.NoContent)
                 {
@@ -344,6 +363,10 @@ namespace DataManagerAPI.Controllers
                 string AToken = (string)Request.Headers["AToken"];
                 AccessToken accessToken = Utility.DecryptHexAccessToken(AccessToken, AToken, "");
                 if (accessToken == null)
+                {
+                    return Unauthorized();
+                }
+                if (accessToken.Role != "superadmin" && !HasAccessibleEntityId(_retailCamControlPanelContext.ReportDashboardTagTypeView.Where(w => w.CompanyId == accessToken.CompanyID).Select(s => s.Id).ToList().Select(s => s.ToString()), entity))
                 {
                     return Unauthorized();
                 }
