@@ -346,11 +346,10 @@ namespace DataManagerAPI.Controllers
                     var accessibleIdList = _retailCamControlPanelContext.Ffbranches.Where(w => w.CompanyId == decryptedAccessToken.CompanyID).Select(s => s.Id).ToList();
                     if (decryptedAccessToken.Role != "superadmin")
                     {
-                        // Rows of every Type are kept or dropped by their TypeId here, read as a
-                        // branch id. A null TypeId converts to 0. Text that is not a whole number
-                        // makes Convert.ToInt64 throw, and the catch below turns that into an
-                        // error response for the whole request.
-                        var finalList = jsonResult.value.Where(w => accessibleIdList.Contains(Convert.ToInt64(w.TypeId))).ToList();
+                        // Only Type 2 rows are kept, and only when their TypeId parses as a
+                        // branch id in the list above. Rows of other types, or with a TypeId that
+                        // is not a whole number, are dropped.
+                        var finalList = jsonResult.value.Where(w => w.Type == 2 && long.TryParse(w.TypeId, out tmpTypeId) && accessibleIdList.Contains(tmpTypeId)).ToList();
                         jsonResult.value = finalList;
                     }
                     var data = JObject.Parse(result.Content);
