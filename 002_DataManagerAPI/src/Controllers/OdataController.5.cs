@@ -271,6 +271,12 @@ namespace DataManagerAPI.Controllers
 
                
 
+                var decryptedAccessToken = GetDecryptedAccessToken();
+                if (decryptedAccessToken.IsNullOrEmpty())
+                {
+                    return NotAllowedResponse();
+                }
+
                 var restResponse = Request.QueryOdata("AllCounterAllocationHistories");
                 if (restResponse.StatusCode == HttpStatusCode.OK)
                 {
