@@ -86,7 +86,7 @@ namespace DataManagerAPI.Controllers
 
                     if (accessToken.Role != "superadmin")
                     {
-                        var companyFilter = result.value.Where(w => accessibleIdList.Contains(w.BranchId.Value)).ToList();
+                        var companyFilter = result.value.Where(w => w.BranchId.HasValue && accessibleIdList.Contains(w.BranchId.Value)).ToList();
                         result.value = companyFilter;
                     }
 
