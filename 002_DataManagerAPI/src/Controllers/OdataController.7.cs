@@ -111,6 +111,13 @@ namespace DataManagerAPI.Controllers
                 {
                     ODataResponse<DeviceTrackerView> content =
                         JsonConvert.DeserializeObject<ODataResponse<DeviceTrackerView>>(queryRst.Content);
+                    if (decryptedAccessToken.Role != "superadmin")
+                    {
+                        var accessibleSerialList = _retailCamControlPanelContext.OptimizedDeviceTrackerView.Where(w => w.CompanyId == decryptedAccessToken.CompanyID).Select(s => s.CompanySerial).ToList();
+                        var data = content.value.Where(w => accessibleSerialList.Contains(w.CompanySerial)).ToList();
+                        content.value = data;
+                    }
+
                     var contentJo = JObject.Parse(queryRst.Content);
                     if (contentJo["@odata.count"] != null)
                     {
@@ -145,6 +152,13 @@ namespace DataManagerAPI.Controllers
                 {
                     ODataResponse<DeviceTrackers> content =
                         JsonConvert.DeserializeObject<ODataResponse<DeviceTrackers>>(queryRst.Content);
+                    if (decryptedAccessToken.Role != "superadmin")
+                    {
+                        var accessibleSerialList = _retailCamControlPanelContext.OptimizedDeviceTrackerView.Where(w => w.CompanyId == decryptedAccessToken.CompanyID).Select(s => s.CompanySerial).ToList();
+                        var data = content.value.Where(w => accessibleSerialList.Contains(w.CompanySerial)).ToList();
+                        content.value = data;
+                    }
+
                     var contentJo = JObject.Parse(queryRst.Content);
                     if (contentJo["@odata.count"] != null)
                     {
