@@ -376,6 +376,7 @@ namespace DataManagerAPI.Controllers
                 string aToken = (string)Request.Headers["AToken"];
                 AccessToken? ath = Utility.DecryptHexAccessToken(accessToken, aToken);
                 if (ath == null) return Unauthorized();
+                if (ath.Role != "superadmin") return NotAllowedResponse();
                 var response = Utility.PatchOdataEntity(Request, "BusRoutes",entity);
                 if (response.StatusCode == HttpStatusCode.NoContent)
                 {
@@ -400,6 +401,7 @@ namespace DataManagerAPI.Controllers
                 string aToken = (string)Request.Headers["AToken"];
                 AccessToken? ath = Utility.DecryptHexAccessToken(accessToken, aToken);
                 if (ath == null) return Unauthorized();
+                if (ath.Role != "superadmin") return NotAllowedResponse();
                 var response = Utility.DeleteOdataEntity(Request, "BusRoutes",entity.Serialize());
                 if (response.StatusCode == HttpStatusCode.NoContent)
                 {
@@ -481,6 +483,7 @@ namespace DataManagerAPI.Controllers
                 string aToken = (string)Request.Headers["AToken"];
                 AccessToken? ath = Utility.DecryptHexAccessToken(accessToken, aToken);
                 if (ath == null) return Unauthorized();
+                if (ath.Role != "superadmin") return NotAllowedResponse();
                 var response = Utility.PatchOdataEntity(Request, "BusTrips",entity);
                 if (response.StatusCode == HttpStatusCode.NoContent)
                 {
@@ -505,6 +508,7 @@ namespace DataManagerAPI.Controllers
                 string aToken = (string)Request.Headers["AToken"];
                 AccessToken? ath = Utility.DecryptHexAccessToken(accessToken, aToken);
                 if (ath == null) return Unauthorized();
+                if (ath.Role != "superadmin") return NotAllowedResponse();
                 var response = Utility.DeleteOdataEntity(Request, "BusTrips",entity.Serialize());
                 if (response.StatusCode == HttpStatusCode.NoContent)
                 {
