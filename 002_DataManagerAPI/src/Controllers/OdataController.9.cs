@@ -61,6 +61,11 @@ namespace DataManagerAPI.Controllers
               {
                     return   Unauthorized();
               }
+            var acstoken = GetDecryptedAccessToken();
+            if (acstoken.IsNullOrEmpty() || acstoken.Role != "superadmin")
+            {
+                return   Unauthorized();
+            }
             var response = Utility.PatchOdataEntity(Request, "BusStations", entity);
 
             return response.StatusCode != HttpStatusCode.NoContent ? BadRequest() : NoContent();
@@ -77,6 +82,11 @@ namespace DataManagerAPI.Controllers
                {
                     return   Unauthorized();
                }
+            var acstoken = GetDecryptedAccessToken();
+            if (acstoken.IsNullOrEmpty() || acstoken.Role != "superadmin")
+            {
+                return   Unauthorized();
+            }
             var response = Utility.DeleteOdataEntity(Request, "BusStations", entity.Serialize());
             return response.StatusCode != HttpStatusCode.NoContent ? BadRequest() : NoContent();
         }catch(Exception e)
@@ -158,6 +168,11 @@ namespace DataManagerAPI.Controllers
               {
                     return   Unauthorized();
               }
+            var acstoken = GetDecryptedAccessToken();
+            if (acstoken.IsNullOrEmpty() || acstoken.Role != "superadmin")
+            {
+                return   Unauthorized();
+            }
             var response = Utility.PatchOdataEntity(Request, "BusTripStationLinks", entity);
 
             return response.StatusCode != HttpStatusCode.NoContent ? BadRequest() : NoContent();
@@ -174,6 +189,11 @@ namespace DataManagerAPI.Controllers
                {
                     return   Unauthorized();
                }
+            var acstoken = GetDecryptedAccessToken();
+            if (acstoken.IsNullOrEmpty() || acstoken.Role != "superadmin")
+            {
+                return   Unauthorized();
+            }
             var response = Utility.DeleteOdataEntity(Request, "BusTripStationLinks", entity.Serialize());
             return response.StatusCode != HttpStatusCode.NoContent ? BadRequest() : NoContent();
         }catch(Exception e)
