@@ -231,9 +231,11 @@ namespace DataManagerAPI.Tests
         {
             string serial = Serial("TE");
             Counter(serial, 1);
-            Assert.Equal(500, Send(HttpMethod.Post, $"Verification/UpdateDeviceVerificationDetailTuningEndDateTime?deviceSerial={serial}&TuningEndDateTime=2030-01-02T03:04:05")["Status"].Value<int>());
+            string url = $"Verification/UpdateDeviceVerificationDetailTuningEndDateTime?deviceSerial={serial}&TuningEndDateTime=2030-01-02T03:04:05";
+            Assert.Equal(500, Send(HttpMethod.Post, url, aToken: AToken())["Status"].Value<int>());
             Post($"Verification/UpdateAuditStage?deviceSerial={serial}&auditStage={(int)VerificationAuditStage.VerifyStart}");
-            Assert.Equal(200, Send(HttpMethod.Post, $"Verification/UpdateDeviceVerificationDetailTuningEndDateTime?deviceSerial={serial}&TuningEndDateTime=2030-01-02T03:04:05")["Status"].Value<int>());
+            Assert.Equal(401, Send(HttpMethod.Post, url)["Status"].Value<int>());
+            Assert.Equal(200, Send(HttpMethod.Post, url, aToken: AToken())["Status"].Value<int>());
             Assert.Equal(new DateTime(2030, 1, 2, 3, 4, 5), Details(serial).TuningEndDateTime);
         }
 

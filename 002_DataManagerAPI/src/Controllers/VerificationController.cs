@@ -206,6 +206,14 @@ namespace DataManagerAPI.Controllers
             var response = new ApiResponse();
             try
             {
+                var internalToken = Request.Headers["InternalToken"].ToString();
+                DataManagerAPI.ViewModels.AccessToken at = DataManagerAPI.Helpers.Utility.DecryptHexAccessToken(Request.Headers["AccessToken"], Request.Headers["AToken"], "");
+                if (at == null && !"INTERNAL_TOKEN_PLACEHOLDER".Equals(internalToken))
+                {
+                    response.Status = 401;
+                    response.Message = HttpStatusCode.Unauthorized.ToString();
+                    return response;
+                }
                 var deviceConfigurationService = new DeviceConfigurationService();
                 var tuningEndDateTimeResponse = deviceConfigurationService.UpdateDeviceVerificationDetailTuningEndDateTime(deviceSerial, TuningEndDateTime);
                 response.Status = tuningEndDateTimeResponse.IsSuccessful ? 200 : 500;
