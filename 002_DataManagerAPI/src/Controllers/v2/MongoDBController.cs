@@ -36,7 +36,12 @@ namespace DataManagerAPI.Controllers.v2
             {
                 ResponseVM result = new ResponseVM();
                 Task<bool> sendData = mongoDBService.CreateData(table_name, bodyJson.Serialize());
-                result.IsSuccessful = true;
+                result.IsSuccessful = sendData.GetAwaiter().GetResult();
+                if (!result.IsSuccessful)
+                {
+                    resp.Status = StatusCodes.Status500InternalServerError;
+                    resp.Error = "Data was not stored.";
+                }
 
             }
             catch (Exception e)
