@@ -4,6 +4,7 @@ using DataManagerAPI.ViewModels;
 using DataManagerAPI.ViewModels.DataObject;
 using System;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using System.Linq;
 
 namespace DataManagerAPI.DataObject
@@ -35,8 +36,10 @@ namespace DataManagerAPI.DataObject
             QueryResultVM data = db.QueryData(dataQuery + dataLocation + dataTime + dimension + groupBy);
             if (data.IsSuccessful)
             {
-                // Backslashes and quoted braces are stripped so nested JSON parses as objects.
-                Data = JsonConvert.DeserializeObject<System.Collections.Generic.List<ComponentActivityLog>>(((string)data.ResultData).Replace("\\", "").Replace("\"{", "{").Replace("}\"", "}"));
+                // String values holding nested JSON objects are parsed so they deserialize as objects.
+                var parsed = JToken.Parse((string)data.ResultData);
+                UnwrapNestedJson(parsed);
+                Data = parsed.ToObject<System.Collections.Generic.List<ComponentActivityLog>>();
             }
             else
             {
@@ -44,6 +47,24 @@ namespace DataManagerAPI.DataObject
                     throw new Exception(data.ErrorMessage);
                 throw new Exception("Invalid SQL Query");
             }
+        }
+
+        private static void UnwrapNestedJson(JToken node)
+        {
+            if (node.Type == JTokenType.String && node.Parent != null)
+            {
+                var text = ((string)node).Trim();
+                if (text.StartsWith("{") && text.EndsWith("}"))
+                {
+                    JToken inner;
+                    try { inner = JToken.Parse(text); }
+                    catch (JsonReaderException) { return; }
+                    node.Replace(inner);
+                    node = inner;
+                }
+            }
+            foreach (var child in node.Children().ToList())
+                UnwrapNestedJson(child);
         }
     }
 }
