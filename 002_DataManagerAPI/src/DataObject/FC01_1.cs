@@ -46,6 +46,7 @@ namespace DataManagerAPI.DataObject
             var groupby = "";
             var wherept2 = "";
             var groupbygroup = "";
+            var aggregateIds = new List<string>();
             // Stays true only on the Druid group paths, where a second aggregate query runs after
             // the per-group queries.
             var commonData = true;
@@ -128,8 +129,8 @@ namespace DataManagerAPI.DataObject
                 from = "FROM \"site-area-1m-data\" ";
                 where = "WHERE __time >= '" + SqlLiteral(payload.Time.Start) + "' and __time <= '" + SqlLiteral(payload.Time.End) + "' ";
                 groupby = "GROUP BY 1";
-                // select, groupby and wherept2 are overwritten on each pass, so the later
-                // aggregate query uses the values from the last group.
+                // select and groupby are overwritten on each pass, so the later aggregate query
+                // uses those from the last group, filtered on the branch ids of every group.
                 foreach (var group in payload.Dimension.BranchGroup)
                 {
                     List<long> BranchIds = new List<long>();
@@ -140,6 +141,7 @@ namespace DataManagerAPI.DataObject
                     var BranchString = string.Join(',', BranchIds);
 
                     wherept2 = "AND BranchId in (" + BranchString + ") ";
+                    aggregateIds.AddRange(BranchIds.Select(s => s.ToString()));
 
                     // With a branch split, rows are grouped per branch, and groupbygroup tells the
                     // aggregate pass which lookup to use.
@@ -181,6 +183,7 @@ namespace DataManagerAPI.DataObject
 
 
                 }
+                wherept2 = "AND BranchId in (" + string.Join(',', aggregateIds) + ") ";
             }
             else if (payload.Dimension.Branch != null && payload.Dimension.Branch.Count() > 0)
             {
@@ -267,6 +270,7 @@ namespace DataManagerAPI.DataObject
                     var AreaGroupsString = string.Join(',', AreaGroupIds);
 
                     wherept2 = "AND AreaId in (" + AreaGroupsString + ") ";
+                    aggregateIds.AddRange(AreaGroupIds.Select(s => s.ToString()));
 
                     // With an area split, rows are grouped per area and the aggregate pass looks
                     // up area names.
@@ -302,6 +306,7 @@ namespace DataManagerAPI.DataObject
 
 
                 }
+                wherept2 = "AND AreaId in (" + string.Join(',', aggregateIds) + ") ";
             }
             else if (payload.Dimension.Area != null && payload.Dimension.Area.Count() > 0)
             {
@@ -369,8 +374,9 @@ namespace DataManagerAPI.DataObject
 
 
 
-            // Wraps the last group query as a subquery and applies each aggregation mode to its
-            // FC01_1_SUM column. These rows are added after the per-group rows.
+            // Wraps the group query, filtered on the ids of every group, as a subquery and applies
+            // each aggregation mode to its FC01_1_SUM column. These rows are added after the
+            // per-group rows.
             if (commonData)//Common split not in Plywood
             {
                 // groupbygroup is set only by the branch or area split above, so "CompanyId" is
@@ -386,7 +392,7 @@ namespace DataManagerAPI.DataObject
                 // Example with a branch split and mode "SUM": SELECT
                 // LOOKUP(BranchId,'branch_name') as BranchName,SUM(FC01_1_SUM) as FC01_1_SUM FROM
                 // (...GROUP BY 1,BranchId)group by BranchId.
-                if (payload.Split.Company || payload.Split.Branch || payload.Split.Area)
+                if (groupbygroup != "")
                 {
                     select1 = "SELECT LOOKUP(" + groupbygroup + "," + lookupDims + ") as " + dimsName + ",";
                     groupby = groupby + "group by ";
