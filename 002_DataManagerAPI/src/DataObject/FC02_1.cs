@@ -46,6 +46,8 @@ namespace DataManagerAPI.DataObject
             string startDate;
             string endDate;
             bool flag = true;
+            List<string> allGroupIds = new List<string>();
+            string aggregateDimensionPart = "";
                
             // The dimensions are checked in a fixed order: company, branch group, branch, area
             // group, area. Only the first non-empty one is used and the rest are ignored. If all
@@ -124,6 +126,8 @@ namespace DataManagerAPI.DataObject
                         branchIDList = context.SiteGroupLinks.Where(w => w.SiteGroupId == Convert.ToInt64(group)).Select(s => s.BranchId).ToList();
                     }
                     var ids = string.Join(',', branchIDList);
+                    allGroupIds.AddRange(branchIDList.Select(b => b.ToString()));
+                    aggregateDimensionPart = "AND BranchId in (" + string.Join(',', allGroupIds) + ") ";
 
                     // If a group has no linked branches, ids is empty and the clause reads "in
                     // ()".
@@ -233,6 +237,8 @@ namespace DataManagerAPI.DataObject
                         areaIDList.AddRange(new int[] { 151, 153 });
                     }
                     var ids = string.Join(',', areaIDList);
+                    allGroupIds.AddRange(areaIDList.Select(a => a.ToString()));
+                    aggregateDimensionPart = "AND AreaId in (" + string.Join(',', allGroupIds) + ") ";
 
                     dimensionPart = "AND AreaId in (" + ids + ") ";
                     // Same as the branch-group path: the area split groups per AreaId with its
@@ -361,10 +367,10 @@ namespace DataManagerAPI.DataObject
 
 
                         DataManagerAPI.Databases.dbiDruid dbiDruidConnection = new DataManagerAPI.Databases.dbiDruid();
-                        // selectPart, dimensionPart and groupPart still hold the values set in the
-                        // last pass of the group loop above, so this query covers only the last
+                        // selectPart and groupPart still hold the values set in the last pass of
+                        // the group loop above; aggregateDimensionPart covers every selected
                         // group's ids.
-                        query = dbiDruidConnection.QueryData(metricSelect + selectPart + fromPart + wherePart + dimensionPart + groupPart);
+                        query = dbiDruidConnection.QueryData(metricSelect + selectPart + fromPart + wherePart + aggregateDimensionPart + groupPart);
                         if (query.IsSuccessful)
                         {
                             var result = JsonConvert.DeserializeObject<List<SiteArea1mData>>(query.ResultData);
