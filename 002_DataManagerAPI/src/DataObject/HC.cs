@@ -131,9 +131,9 @@ namespace DataManagerAPI.DataObject
             // Quotes are doubled so the value stays inside its literal.
             var selectString = "SELECT Serial,AVG(HealthCheckInfo) as HC01, DATE_TRUNC('" + payload.Split.TimeResolution.ToLower().Replace("daily", "day").Replace("ly", "").Replace("'", "''") + "',TIME_PARSE(UploadedLocalDateTime)) as UploadedLocalDateTime ";
             var fromString = "FROM \"device-health-check-log\" ";
-            // Both bounds are date-only strings. The end bound compares against midnight of the
-            // End day, so it may not cover the rest of that day.
-            var queryRange = $"WHERE UploadedLocalDateTime >= '{payload.Time.Start:yyyy-MM-dd}' and UploadedLocalDateTime <= '{payload.Time.End:yyyy-MM-dd}' AND HealthCheckType = 'Storage' ";
+            // The start bound is a date-only string. The end bound runs to the last second of the
+            // End day.
+            var queryRange = $"WHERE UploadedLocalDateTime >= '{payload.Time.Start:yyyy-MM-dd}' and UploadedLocalDateTime <= '{payload.Time.End:yyyy-MM-dd}T23:59:59Z' AND HealthCheckType = 'Storage' ";
             // Groups by the third select column, the truncated time, so the select list order must
             // stay as it is.
             var groupString = "GROUP BY Serial,3";
@@ -155,18 +155,18 @@ namespace DataManagerAPI.DataObject
                 else
                     throw new Exception("Invalid SQL Query");
             }
-            // For an HC02 metric code, the per-period query is wrapped as a subquery and reduced
+            // For an HC01 metric code, the per-period query is wrapped as a subquery and reduced
             // to one row per serial for each requested aggregation. SUM is skipped.
             foreach (MetricCodeVM the_metric_code in payload.MetricCodes)
             {
-                if (the_metric_code.MetricCode == "HC02")
+                if (the_metric_code.MetricCode == "HC01" && the_metric_code.AggregationMode.Any(w => w != "SUM"))
                 {
                     // Each name gives one column, so MAX gives "MAX(HC01) as HC01_MAX". The name
                     // is checked by AggregationFunction before it is put into the SQL.
                     var metricString = string.Join(',', the_metric_code.AggregationMode.Where(w=>w!= "SUM")
                                                                                   .Select(d => AggregationFunction(d) + "(HC01) as HC01_"+d+" "));
                     var selectString02 = "SELECT Serial," + metricString + "FROM (";
-                    // This appends to groupString itself, so a second HC02 entry in MetricCodes
+                    // This appends to groupString itself, so a second HC01 entry in MetricCodes
                     // would add a second ")group by Serial".
                     groupString += ")group by Serial";
                     outputTemp = dbObj.QueryData(selectString02 + selectString + fromString + queryRange + addDevice + groupString);
@@ -248,7 +248,7 @@ namespace DataManagerAPI.DataObject
 
             var selectString = "SELECT Serial,AVG(HealthCheckInfo) as HC02, DATE_TRUNC('" + payload.Split.TimeResolution.ToLower().Replace("daily", "day").Replace("ly", "").Replace("'", "''") + "',TIME_PARSE(UploadedLocalDateTime)) as UploadedLocalDateTime ";
             var fromString = "FROM \"device-health-check-log\" ";
-            var queryRange = $"WHERE UploadedLocalDateTime >= '{payload.Time.Start:yyyy-MM-dd}' and UploadedLocalDateTime <= '{payload.Time.End:yyyy-MM-dd}' AND HealthCheckType = 'Temperature' ";
+            var queryRange = $"WHERE UploadedLocalDateTime >= '{payload.Time.Start:yyyy-MM-dd}' and UploadedLocalDateTime <= '{payload.Time.End:yyyy-MM-dd}T23:59:59Z' AND HealthCheckType = 'Temperature' ";
             var groupString = "GROUP BY Serial,3";
             dbiDruid dbObj = new dbiDruid();
             var deviceList = string.Join(',', deviceIDs.Select(d => "'" + (d ?? "").Replace("'", "''") + "'"));
@@ -268,7 +268,7 @@ namespace DataManagerAPI.DataObject
             }
             foreach (MetricCodeVM the_metric_code in payload.MetricCodes)
             {
-                if (the_metric_code.MetricCode == "HC02")
+                if (the_metric_code.MetricCode == "HC02" && the_metric_code.AggregationMode.Any(w => w != "SUM"))
                 {
                     var metricString = string.Join(',', the_metric_code.AggregationMode.Where(w => w != "SUM")
                                                                                   .Select(d => AggregationFunction(d) + "(HC02) as HC02_" + d + " "));
