@@ -4,6 +4,7 @@ using DataManagerAPI.ViewModels;
 using DataManagerAPI.ViewModels.DataObject;
 using System;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using System.Linq;
 
 namespace DataManagerAPI.DataObject
@@ -40,7 +41,17 @@ namespace DataManagerAPI.DataObject
             {
                 // Escaped JSON inside the result is unwrapped so ActionDetails deserializes as an
                 // object rather than a string.
-                Data = JsonConvert.DeserializeObject<System.Collections.Generic.List<ComponentActivityLog>>(((string)data.ResultData).Replace("\\", "").Replace("\"{", "{").Replace("}\"", "}"));
+                var rows = JArray.Parse((string)data.ResultData);
+                foreach (var prop in rows.Children<JObject>().SelectMany(o => o.Properties()).ToList())
+                {
+                    if (prop.Value.Type == JTokenType.String)
+                    {
+                        var text = ((string)prop.Value).Trim();
+                        if (text.StartsWith("{") && text.EndsWith("}"))
+                            prop.Value = JToken.Parse(text);
+                    }
+                }
+                Data = rows.ToObject<System.Collections.Generic.List<ComponentActivityLog>>();
             }
             else
             {
