@@ -55,7 +55,7 @@ namespace DataManagerAPI.GraphQL.Models
                 )),
                 resolve: context => {
                     var companyCode = context.Source.companyCode;
-                    var devices = QueryDataService.GetFfCameras(new GraphQL_OdataFilter { toFilterEntity = new Ffcameras { CompanyCode = companyCode } });
+                    var devices = QueryDataService.GetFfCameras(new GraphQL_OdataFilter { toFilterEntity = new Ffcameras { CompanyCode = companyCode, Serial = context.GetArgument<string>("serial", null) } });
                     var ffcameras = (List<Ffcameras>)devices.device;
                     var serialList = ffcameras.Select(s => s.Serial).ToList();
                     var serialString = GraphQLUtility.GetStringArguments("Serial", string.Join(",", serialList));
@@ -69,6 +69,8 @@ namespace DataManagerAPI.GraphQL.Models
                     if (serialString.IsNotNullOrEmpty()) {
                         queryWhere += $"({serialString})";
                         queryFilter.Add($"({serialString})");
+                    } else {
+                        queryFilter.Add("1 = 0");
                     }
                     if (healthCheckType != null) {
                         var safeHealthCheckType = healthCheckType.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("'", "''");
@@ -139,6 +141,7 @@ namespace DataManagerAPI.GraphQL.Models
                     var param = new Ffcameras() {
                         Id = context.GetArgument<long>("id", 0),
                         CameraName = context.GetArgument<string>("cameraName", null),
+                        Serial = context.GetArgument<string>("serial", null),
                         BranchId = branchId
                     };
 
