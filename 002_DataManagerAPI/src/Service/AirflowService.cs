@@ -70,6 +70,7 @@ namespace DataManagerAPI.Service
                     // A ConcurrentBag is used because the parallel loops add to it from several
                     // threads, and its order does not follow the send order.
                     ConcurrentBag<string> Message = new ConcurrentBag<string>();
+                    List<Task> SendTasks = new List<Task>();
                     // Every area payload reuses the first matched branch's times. The hour format
                     // drops minutes and seconds, so 00:03:41 becomes "00:00:00" on the same date.
                     string CurrentUtcTimeString = BranchCurrentLocalTimeInfoList.FirstOrDefault().CurrentUtcTime.Value.ToString("yyyy-MM-dd HH:00:00");
@@ -81,7 +82,7 @@ namespace DataManagerAPI.Service
                     {
                         if (Metric.NeedChkPntOn12am == true)
                         {
-                            Parallel.ForEach(BranchCurrentLocalTimeInfoList, async (item) =>
+                            SendTasks.AddRange(BranchCurrentLocalTimeInfoList.Select(async (item) =>
                             {
                                 // The target topic is built by replacing the {BranchId}
                                 // placeholder in the metric's template with this branch's id.
@@ -103,9 +104,9 @@ namespace DataManagerAPI.Service
                                 ResponseWithDataVM<DotPulsar.MessageId> response = await DataManagerAPI.Helpers.Utility.SendByPulsarClient("ffc-liveoccupancydata", DataManagerAPI.Helpers.Utility.ConvertModelToString(payload, false), "default");
 
                                 Message.Add(DataManagerAPI.Helpers.Utility.ConvertModelToString(response.Data, false) + Environment.NewLine);
-                            });
+                            }));
 
-                            Parallel.ForEach(AreaList, async (item) =>
+                            SendTasks.AddRange(AreaList.Select(async (item) =>
                             {
                                 // Area topics replace {AreaId} in the metric's area template with
                                 // the area id.
@@ -125,10 +126,12 @@ namespace DataManagerAPI.Service
                                 ResponseWithDataVM<DotPulsar.MessageId> response = await DataManagerAPI.Helpers.Utility.SendByPulsarClient("ffc-liveoccupancydata", DataManagerAPI.Helpers.Utility.ConvertModelToString(payload, false), "default");
 
                                 Message.Add(DataManagerAPI.Helpers.Utility.ConvertModelToString(response.Data, false) + Environment.NewLine);
-                            });
+                            }));
                         }
                     }
                     );
+
+                    await Task.WhenAll(SendTasks);
 
                     result.Message = DataManagerAPI.Helpers.Utility.ConvertModelToString(Message, false);
                 }
