@@ -530,8 +530,8 @@ namespace DataManagerAPI.Service
                         {
                             // Maps the requested week number onto an ISO week counted from the
                             // company's first financial week. With firstWeek = 10, j = 1 gives (1
-                            // + 52 - 10 + 1) % 52 = 44, and j = 10 gives 53 % 52 = 1.
-                            var companyWeek = (j + 52 - firstWeek + 1) % 52;
+                            // + 52 - 10) % 52 + 1 = 44, j = 9 gives 52 and j = 10 gives 1.
+                            var companyWeek = (j + 52 - firstWeek) % 52 + 1;
                             var theMonday = ISOWeek.ToDateTime(int.Parse(chartPayload.CompareYears[i]), companyWeek, DayOfWeek.Monday);
 
                             // This label must match the week group key built above character for
