@@ -59,7 +59,7 @@ namespace DataManagerAPI.Service
                             .ToList();
 
                         var BranchSpecialOperatingHourDbList = _rccpContext.FfbranchSpecialOperatingHours
-                            .Where(w => ThisCompBranchIdList.Contains(w.BranchId) && w.Date >= DateTime.UtcNow)
+                            .Where(w => ThisCompBranchIdList.Contains(w.BranchId) && w.Date >= DateTime.UtcNow.Date)
                             .OrderBy(o => o.BranchId).ThenBy(o => o.Date).ThenBy(o => o.StartTime)
                             .ToList();
 
