@@ -380,7 +380,7 @@ namespace DataManagerAPI.Service
                         datasetData = GetDatasetData(encryptedAToken, true, cubeSchema, dimensionListForTimeSeriesGraph, bodyMeasures, filterListForJObject, bodyTimeFiltersForBeforeAndAfterGraph, new List<string>(){ "" });
 
                         // BeforeAndAfterPivotTable
-                        datasetDataForPivot = GetDatasetData(encryptedAToken, true, cubeSchema, bodyDimensions, bodyMeasures, filterListForJObject, bodyTimeFilters, 
+                        datasetDataForPivot = GetDatasetData(encryptedAToken, true, cubeSchema, new List<string>(), bodyMeasures, filterListForJObject, bodyTimeFilters, 
                             new List<string>(){ "Before Evaluation", 
                                 "Before Event", 
                                 "During Event",
