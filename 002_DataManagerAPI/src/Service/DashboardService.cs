@@ -178,9 +178,11 @@ namespace DataManagerAPI.Service
                 sysKey.AddRange(pfcKey);
                 sysKey.AddRange(otherKey);
                 // Requested metrics are lower-cased, reduced to known codes and de-duplicated by
-                // Intersect, keeping their request order. The comma-joined result is used as the
-                // dynamic LINQ Select projection on the grouped data below.
-                sysStr = string.Join(",", payload.Metric.Select(x=> x.ToLower()).Intersect(sysKey, StringComparer.OrdinalIgnoreCase));
+                // Intersect, keeping their request order. The comma-joined result, wrapped in new(...)
+                // when it holds two or more codes, is used as the dynamic LINQ Select projection on
+                // the grouped data below.
+                var metricCodes = payload.Metric.Select(x=> x.ToLower()).Intersect(sysKey, StringComparer.OrdinalIgnoreCase).ToList();
+                sysStr = metricCodes.Count > 1 ? $"new({string.Join(",", metricCodes)})" : string.Join(",", metricCodes);
 
                 // The occupancy check runs first, so the table choice depends only on whether an
                 // occupancy code is present.
