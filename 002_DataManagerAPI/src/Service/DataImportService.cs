@@ -93,6 +93,7 @@ namespace DataManagerAPI.Service
                 SiteService.BulkImportInOutData(importSiteInOutDataRequestList);
             }
             catch (Exception){
+                throw;
 
             }
         }
