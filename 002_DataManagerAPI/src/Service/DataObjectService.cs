@@ -164,20 +164,20 @@ namespace DataManagerAPI.Service
             switch (dataToObtain.Type)
             {
                 case DataRetrievalLevel.Area:
-                    // ToDictionary keys on BranchId, so two requested areas in the same branch
-                    // throw ArgumentException on a duplicate key. Ids are compared as strings,
+                    // Areas are grouped by BranchId, so a branch's operating hours are repeated
+                    // for every requested area in that branch. Ids are compared as strings,
                     // which must match the id text in TypeIds exactly.
-                    var branchareapair = queryDataService.GetFfareasWhere(w => dataToObtain.TypeIds.Contains(w.Id.ToString()) && w.IsDeleted == false).ToDictionary(x => x.BranchId.ToString(), x => x.Id.ToString());
+                    var branchareapair = queryDataService.GetFfareasWhere(w => dataToObtain.TypeIds.Contains(w.Id.ToString()) && w.IsDeleted == false).AsEnumerable().GroupBy(x => x.BranchId.ToString(), x => x.Id.ToString()).ToDictionary(g => g.Key, g => g.ToList());
                     operatingHoursTemp = queryDataService.GetFfbranchOperatingHoursWhere((w) => branchareapair.Keys.Contains(w.BranchId.ToString())).ToList();
-                    operatingHourVM = operatingHoursTemp.Select(s => new OperatingHourVM
+                    operatingHourVM = operatingHoursTemp.SelectMany(s => branchareapair[s.BranchId.ToString()].Select(areaId => new OperatingHourVM
 
                     {
-                        key = $"{DataRetrievalLevel.Area}_{branchareapair[s.BranchId.ToString()]}",
+                        key = $"{DataRetrievalLevel.Area}_{areaId}",
                         StartTime = s.StartTime,
                         EndTime = s.EndTime,
                         Day = s.Day,
                         isDayOff = s.IsDayOff
-                    }).ToList();
+                    })).ToList();
                     break;
                 case DataRetrievalLevel.Branch:
                     operatingHoursTemp = queryDataService.GetFfbranchOperatingHoursWhere((w) => dataToObtain.TypeIds.Contains(w.BranchId.ToString())).ToList();
