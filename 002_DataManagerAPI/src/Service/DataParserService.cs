@@ -124,14 +124,15 @@ namespace DataManagerAPI.Service
                         // the process output alone.
                         response = PythonUtillity.RunScript(arguments, responseFilePath, false);
                         // A run reported as successful still counts only if the parsed file
-                        // exists; otherwise the message is overwritten while IsSuccessful keeps
-                        // the value the script reported.
+                        // exists; otherwise it is marked unsuccessful with its own message, and a
+                        // failed run keeps the message the script reported.
                         if (response.IsSuccessful && File.Exists(parsedFilePath))
                         {
                             response.Data = parsedFilePath;
                         }
-                        else
+                        else if (response.IsSuccessful)
                         {
+                            response.IsSuccessful = false;
                             response.Message = "Procees finished successfully but output file not found.";
                         }
                         break;
