@@ -132,8 +132,8 @@ namespace DataManagerAPI.Tests
         public async Task RetrieveBusVinOdometerSpeedData_FetchesTheWindowsBusesFromTheApi_AndStopsAtTheRefusedLastSeenDelete()
         {
             string serial = NewSerial();
-            // The first window of trip links is ids 50 to 99.
-            long linkId = 50 + new Random().Next(50);
+            // The first window of trip links is ids 0 to 49.
+            long linkId = 1 + new Random().Next(49);
             Sql("DataManager", "DELETE FROM BusBusTripLink WHERE BusBusTripLinkId = @id", ("@id", linkId));
             Sql("DataManager", "INSERT INTO BusBusTripLink (BusBusTripLinkId, Serial, SiteId, TripId, BusTripStationLinkId) VALUES (@id, @s, 7, 8, 9)", ("@id", linkId), ("@s", serial));
             // A GPS reading and no count: the handling writes nothing and the job goes on to the last-seen rows.

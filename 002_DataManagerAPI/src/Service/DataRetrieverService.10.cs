@@ -32,8 +32,7 @@ namespace DataManagerAPI.Service
         {
 
             // Batches are read in windows of 50 BusBusTripLink ids. For index 0 the window is ids
-            // 50 to 99 and for index 1 it is 100 to 149, so ids below 50 never fall into any
-            // window.
+            // 0 to 49 and for index 1 it is 50 to 99.
             var index = 0;
 
             do
@@ -45,7 +44,7 @@ namespace DataManagerAPI.Service
                     // Each iteration queries a fresh window and opens a new context. The loop ends
                     // only through one of the return statements below.
                     var serials = dbCtx.BusBusTripLink
-                        .Where(x => x.BusBusTripLinkId >= index * 50 + 50 && x.BusBusTripLinkId < index * 50 + 50 + 50)
+                        .Where(x => x.BusBusTripLinkId >= index * 50 && x.BusBusTripLinkId < index * 50 + 50)
                         .Select(x => x.Serial)
                         .ToList();
 
@@ -77,11 +76,11 @@ namespace DataManagerAPI.Service
                     dbCtx.BusLastSeen.Where(x => serialsForBus.Contains(x.Serial)).Delete();
 
                     var busData = dbCtx.BusData;
-                    var branchCurrentLocalTimeInfo = dbCtx.BranchCurrentLocalTimeInfo;
+                    var branchCurrentLocalTimeInfo = deleteFirstItemList;
 
                     // Each bus is paired with the local-time row of its site. When no row exists
                     // for that site, CurrentLocalTimeInfo is null.
-                    var the = busData
+                    var the = busData.Where(b => serialsForBus.Contains(b.Serial)).ToList()
                     .Select(b => new
                     {
                         BusData = b,
@@ -169,14 +168,14 @@ namespace DataManagerAPI.Service
                     dbCtx.BranchCurrentLocalTimeInfo.Where(x => 0 == 0).Delete();
 
                     // The loop goes on only while the batch returned GPS rows. An empty GPS list
-                    // ends the run with false.
+                    // ends the run with true.
                     if (busGPSDatas.Count > 0)
                     {
                         Console.WriteLine("Another loop started: " + busCountingDatas.Count);
                     }
                     else
                     {
-                        return false;
+                        return true;
                     }
 
                     index++;
@@ -250,6 +249,8 @@ List<DataManagerAPI.ViewModels.BusCountingData> busCountingDatas)
                         {
                         }
                     }
+                    if (busGPSDatas.Count != numberOfPassangerIns.Count || busCountingDatas.Count != numberOfPassangerIns.Count)
+                        return false;
                     // All passenger flow rows added in the loop are saved here in a single bulk
                     // call.
                     dbCtx.BulkSaveChanges();
@@ -355,6 +356,7 @@ List<DataManagerAPI.ViewModels.BusCountingData> busCountingDatas)
                 deviceTransaction.ReqUrl = "RetrieveStationCountingValues";
                 deviceTransaction.InsDate = DateTime.Now;
                 deviceTransaction.InsUser = "System";
+                dbCtx.Add(deviceTransaction);
 
                 Task.Run(() =>
                 {
