@@ -146,9 +146,9 @@ namespace DataManagerAPI.Service
                             //Get operating hours
                             if (ffarea.FollowSiteOperatingHour == true)
                             {
-                                // Hours are taken from every row of the branch, so each following
-                                // area gets the full set of branch rows.
-                                thisOperatingHours = allOperatingHours.Where(w => w.BranchId == ffarea.BranchId).ToList();
+                                // Hours are taken from the branch rows, leaving out rows that belong
+                                // to areas with their own custom hours.
+                                thisOperatingHours = allOperatingHours.Where(w => w.BranchId == ffarea.BranchId && !notFollowSiteOH.Contains(w.AreaId)).ToList();
                             }
                             else
                             {
