@@ -46,7 +46,7 @@ namespace DataManagerAPI.Service
                     // slot are kept. The start minute is inclusive, and an end minute other than
                     // zero is inclusive. For a 09:30–18:45 slot, readings from 09:30 through 18:45
                     // are kept.
-                    var fffilterFloorCounts = allOccupancyData.Where(w => w.AreaId == areas.Id && w.ValueDateTime.Date == areaLastHourDate[areas.Id].Date && w.ValueDateTime.Hour >= s.StartTime.Hour && w.ValueDateTime.Hour <= s.EndTime.Hour && (w.ValueDateTime.Hour == s.StartTime.Hour ? (w.ValueDateTime.Minute >= s.StartTime.Minute) : true) && (w.ValueDateTime.Hour == s.EndTime.Hour ? (s.EndTime.Minute == 0 ? w.ValueDateTime.Minute <= s.EndTime.AddMinutes(-1).Minute : w.ValueDateTime.Minute <= s.EndTime.Minute) : true)).ToList();
+                    var fffilterFloorCounts = allOccupancyData.Where(w => w.AreaId == areas.Id && w.ValueDateTime.Date == areaLastHourDate[areas.Id].Date && w.ValueDateTime.Hour >= s.StartTime.Hour && w.ValueDateTime.Hour <= s.EndTime.Hour && (w.ValueDateTime.Hour == s.StartTime.Hour ? (w.ValueDateTime.Minute >= s.StartTime.Minute) : true) && (w.ValueDateTime.Hour == s.EndTime.Hour ? (s.EndTime.Minute == 0 ? false : w.ValueDateTime.Minute <= s.EndTime.Minute) : true)).ToList();
 
                     occupancyData.AddRange(fffilterFloorCounts);
                 });
