@@ -60,9 +60,8 @@ namespace DataManagerAPI.Service
                                 }
                                 else if(Query.TypeCode.Count() != 0)
                                 {
-                                    // BranchId is compared as a string against TypeCode here, not
-                                    // against a branch code.
-                                    tempBranchList = Shared.queryDataService.GetAllServerBranchViewWhere(w => Query.TypeCode.Contains(w.BranchId.ToString()) && w.UpdatedDateTime >= UTC_Date_PR01.AddDays(-1) && w.ServerGuid != otherServerGuid && w.CompanyName.Trim() != "" &&
+                                    // BranchCode is compared against TypeCode here.
+                                    tempBranchList = Shared.queryDataService.GetAllServerBranchViewWhere(w => Query.TypeCode.Contains(w.BranchCode) && w.UpdatedDateTime >= UTC_Date_PR01.AddDays(-1) && w.ServerGuid != otherServerGuid && w.CompanyName.Trim() != "" &&
                                      (w.OfflineDeviceCount > 0 || w.HighTemperatureDeviceCount > 0 || w.LowStorageDeviceCount > 0 || w.LowMemoryDeviceCount > 0 || w.FrequentRebootDeviceCount > 0 || w.RaspicamNotRunningDeviceCount > 0 ||
                                      w.CameraIsNotDetectedDeviceCount > 0 || w.StepChangeCount > 0 || w.SpikeCount > 0 || w.SpaceOccupancyFoldCount > 0 || w.InOutDiscrepancy >= 10 || w.InOutDiscrepancy <= -10 || w.OccupancyQualityScore <= 50 || w.CountingAggregationStatus == 0 || w.CountingAggregationStatus == 3 || w.CountingAggregationStatus == 4)).ToList();
                                 }
@@ -139,9 +138,10 @@ namespace DataManagerAPI.Service
                             }
                             else if (Query.TypeId.Count() != 0)
                             {
+                                var tempTypeIdList = Query.TypeId.Select(t => t.ToString()).ToList();
                                 /// Total PR02
                                 tempDeviceList5 = Shared.queryDataService.GetAllServerDeviceViewsWhere(w =>
-                                Query.TypeId.ToString().Contains(w.Serial) &&
+                                tempTypeIdList.Contains(w.Serial) &&
                                 w.ServerGuid != otherServerGuid && w.CompanyName.Trim() != "" &&
                                 ((double?)w.CounterStorageSize <= StorageThreshold || (double?)w.RebootCount >= RebootCountThreshold || w.RaspicamNotRunning == true ||
                                 w.CameraNotDetected == true || (double?)w.CounterMemorySize <= MemoryThreshold || w.Temperature >= TemperatureThreshold)
@@ -170,11 +170,12 @@ namespace DataManagerAPI.Service
                                 DeviceCount = group.Count()
                             }).OrderBy(o => o.Issue).ToList();
 
-                            // The stored row carries only the date. The grouped PR02 counts are
-                            // not attached to it.
+                            // The stored row carries the date and the sum of the grouped PR02
+                            // counts.
                             dataVM.Add(new ViewModels.QueryOutput()
                             {
-                                ValueDateTime = Query.ValueDateTime.Start
+                                ValueDateTime = Query.ValueDateTime.Start,
+                                Total = PR02Result.Sum(s => s.DeviceCount)
                             });
 
                             dataVM.ForEach(p =>
@@ -198,7 +199,7 @@ namespace DataManagerAPI.Service
                                     Total = totalBranch
                                 });
                             }
-                            else if (Query.TypeId.Count() != 0 && Query.TypeCode.Count() != 0)
+                            else if (Query.TypeId.Count() != 0 || Query.TypeCode.Count() != 0)
                             {
                                 /// Total Branch
                                 long tempAlias = 0;
@@ -241,7 +242,7 @@ namespace DataManagerAPI.Service
                                     Total = totalDevice
                                 });
                             }
-                            else if (Query.TypeId.Count() != 0 && Query.TypeCode.Count() != 0)
+                            else if (Query.TypeId.Count() != 0 || Query.TypeCode.Count() != 0)
                             {
                                 /// Total Device
                                 long tempAlias = 0;
@@ -285,14 +286,15 @@ namespace DataManagerAPI.Service
                                         BranchAlias = group.Key.Alias
                                     }).OrderBy(o => o.BranchAlias).ToList();
 
-                                // As in PR02, only a dated row is stored, and the per-alias counts
-                                // are not included.
+                                // As in PR02, a dated row is stored with the sum of the per-alias
+                                // counts.
                                 dataVM.Add(new ViewModels.QueryOutput()
                                 {
-                                    ValueDateTime = Query.ValueDateTime.Start
+                                    ValueDateTime = Query.ValueDateTime.Start,
+                                    Total = PR06_result.Sum(s => s.TidakAktif)
                                 });
                             }
-                            else if (Query.TypeId.Count() != 0 && Query.TypeCode.Count() != 0)
+                            else if (Query.TypeId.Count() != 0 || Query.TypeCode.Count() != 0)
                             {
                                 if (Query.Type == EnumItem.DataRetrievalLevel.Branch)
                                 {
@@ -321,7 +323,8 @@ namespace DataManagerAPI.Service
 
                                 dataVM.Add(new ViewModels.QueryOutput()
                                 {
-                                    ValueDateTime = Query.ValueDateTime.Start
+                                    ValueDateTime = Query.ValueDateTime.Start,
+                                    Total = PR06_result.Sum(s => s.TidakAktif)
                                 });
                             }
 
