@@ -197,7 +197,7 @@ namespace DataManagerAPI.Service
                     }
                     else
                     {
-                        existingLocation = locationsService.GetLocations(s => s.CompanyId == DecryptedAccessToken.CompanyID && s.Name == locations.Name).ToList();
+                        existingLocation = locationsService.GetLocations(s => s.CompanyId == locations.CompanyId && s.Name == locations.Name).ToList();
                     }
 
                     // A location is created only when no location of the same name exists.
