@@ -341,10 +341,11 @@ namespace DataManagerAPI.Service
             {
                 string localDateTimeNow = "";
 
-                // Both ends are shifted forward by one minute before the overlap test, so a
-                // booking that starts exactly when another ends is not counted as overlapping.
+                // The start is moved one minute later and the end one minute earlier before the
+                // overlap test, so a booking that only touches another at either end is not
+                // counted as overlapping.
                 var bookingStartDateTime = roomBookingObj.StartDateTime.AddMinutes(1);
-                var bookingEndDateTime = roomBookingObj.StartDateTime.AddMinutes(roomBookingObj.BookingDuration + 1);
+                var bookingEndDateTime = roomBookingObj.StartDateTime.AddMinutes(roomBookingObj.BookingDuration - 1);
                 bool isoutOfOperatingHour = false;
                 bool isOverlapBooking = false;
                 int maxDuration = 0;
@@ -417,14 +418,14 @@ namespace DataManagerAPI.Service
                         }
                         // The nearest booking starting at or after this start limits the max
                         // duration to the gap before it, rounded down to whole steps. Example: a
-                        // gap of 75 minutes with a 30-minute step gives 60. This value replaces
-                        // the operating-hours limit rather than being compared with it.
+                        // gap of 75 minutes with a 30-minute step gives 60. The smaller of this
+                        // value and the operating-hours limit is kept.
                         var latestBooking = rebookResultData.Where(x => x.ScheduledStartDateTimeLocal >= bookingStartDateTime).FirstOrDefault();
                         if (latestBooking != null)
                         {
-                            var maxMinutesDuration = latestBooking.ScheduledStartDateTimeLocal - bookingStartDateTime;
+                            var maxMinutesDuration = latestBooking.ScheduledStartDateTimeLocal - roomBookingObj.StartDateTime;
                             int minutesDurationBooking = (int)maxMinutesDuration.TotalMinutes;
-                            maxDuration = minutesDurationBooking < granularity ? 0 : ((int)(minutesDurationBooking / granularity)) * granularity;
+                            maxDuration = Math.Min(maxDuration, minutesDurationBooking < granularity ? 0 : ((int)(minutesDurationBooking / granularity)) * granularity);
                         }
 
                         roomBookingValidationDetails.OutOfOperatingHours = isoutOfOperatingHour;
