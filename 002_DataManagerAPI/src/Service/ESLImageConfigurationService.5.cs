@@ -31,7 +31,8 @@ namespace DataManagerAPI.Service
                     var currentDateTime = DateTime.ParseExact(getNextOperatingHours.DateTimeNow, "yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
                     var timezone = getNextOperatingHours.OperatingHours;
 
-                    var calendarBooking = GetRoomBookingDetailByAreaId(roomBookingObj.RoomId, DecryptedAccessToken);
+                    var allBookings = GetRoomBookingDetailByAreaId(roomBookingObj.RoomId, DecryptedAccessToken);
+                    var calendarBooking = allBookings;
                     // The step is read for this company and room only. A missing row yields 0,
                     // which is then replaced by the default.
                     var bookingGranularity = _retailCamControlPanelContext.AreaSpaceConfigurations.Where(w => w.CompanyId == DecryptedAccessToken.CompanyID
@@ -51,8 +52,8 @@ namespace DataManagerAPI.Service
                     while (dayToLoop <= 6)
                     {
                         calendarBooking = dateLoop.Date == DateTime.ParseExact(getNextOperatingHours.DateTimeNow, "yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture).Date ?
-                                    calendarBooking.Where(w => w.ScheduledStartDateTimeLocal.Date == dateLoop.Date || true ? true : w.ScheduledEndDateTimeLocal.TimeOfDay > latestdate.TimeOfDay).ToList().OrderBy(o => o.ScheduledStartDateTimeLocal).ToList() :
-                                    calendarBooking.Where(w => w.ScheduledStartDateTimeLocal.Date == dateLoop.Date).OrderBy(o => o.ScheduledStartDateTimeLocal).ToList();
+                                    allBookings.Where(w => w.ScheduledStartDateTimeLocal.Date == dateLoop.Date && w.ScheduledEndDateTimeLocal > latestdate).ToList().OrderBy(o => o.ScheduledStartDateTimeLocal).ToList() :
+                                    allBookings.Where(w => w.ScheduledStartDateTimeLocal.Date == dateLoop.Date).OrderBy(o => o.ScheduledStartDateTimeLocal).ToList();
 
                         // A weekday can have several opening periods, and each is searched in
                         // turn.
@@ -95,6 +96,16 @@ namespace DataManagerAPI.Service
                                     diffMinutes = (long)(booking.ScheduledStartDateTimeLocal - latestdate).TotalMinutes;
                                     if (prevOperatingHours?.IsOvernight == true)
                                     {
+                                        // A gap in the early window is measured up to that window's end only.
+                                        if (latestdate < prevDayEndTime && booking.ScheduledStartDateTimeLocal > prevDayEndTime)
+                                        {
+                                            diffMinutes = (long)(prevDayEndTime - latestdate).TotalMinutes;
+                                            if (diffMinutes < bookingGranularity && latestdate < endTime)
+                                            {
+                                                latestdate = endTime;
+                                                diffMinutes = (long)(booking.ScheduledStartDateTimeLocal - latestdate).TotalMinutes;
+                                            }
+                                        }
                                         // A gap is taken only if it lies before this booking, is
                                         // at least one step long, and starts either in the early
                                         // window left over from the previous night or inside this
@@ -119,7 +130,7 @@ namespace DataManagerAPI.Service
                                             // The next candidate gap starts where this booking
                                             // ends, so overlapping or back-to-back bookings are
                                             // skipped over.
-                                            latestdate = booking.ScheduledEndDateTimeLocal;
+                                            latestdate = booking.ScheduledEndDateTimeLocal > latestdate ? booking.ScheduledEndDateTimeLocal : latestdate;
 
 
                                             // After the last booking, the remaining time up to the
@@ -145,9 +156,12 @@ namespace DataManagerAPI.Service
                                                     // on.
                                                     if (dayToLoop == 6)
                                                     {
-                                                        dayToLoop = 0;
+                                                        dayToLoop = -1;
                                                     }
-                                                    dateLoop = dateLoop.AddDays(1);
+                                                    if (operatingHour == operatingHoursFiltered.Last())
+                                                    {
+                                                        dateLoop = dateLoop.AddDays(1);
+                                                    }
                                                 }
                                             }
                                         }
@@ -170,7 +184,7 @@ namespace DataManagerAPI.Service
                                         }
                                         else
                                         {
-                                            latestdate = booking.ScheduledEndDateTimeLocal;
+                                            latestdate = booking.ScheduledEndDateTimeLocal > latestdate ? booking.ScheduledEndDateTimeLocal : latestdate;
 
 
                                             if (i == calendarBooking.Count)
@@ -191,9 +205,12 @@ namespace DataManagerAPI.Service
                                                 {
                                                     if (dayToLoop == 6)
                                                     {
-                                                        dayToLoop = 0;
+                                                        dayToLoop = -1;
                                                     }
-                                                    dateLoop = dateLoop.AddDays(1);
+                                                    if (operatingHour == operatingHoursFiltered.Last())
+                                                    {
+                                                        dateLoop = dateLoop.AddDays(1);
+                                                    }
                                                 }
                                             }
                                         }
@@ -208,6 +225,10 @@ namespace DataManagerAPI.Service
                                 // is bookable. For example, 14:10 to 18:00 with a 30-minute step
                                 // gives 210.
                                 diffMinutes = (long)(currentEndTime - latestdate).TotalMinutes;
+                                if (diffMinutes < bookingGranularity && operatingHour != operatingHoursFiltered.Last())
+                                {
+                                    continue;
+                                }
                                 MaxDuration = diffMinutes < bookingGranularity ? 0 : (int)(diffMinutes / bookingGranularity) * bookingGranularity;
                                 cutOff.NextOperatingHours = latestdate.ToString("yyyy-MM-ddTHH:mm:ss");
                                 cutOff.MaxDuration = MaxDuration;
@@ -217,6 +238,10 @@ namespace DataManagerAPI.Service
                                 response.IsSuccessful = true;
                                 return response;
                             }
+                        }
+                        if (operatingHoursFiltered.Count == 0)
+                        {
+                            dateLoop = dateLoop.AddDays(1);
                         }
                         dayToLoop++;
 
