@@ -127,8 +127,8 @@ namespace DataManagerAPI.Service
                     LastHeartbeatDateTime = counterHealthCheckList.Where(w => w.BranchId == f.BranchId && w.ServerGuid == f.ServerGuid && w.Serial == f.Serial).Select(s => s.LastHeartBeatDateTime).FirstOrDefault(),
                     LEDLight = f.CounterLed ?? 0,
                     AllocationDate = f.LastAllocationDateTime,
-                    VerificationStartDate = counterHealthCheckList.Where(w => w.BranchId == f.BranchId && w.ServerGuid == f.ServerGuid).Select(s => s.VerificationStartDateTime).FirstOrDefault(),
-                    VerifiedDate = counterHealthCheckList.Where(w => w.BranchId == f.BranchId && w.ServerGuid == f.ServerGuid).Select(s => s.CounterVerifiedDateTime).FirstOrDefault(),
+                    VerificationStartDate = counterHealthCheckList.Where(w => w.BranchId == f.BranchId && w.ServerGuid == f.ServerGuid && w.Serial == f.Serial).Select(s => s.VerificationStartDateTime).FirstOrDefault(),
+                    VerifiedDate = counterHealthCheckList.Where(w => w.BranchId == f.BranchId && w.ServerGuid == f.ServerGuid && w.Serial == f.Serial).Select(s => s.CounterVerifiedDateTime).FirstOrDefault(),
                     SLA = slaDays > 14 ? "> 14" : slaDays.ToString(),
                     WarrantyExpiryDate = f.WarrantyExpirationDate,
                     DisabledStatus = f.IsDisabled ?? false,
@@ -147,7 +147,7 @@ namespace DataManagerAPI.Service
                     {
                         f.AccuracyAuditStage = 1;
                     }
-                    var strAccuracyAuditStage = lstAccuracyAuditStage.Where(w => w.StageValue == f.AccuracyAuditStage).FirstOrDefault().StageName;
+                    var strAccuracyAuditStage = lstAccuracyAuditStage.Where(w => w.StageValue == f.AccuracyAuditStage).FirstOrDefault()?.StageName;
 
 
                     device.AccuracyAuditStage = strAccuracyAuditStage;
@@ -197,7 +197,7 @@ namespace DataManagerAPI.Service
                     TotalUnverified = allServerDevicesList.Where(w => w.IsVerified == !true  && x.Data.Select(s => s.BranchId).Contains(w.BranchId) && w.ServerGuid == x.Data.Select(s => s.ServerGuid).First()).Count(),
                     ScheduleReportSentStatus = allServerDevicesList.Where(w => x.Data.Select(s => s.BranchId).Contains(w.BranchId) && w.ServerGuid == x.Data.Select(s => s.ServerGuid).First()).Select(s => s.ReportSendStatus).FirstOrDefault(),
                     TotalIssueRaised = allServerDevicesList.Where(w => x.Data.Select(s => s.BranchId).Contains(w.BranchId) && w.ServerGuid == x.Data.Select(s => s.ServerGuid).First() && (!string.IsNullOrEmpty(w.CustomerDataIssueCategory) && ((w.CustomerDataIssueCategory ?? "").Contains("NOT ACCURATE") || (w.CustomerDataIssueCategory ?? "").Contains("MISSING DATA") || (w.CustomerDataIssueCategory ?? "").Contains("SALES CONVERSION ISSUE") || (w.CustomerDataIssueCategory ?? "").Contains("OTHERS")))).Count(),
-                    FensatixToAction = allServerDevicesList.Where(w => !(Utility.ConvertToDateTime(w.LastHeartBeat.Value) < LastOnlineTimeFrame) &&
+                    FensatixToAction = allServerDevicesList.Where(w => w.LastHeartBeat.HasValue && !(Utility.ConvertToDateTime(w.LastHeartBeat.Value) < LastOnlineTimeFrame) &&
                      ((w.FfcdataIssueCommentTimestamp < w.CustomerDataIssueCommentTimestamp && !string.IsNullOrEmpty(w.CustomerDataIssueCategory) && !(w.CustomerDataIssueCategory ?? "").Contains("CLOSE CASE")) || 
                      (!string.IsNullOrEmpty(w.CustomerDataIssueCategory) && (w.FfcdataIssueCategory ?? "").Contains("TORTELIO INVESTIGATING")) || 
                      (!string.IsNullOrEmpty(w.CustomerDataIssueCategory) && string.IsNullOrEmpty(w.FfcdataIssueCategory))) && 
