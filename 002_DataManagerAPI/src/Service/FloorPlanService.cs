@@ -373,8 +373,8 @@ namespace DataManagerAPI.Service
                         PSO05_T2 = threshold.PSO05_T2,
                         PSO05_T3 = threshold.PSO05_T3,
                         SSO02 = live.PSO05 / threshold.PSO05_T2 * 100,
-                        SSU06 = (live.PSO05 >= 1 ? 900 : 0) / 900 * 100,
-                        SSU03 = (live.PSO05 > threshold.PSO05_T2 ? 900 : 0) / 900 * 100,
+                        SSU06 = (live.PSO05 > threshold.PSO05_T2 ? 900 : 0) / 900 * 100,
+                        SSU03 = (live.PSO05 >= 1 ? 900 : 0) / 900 * 100,
                         Time = live.Time
                     }).ToList();
                 }
