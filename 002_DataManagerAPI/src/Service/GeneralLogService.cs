@@ -135,11 +135,25 @@ namespace DataManagerAPI.Service
             
             string rawLogPayloadString = JsonConvert.SerializeObject(payloadToDruid);
             var response = Utility.KafkaProduceAsync(myTopic, rawLogPayloadString);
+            try
+            {
+                await response;
+            }
+            catch (Exception)
+            {
+            }
             return response.IsCompletedSuccessfully;
         }
 
         public async Task<bool> CreateLogKafka(string topic, string payload){
             var response = Utility.KafkaProduceAsync(topic, payload);
+            try
+            {
+                await response;
+            }
+            catch (Exception)
+            {
+            }
             return response.IsCompletedSuccessfully;
         }
 
