@@ -65,9 +65,9 @@ namespace DataManagerAPI.Service
             DateTime todayDate = DateTime.UtcNow.Date;
 
             // The filter runs in the database and ToList loads the matching rows. The grouping
-            // below runs in memory. CallDate <= todayDate stops at midnight today, so today's
-            // calls after 00:00 are left out.
-            var data = internalDashboardContext.FreePbxs.Where(w => w.LastApp == "Dial" && w.Disposition == "ANSWERED" && !string.IsNullOrEmpty(w.DestinationName) && w.CallDate >= lastYear && w.CallDate <= todayDate).ToList();
+            // below runs in memory. CallDate < todayDate.AddDays(1) runs to the end of today, so
+            // today's calls are included.
+            var data = internalDashboardContext.FreePbxs.Where(w => w.LastApp == "Dial" && w.Disposition == "ANSWERED" && !string.IsNullOrEmpty(w.DestinationName) && w.CallDate >= lastYear && w.CallDate < todayDate.AddDays(1)).ToList();
 
             // Items are sorted newest first before grouping. GroupBy keeps that order, so each
             // agent's dates and IDs come out in descending order.
@@ -106,7 +106,7 @@ namespace DataManagerAPI.Service
             DateTime lastYear = DateTime.UtcNow.Date.AddDays(-365);
             DateTime todayDate = DateTime.UtcNow.Date;
 
-            var data = internalDashboardContext.FreePbxs.Where(w => w.LastApp == "Dial" && w.Disposition == "ANSWERED" && w.CallType == "IN" && !string.IsNullOrEmpty(w.DestinationName) && w.CallDate >= lastYear && w.CallDate <= todayDate).ToList();
+            var data = internalDashboardContext.FreePbxs.Where(w => w.LastApp == "Dial" && w.Disposition == "ANSWERED" && w.CallType == "IN" && !string.IsNullOrEmpty(w.DestinationName) && w.CallDate >= lastYear && w.CallDate < todayDate.AddDays(1)).ToList();
 
             // Last  Date
             DateTime endDate = DateTime.UtcNow.Date.AddDays(1);
@@ -199,7 +199,7 @@ namespace DataManagerAPI.Service
 
             // DestinationName is not filtered here, so missed calls that have no destination are
             // still counted.
-            var data = internalDashboardContext.FreePbxs.Where(w => w.LastApp == "Dial" && w.Disposition == "NO ANSWER" && w.CallType == "IN" && w.CallDate >= endDate && w.CallDate <= todayDate).ToList();
+            var data = internalDashboardContext.FreePbxs.Where(w => w.LastApp == "Dial" && w.Disposition == "NO ANSWER" && w.CallType == "IN" && w.CallDate >= endDate && w.CallDate < todayDate.AddDays(1)).ToList();
 
             // Days are grouped by the date part only. Because of the descending sort, the response
             // lists the newest day first.
