@@ -271,7 +271,16 @@ namespace DataManagerAPI.Service
                     List<string> TestErrorMessageList = ThisMinIODeleteErrorObserver.ErrorMessageList;
                     string TestErrorMessage = ThisMinIODeleteErrorObserver.ErrorMessage;
 
-                    response.IsSuccessful = true;
+                    if ((TestErrorMessageList != null && TestErrorMessageList.Count > 0) || !string.IsNullOrEmpty(TestErrorMessage))
+                    {
+                        response.IsSuccessful = false;
+                        response.ErrorMessage = !string.IsNullOrEmpty(TestErrorMessage) ? TestErrorMessage : string.Join("; ", TestErrorMessageList);
+                        response.Data = TestErrorMessageList;
+                    }
+                    else
+                    {
+                        response.IsSuccessful = true;
+                    }
                 }
                 else
                 {
