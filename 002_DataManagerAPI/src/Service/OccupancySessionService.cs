@@ -325,7 +325,7 @@ namespace DataManagerAPI.Service
                                     f.MeetingAvgOccupancy = areaUsageSessionsSummaries.Where(w => w.AreaId == f.AreaId && (w.SessionId.IsNullOrEmpty() == false ? w.SessionId == f.SessionId : w.BookingId == f.BookingId) && w.MeetingStartDateTime == f.MeetingStartDateTime).First().MeetingAvgOccupancy;
                                 });
                                 List<AreaUsageSessionsSummaries> unMatchData = (from w in areaUsageSessionsSummaries
-                                                                                where retailCamControlPanelContext.AreaUsageSessionsSummaries.AsEnumerable().Any(y => y.AreaId == w.AreaId && (y.SessionId.IsNullOrEmpty() == false ? y.SessionId == w.SessionId : y.BookingId == w.BookingId) && y.MeetingStartDateTime == w.MeetingStartDateTime) == false
+                                                                                where retailCamControlPanelContext.AreaUsageSessionsSummaries.AsEnumerable().Any(y => y.AreaId == w.AreaId && (w.SessionId.IsNullOrEmpty() == false ? y.SessionId == w.SessionId : y.BookingId == w.BookingId) && y.MeetingStartDateTime == w.MeetingStartDateTime) == false
                                                                                 select w).ToList();
                                 retailCamControlPanelContext.AreaUsageSessionsSummaries.UpdateRange(matchData);
                                 retailCamControlPanelContext.AreaUsageSessionsSummaries.AddRange(unMatchData);
