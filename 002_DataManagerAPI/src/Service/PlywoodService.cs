@@ -125,11 +125,20 @@ namespace DataManagerAPI.Service
                 #region Get Response From Plywood
 
                 ResponseVM response = Utility.QueryPlywood(Payload, Turnilo_AToken);
+
+                var ReData = (ResetDataPlywood.IsSuccessful && !string.IsNullOrEmpty(ResetDataPlywood.Message)) ? ResetDataPlywood.Message : null;
+
+                if (!string.IsNullOrEmpty(response.Message))
+                {
+                    string PostProcessedData = ProcessPlywoodRollingSum(response.Message, ReData); //Get reset information to help adjust Plywood Data.
+                    response.Message = (string.IsNullOrEmpty(PostProcessedData)) ? response.Message : PostProcessedData;
+                }
+
                 PlywoodResultVM PlywoodResult = JsonConvert.DeserializeObject<PlywoodResultVM>(response.Message);
 
-                // The flattened rows are built from the raw Plywood result before the rolling-sum
-                // pass. The post-processed text only reaches the client through the fallback
-                // branch below when flattening yields nothing.
+                // The flattened rows are built from the Plywood result after the rolling-sum
+                // pass. The same text reaches the client through the fallback branch below when
+                // flattening yields nothing.
                 List<object> FlatData = new List<object>();
 
                 // Parses the Druid data and flattens it
@@ -147,14 +156,6 @@ namespace DataManagerAPI.Service
                     PlywoodResult.result,
                     true
                 );
-
-                var ReData = (ResetDataPlywood.IsSuccessful && !string.IsNullOrEmpty(ResetDataPlywood.Message)) ? ResetDataPlywood.Message : null;                
-
-                if (!string.IsNullOrEmpty(response.Message))
-                {
-                    string PostProcessedData = ProcessPlywoodRollingSum(response.Message, ReData); //Get reset information to help adjust Plywood Data.
-                    response.Message = (string.IsNullOrEmpty(PostProcessedData)) ? response.Message : PostProcessedData;
-                }
 
                 // The status follows the Plywood call only; a failed reset query does not change
                 // it.
@@ -469,11 +470,16 @@ namespace DataManagerAPI.Service
                             stringFun += "bool DataExist = false;" + Environment.NewLine;
                             stringFun += "foreach (var ArrayObj in dataJArray)" + Environment.NewLine;
                             stringFun += "{" + Environment.NewLine;
-                            // Rows merge on the layer-2 key only, ignoring layer 1 and deeper
-                            // keys. Each later row with the same layer-2 value adds its
+                            // Rows merge on every key below layer 1, ignoring the layer-1 key.
+                            // Each later row with the same deeper key values adds its
                             // intercepted measures to the first stored row's running total, and
                             // the total is written back into the response.
-                            stringFun += "if (ArrayObj[Layer2Key].ToString() == dataJObj[Layer2Key].ToString())" + Environment.NewLine;
+                            string MatchCondition = "true";
+                            for (int SubLayer = 1; SubLayer < CountOfPlywoodDataLayer; SubLayer++)
+                            {
+                                MatchCondition += " && ArrayObj[Layer" + (SubLayer + 1) + "Key].ToString() == dataJObj[Layer" + (SubLayer + 1) + "Key].ToString()";
+                            }
+                            stringFun += "if (" + MatchCondition + ")" + Environment.NewLine;
                             stringFun += "{" + Environment.NewLine;
                             stringFun += "DataExist = true;" + Environment.NewLine;
                             stringFun += "NeedIntercept.ForEach(x => {" + Environment.NewLine;
