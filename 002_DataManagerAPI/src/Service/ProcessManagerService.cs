@@ -248,6 +248,7 @@ namespace DataManagerAPI.Service
             }
             catch (Exception e)
             {
+                Utility.WriteLogs(DateTime.UtcNow.ToString() + " " + e.GetExceptionDetails(), "MiscLogs\\", "Default.txt");
             }
 
 
@@ -316,6 +317,8 @@ namespace DataManagerAPI.Service
             }
             catch (Exception e)
             {
+                obtainData.ErrorMessage = e.GetExceptionDetails();
+                Utility.WriteLogs(DateTime.UtcNow.ToString() + " " + obtainData.ErrorMessage, "MiscLogs\\", "Default.txt");
             }
 
 
@@ -623,7 +626,7 @@ namespace DataManagerAPI.Service
                             var status = !responsePoints.status.IsNullOrEmpty() ? responsePoints.status.Trim() : " No status return from python script";
                             var errorMessage = !responsePoints.errorMessage.IsNullOrEmpty() ? DateTime.UtcNow.ToString() + " " + responsePoints.errorMessage.Trim() : DateTime.UtcNow.ToString() + " No error message return from python script";
                             Utility.WriteProcessTerminatorLogs(DateTime.UtcNow.ToString() + " Precount training process ended, PrecountTrainLogs (RowId: " + thisTrainLog.RowId + " Type: " + thisTrainLog.Type.ToString() + ", TypeId: " + thisTrainLog.TypeId.ToString() + ", PrecountType: " + thisTrainLog.PrecountType.ToString() + ")", "MiscLogs\\", "ProcessTerminator.txt");
-                            if (responsePoints.status.Trim() == "done")
+                            if (status == "done")
                             {
                                 using (RetailCamControlPanelContext __Context = new RetailCamControlPanelContext())
                                 {
@@ -637,7 +640,7 @@ namespace DataManagerAPI.Service
 
                                 }
                             }
-                            else if (responsePoints.status.Trim() == "failed")
+                            else if (status == "failed")
                             {
                                 using (RetailCamControlPanelContext _Context = new RetailCamControlPanelContext())
                                 {
