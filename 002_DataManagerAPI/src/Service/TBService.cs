@@ -204,13 +204,13 @@ namespace DataManagerAPI.Service
 
                     if (Type == 4)
                     {
-                        // The name is appended to the URL without encoding, so names containing
-                        // characters like '&', '#' or spaces are sent as they stand.
-                        url = "devices?deviceName=" + Name;
+                        // The name is escaped before it is appended to the URL, so names containing
+                        // characters like '&', '#' or spaces are sent intact.
+                        url = "devices?deviceName=" + Uri.EscapeDataString(Name ?? "");
                     }
                     else
                     {
-                        url = "assets?assetName=" + Name;
+                        url = "assets?assetName=" + Uri.EscapeDataString(Name ?? "");
                     }
 
                     var client = new RestClient(TBUrl + "api/tenant/" + url);
@@ -349,6 +349,7 @@ namespace DataManagerAPI.Service
                 List<Ffcameras> AllData = _retailCamControlPanelContext.Ffcameras.Where(w => w.Serial != null && w.Serial != "").Select(s => new Ffcameras { Serial = s.Serial, CameraName = s.CameraName }).ToList();
                 string SuccessFileContent = "";
                 string FailFileContent = "";
+                object fileLock = new object();
 
                 // Each camera is created without checking first whether it already exists. A
                 // failure is written with the platform's reply and any exception text, so
@@ -362,20 +363,23 @@ namespace DataManagerAPI.Service
 
                     ResponseVM response = CreateAssetOrDeviceAPI(4, Utility.ConvertModelToString(payload), x.Serial);
 
-                    if (response.IsSuccessful)
+                    lock (fileLock)
                     {
-                        SuccessFileContent += x.Serial + Environment.NewLine;
-                        // The whole accumulated success list is written on every success, so the
-                        // file always holds every serial that succeeded so far in this call.
-                        Utility.WriteToFile("CreateDeviceSuccessLog", SuccessFileContent, "txt", Utility.GeneratedFilePath());
-                    }
-                    else
-                    {
-                        FailFileContent += x.Serial + Environment.NewLine;
-                        FailFileContent += Utility.ConvertModelToString(response.Message) + Environment.NewLine;
-                        FailFileContent += Utility.ConvertModelToString(response.ErrorMessage) + Environment.NewLine;
-                        FailFileContent += Environment.NewLine;
-                        Utility.WriteToFile("CreateDeviceFailLog", FailFileContent, "txt", Utility.GeneratedFilePath());
+                        if (response.IsSuccessful)
+                        {
+                            SuccessFileContent += x.Serial + Environment.NewLine;
+                            // The whole accumulated success list is written on every success, so the
+                            // file always holds every serial that succeeded so far in this call.
+                            Utility.WriteToFile("CreateDeviceSuccessLog", SuccessFileContent, "txt", Utility.GeneratedFilePath());
+                        }
+                        else
+                        {
+                            FailFileContent += x.Serial + Environment.NewLine;
+                            FailFileContent += Utility.ConvertModelToString(response.Message) + Environment.NewLine;
+                            FailFileContent += Utility.ConvertModelToString(response.ErrorMessage) + Environment.NewLine;
+                            FailFileContent += Environment.NewLine;
+                            Utility.WriteToFile("CreateDeviceFailLog", FailFileContent, "txt", Utility.GeneratedFilePath());
+                        }
                     }
                 });
             }
@@ -480,7 +484,7 @@ namespace DataManagerAPI.Service
                 {
                     // The cast makes each row body an async void lambda. It contains no await, so
                     // every row still runs to completion in turn. Any exception in a row is
-                    // swallowed by the empty catch, and that row is silently skipped.
+                    // caught and written to the fail log, and that row is skipped.
                     thisCompanySiteAreaDeviceList.ForEach((Action<CompanySiteAreaDeviceView>)(async x =>
                     {
                         try
@@ -807,7 +811,11 @@ namespace DataManagerAPI.Service
                                 Utility.WriteToFile(FailLogFileName, FailLogFileContent, "txt", Utility.GeneratedFilePath());
                             }
                         }
-                        catch { }
+                        catch (Exception ex)
+                        {
+                            FailLogFileContent += "Exception = " + Utility.ConvertModelToString(ex) + Environment.NewLine;
+                            Utility.WriteToFile(FailLogFileName, FailLogFileContent, "txt", Utility.GeneratedFilePath());
+                        }
                     }));
                 });
 
