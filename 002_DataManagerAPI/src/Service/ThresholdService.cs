@@ -250,14 +250,12 @@ namespace DataManagerAPI.Service
                         // ThresholdCount, which is 1 for Threshold1 and 2 for Threshold2.
                         string Metric1 = Metric_code.SO10.ToString();
                         string Metric2 = Metric_code.SO10.ToString();
-                        List<MetricDefinitions> databranch = retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId && x.IsDeleted == false).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> databranch = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId && x.IsDeleted == false).Include(x => x.MetricThresholdConfigurations).ToList();
 
-                        List<MetricDefinitions> dataserver = retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId && x.IsDeleted == false).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> dataserver = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId && x.IsDeleted == false).Include(x => x.MetricThresholdConfigurations).ToList();
 
-                        // The default of 10 is used only when no definition exists for the slot.
-                        // When a definition exists, a configuration must exist for the requested
-                        // level and id. A missing configuration makes FirstOrDefault return null,
-                        // and then ThresholdValue cannot be read.
+                        // The default of 10 is used when no definition exists for the slot, or
+                        // when no live configuration exists for the requested level and id.
                         if (!databranch.IsNullOrEmpty() && databranch.Count() > 0)
                         {
                             int Type = dataToObtain.DataLevel.GetEnumInteger();
@@ -265,7 +263,7 @@ namespace DataManagerAPI.Service
                             // ThresholdValue is converted to int, so Convert.ToInt32 rounds a
                             // fractional stored value to the nearest whole number, with halves
                             // going to even.
-                            result.Threshold1 = Convert.ToInt32(databranch.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId)).FirstOrDefault().ThresholdValue);
+                            result.Threshold1 = Convert.ToInt32(databranch.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId && w.IsDeleted == false)).FirstOrDefault()?.ThresholdValue ?? 10);
                         }
                         else
                         {
@@ -276,7 +274,7 @@ namespace DataManagerAPI.Service
                         {
                             int Type = dataToObtain.DataLevel.GetEnumInteger();
                             string TypeId = dataToObtain.IDs.FirstOrDefault();
-                            result.Threshold2 = Convert.ToInt32(dataserver.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId)).FirstOrDefault().ThresholdValue);
+                            result.Threshold2 = Convert.ToInt32(dataserver.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId && w.IsDeleted == false)).FirstOrDefault()?.ThresholdValue ?? 10);
                         }
                         else
                         {
@@ -289,15 +287,15 @@ namespace DataManagerAPI.Service
                         var branchInfo = retailCamControlPanelContext.AllServerBranches.Where(w => w.BranchId == Convert.ToInt32(dataToObtain.IDs.FirstOrDefault())).FirstOrDefault();
                         string Metric1 = Metric_code.SO10.ToString();
                         string Metric2 = Metric_code.SO10.ToString();
-                        List<MetricDefinitions> databranch = retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId && x.IsDeleted == false).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> databranch = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId && x.IsDeleted == false).Include(x => x.MetricThresholdConfigurations).ToList();
 
-                        List<MetricDefinitions> dataserver = retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId && x.IsDeleted == false).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> dataserver = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId && x.IsDeleted == false).Include(x => x.MetricThresholdConfigurations).ToList();
 
                         if (!databranch.IsNullOrEmpty() && databranch.Count() > 0)
                         {
                             int Type = dataToObtain.DataLevel.GetEnumInteger();
                             string TypeId = dataToObtain.IDs.FirstOrDefault();
-                            result.Threshold1 = Convert.ToInt32(databranch.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId)).FirstOrDefault().ThresholdValue);
+                            result.Threshold1 = Convert.ToInt32(databranch.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId && w.IsDeleted == false)).FirstOrDefault()?.ThresholdValue ?? 10);
                         }
                         else
                         {
@@ -308,7 +306,7 @@ namespace DataManagerAPI.Service
                         {
                             int Type = dataToObtain.DataLevel.GetEnumInteger();
                             string TypeId = dataToObtain.IDs.FirstOrDefault();
-                            result.Threshold2 = Convert.ToInt32(dataserver.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId)).FirstOrDefault().ThresholdValue);
+                            result.Threshold2 = Convert.ToInt32(dataserver.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId && w.IsDeleted == false)).FirstOrDefault()?.ThresholdValue ?? 10);
                         }
                         else
                         {
@@ -323,15 +321,15 @@ namespace DataManagerAPI.Service
                         var branchInfo = retailCamControlPanelContext.AllServerBranches.Where(w => w.BranchId == Convert.ToInt32(dataToObtain.IDs.FirstOrDefault())).FirstOrDefault();
                         string Metric1 = Metric_code.SO10.ToString();
                         string Metric2 = Metric_code.SO10.ToString();
-                        List<MetricDefinitions> databranch = retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId && x.IsDeleted == false).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> databranch = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId && x.IsDeleted == false).Include(x => x.MetricThresholdConfigurations).ToList();
 
-                        List<MetricDefinitions> dataserver = retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId && x.IsDeleted == false).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> dataserver = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId && x.IsDeleted == false).Include(x => x.MetricThresholdConfigurations).ToList();
 
                         if (!databranch.IsNullOrEmpty() && databranch.Count() > 0)
                         {
                             int Type = dataToObtain.DataLevel.GetEnumInteger();
                             string TypeId = dataToObtain.IDs.FirstOrDefault();
-                            result.Threshold1 = Convert.ToInt32(databranch.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId)).FirstOrDefault().ThresholdValue);
+                            result.Threshold1 = Convert.ToInt32(databranch.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId && w.IsDeleted == false)).FirstOrDefault()?.ThresholdValue ?? 10);
                         }
                         else
                         {
@@ -342,7 +340,7 @@ namespace DataManagerAPI.Service
                         {
                             int Type = dataToObtain.DataLevel.GetEnumInteger();
                             string TypeId = dataToObtain.IDs.FirstOrDefault();
-                            result.Threshold2 = Convert.ToInt32(dataserver.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId)).FirstOrDefault().ThresholdValue);
+                            result.Threshold2 = Convert.ToInt32(dataserver.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId && w.IsDeleted == false)).FirstOrDefault()?.ThresholdValue ?? 10);
                         }
                         else
                         {
@@ -360,17 +358,17 @@ namespace DataManagerAPI.Service
                         // on IsDeleted.
                         string Metric1 = Metric_code.SS01_T1.ToString();
                         string Metric2 = Metric_code.SS01_T2.ToString();
-                        List<MetricDefinitions> databranch = retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> databranch = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
 
-                        List<MetricDefinitions> dataserver = retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> dataserver = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
 
-                        // The slot rule is the same as for SO10. The default of 10 applies only
-                        // when the slot has no definition at all.
+                        // The slot rule is the same as for SO10. The default of 10 applies when
+                        // the slot has no definition or no matching live configuration.
                         if (!databranch.IsNullOrEmpty() && databranch.Count() > 0)
                         {
                             int Type = dataToObtain.DataLevel.GetEnumInteger();
                             string TypeId = dataToObtain.IDs.FirstOrDefault();
-                            result.Threshold1 = Convert.ToInt32(databranch.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId)).FirstOrDefault().ThresholdValue);
+                            result.Threshold1 = Convert.ToInt32(databranch.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId && w.IsDeleted == false)).FirstOrDefault()?.ThresholdValue ?? 10);
                         }
                         else
                         {
@@ -381,7 +379,7 @@ namespace DataManagerAPI.Service
                         {
                             int Type = dataToObtain.DataLevel.GetEnumInteger();
                             string TypeId = dataToObtain.IDs.FirstOrDefault();
-                            result.Threshold2 = Convert.ToInt32(dataserver.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId)).FirstOrDefault().ThresholdValue);
+                            result.Threshold2 = Convert.ToInt32(dataserver.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId && w.IsDeleted == false)).FirstOrDefault()?.ThresholdValue ?? 10);
                         }
                         else
                         {
@@ -394,15 +392,15 @@ namespace DataManagerAPI.Service
                         var branchInfo = retailCamControlPanelContext.AllServerBranches.Where(w => w.BranchId == Convert.ToInt32(dataToObtain.IDs.FirstOrDefault())).FirstOrDefault();
                         string Metric1 = Metric_code.SS01_T1.ToString();
                         string Metric2 = Metric_code.SS01_T2.ToString();
-                        List<MetricDefinitions> databranch = retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> databranch = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
 
-                        List<MetricDefinitions> dataserver = retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> dataserver = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
 
                         if (!databranch.IsNullOrEmpty() && databranch.Count() > 0)
                         {
                             int Type = dataToObtain.DataLevel.GetEnumInteger();
                             string TypeId = dataToObtain.IDs.FirstOrDefault();
-                            result.Threshold1 = Convert.ToInt32(databranch.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId)).FirstOrDefault().ThresholdValue);
+                            result.Threshold1 = Convert.ToInt32(databranch.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId && w.IsDeleted == false)).FirstOrDefault()?.ThresholdValue ?? 10);
                         }
                         else
                         {
@@ -413,7 +411,7 @@ namespace DataManagerAPI.Service
                         {
                             int Type = dataToObtain.DataLevel.GetEnumInteger();
                             string TypeId = dataToObtain.IDs.FirstOrDefault();
-                            result.Threshold2 = Convert.ToInt32(dataserver.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId)).FirstOrDefault().ThresholdValue);
+                            result.Threshold2 = Convert.ToInt32(dataserver.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId && w.IsDeleted == false)).FirstOrDefault()?.ThresholdValue ?? 10);
                         }
                         else
                         {
@@ -428,15 +426,15 @@ namespace DataManagerAPI.Service
                         var branchInfo = retailCamControlPanelContext.AllServerBranches.Where(w => w.BranchId == Convert.ToInt32(dataToObtain.IDs.FirstOrDefault())).FirstOrDefault();
                         string Metric1 = Metric_code.SS01_T1.ToString();
                         string Metric2 = Metric_code.SS01_T2.ToString();
-                        List<MetricDefinitions> databranch = retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> databranch = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
 
-                        List<MetricDefinitions> dataserver = retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> dataserver = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
 
                         if (!databranch.IsNullOrEmpty() && databranch.Count() > 0)
                         {
                             int Type = dataToObtain.DataLevel.GetEnumInteger();
                             string TypeId = dataToObtain.IDs.FirstOrDefault();
-                            result.Threshold1 = Convert.ToInt32(databranch.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId)).FirstOrDefault().ThresholdValue);
+                            result.Threshold1 = Convert.ToInt32(databranch.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId && w.IsDeleted == false)).FirstOrDefault()?.ThresholdValue ?? 10);
                         }
                         else
                         {
@@ -447,7 +445,7 @@ namespace DataManagerAPI.Service
                         {
                             int Type = dataToObtain.DataLevel.GetEnumInteger();
                             string TypeId = dataToObtain.IDs.FirstOrDefault();
-                            result.Threshold2 = Convert.ToInt32(dataserver.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId)).FirstOrDefault().ThresholdValue);
+                            result.Threshold2 = Convert.ToInt32(dataserver.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId && w.IsDeleted == false)).FirstOrDefault()?.ThresholdValue ?? 10);
                         }
                         else
                         {
@@ -464,15 +462,15 @@ namespace DataManagerAPI.Service
                         // 2, and neither query filters on IsDeleted.
                         string Metric1 = Metric_code.DS01_T1.ToString();
                         string Metric2 = Metric_code.DS01_T2.ToString();
-                        List<MetricDefinitions> databranch = retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> databranch = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
 
-                        List<MetricDefinitions> dataserver = retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> dataserver = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
 
                         if (!databranch.IsNullOrEmpty() && databranch.Count() > 0)
                         {
                             int Type = dataToObtain.DataLevel.GetEnumInteger();
                             string TypeId = dataToObtain.IDs.FirstOrDefault();
-                            result.Threshold1 = Convert.ToInt32(databranch.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId)).FirstOrDefault().ThresholdValue);
+                            result.Threshold1 = Convert.ToInt32(databranch.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId && w.IsDeleted == false)).FirstOrDefault()?.ThresholdValue ?? 10);
                         }
                         else
                         {
@@ -483,7 +481,7 @@ namespace DataManagerAPI.Service
                         {
                             int Type = dataToObtain.DataLevel.GetEnumInteger();
                             string TypeId = dataToObtain.IDs.FirstOrDefault();
-                            result.Threshold2 = Convert.ToInt32(dataserver.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId)).FirstOrDefault().ThresholdValue);
+                            result.Threshold2 = Convert.ToInt32(dataserver.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId && w.IsDeleted == false)).FirstOrDefault()?.ThresholdValue ?? 10);
                         }
                         else
                         {
@@ -496,15 +494,15 @@ namespace DataManagerAPI.Service
                         var branchInfo = retailCamControlPanelContext.AllServerBranches.Where(w => w.BranchId == Convert.ToInt32(dataToObtain.IDs.FirstOrDefault())).FirstOrDefault();
                         string Metric1 = Metric_code.DS01_T1.ToString();
                         string Metric2 = Metric_code.DS01_T2.ToString();
-                        List<MetricDefinitions> databranch = retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> databranch = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
 
-                        List<MetricDefinitions> dataserver = retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> dataserver = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
 
                         if (!databranch.IsNullOrEmpty() && databranch.Count() > 0)
                         {
                             int Type = dataToObtain.DataLevel.GetEnumInteger();
                             string TypeId = dataToObtain.IDs.FirstOrDefault();
-                            result.Threshold1 = Convert.ToInt32(databranch.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId)).FirstOrDefault().ThresholdValue);
+                            result.Threshold1 = Convert.ToInt32(databranch.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId && w.IsDeleted == false)).FirstOrDefault()?.ThresholdValue ?? 10);
                         }
                         else
                         {
@@ -515,7 +513,7 @@ namespace DataManagerAPI.Service
                         {
                             int Type = dataToObtain.DataLevel.GetEnumInteger();
                             string TypeId = dataToObtain.IDs.FirstOrDefault();
-                            result.Threshold2 = Convert.ToInt32(dataserver.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId)).FirstOrDefault().ThresholdValue);
+                            result.Threshold2 = Convert.ToInt32(dataserver.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId && w.IsDeleted == false)).FirstOrDefault()?.ThresholdValue ?? 10);
                         }
                         else
                         {
@@ -530,15 +528,15 @@ namespace DataManagerAPI.Service
                         var branchInfo = retailCamControlPanelContext.AllServerBranches.Where(w => w.BranchId == Convert.ToInt32(dataToObtain.IDs.FirstOrDefault())).FirstOrDefault();
                         string Metric1 = Metric_code.DS01_T1.ToString();
                         string Metric2 = Metric_code.DS01_T2.ToString();
-                        List<MetricDefinitions> databranch = retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> databranch = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
 
-                        List<MetricDefinitions> dataserver = retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> dataserver = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
 
                         if (!databranch.IsNullOrEmpty() && databranch.Count() > 0)
                         {
                             int Type = dataToObtain.DataLevel.GetEnumInteger();
                             string TypeId = dataToObtain.IDs.FirstOrDefault();
-                            result.Threshold1 = Convert.ToInt32(databranch.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId)).FirstOrDefault().ThresholdValue);
+                            result.Threshold1 = Convert.ToInt32(databranch.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId && w.IsDeleted == false)).FirstOrDefault()?.ThresholdValue ?? 10);
                         }
                         else
                         {
@@ -549,7 +547,7 @@ namespace DataManagerAPI.Service
                         {
                             int Type = dataToObtain.DataLevel.GetEnumInteger();
                             string TypeId = dataToObtain.IDs.FirstOrDefault();
-                            result.Threshold2 = Convert.ToInt32(dataserver.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId)).FirstOrDefault().ThresholdValue);
+                            result.Threshold2 = Convert.ToInt32(dataserver.SelectMany(s => s.MetricThresholdConfigurations.Where(w => w.Type == Type && w.TypeId == TypeId && w.IsDeleted == false)).FirstOrDefault()?.ThresholdValue ?? 10);
                         }
                         else
                         {
