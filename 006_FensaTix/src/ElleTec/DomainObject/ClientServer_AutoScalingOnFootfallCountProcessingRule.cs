@@ -82,13 +82,12 @@ namespace ElleTec.DomainObject
                 // chosen branch needs at least one working day on record.
                 DateTime branchLatestEndTime = endTimes.Max();
 
-                // Only the time of day is kept after conversion to UTC, so a close at 22:00 in a
-                // UTC+8 zone counts as 14:00 and can lose to an earlier local close in a western
-                // zone.
+                // The UTC close is measured from the start of the day before the local date, so
+                // a close that crosses UTC midnight still ranks after same-day closes.
                 DateTime scheduleTime = TimeZoneInfo.ConvertTimeToUtc(branchLatestEndTime, currentBranchTimezone);
-                TimeSpan utcLatestEndTime = scheduleTime.TimeOfDay;
-                // The comparison starts from zero, so a branch whose latest UTC close is exactly
-                // 00:00 never replaces it and LatestBranch stays 0.
+                TimeSpan utcLatestEndTime = scheduleTime - branchLatestEndTime.Date.AddDays(-1);
+                // The comparison starts from zero; every measured close is later, so the first
+                // branch always sets LatestBranch.
                 int checkTimeCompare = TimeSpan.Compare(utcLatestEndTime, latestTime);
 
                 if (checkTimeCompare > 0)
@@ -102,8 +101,8 @@ namespace ElleTec.DomainObject
             latestTime = latestTime.Add(new TimeSpan(0, 30, 0));
 
             // Hours and Minutes wrap past midnight: a latest close of 23:45 UTC plus 30 minutes
-            // gives 1.00:15:00, which becomes minute 15, hour 0, so the job runs early the next
-            // UTC day.
+            // gives a span past a whole day, which becomes minute 15, hour 0, so the job runs
+            // early the next UTC day.
             int timeHour = latestTime.Hours;
             int timeMin = latestTime.Minutes;
 
