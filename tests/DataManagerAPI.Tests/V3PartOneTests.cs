@@ -118,6 +118,7 @@ namespace DataManagerAPI.Tests
                 var payload = new { ServerGuid = serverGuid, CompanyId = companyId };
                 JToken account = Ok(HttpMethod.Post, "Company/GetCompanyAccount", payload);
                 Assert.Equal("V3 Reseller", (string)account["CompanyAccountInfo_Company"]["ResellerName"]);
+                Assert.True((bool)account["CompanyAccountInfo_Company"]["Active"]);
                 Assert.Equal("http://v3.test", (string)account["CompanyAccountInfo_Server"]["ServerAddress"]);
 
                 JToken plans = Ok(HttpMethod.Post, "Company/GetCompanySupportServicePlan", payload);

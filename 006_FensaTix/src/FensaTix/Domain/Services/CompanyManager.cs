@@ -139,9 +139,8 @@ namespace FensaTix.Domain.Services
             // Reseller id 0 means the company is sold directly and shows "FensaTix"; a reseller id
             // with no matching reseller row shows "-".
             resp.CompanyAccountInfo_Company.ResellerName = thisAllServerCompanies.ResellerId == 0 ? "FensaTix" : !existingResellerCompany.IsNullOrEmpty() ? existingResellerCompany.CompanyName : "-";
-            // Active is copied from IsDeactivated unchanged, so true here means the company is
-            // deactivated.
-            resp.CompanyAccountInfo_Company.Active = thisAllServerCompanies.IsDeactivated;
+            // Active is the inverse of IsDeactivated, so true here means the company is active.
+            resp.CompanyAccountInfo_Company.Active = !thisAllServerCompanies.IsDeactivated;
 
             var ffServer = cSC_FfserversRepository.GetWhere(w => w.ServerGuid == payload.ServerGuid).FirstOrDefault();
             // The server lookup runs after the company fields are filled, but a missing server
