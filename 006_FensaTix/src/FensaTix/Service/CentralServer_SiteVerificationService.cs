@@ -426,13 +426,13 @@ namespace FensaTix.Service
                         var json = JObject.Parse(responseData.Message)["data"].ToString(Formatting.None);
                         // Only the first row returned by the view is used.
                         var accuracyUrl = JsonConvert.DeserializeObject<List<SiteAccuracyReportUrlViewVM>>(json).FirstOrDefault();
-                        Url = accuracyUrl.url;
+                        Url = accuracyUrl?.url ?? "";
                     }
 
                     // The metadata comes from the single report kept by GenerateReport.
                     var SiteReportData = Workspace_SiteReportRepository.GetWhere(w => w.ServerGuid == serverGuid && w.BranchId == SiteId && w.ReportType == (int)SiteReportType.AccuracyReport).FirstOrDefault();
-                    Metadata = SiteReportData.Metadata;
-                    Guid = SiteReportData.ReportGuid;
+                    Metadata = SiteReportData?.Metadata ?? "";
+                    Guid = SiteReportData?.ReportGuid ?? "";
                     list.Add(new ReportDetail()
                     {
                         ReportType = SiteReportType.AccuracyReport,
