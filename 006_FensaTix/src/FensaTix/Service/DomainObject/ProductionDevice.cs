@@ -117,7 +117,7 @@ namespace FensaTix.Service.DomainObject
                 ffcommissions.Variant = ((commissionDetail.Variant != null && commissionDetail.Variant != "")) ? commissionDetail.Variant : ffcommissions.Variant;
                 ffcommissions.Remark = ((commissionDetail.Remarks != null && commissionDetail.Remarks != "")) ? commissionDetail.Remarks : ffcommissions.Remark;
                 // The degree sign is removed before parsing. "120°" becomes 120. Any other
-                // non-numeric text makes int.Parse throw, and the catch below swallows that
+                // non-numeric text makes int.Parse throw, and the catch below rethrows that
                 // exception.
                 ffcommissions.CameraDegree = ((commissionDetail.CameraLens != null && commissionDetail.CameraLens != "")) ? int.Parse(commissionDetail.CameraLens.Replace("°", "")) : 0;
                 // Status 2 is set every time this method saves.
@@ -168,6 +168,7 @@ namespace FensaTix.Service.DomainObject
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
