@@ -188,7 +188,8 @@ namespace FensaTix.v3.Domain.Objects
                 DataSourceLoadOptions _original = new DataSourceLoadOptions();
                 IEnumerable<UserListModel> _userLoad = new CentralContactControl().GetCompanyV9Users(_original, out totalCount, AToken);
 
-                List<long?> _userIds = GetSelectedRecipientGroupUser(loadOptions, out totalCount, AToken).ToList().Select(w => w.ContactId).ToList();
+                int _memberCount;
+                List<long?> _userIds = GetSelectedRecipientGroupUser(new DataSourceLoadOptions(), out _memberCount, AToken).ToList().Select(w => w.ContactId).ToList();
 
                 foreach (var user in _userLoad)
                 {
@@ -203,6 +204,7 @@ namespace FensaTix.v3.Domain.Objects
                         _allUser.Add(_user);
                     }
                 }
+                totalCount = _allUser.Count;
             }
             catch (Exception Ex)
             {
