@@ -78,14 +78,16 @@ namespace FensaTix.v3.Domain.Services
 
                 var _rccpContext = new RetailCamControlPanelContext();
                 string ArgoCdBaseUrl = _rccpContext.SystemSettings.Where(w => w.SettingName == "ArgoCDUrl").Select(y => y.SettingValue).FirstOrDefault();
+                string ArgoCdUsername = _rccpContext.SystemSettings.Where(w => w.SettingName == "ArgoCDUsername").Select(y => y.SettingValue).FirstOrDefault();
+                string ArgoCdPassword = _rccpContext.SystemSettings.Where(w => w.SettingName == "ArgoCDPassword").Select(y => y.SettingValue).FirstOrDefault();
 
                 //Call Argo CD API Server (authentication)
                 using (WebClient _webClient_authentication = new WebClient())
                 {
                     var _obj_authentication = new
                     {
-                        username = "admin",
-                        password = "<ARGOCD_PASSWORD>"
+                        username = ArgoCdUsername,
+                        password = ArgoCdPassword
                     };
 
                     _webClient_authentication.Headers[HttpRequestHeader.ContentType] = "application/json";
