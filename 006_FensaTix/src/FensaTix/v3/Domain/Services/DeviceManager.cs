@@ -340,7 +340,7 @@ namespace FensaTix.v3.Domain.Services
 
                 if (timeNow.Hour >= openingTime.Hour && timeNow.Hour <= closingTime.Hour)
                 {
-                    if (timeNow.AddHours(4).Hour < closingTime.Hour)
+                    if (timeNow.Hour + 4 < closingTime.Hour)
                     {
                         startDateTime = currentDateTime.Date + todayOperatingHours.StartTime.TimeOfDay;
                         endDateTime = currentDateTime.Date + todayOperatingHours.EndTime.TimeOfDay;
@@ -353,8 +353,9 @@ namespace FensaTix.v3.Domain.Services
                 }
                 else
                 {
-                    startDateTime = currentDateTime.Date + todayOperatingHours.StartTime.TimeOfDay;
-                    endDateTime = currentDateTime.Date + todayOperatingHours.EndTime.TimeOfDay;
+                    int dayOffset = timeNow.Hour > closingTime.Hour ? 1 : 0;
+                    startDateTime = currentDateTime.AddDays(dayOffset).Date + todayOperatingHours.StartTime.TimeOfDay;
+                    endDateTime = currentDateTime.AddDays(dayOffset).Date + todayOperatingHours.EndTime.TimeOfDay;
                 }
 
                 // push configuration job request
