@@ -15,6 +15,8 @@ namespace LoggingManagers.Helper
             // A combined flags value or an undefined number has no matching field, so GetField
             // returns null.
             FieldInfo fi = value.GetType().GetField(value.ToString());
+            if (fi == null)
+                return value.ToString();
             DescriptionAttribute[] attributes = (DescriptionAttribute[])fi.GetCustomAttributes(typeof(DescriptionAttribute), false);
 
             if (attributes != null && attributes.Length > 0)
