@@ -38,7 +38,8 @@ namespace FensaTix.Repository
                 newEntity.heartbeatcount = existingEntity.heartbeatcount;
 
                 // existingEntity was loaded by a context already disposed in Upsert. It is
-                // attached to this new context through Entry before its values are set.
+                // attached to this new context before its values are set.
+                db.DeviceHourlyAutoCountData.Attach(existingEntity);
                 db.Entry(existingEntity).CurrentValues.SetValues(newEntity);
                 db.SaveChanges();
             }
