@@ -77,12 +77,12 @@ namespace DataManagerAPI.Controllers
                                     // shows.
                                     string name = VariableExtension.GetEnumDescription(StageName.Unassigned);
                                     // Verification counts are bucketed by allocation date and only
-                                    // take records whose ReverifyStartTimestamp or
-                                    // ReverificationFrequency is zero. Sorting before grouping
+                                    // take records where neither ReverifyStartTimestamp nor
+                                    // ReverificationFrequency is positive. Sorting before grouping
                                     // keeps the groups in ascending date order, because GroupBy
                                     // keeps the order in which each key first appears. Days with
                                     // no records produce no group here.
-                                    var tempGetVerification = verificationView[0].Where(w => w.VrMetricCode == "VR01" && (w.ReverifyStartTimestamp == 0 || w.ReverificationFrequency == 0) && w.Allocationdatetime.Date >= last30Days && w.Allocationdatetime.Date < filteredDateTime).OrderBy(o => o.Allocationdatetime.Date).GroupBy(g => g.Allocationdatetime.Date)
+                                    var tempGetVerification = verificationView[0].Where(w => w.VrMetricCode == "VR01" && !(w.ReverifyStartTimestamp > 0 || w.ReverificationFrequency > 0) && w.Allocationdatetime.Date >= last30Days && w.Allocationdatetime.Date < filteredDateTime).OrderBy(o => o.Allocationdatetime.Date).GroupBy(g => g.Allocationdatetime.Date)
                                                   .Select(group => new EmptyData()
                                                   {
                                                       DateTime = group.Key,
@@ -130,7 +130,7 @@ namespace DataManagerAPI.Controllers
                                     GraphData graphData = new GraphData();
                                     string name = VariableExtension.GetEnumDescription(StageName.New);
                                     // Same rules as the VR01 verification block, for VR02 records.
-                                    var tempGetVerification = verificationView[0].Where(w => w.VrMetricCode == "VR02" && (w.ReverifyStartTimestamp == 0 || w.ReverificationFrequency == 0) && w.Allocationdatetime.Date >= last30Days && w.Allocationdatetime.Date < filteredDateTime).OrderBy(o => o.Allocationdatetime.Date).GroupBy(g => g.Allocationdatetime.Date)
+                                    var tempGetVerification = verificationView[0].Where(w => w.VrMetricCode == "VR02" && !(w.ReverifyStartTimestamp > 0 || w.ReverificationFrequency > 0) && w.Allocationdatetime.Date >= last30Days && w.Allocationdatetime.Date < filteredDateTime).OrderBy(o => o.Allocationdatetime.Date).GroupBy(g => g.Allocationdatetime.Date)
                                                  .Select(group => new EmptyData()
                                                  {
                                                      DateTime = group.Key,
@@ -165,7 +165,7 @@ namespace DataManagerAPI.Controllers
                                     GraphData graphData = new GraphData();
                                     string name = VariableExtension.GetEnumDescription(StageName.FirstLineTuning);
                                     // Same rules as the VR01 verification block, for VR03 records.
-                                    var tempGetVerification = verificationView[0].Where(w => w.VrMetricCode == "VR03" && (w.ReverifyStartTimestamp == 0 || w.ReverificationFrequency == 0) && w.Allocationdatetime.Date >= last30Days && w.Allocationdatetime.Date < filteredDateTime).OrderBy(o => o.Allocationdatetime.Date).GroupBy(g => g.Allocationdatetime.Date)
+                                    var tempGetVerification = verificationView[0].Where(w => w.VrMetricCode == "VR03" && !(w.ReverifyStartTimestamp > 0 || w.ReverificationFrequency > 0) && w.Allocationdatetime.Date >= last30Days && w.Allocationdatetime.Date < filteredDateTime).OrderBy(o => o.Allocationdatetime.Date).GroupBy(g => g.Allocationdatetime.Date)
                                                  .Select(group => new EmptyData()
                                                  {
                                                      DateTime = group.Key,
@@ -200,7 +200,7 @@ namespace DataManagerAPI.Controllers
                                     GraphData graphData = new GraphData();
                                     string name = VariableExtension.GetEnumDescription(StageName.SecondLineTuning);
                                     // Same rules as the VR01 verification block, for VR04 records.
-                                    var tempGetVerification = verificationView[0].Where(w => w.VrMetricCode == "VR04" && (w.ReverifyStartTimestamp == 0 || w.ReverificationFrequency == 0) && w.Allocationdatetime.Date >= last30Days && w.Allocationdatetime.Date < filteredDateTime).OrderBy(o => o.Allocationdatetime.Date).GroupBy(g => g.Allocationdatetime.Date)
+                                    var tempGetVerification = verificationView[0].Where(w => w.VrMetricCode == "VR04" && !(w.ReverifyStartTimestamp > 0 || w.ReverificationFrequency > 0) && w.Allocationdatetime.Date >= last30Days && w.Allocationdatetime.Date < filteredDateTime).OrderBy(o => o.Allocationdatetime.Date).GroupBy(g => g.Allocationdatetime.Date)
                                                  .Select(group => new EmptyData()
                                                  {
                                                      DateTime = group.Key,
@@ -235,7 +235,7 @@ namespace DataManagerAPI.Controllers
                                     GraphData graphData = new GraphData();
                                     string name = VariableExtension.GetEnumDescription(StageName.TicketRaised);
                                     // Same rules as the VR01 verification block, for VR05 records.
-                                    var tempGetVerification = verificationView[0].Where(w => w.VrMetricCode == "VR05" && (w.ReverifyStartTimestamp == 0 || w.ReverificationFrequency == 0) && w.Allocationdatetime.Date >= last30Days && w.Allocationdatetime.Date < filteredDateTime).OrderBy(o => o.Allocationdatetime.Date).GroupBy(g => g.Allocationdatetime.Date)
+                                    var tempGetVerification = verificationView[0].Where(w => w.VrMetricCode == "VR05" && !(w.ReverifyStartTimestamp > 0 || w.ReverificationFrequency > 0) && w.Allocationdatetime.Date >= last30Days && w.Allocationdatetime.Date < filteredDateTime).OrderBy(o => o.Allocationdatetime.Date).GroupBy(g => g.Allocationdatetime.Date)
                                                  .Select(group => new EmptyData()
                                                  {
                                                      DateTime = group.Key,
@@ -270,7 +270,7 @@ namespace DataManagerAPI.Controllers
                                     GraphData graphData = new GraphData();
                                     string name = VariableExtension.GetEnumDescription(StageName.Tuned);
                                     // Same rules as the VR01 verification block, for VR06 records.
-                                    var tempGetVerification = verificationView[0].Where(w => w.VrMetricCode == "VR06" && (w.ReverifyStartTimestamp == 0 || w.ReverificationFrequency == 0) && w.Allocationdatetime.Date >= last30Days && w.Allocationdatetime.Date < filteredDateTime).OrderBy(o => o.Allocationdatetime.Date).GroupBy(g => g.Allocationdatetime.Date)
+                                    var tempGetVerification = verificationView[0].Where(w => w.VrMetricCode == "VR06" && !(w.ReverifyStartTimestamp > 0 || w.ReverificationFrequency > 0) && w.Allocationdatetime.Date >= last30Days && w.Allocationdatetime.Date < filteredDateTime).OrderBy(o => o.Allocationdatetime.Date).GroupBy(g => g.Allocationdatetime.Date)
                                                  .Select(group => new EmptyData()
                                                  {
                                                      DateTime = group.Key,
@@ -305,7 +305,7 @@ namespace DataManagerAPI.Controllers
                                     GraphData graphData = new GraphData();
                                     string name = VariableExtension.GetEnumDescription(StageName.Completed);
                                     // Same rules as the VR01 verification block, for VR07 records.
-                                    var tempGetVerification = verificationView[0].Where(w => w.VrMetricCode == "VR07" && (w.ReverifyStartTimestamp == 0 || w.ReverificationFrequency == 0) && w.Allocationdatetime.Date >= last30Days && w.Allocationdatetime.Date < filteredDateTime).OrderBy(o => o.Allocationdatetime.Date).GroupBy(g => g.Allocationdatetime.Date)
+                                    var tempGetVerification = verificationView[0].Where(w => w.VrMetricCode == "VR07" && !(w.ReverifyStartTimestamp > 0 || w.ReverificationFrequency > 0) && w.Allocationdatetime.Date >= last30Days && w.Allocationdatetime.Date < filteredDateTime).OrderBy(o => o.Allocationdatetime.Date).GroupBy(g => g.Allocationdatetime.Date)
                                                  .Select(group => new EmptyData()
                                                  {
                                                      DateTime = group.Key,
@@ -340,7 +340,7 @@ namespace DataManagerAPI.Controllers
                                     GraphData graphData = new GraphData();
                                     string name = VariableExtension.GetEnumDescription(StageName.ResellerToTune);
                                     // Same rules as the VR01 verification block, for VR08 records.
-                                    var tempGetVerification = verificationView[0].Where(w => w.VrMetricCode == "VR08" && (w.ReverifyStartTimestamp == 0 || w.ReverificationFrequency == 0) && w.Allocationdatetime.Date >= last30Days && w.Allocationdatetime.Date < filteredDateTime).OrderBy(o => o.Allocationdatetime.Date).GroupBy(g => g.Allocationdatetime.Date)
+                                    var tempGetVerification = verificationView[0].Where(w => w.VrMetricCode == "VR08" && !(w.ReverifyStartTimestamp > 0 || w.ReverificationFrequency > 0) && w.Allocationdatetime.Date >= last30Days && w.Allocationdatetime.Date < filteredDateTime).OrderBy(o => o.Allocationdatetime.Date).GroupBy(g => g.Allocationdatetime.Date)
                                                  .Select(group => new EmptyData()
                                                  {
                                                      DateTime = group.Key,
@@ -375,7 +375,7 @@ namespace DataManagerAPI.Controllers
                                     GraphData graphData = new GraphData();
                                     string name = VariableExtension.GetEnumDescription(StageName.NoNeedToTune);
                                     // Same rules as the VR01 verification block, for VR09 records.
-                                    var tempGetVerification = verificationView[0].Where(w => w.VrMetricCode == "VR09" && (w.ReverifyStartTimestamp == 0 || w.ReverificationFrequency == 0) && w.Allocationdatetime.Date >= last30Days && w.Allocationdatetime.Date < filteredDateTime).OrderBy(o => o.Allocationdatetime.Date).GroupBy(g => g.Allocationdatetime.Date)
+                                    var tempGetVerification = verificationView[0].Where(w => w.VrMetricCode == "VR09" && !(w.ReverifyStartTimestamp > 0 || w.ReverificationFrequency > 0) && w.Allocationdatetime.Date >= last30Days && w.Allocationdatetime.Date < filteredDateTime).OrderBy(o => o.Allocationdatetime.Date).GroupBy(g => g.Allocationdatetime.Date)
                                                  .Select(group => new EmptyData()
                                                  {
                                                      DateTime = group.Key,
