@@ -20,8 +20,8 @@ namespace DataManagerAPI.DataObject
         {
             var dataQuery = "SELECT LOOKUP(cast(UpdatedBy as VARCHAR),'odoo_user_name') as OdooName,* ";
             var dataLocation = "FROM \"component-activity-log\" ";
-            // End is truncated to its date, so rows after midnight on that day are excluded.
-            var dataTime = $"WHERE __time >= '{payload.Time.Start:yyyy-MM-dd}' and __time <= '{payload.Time.End:yyyy-MM-dd}' AND ComponentType = 'CameraBoard' ";
+            // End is truncated to its date and runs to the last second of that day.
+            var dataTime = $"WHERE __time >= '{payload.Time.Start:yyyy-MM-dd}' and __time <= '{payload.Time.End:yyyy-MM-dd} 23:59:59' AND ComponentType = 'CameraBoard' ";
             var groupBy = "order by __time desc";
             var dimension = "";
 

@@ -66,7 +66,7 @@ namespace DataManagerAPI.DataObject
             }
 
             outputTotal += selectString;
-            outputTotal += $"FROM asteriskcdrdb.cdr WHERE LastApp = 'Dial' and Disposition = 'ANSWERED' and callDate >= '{payload.Time.Start:yyyy-MM-dd}' and callDate <= '{payload.Time.End:yyyy-MM-dd}' ";
+            outputTotal += $"FROM asteriskcdrdb.cdr WHERE LastApp = 'Dial' and Disposition = 'ANSWERED' and callDate >= '{payload.Time.Start:yyyy-MM-dd}' and callDate <= '{payload.Time.End:yyyy-MM-dd} 23:59:59' ";
             // Groups by the first column, the bucket expression, so it must stay first in every
             // select.
             outputTotal += " Group by 1 ";

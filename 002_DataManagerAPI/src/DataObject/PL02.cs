@@ -32,7 +32,7 @@ namespace DataManagerAPI.DataObject
 
             var selectString = "";
                 
-                selectString += $"SELECT * FROM asteriskcdrdb.cdr WHERE calldate >= '{payload.Time.Start:yyyy-MM-dd}' and calldate <= '{payload.Time.End:yyyy-MM-dd}'";
+                selectString += $"SELECT * FROM asteriskcdrdb.cdr WHERE calldate >= '{payload.Time.Start:yyyy-MM-dd}' and calldate <= '{payload.Time.End:yyyy-MM-dd} 23:59:59'";
              
             dbiMysql dbObj = new dbiMysql();
             output = dbObj.QueryData(selectString);

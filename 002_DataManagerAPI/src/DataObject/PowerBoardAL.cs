@@ -20,9 +20,9 @@ namespace DataManagerAPI.DataObject
         {
             var dataQuery = "SELECT LOOKUP(cast(UpdatedBy as VARCHAR),'odoo_user_name') as OdooName,* ";
             var dataLocation = "FROM \"component-activity-log\" ";
-            // Only the date part of Start and End is used, so End cuts off at midnight of that
+            // Only the date part of Start and End is used; End runs to the last second of that
             // day.
-            var dataTime = $"WHERE __time >= '{payload.Time.Start:yyyy-MM-dd}' and __time <= '{payload.Time.End:yyyy-MM-dd}' AND ComponentType = 'PowerBoard' ";
+            var dataTime = $"WHERE __time >= '{payload.Time.Start:yyyy-MM-dd}' and __time <= '{payload.Time.End:yyyy-MM-dd} 23:59:59' AND ComponentType = 'PowerBoard' ";
             var groupBy = "order by __time desc";
             var dimension = "";
 
