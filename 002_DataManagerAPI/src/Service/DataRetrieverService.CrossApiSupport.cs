@@ -9,8 +9,9 @@ using DataManagerAPI.ViewModels;
 namespace DataManagerAPI.Service
 {
     /// <summary>
-    /// The fields and members that parts .5, .6 and .7 read and no other part holds: the cross-API request GetData
-    /// works on, the control panel context, the occupancy and heat map of a widget query, the issue of a device.
+    /// The fields and members that the CrossApiRetrieval, PRMetricData and HelperScopes parts read and no other part
+    /// holds: the cross-API request GetData works on, the control panel context, the occupancy and heat map of a widget
+    /// query, the issue of a device.
     /// </summary>
     public partial class DataRetrieverService
     {
