@@ -39,7 +39,7 @@ using static DataManagerAPI.Tests.TestDatabase;
 namespace DataManagerAPI.Tests
 {
     /// <summary>
-    /// The parts nothing in the program starts (issue 18: apps, call and contact managers, e-mail, push, the two action
+    /// The parts nothing in the program starts (apps, call and contact managers, e-mail, push, the two action
     /// filters), each called through its own entry on data the test makes, against the stand-ins of stubs/hosts.
     /// </summary>
     [Collection("Program")]
@@ -128,7 +128,7 @@ namespace DataManagerAPI.Tests
             {
                 CompanyId = companyId,
                 AppType = (int)VelbeMex.Enums.AppType.SalesTracker,
-                Name = "i18b-sales-tracker",
+                Name = "apps-sales-tracker",
                 Params = JsonConvert.SerializeObject(new
                 {
                     ServerGuid = serverGuid,
@@ -226,12 +226,12 @@ namespace DataManagerAPI.Tests
         {
             long mine = NewId(), other = NewId();
             var repository = new RCCP_AppInstanceRepository();
-            repository.Create(new AppInstances { CompanyId = mine, AppType = 1, Name = "i18b-mine", CreatedUtcDateTime = DateTime.UtcNow });
-            repository.Create(new AppInstances { CompanyId = other, AppType = 1, Name = "i18b-other", CreatedUtcDateTime = DateTime.UtcNow });
+            repository.Create(new AppInstances { CompanyId = mine, AppType = 1, Name = "apps-mine", CreatedUtcDateTime = DateTime.UtcNow });
+            repository.Create(new AppInstances { CompanyId = other, AppType = 1, Name = "apps-other", CreatedUtcDateTime = DateTime.UtcNow });
             try
             {
                 string token = AreasApiTests.HexToken(new AccessToken { CompanyID = mine, Role = "admin" });
-                Assert.Equal(new[] { "i18b-mine" }, new AppManager().GetAccessibleApps(token).Select(a => a.Name).ToArray());
+                Assert.Equal(new[] { "apps-mine" }, new AppManager().GetAccessibleApps(token).Select(a => a.Name).ToArray());
                 Assert.Equal("Invalid access token", Assert.Throws<Exception>(() => new AppManager().GetAccessibleApps("zz")).Message);
             }
             finally
@@ -402,7 +402,7 @@ namespace DataManagerAPI.Tests
             var email = new Email
             {
                 mailServer = server,
-                Subject = "Weekly report i18b",
+                Subject = "Weekly report apps",
                 MessageContent = "<p>Attached.</p>",
                 RecipientEmailList = new List<string> { to, "mail.monitor@mailcheck.example" },
                 Cc = new List<string> { cc },
@@ -421,7 +421,7 @@ namespace DataManagerAPI.Tests
             Assert.Equal("company@mail.test", (string)mail["from"]);
             Assert.Equal(new[] { bcc, cc, to }.OrderBy(a => a), mail["to"].Select(a => (string)a).OrderBy(a => a));
             string data = (string)mail["data"];
-            Assert.Contains("Subject: Weekly report i18b", data);
+            Assert.Contains("Subject: Weekly report apps", data);
             Assert.Contains("weekly.csv", data);
             Assert.DoesNotContain(bcc, data);
             Assert.DoesNotContain("mail.monitor@mailcheck.example", mail["to"].ToString());
@@ -457,16 +457,16 @@ namespace DataManagerAPI.Tests
         public void FCM_SendsTheNotificationAndDataToADeviceOrATopic_AtTheConfiguredAddress()
         {
             string device = "device-" + Guid.NewGuid().ToString("N");
-            var response = FCMUtility.SendMessageToDevice("server-key-i18b", "4242", device, FCMUtility.ConstructNotification("Door", "Opened"),
+            var response = FCMUtility.SendMessageToDevice("server-key-apps", "4242", device, FCMUtility.ConstructNotification("Door", "Opened"),
                 new Dictionary<string, string> { ["siteId"] = "7" });
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.Equal(1, (int)JObject.Parse(response.Content)["success"]);
             JObject kept = (JObject)Assert.Single(JArray.Parse(Http.GetStringAsync(Hosts + "fcm/messages?to=" + device).Result));
-            Assert.Equal(("server-key-i18b", "id=4242"), ((string)kept["key"], (string)kept["sender"]));
+            Assert.Equal(("server-key-apps", "id=4242"), ((string)kept["key"], (string)kept["sender"]));
             Assert.Equal(("Door", "Opened", "7"), ((string)kept["body"]["notification"]["title"], (string)kept["body"]["notification"]["body"], (string)kept["body"]["data"]["siteId"]));
 
-            string topic = "i18b-" + Guid.NewGuid().ToString("N");
-            var toTopic = FCMUtility.SendMessageToTopic("server-key-i18b", "4242", topic);
+            string topic = "apps-" + Guid.NewGuid().ToString("N");
+            var toTopic = FCMUtility.SendMessageToTopic("server-key-apps", "4242", topic);
             Assert.NotNull(JObject.Parse(toTopic.Content)["message_id"]);
             Assert.Single(JArray.Parse(Http.GetStringAsync(Hosts + "fcm/messages?to=" + Uri.EscapeDataString("/topics/" + topic)).Result));
 
@@ -499,7 +499,7 @@ namespace DataManagerAPI.Tests
         [Fact]
         public void ScopeAuthorization_AllowsATokenWhoseKeycloakRolesGrantTheScope_AndRefusesTheRest()
         {
-            string client = "i18b-" + Guid.NewGuid().ToString("N").Substring(0, 8), scope = client + "-view";
+            string client = "apps-" + Guid.NewGuid().ToString("N").Substring(0, 8), scope = client + "-view";
             string token = (string)JObject.Parse(KeycloakPost("realms/retailcam/protocol/openid-connect/token", null, new FormUrlEncodedContent(new Dictionary<string, string>
             {
                 ["grant_type"] = "client_credentials", ["client_id"] = client, ["client_secret"] = "s"

@@ -29,7 +29,7 @@ namespace DataManagerAPI.Tests
             SampleConfig.Use();
         }
 
-        private static string NewSerial() => "i8-" + Guid.NewGuid().ToString("N").Substring(0, 12);
+        private static string NewSerial() => "dl-" + Guid.NewGuid().ToString("N").Substring(0, 12);
 
         [Fact]
         public void DeviceRemarkRepository_SavesAndUpdatesADeviceRemarkInTheRemarkDatabase()

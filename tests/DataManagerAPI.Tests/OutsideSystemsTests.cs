@@ -49,7 +49,7 @@ namespace DataManagerAPI.Tests
 
         private string NewBucket()
         {
-            string bucket = Unique("i13-bucket-");
+            string bucket = Unique("os-bucket-");
             Assert.True(outside.S3.PutAsync(bucket, null).Result.IsSuccessStatusCode);
             return bucket;
         }
@@ -80,7 +80,7 @@ namespace DataManagerAPI.Tests
         {
             string bucket = NewBucket();
             Assert.Equal("This bucket is empty", Get("MinIO/ListFiles?BucketName=" + bucket)["ErrorMessage"].ToString());
-            Assert.Equal("Bucket does not exist", Get("MinIO/ListFiles?BucketName=" + Unique("i13-none-"))["ErrorMessage"].ToString());
+            Assert.Equal("Bucket does not exist", Get("MinIO/ListFiles?BucketName=" + Unique("os-none-"))["ErrorMessage"].ToString());
 
             var form = new MultipartFormDataContent { { new ByteArrayContent(new byte[0]), "file", "empty.txt" } };
             JToken answer = Json(program.Client.PostAsync("MinIO/UploadFile?BucketName=" + bucket + "&DestinationFileName=e.txt", form).Result);
@@ -108,7 +108,7 @@ namespace DataManagerAPI.Tests
             Assert.False((bool)noList["IsSuccessful"]);
             Assert.Equal("Did not specify file list to delete", noList["ErrorMessage"].ToString());
 
-            JToken missing = Post("MinIO/DeleteFiles", new DeleteFilePayloadVM { BucketName = Unique("i13-none-"), FileNameList = new() { "x.txt" } });
+            JToken missing = Post("MinIO/DeleteFiles", new DeleteFilePayloadVM { BucketName = Unique("os-none-"), FileNameList = new() { "x.txt" } });
             Assert.False((bool)missing["IsSuccessful"], missing.ToString());
         }
 
@@ -138,8 +138,8 @@ namespace DataManagerAPI.Tests
         [Fact]
         public void TB_CreateDevice_CreatesADeviceNamedByEachCameraSerial()
         {
-            string serial = Unique("I13CAM");
-            Sql("INSERT INTO RetailCamControlPanel.Ffcameras (BranchId, Serial, CameraName, CameraScalingFactor, LastHeartBeat, IsDisabled, IsWifiDisabled, IsWifiModuleDisabled, IsSsidvisible) VALUES (913, @serial, 'i13', 1, 0, 0, 0, 0, 0)", ("@serial", serial));
+            string serial = Unique("OSCAM");
+            Sql("INSERT INTO RetailCamControlPanel.Ffcameras (BranchId, Serial, CameraName, CameraScalingFactor, LastHeartBeat, IsDisabled, IsWifiDisabled, IsWifiModuleDisabled, IsSsidvisible) VALUES (913, @serial, 'os', 1, 0, 0, 0, 0, 0)", ("@serial", serial));
             try
             {
                 Get("TB/CreateDevice");
@@ -160,7 +160,7 @@ namespace DataManagerAPI.Tests
         private (long Company, long Site, long Area, long Camera, string Serial) Estate()
         {
             long id = UniqueId();
-            string serial = "I13SER" + id;
+            string serial = "OSSER" + id;
             Sql(@"INSERT INTO RetailCamControlPanel.CompanySiteAreaDeviceView (CompanyId, CompanyCode, CompanyName, CompanyNames, BranchId, BranchCode, BranchName, BranchNames, AreaId, AreaName, AreaNames, IsAreaExist, CameraId, CameraName, Serial, CompanySerial)
                   VALUES (@c, 'C', 'Co', CONCAT('Company_', @c), @s, 'S', 'Site', CONCAT('Site_', @s), @a, 'Entrance', CONCAT('Site_', @s, '_Area_', @a), 1, @cam, 'Cam', @serial, 'CS');
                   INSERT INTO RetailCamControlPanel.Roiview VALUES (2, @a, @cam, 1, 1)",
@@ -242,8 +242,8 @@ namespace DataManagerAPI.Tests
         public void Airbyte_GetAirbyteJob_AndGetAirByteConnection_ReadTheConnectorPlatform()
         {
             long job = UniqueId();
-            string connection = Unique("i13-conn-");
-            Sql("INSERT INTO airbyte.Jobs VALUES (@id, 'sync', @conn, 1700000000, 1700000500, 'running'); INSERT INTO airbyte.Connections VALUES (@conn, 'I13 sync', 'src', 'dst', 'active', 'manual', 'source', 'i13_', '{\"streams\":[{\"stream\":{\"name\":\"orders\"}}]}')",
+            string connection = Unique("os-conn-");
+            Sql("INSERT INTO airbyte.Jobs VALUES (@id, 'sync', @conn, 1700000000, 1700000500, 'running'); INSERT INTO airbyte.Connections VALUES (@conn, 'OS sync', 'src', 'dst', 'active', 'manual', 'source', 'os_', '{\"streams\":[{\"stream\":{\"name\":\"orders\"}}]}')",
                 ("@id", job), ("@conn", connection));
             try
             {
@@ -252,7 +252,7 @@ namespace DataManagerAPI.Tests
                 Assert.Equal(connection, answer["job"]["configId"].ToString());
 
                 JToken conn = Json(program.Client.PostAsync("Airbyte/GetAirByteConnection?connectionId=" + connection, null).Result);
-                Assert.Equal("I13 sync", conn["name"].ToString());
+                Assert.Equal("OS sync", conn["name"].ToString());
                 Assert.Equal("orders", conn["syncCatalog"]["streams"][0]["stream"]["name"].ToString());
 
                 Assert.Equal(HttpStatusCode.NoContent, program.Client.PostAsync("Airbyte/GetAirbyteJob?jobId=" + (job + 1), null).Result.StatusCode);
@@ -267,7 +267,7 @@ namespace DataManagerAPI.Tests
         public void Heroic_GetHeroicArticleList_ListsPublicProtectedAndPrivateArticlesWithTheirProductAndCategories()
         {
             int id = (int)(UniqueId() % 2000000000);
-            string title = Unique("I13 article ");
+            string title = Unique("OS article ");
             Sql(@"INSERT INTO wordpress.KbCategories VALUES (@c1, 'LabelNest Setup'), (@c2, 'Troubleshooting');
                   INSERT INTO wordpress.KbArticles VALUES (@a1, CONCAT(@t, ' public'), 'x', 'http://kb/1', 'publish', NULL, CONCAT(@c1, ',', @c2)),
                       (@a2, CONCAT(@t, ' protected'), 'x', 'http://kb/2', 'publish', 'secret', @c2), (@a3, CONCAT(@t, ' private'), 'x', 'http://kb/3', 'private', NULL, @c1)",
@@ -312,7 +312,7 @@ namespace DataManagerAPI.Tests
         [Fact]
         public void Doris_CreateExternalTableQuery_TurnsPrestosTableIntoADorisExternalTable()
         {
-            string table = Unique("i13_ext_");
+            string table = Unique("os_ext_");
             Sql("CREATE TABLE RetailCamControlPanel." + table + " (Id BIGINT NOT NULL, Name VARCHAR(40) NULL, IsOn TINYINT(1) NOT NULL, Seen DATETIME NULL)");
             try
             {
@@ -326,7 +326,7 @@ namespace DataManagerAPI.Tests
 
                 Assert.Equal(401, (int)CreateExternalTableQuery(new { query = new[] { "RetailCamControlPanel.dbo." + table } }, null)["Status"]);
                 Assert.Equal(400, (int)CreateExternalTableQuery(new { other = 1 }, token)["Status"]);
-                JToken missing = CreateExternalTableQuery(new { query = new[] { "retailcamcontrolpanel.dbo.i13_no_such_table" } }, token);
+                JToken missing = CreateExternalTableQuery(new { query = new[] { "retailcamcontrolpanel.dbo.os_no_such_table" } }, token);
                 Assert.Equal(422, (int)missing["Status"]);
                 Assert.Contains("does not exist", missing["Message"].ToString());
             }
@@ -339,7 +339,7 @@ namespace DataManagerAPI.Tests
         [Fact]
         public void Doris_InsertDataIntoDoris_PutsEachValueUnderItsColumn_WhateverTheKeyOrderOfItsRow()
         {
-            string serial = Unique("I13D");
+            string serial = Unique("OSD");
             var body = new
             {
                 TableName = "DeviceHourlyAutoCountData",
