@@ -48,23 +48,5 @@ namespace DataManagerAPI.DataObject
                 throw new Exception("Invalid SQL Query");
             }
         }
-
-        private static void UnwrapNestedJson(JToken node)
-        {
-            if (node.Type == JTokenType.String && node.Parent != null)
-            {
-                var text = ((string)node).Trim();
-                if (text.StartsWith("{") && text.EndsWith("}"))
-                {
-                    JToken inner;
-                    try { inner = JToken.Parse(text); }
-                    catch (JsonReaderException) { return; }
-                    node.Replace(inner);
-                    node = inner;
-                }
-            }
-            foreach (var child in node.Children().ToList())
-                UnwrapNestedJson(child);
-        }
     }
 }

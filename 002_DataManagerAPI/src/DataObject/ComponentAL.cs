@@ -6,8 +6,10 @@ using DataManagerAPI.ViewModels;
 using DataManagerAPI.ViewModels.DataObject;
 using LoggingManagers.Helper;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace DataManagerAPI.DataObject
 {
@@ -36,6 +38,24 @@ namespace DataManagerAPI.DataObject
             });
             var mapper = config.CreateMapper();
             return mapper.Map<List<ComponentActivityLog>, List<ActivityLogOutputVM>>(Data);
+        }
+
+        protected static void UnwrapNestedJson(JToken node)
+        {
+            if (node.Type == JTokenType.String && node.Parent != null)
+            {
+                var text = ((string)node).Trim();
+                if (text.StartsWith("{") && text.EndsWith("}"))
+                {
+                    JToken inner;
+                    try { inner = JToken.Parse(text); }
+                    catch (JsonReaderException) { return; }
+                    node.Replace(inner);
+                    node = inner;
+                }
+            }
+            foreach (var child in node.Children().ToList())
+                UnwrapNestedJson(child);
         }
     }
 }

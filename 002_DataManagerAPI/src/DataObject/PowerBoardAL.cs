@@ -41,16 +41,8 @@ namespace DataManagerAPI.DataObject
             {
                 // Escaped JSON inside the result is unwrapped so ActionDetails deserializes as an
                 // object rather than a string.
-                var rows = JArray.Parse((string)data.ResultData);
-                foreach (var prop in rows.Children<JObject>().SelectMany(o => o.Properties()).ToList())
-                {
-                    if (prop.Value.Type == JTokenType.String)
-                    {
-                        var text = ((string)prop.Value).Trim();
-                        if (text.StartsWith("{") && text.EndsWith("}"))
-                            prop.Value = JToken.Parse(text);
-                    }
-                }
+                var rows = JToken.Parse((string)data.ResultData);
+                UnwrapNestedJson(rows);
                 Data = rows.ToObject<System.Collections.Generic.List<ComponentActivityLog>>();
             }
             else
