@@ -61,8 +61,7 @@ namespace DataManagerAPI.Controllers
               {
                     return   Unauthorized();
               }
-            var acstoken = GetDecryptedAccessToken();
-            if (acstoken.IsNullOrEmpty() || acstoken.Role != "superadmin")
+            if (token.Role != "superadmin")
             {
                 return   Unauthorized();
             }
@@ -82,8 +81,7 @@ namespace DataManagerAPI.Controllers
                {
                     return   Unauthorized();
                }
-            var acstoken = GetDecryptedAccessToken();
-            if (acstoken.IsNullOrEmpty() || acstoken.Role != "superadmin")
+            if (token.Role != "superadmin")
             {
                 return   Unauthorized();
             }
@@ -168,8 +166,7 @@ namespace DataManagerAPI.Controllers
               {
                     return   Unauthorized();
               }
-            var acstoken = GetDecryptedAccessToken();
-            if (acstoken.IsNullOrEmpty() || acstoken.Role != "superadmin")
+            if (token.Role != "superadmin")
             {
                 return   Unauthorized();
             }
@@ -189,8 +186,7 @@ namespace DataManagerAPI.Controllers
                {
                     return   Unauthorized();
                }
-            var acstoken = GetDecryptedAccessToken();
-            if (acstoken.IsNullOrEmpty() || acstoken.Role != "superadmin")
+            if (token.Role != "superadmin")
             {
                 return   Unauthorized();
             }
