@@ -134,15 +134,7 @@ namespace DataManagerAPI.Service
                 };
             
             string rawLogPayloadString = JsonConvert.SerializeObject(payloadToDruid);
-            var response = Utility.KafkaProduceAsync(myTopic, rawLogPayloadString);
-            try
-            {
-                await response;
-            }
-            catch (Exception)
-            {
-            }
-            return response.IsCompletedSuccessfully;
+            return await CreateLogKafka(myTopic, rawLogPayloadString);
         }
 
         public async Task<bool> CreateLogKafka(string topic, string payload){
