@@ -211,6 +211,45 @@ namespace DataManagerAPI.Tests
         }
 
         [Fact]
+        public void GatewayWritesOfATenantReachOnlyItsOwnCompanysRows()
+        {
+            long tenant = new Random().Next(1_000_000, 2_000_000_000), other = tenant + 1;
+            string superadmin = "{\"Role\":\"superadmin\",\"CompanyID\":1}", user = $"{{\"Role\":\"user\",\"CompanyID\":{tenant},\"CompanyCode\":\"C{tenant}\"}}";
+            var myBranch = new Ffbranches { CompanyId = tenant, BranchName = "Mine" };
+            var theirBranch = new Ffbranches { CompanyId = other, BranchName = "Theirs" };
+            using (var db = new RetailCamControlPanelContext())
+            {
+                db.Ffbranches.AddRange(myBranch, theirBranch);
+                db.SaveChanges();
+            }
+            HttpStatusCode Send(HttpMethod method, string set, string token, string json) => program.Client.SendAsync(GatewayRequest(method, "Odata/" + (method == HttpMethod.Post ? "Post" : method == HttpMethod.Patch ? "Update" : "Delete") + set, token, json)).Result.StatusCode;
+            long Post(string set, string json) => (long)Json(program.Client.SendAsync(GatewayRequest(HttpMethod.Post, "Odata/Post" + set, superadmin, json)).Result)["value"][0]["Id"];
+            string Company(long id) => $"{{\"CompanyId\": {id}}}";
+            string Branch(Ffbranches branch) => $"{{\"BranchId\": {branch.Id}}}";
+            var sets = new (string Set, long Mine, long Theirs)[]
+            {
+                ("Locations", Post("Locations", Company(tenant)), Post("Locations", Company(other))),
+                ("ProductBrands", Post("ProductBrands", Company(tenant)), Post("ProductBrands", Company(other))),
+                ("ProductCategories", Post("ProductCategories", Company(tenant)), Post("ProductCategories", Company(other))),
+                ("Products", Post("Products", Company(tenant)), Post("Products", Company(other))),
+                ("FfvideoSchedules", Post("FfvideoSchedules", $"{{\"CompanyCode\": \"C{tenant}\"}}"), Post("FfvideoSchedules", $"{{\"CompanyCode\": \"C{other}\"}}")),
+                ("Ffareas", Post("Ffareas", Branch(myBranch)), Post("Ffareas", Branch(theirBranch))),
+                ("FfbranchOperatingHours", Post("FfbranchOperatingHours", Branch(myBranch)), Post("FfbranchOperatingHours", Branch(theirBranch))),
+            };
+            foreach (var (set, mine, theirs) in sets)
+            {
+                Assert.Equal(HttpStatusCode.Unauthorized, Send(HttpMethod.Patch, set, user, $"{{\"Id\": {theirs}}}"));
+                Assert.Equal(HttpStatusCode.Unauthorized, Send(HttpMethod.Delete, set, user, $"{{\"Id\": {theirs}}}"));
+                Assert.Single(Json(program.Client.SendAsync(GatewayRequest(HttpMethod.Get, $"Odata/{(set == "Ffareas" ? "" : "Get")}{set}?$filter=Id eq {theirs}", superadmin)).Result)["value"]);
+                Assert.Equal(HttpStatusCode.NoContent, Send(HttpMethod.Patch, set, user, $"{{\"Id\": {mine}}}"));
+                Assert.Equal(HttpStatusCode.NoContent, Send(HttpMethod.Delete, set, user, $"{{\"Id\": {mine}}}"));
+                Assert.Equal(HttpStatusCode.NoContent, Send(HttpMethod.Delete, set, superadmin, $"{{\"Id\": {theirs}}}"));
+            }
+            Assert.Equal(HttpStatusCode.Unauthorized, Send(HttpMethod.Post, "Locations", user, Company(other)));
+            Assert.Equal(HttpStatusCode.OK, Send(HttpMethod.Post, "Locations", user, Company(tenant)));
+        }
+
+        [Fact]
         public void GatewayExportsTheSiteViewToAServedExcelFile()
         {
             string token = "{\"Role\":\"superadmin\",\"CompanyID\":1,\"CompanyName\":\"Export\",\"UserName\":\"exampleowner\"}";

@@ -291,6 +291,10 @@ namespace DataManagerAPI.Controllers
                 {
                     return Unauthorized();
                 }
+                if (token.Role != "superadmin" && !HasAccessibleEntityId(_retailCamControlPanelContext.FfbranchOperatingHours.Where(w => _retailCamControlPanelContext.Ffbranches.Where(b => b.CompanyId == token.CompanyID).Select(b => b.Id).Contains(w.BranchId)).Select(s => s.Id).ToList().Select(s => s.ToString()), entity))
+                {
+                    return Unauthorized();
+                }
 
                 var response =
                     Utility.PatchOdataEntity(Request, "FfbranchOperatingHours", entity);
@@ -312,6 +316,10 @@ namespace DataManagerAPI.Controllers
                 var atoken = (string)Request.Headers["AToken"];
                 var token = Utility.DecryptHexAccessToken(accessToken, atoken, "");
                 if (token == null)
+                {
+                    return Unauthorized();
+                }
+                if (token.Role != "superadmin" && !HasAccessibleEntityId(_retailCamControlPanelContext.FfbranchOperatingHours.Where(w => _retailCamControlPanelContext.Ffbranches.Where(b => b.CompanyId == token.CompanyID).Select(b => b.Id).Contains(w.BranchId)).Select(s => s.Id).ToList().Select(s => s.ToString()), entity))
                 {
                     return Unauthorized();
                 }
@@ -367,6 +375,10 @@ namespace DataManagerAPI.Controllers
                 {
                     return Unauthorized();
                 }
+                if (token.Role != "superadmin" && !HasAccessibleEntityId(_retailCamControlPanelContext.Ffareas.Where(w => _retailCamControlPanelContext.Ffbranches.Where(b => b.CompanyId == token.CompanyID).Select(b => b.Id).Contains(w.BranchId)).Select(s => s.Id).ToList().Select(s => s.ToString()), entity))
+                {
+                    return Unauthorized();
+                }
 
                 var response =
                     Utility.PatchOdataEntity(Request, "Ffareas", entity);
@@ -388,6 +400,10 @@ namespace DataManagerAPI.Controllers
                 var atoken = (string)Request.Headers["AToken"];
                 var token = Utility.DecryptHexAccessToken(accessToken, atoken, "");
                 if (token == null)
+                {
+                    return Unauthorized();
+                }
+                if (token.Role != "superadmin" && !HasAccessibleEntityId(_retailCamControlPanelContext.Ffareas.Where(w => _retailCamControlPanelContext.Ffbranches.Where(b => b.CompanyId == token.CompanyID).Select(b => b.Id).Contains(w.BranchId)).Select(s => s.Id).ToList().Select(s => s.ToString()), entity))
                 {
                     return Unauthorized();
                 }

@@ -416,6 +416,11 @@ namespace DataManagerAPI.Controllers
                     return Unauthorized();
                 }
 
+                if (accessTokenModel.Role != "superadmin" && !HasAccessibleEntityId(_retailCamControlPanelContext.ProductBrands.Where(w => w.CompanyId == accessTokenModel.CompanyID).Select(s => s.Id).ToList().Select(s => s.ToString()), entity))
+                {
+                    return Unauthorized();
+                }
+
                 var entityPath = "ProductBrands";
                 var queryRst = Utility.PatchOdataEntity(Request, entityPath, entity);
                 if (queryRst.StatusCode != System.Net.HttpStatusCode.NoContent)
@@ -440,6 +445,11 @@ namespace DataManagerAPI.Controllers
                 var atoken = (string) Request.Headers["AToken"];
                 var accessTokenModel = Utility.DecryptHexAccessToken(accessToken, atoken);
                 if (accessTokenModel == null)
+                {
+                    return Unauthorized();
+                }
+
+                if (accessTokenModel.Role != "superadmin" && !HasAccessibleEntityId(_retailCamControlPanelContext.ProductBrands.Where(w => w.CompanyId == accessTokenModel.CompanyID).Select(s => s.Id).ToList().Select(s => s.ToString()), entity))
                 {
                     return Unauthorized();
                 }

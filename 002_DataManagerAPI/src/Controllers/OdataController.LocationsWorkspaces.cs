@@ -6,6 +6,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using DataManagerAPI.Databases;
@@ -74,6 +75,11 @@ namespace DataManagerAPI.Controllers
                 AccessToken decryptedAccessToken = Utility.DecryptHexAccessToken(accessToken, aToken);
                 if (decryptedAccessToken == null)
                     return Unauthorized();
+                Request.EnableBuffering();
+                JObject posted = JObject.Parse(new StreamReader(Request.Body, leaveOpen: true).ReadToEnd());
+                Request.Body.Position = 0;
+                if (decryptedAccessToken.Role != Roles.superadmin.ToString() && (long?)posted.GetValue("CompanyId", StringComparison.OrdinalIgnoreCase) != decryptedAccessToken.CompanyID)
+                    return Unauthorized();
 
                 string formName = FormNames.Locations.ToString();
                 IRestResponse response = Utility.PostOdataEntity(Request, formName);
@@ -139,6 +145,8 @@ namespace DataManagerAPI.Controllers
                 AccessToken decryptedAccessToken = Utility.DecryptHexAccessToken(accessToken, aToken);
                 if (decryptedAccessToken == null)
                     return Unauthorized();
+                if (decryptedAccessToken.Role != Roles.superadmin.ToString() && !HasAccessibleEntityId(_retailCamControlPanelContext.Locations.Where(w => w.CompanyId == decryptedAccessToken.CompanyID).Select(s => s.Id).ToList().Select(s => s.ToString()), entity))
+                    return Unauthorized();
                 IRestResponse response = Utility.PatchOdataEntity(Request, FormNames.Locations.ToString(), entity);
                 if (response.StatusCode != HttpStatusCode.NoContent)
                     return BadRequest();
@@ -159,6 +167,8 @@ namespace DataManagerAPI.Controllers
                 string aToken = (string)Request.Headers[ParameterNames.AToken.ToString()];
                 AccessToken decryptedAccessToken = Utility.DecryptHexAccessToken(accessToken, aToken);
                 if (decryptedAccessToken == null)
+                    return Unauthorized();
+                if (decryptedAccessToken.Role != Roles.superadmin.ToString() && !HasAccessibleEntityId(_retailCamControlPanelContext.Locations.Where(w => w.CompanyId == decryptedAccessToken.CompanyID).Select(s => s.Id).ToList().Select(s => s.ToString()), entity))
                     return Unauthorized();
 
                 IRestResponse response = Utility.DeleteOdataEntity(Request, FormNames.Locations.ToString(), entity.Serialize());

@@ -57,6 +57,7 @@ namespace DataManagerAPI.Controllers
                 string aToken = (string)Request.Headers["AToken"];
                 AccessToken? ath = Utility.DecryptHexAccessToken(accessToken, aToken);
                 if (ath == null) return Unauthorized();
+                if (ath.Role != "superadmin" && !HasAccessibleEntityId(_retailCamControlPanelContext.ProductCategories.Where(w => w.CompanyId == ath.CompanyID).Select(s => s.Id).ToList().Select(s => s.ToString()), entity)) return Unauthorized();
                 var response = Utility.PatchOdataEntity(Request, "ProductCategories",entity);
                 if (response.StatusCode == HttpStatusCode.NoContent)
                 {
@@ -81,6 +82,7 @@ namespace DataManagerAPI.Controllers
                 string aToken = (string)Request.Headers["AToken"];
                 AccessToken? ath = Utility.DecryptHexAccessToken(accessToken, aToken);
                 if (ath == null) return Unauthorized();
+                if (ath.Role != "superadmin" && !HasAccessibleEntityId(_retailCamControlPanelContext.ProductCategories.Where(w => w.CompanyId == ath.CompanyID).Select(s => s.Id).ToList().Select(s => s.ToString()), entity)) return Unauthorized();
                 var response = Utility.DeleteOdataEntity(Request, "ProductCategories",entity.Serialize());
                 if (response.StatusCode == HttpStatusCode.NoContent)
                 {
@@ -164,6 +166,7 @@ namespace DataManagerAPI.Controllers
                 string aToken = (string)Request.Headers["AToken"];
                 AccessToken? ath = Utility.DecryptHexAccessToken(accessToken, aToken);
                 if (ath == null) return Unauthorized();
+                if (ath.Role != "superadmin" && !HasAccessibleEntityId(_retailCamControlPanelContext.Products.Where(w => w.CompanyId == ath.CompanyID).Select(s => s.Id).ToList().Select(s => s.ToString()), entity)) return Unauthorized();
                 var response = Utility.PatchOdataEntity(Request, "Products",entity);
                 if (response.StatusCode == HttpStatusCode.NoContent)
                 {
@@ -188,6 +191,7 @@ namespace DataManagerAPI.Controllers
                 string aToken = (string)Request.Headers["AToken"];
                 AccessToken? ath = Utility.DecryptHexAccessToken(accessToken, aToken);
                 if (ath == null) return Unauthorized();
+                if (ath.Role != "superadmin" && !HasAccessibleEntityId(_retailCamControlPanelContext.Products.Where(w => w.CompanyId == ath.CompanyID).Select(s => s.Id).ToList().Select(s => s.ToString()), entity)) return Unauthorized();
                 var response = Utility.DeleteOdataEntity(Request, "Products",entity.Serialize());
                 if (response.StatusCode == HttpStatusCode.NoContent)
                 {
@@ -271,6 +275,7 @@ namespace DataManagerAPI.Controllers
                 string aToken = (string)Request.Headers["AToken"];
                 AccessToken? ath = Utility.DecryptHexAccessToken(accessToken, aToken);
                 if (ath == null) return Unauthorized();
+                if (ath.Role != "superadmin" && !HasAccessibleEntityId(_retailCamControlPanelContext.FfvideoSchedules.Where(w => w.CompanyCode == ath.CompanyCode).Select(s => s.Id).ToList().Select(s => s.ToString()), entity)) return Unauthorized();
                 var response = Utility.PatchOdataEntity(Request, "FfvideoSchedules",entity);
                 if (response.StatusCode == HttpStatusCode.NoContent)
                 {
@@ -295,6 +300,7 @@ namespace DataManagerAPI.Controllers
                 string aToken = (string)Request.Headers["AToken"];
                 AccessToken? ath = Utility.DecryptHexAccessToken(accessToken, aToken);
                 if (ath == null) return Unauthorized();
+                if (ath.Role != "superadmin" && !HasAccessibleEntityId(_retailCamControlPanelContext.FfvideoSchedules.Where(w => w.CompanyCode == ath.CompanyCode).Select(s => s.Id).ToList().Select(s => s.ToString()), entity)) return Unauthorized();
                 var response = Utility.DeleteOdataEntity(Request, "FfvideoSchedules",entity.Serialize());
                 if (response.StatusCode == HttpStatusCode.NoContent)
                 {
