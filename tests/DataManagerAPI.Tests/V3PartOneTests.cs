@@ -292,6 +292,12 @@ namespace DataManagerAPI.Tests
                     Assert.Equal(1765600000, db.Ffcameras.Single(c => c.CompanySerial == serial).LastHeartBeat);
                     Assert.Equal(new DateTime(2026, 12, 13, 2, 0, 0), db.CounterHealthChecks.Single(c => c.CompanySerial == serial).UtclastHeartBeatDateTime);
                 }
+                Sql("RetailCamControlPanel", $"DELETE FROM CounterHealthChecks WHERE CompanySerial='{serial}'");
+                Ok(HttpMethod.Post, "Device/Heartbeat", new { CompanySerial = serial, DataTimestamp = 1765600060, UploadedLocalDateTime = "2026-12-13T10:01:00", UploadedUTCDateTime = "2026-12-13T02:01:00" });
+                using (var db = new RetailCamControlPanelContext())
+                {
+                    Assert.Equal(1765600060, db.CounterHealthChecks.Single(c => c.CompanySerial == serial).LastHeartBeat);
+                }
                 Assert.Equal(HttpStatusCode.BadRequest, Send(HttpMethod.Post, "Device/no-such-device/Activate").StatusCode);
             }
             finally

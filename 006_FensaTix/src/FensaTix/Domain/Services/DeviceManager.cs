@@ -117,11 +117,10 @@ namespace FensaTix.Domain.Services
                 FfcameraRepository ffCameraRepository = new FfcameraRepository();
                 CounterHealthCheckRepository counterHealthCheckRepository = new CounterHealthCheckRepository();
 
-                // Both lookups use CompanySerial; only the camera is checked for null, so a
-                // missing health check row fails at the assignment below and surfaces as a wrapped
-                // null reference error.
+                // Both lookups use CompanySerial; a device with no health check row yet gets a new
+                // one, which the upsert below inserts.
                 Ffcameras ffCamera = ffCameraRepository.GetOneByCompanySerial(updateDeviceHeartbeatVM.CompanySerial);
-                CounterHealthChecks counterHealthCheck = counterHealthCheckRepository.GetOneByDeviceSerial(updateDeviceHeartbeatVM.CompanySerial);
+                CounterHealthChecks counterHealthCheck = counterHealthCheckRepository.GetOneByDeviceSerial(updateDeviceHeartbeatVM.CompanySerial) ?? new CounterHealthChecks { CompanySerial = updateDeviceHeartbeatVM.CompanySerial };
                 if (ffCamera == null) { throw new Exception("Device not found"); }
 
                 // LastHeartBeat takes the data timestamp on both records, while the health check
