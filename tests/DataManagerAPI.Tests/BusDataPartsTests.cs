@@ -30,12 +30,26 @@ namespace DataManagerAPI.Tests
         private static string NewSerial() => "BDP" + Guid.NewGuid().ToString("N").Substring(0, 12);
 
         [Fact]
-        public async Task GenerateBusEPSDataForDruid_WritesOneRunBlockToItsLog_AndReturnsTheResponseAsCreated()
+        public async Task GenerateBusEPSDataForDruid_PushesTheActiveStations_WritesOneRunBlockToItsLog_AndReturnsTheResponseAsCreated()
         {
             string log = Path.Combine(Directory.GetCurrentDirectory(), "BusDataGenrationLog.txt");
             long before = File.Exists(log) ? new FileInfo(log).Length : 0;
+            Guid route = Guid.NewGuid(), trip = Guid.NewGuid(), station = Guid.NewGuid();
+            Sql("RetailCamControlPanel", "INSERT INTO BusRoutes (Id, CompanyId, IsActive, IsDeleted) VALUES (@route, 1, 1, 0); INSERT INTO BusTrips (Id, BusRouteId, Date, IsActive, IsDeleted) VALUES (@trip, @route, '2031-05-06', 1, 0); INSERT INTO BusTripStations (Id, IsActive) VALUES (@station, 1)",
+                ("@route", route.ToString()), ("@trip", trip.ToString()), ("@station", station.ToString()));
+            Sql("TimeseriesDB", "DELETE FROM BusTripStations");
 
-            ResponseVM response = await Service().GenerateBusEPSDataForDruid(2, new DateTime(2031, 5, 6));
+            ResponseVM response;
+            try
+            {
+                response = await Service().GenerateBusEPSDataForDruid(2, new DateTime(2031, 5, 6));
+                Assert.True(new DataManagerAPI.Databases.TimeseriesDB.TimeseriesDBContext().BusTripStations.Any(s => s.Id == station));
+            }
+            finally
+            {
+                Sql("RetailCamControlPanel", "DELETE FROM BusTripStations WHERE Id = @station; DELETE FROM BusTrips WHERE Id = @trip; DELETE FROM BusRoutes WHERE Id = @route",
+                    ("@route", route.ToString()), ("@trip", trip.ToString()), ("@station", station.ToString()));
+            }
 
             Assert.False(response.IsSuccessful);
             Assert.Null(response.Data);

@@ -86,7 +86,8 @@ namespace DataManagerAPI.Service
                     var QueryEndTime = localNowDateTime;
                     // Eight digits, year then month then day, taken from the window's end.
                     ProcessingTodaystodayDate = QueryEndTime.ToString("yyyyMMdd");
-                    var yearListTillToday = 0;
+                    // The years from 2019 up to the window's end.
+                    var yearListTillToday = QueryEndTime.Year - 2019 + 1;
                     for (int j = 0; j < yearListTillToday - 1; j++)
                     {
                         try
