@@ -94,7 +94,6 @@ namespace DataManagerAPI.Controllers
             List<FfbranchOperatingHours> operatingHours = new List<FfbranchOperatingHours>();
             List<FfbranchMinuteOccupancyValues> minuteOccupancyData = new List<FfbranchMinuteOccupancyValues>();
             List<FfbranchMinuteOccupancyValues> filteredOccupancyData = new List<FfbranchMinuteOccupancyValues>();
-            List<ViewModels.OccupancyForPython> pythonPostCountResultList = new List<ViewModels.OccupancyForPython>();
 
             Dictionary<long, DateTime> branchLastHourDate = new Dictionary<long, DateTime>();
             Dictionary<long, List<FfbranchOperatingHours>> branchOperatingHourList = new Dictionary<long, List<FfbranchOperatingHours>>(); // each branch operating hour using the local date time
@@ -146,6 +145,7 @@ namespace DataManagerAPI.Controllers
                     {
                         List<ViewModels.OccupancyForPython> occupancyList = new List<ViewModels.OccupancyForPython>();
                         List<FfbranchMinuteOccupancyValues> UpdatedResultList = new List<FfbranchMinuteOccupancyValues>();
+                        List<ViewModels.OccupancyForPython> pythonPostCountResultList = new List<ViewModels.OccupancyForPython>();
 
                         occupancyList = oriOccupancyData.Select(s => new ViewModels.OccupancyForPython() { Timestamp = ConvertToTimestamp(s.ValueDateTime), Occupancy = s.PreCountOccupancy }).ToList();
 
@@ -217,7 +217,6 @@ namespace DataManagerAPI.Controllers
             List<FfbranchOperatingHours> operatingHours = new List<FfbranchOperatingHours>();
             List<FfareaMinuteOccupancyValues> minuteOccupancyData = new List<FfareaMinuteOccupancyValues>();
             List<FfareaMinuteOccupancyValues> filteredOccupancyData = new List<FfareaMinuteOccupancyValues>();
-            List<ViewModels.OccupancyForPython> pythonPostCountResultList = new List<ViewModels.OccupancyForPython>();
 
             Dictionary<long, DateTime> areaLastHourDate = new Dictionary<long, DateTime>();
             Dictionary<long, List<FfbranchOperatingHours>> areaOperatingHourList = new Dictionary<long, List<FfbranchOperatingHours>>(); // each branch operating hour using the local date time
@@ -286,6 +285,7 @@ namespace DataManagerAPI.Controllers
                     {
                         List<ViewModels.OccupancyForPython> occupancyList = new List<ViewModels.OccupancyForPython>();
                         List<FfareaMinuteOccupancyValues> UpdatedResultList = new List<FfareaMinuteOccupancyValues>();
+                        List<ViewModels.OccupancyForPython> pythonPostCountResultList = new List<ViewModels.OccupancyForPython>();
 
                         occupancyList = oriOccupancyData.Select(s => new ViewModels.OccupancyForPython() { Timestamp = ConvertToTimestamp(s.ValueDateTime), Occupancy = s.PreCountOccupancy }).ToList();
 
@@ -351,7 +351,6 @@ namespace DataManagerAPI.Controllers
             List<FfbranchOperatingHours> operatingHours = new List<FfbranchOperatingHours>();
             List<FfbranchMinuteStaffOccupancyValues> allOccupancyData = new List<FfbranchMinuteStaffOccupancyValues>();
             List<FfbranchMinuteStaffOccupancyValues> occupancyData = new List<FfbranchMinuteStaffOccupancyValues>();
-            List<ViewModels.OccupancyForPython> pythonPostCountResultList = new List<ViewModels.OccupancyForPython>();
 
             Dictionary<long, DateTime> branchLastHourDate = new Dictionary<long, DateTime>();
             Dictionary<long, List<FfbranchOperatingHours>> branchOperatingHourList = new Dictionary<long, List<FfbranchOperatingHours>>(); // each branch operating hour using the local date time
@@ -439,6 +438,7 @@ namespace DataManagerAPI.Controllers
                     {
                         List<ViewModels.OccupancyForPython> occupancyList = new List<ViewModels.OccupancyForPython>();
                         List<FfbranchMinuteStaffOccupancyValues> UpdatedResultList = new List<FfbranchMinuteStaffOccupancyValues>();
+                        List<ViewModels.OccupancyForPython> pythonPostCountResultList = new List<ViewModels.OccupancyForPython>();
 
                         occupancyList = oriOccupancyData.Select(s => new ViewModels.OccupancyForPython() { Timestamp = ConvertToTimestamp(s.ValueDateTime), Occupancy = s.PreCountOccupancy }).ToList();
 
