@@ -148,7 +148,7 @@ namespace DataManagerAPI.Service
                 foreach (var busStation in dbBusTripStationLinks_list)
                 {
                     var gpsInfo = new BusData();
-                    var temp = busGPSDataList.Where(w => w.CameraSerial == serialToGetData && w.NearestStationId == busStation.BusStationId.ToString().ToUpper()).ToList();
+                    var temp = busGPSDataList.Where(w => w.CameraSerial == serialToGetData && w.NearestStationId == busStation.BusStationId.ToString().ToUpper() && w.LocalDateTime >= thisTripStartTime && w.LocalDateTime < thisTripEndTime).ToList();
 
                     // This moves the scheduled time onto the trip's date and keeps only its time
                     // of day. It changes the stop link in place, and later steps rely on the new

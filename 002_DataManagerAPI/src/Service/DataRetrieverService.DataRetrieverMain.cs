@@ -163,11 +163,12 @@ namespace DataManagerAPI.Service
 
                                 //GPS data process
 
-                                List<BusGPSData> gpsTime = BusGPSDatas.Where(w => w.NearestStationId == busStation.BusStationId.ToString().ToUpper()).ToList();
+                                List<BusGPSData> gpsTime = BusGPSDatas.Where(w => w.CameraSerial == serialToGetData && w.NearestStationId == busStation.BusStationId.ToString().ToUpper() && w.LocalDateTime >= thisTripStartTime.AddMinutes(-30) && w.LocalDateTime <= thisTripEndTime.AddMinutes(30)).ToList();
 
-                                // GPS points are matched by station id only, not by bus serial.
-                                // Every bus seen near this station that day counts toward the
-                                // window.
+                                // GPS points are matched by this bus's serial and this trip's
+                                // scheduled span with 30 minutes either side (as GetFactData
+                                // counts), so other buses and trips passing the station that day
+                                // are left out.
                                 if (!gpsTime.IsNullOrEmpty() && gpsTime.Count() > 0){
                                     //not empty, calculate
 
@@ -181,7 +182,7 @@ namespace DataManagerAPI.Service
                                     var MinDistList = DistanceList.OrderBy(o => o).Take(3).ToList();
 
                                     //get data
-                                    var BusGPSDataSortByDistSortByTime = BusGPSDatas.Where(w => w.NearestStationId == busStation.BusStationId.ToString().ToUpper() && MinDistList.Contains(w.NearestStationDist)).ToList();
+                                    var BusGPSDataSortByDistSortByTime = gpsTime.Where(w => MinDistList.Contains(w.NearestStationDist)).ToList();
 
 
 
