@@ -32,13 +32,14 @@ namespace DataManagerAPI.Service
             // the operating hours of the branch of its first row.
             var areaOperatingHourList = AreaList.GroupBy(g => g.Id).ToDictionary(s => s.Key, e => branchOperatingHourList.Where(w => w.BranchId == e.FirstOrDefault().BranchId).ToList());
 
-            Dictionary<long, DateTime> areaLastHourDate = new Dictionary<long, DateTime>();
+            // Each area's readings are taken on the day the window ends.
+            Dictionary<long, DateTime> areaLastHourDate = areaOperatingHourList.Keys.ToDictionary(k => k, v => enddate);
 
             List<FfareaMinuteOccupancyValues> occupancyData = new List<FfareaMinuteOccupancyValues>();
 
             AreaList.ForEach(areas =>
             {
-                // The lookup cannot miss, because the dictionary was built from this same
+                // The lookups cannot miss, because both dictionaries were built from this same
                 // AreaList.
                 areaOperatingHourList[areas.Id].ForEach(s =>
                 {
