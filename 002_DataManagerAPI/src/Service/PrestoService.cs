@@ -22,7 +22,7 @@ namespace DataManagerAPI.Service
         {
             PulsarServerIPVM PulsarServerIP = Utility.GetConfigFromCentralServer<PulsarServerIPVM>("RetailCamModuleURL", "api/action/getsystemsettings?key=PulsarServerAddress");
 
-            var host = Utility.GetThisServerDataManagerHostAddress("PrestoHost");
+            var host = PulsarServerIP.BackendServerChannel.PulsarInterface.HostAddress;
             var port = int.Parse(Utility.GetThisServerDataManagerHostAddress("PrestoPort"));
             // The catalog is "pulsar" and the schema is "public/default", so unqualified table
             // names resolve against that namespace.
