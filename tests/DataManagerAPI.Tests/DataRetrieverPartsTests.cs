@@ -11,8 +11,9 @@ using Xunit;
 namespace DataManagerAPI.Tests
 {
     /// <summary>
-    /// The DataRetrieverService parts nothing in the program calls (.5: the cross-API retrieval, .6: GetData's PR
-    /// metrics), run as a caller would, on rows each test makes (the program's config and stand-ins up).
+    /// The DataRetrieverService parts nothing in the program calls (CrossApiRetrieval: the cross-API retrieval,
+    /// PRMetricData: GetData's PR metrics), run as a caller would, on rows each test makes (the program's config and
+    /// stand-ins up).
     /// </summary>
     [Collection("Program")]
     public class DataRetrieverPartsTests
@@ -89,6 +90,27 @@ namespace DataManagerAPI.Tests
             using var db = new RetailCamControlPanelContext();
             db.FfareaMinuteOccupancyValues.AddRange(values.Select(v => new FfareaMinuteOccupancyValues { AreaId = areaId, ValueDateTime = window.AddMinutes(v.Minute), Occupancy = v.Occupancy }));
             db.SaveChanges();
+        }
+
+        [Fact]
+        public void GetOccupancyDataCrossApi_ReadsEachAreasReadingsOnTheWindowsEndDay()
+        {
+            var (branch, area) = BranchWithArea();
+            try
+            {
+                using (var db = new RetailCamControlPanelContext())
+                {
+                    db.FfbranchOperatingHours.Add(new FfbranchOperatingHours { BranchId = branch.Id, Day = (int)window.DayOfWeek, StartTime = window.Date, EndTime = window.Date.AddHours(23) });
+                    db.SaveChanges();
+                }
+                var readings = new List<FfareaMinuteOccupancyValues> { new FfareaMinuteOccupancyValues { AreaId = area.Id, ValueDateTime = window, Occupancy = 3 } };
+
+                Service().getOccupancyDataCrossApi(readings, new List<Ffareas> { area }, area.Id, window, window, "", "drp-widget");
+            }
+            finally
+            {
+                DropBranch(branch);
+            }
         }
 
         [Fact]
