@@ -14,9 +14,9 @@ using static DataManagerAPI.Tests.TestDatabase;
 namespace DataManagerAPI.Tests
 {
     /// <summary>
-    /// The bus parts of DataRetrieverService that nothing in the program calls (.8: the export to the time-series
-    /// store and the date helpers; .10: the buses' VIN, odometer and speed data and the station counting values), run
-    /// with the program's config and the bus data API stand-in up, on rows each test makes.
+    /// The bus parts of DataRetrieverService that nothing in the program calls (BusEPSData: the export to the
+    /// time-series store and the date helpers; WebApiCalls: the buses' VIN, odometer and speed data and the station
+    /// counting values), run with the program's config and the bus data API stand-in up, on rows each test makes.
     /// </summary>
     [Collection("Program")]
     public class BusDataPartsTests

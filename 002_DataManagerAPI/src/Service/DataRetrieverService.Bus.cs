@@ -9,8 +9,8 @@ using RestSharp;
 namespace DataManagerAPI.Service
 {
     /// <summary>
-    /// The fields and the member that the bus parts (.8: the export to the time-series store, .10: the buses' VIN,
-    /// odometer and speed data) use and that no other part holds.
+    /// The fields and the member that the bus parts (BusEPSData: the export to the time-series store, WebApiCalls: the
+    /// buses' VIN, odometer and speed data) use and that no other part holds.
     /// </summary>
     public partial class DataRetrieverService
     {
