@@ -89,14 +89,12 @@ namespace DataManagerAPI.Service
                                 .ToList();
 
                 // Maps each branch of the hard-coded company to the mean CameraScalingFactor of
-                // its cameras. Average throws on an empty sequence, so every such branch needs at
-                // least one camera. Otherwise the outer catch turns the whole run into a failed
-                // response.
+                // its cameras. A branch with no cameras gets 1, which leaves its figures unscaled.
                 var Hero_Alravel_branch_scaling_factor_dict = new Dictionary<long, double>();
                 Hero_Alravel_branchid_list.ForEach(thisBranchId =>
                 {
                     var cmr_list = Hero_Alravel_Cameras.Where(w => w.BranchId == thisBranchId).Select(s => s.CameraScalingFactor).ToList();
-                    var averageOutB = cmr_list.Average();
+                    var averageOutB = cmr_list.DefaultIfEmpty(1).Average();
                     Hero_Alravel_branch_scaling_factor_dict.Add(thisBranchId, averageOutB);
                 });
 
@@ -180,11 +178,15 @@ namespace DataManagerAPI.Service
                 var druid_body_branchDailyData = "{\"query\":\"" + druid_sql_branchDailyData + "\"}";
                 resp_druid_queryBranchDailyData = Utility.QueryDruid(druid_body_branchDailyData);
                 var druidBranchDailyData = new List<SiteArea1DCountingData>();
-                // A failed query leaves the result list empty. The update loop then writes 0 to
-                // every matching stored row, and nothing is inserted.
+                // With no id in its list the IN clause is empty and the query fails, which means no
+                // rows. Any other failed query ends the run here, before a stored row is changed.
                 if (resp_druid_queryBranchDailyData.IsSuccessful)
                 {
                     druidBranchDailyData = JsonConvert.DeserializeObject<List<SiteArea1DCountingData>>(resp_druid_queryBranchDailyData.Message);
+                }
+                else if (branchIdList_without_areagroup.Count > 0)
+                {
+                    return resp_druid_queryBranchDailyData;
                 }
 
                 ResponseVM resp_druid_queryBranchHourlyData = new ResponseVM();
@@ -196,6 +198,10 @@ namespace DataManagerAPI.Service
                 if (resp_druid_queryBranchHourlyData.IsSuccessful)
                 {
                     druidBranchHourlyData = JsonConvert.DeserializeObject<List<SiteArea1HCountingData>>(resp_druid_queryBranchHourlyData.Message);
+                }
+                else if (branchIdList_without_areagroup.Count > 0)
+                {
+                    return resp_druid_queryBranchHourlyData;
                 }
 
                 /**
@@ -223,6 +229,10 @@ namespace DataManagerAPI.Service
                 {
                     siteEntranceArea_druidBranchDailyData = JsonConvert.DeserializeObject<List<SiteArea1DCountingData>>(resp_druid_queryEntranceAreaDailyData.Message);
                 }
+                else if (allareaIdListOfSpecifiedBranch.Count > 0)
+                {
+                    return resp_druid_queryEntranceAreaDailyData;
+                }
 
                 ResponseVM resp_druid_queryEntranceAreaHourlyData = new ResponseVM();
                 // Hourly version of the entrance-area query, with the same per-branch summing.
@@ -233,6 +243,10 @@ namespace DataManagerAPI.Service
                 if (resp_druid_queryEntranceAreaHourlyData.IsSuccessful)
                 {
                     siteEntranceArea_druidBranchHourlyData = JsonConvert.DeserializeObject<List<SiteArea1HCountingData>>(resp_druid_queryEntranceAreaHourlyData.Message);
+                }
+                else if (allareaIdListOfSpecifiedBranch.Count > 0)
+                {
+                    return resp_druid_queryEntranceAreaHourlyData;
                 }
 
                 // Everything from here to Complete is one ReadCommitted transaction, so the
@@ -284,8 +298,8 @@ namespace DataManagerAPI.Service
                         var targetInsert_SQLBranchHourlyData = new List<FfbranchSummaryHourlyReports>();
 
                         // Existing daily rows are overwritten with the analytics totals for the
-                        // same branch and day. A row with no match, including every row when the
-                        // query failed, is set to 0 rather than left unchanged.
+                        // same branch and day. A row with no match is set to 0 rather than left
+                        // unchanged.
                         SQLBranchDailyData.ForEach(f =>
                         {
                             f.ValueIn = druidBranchDailyData
