@@ -512,7 +512,6 @@ namespace DataManagerAPI.Controllers
             List<FfbranchOperatingHours> branchOperatingHours = new List<FfbranchOperatingHours>();
             List<PythonAnalysisInputVM> request = new List<PythonAnalysisInputVM>();
             List<VisitorCapacities> visitorCapacities = new List<VisitorCapacities>();
-            PythonSiteHealthCheckResponse responseObj = new PythonSiteHealthCheckResponse();
 
             try
             {
@@ -765,6 +764,7 @@ namespace DataManagerAPI.Controllers
                     {
                         // Analysis data in python (use for generate report)
                         var response = new ApiResponse();
+                        PythonSiteHealthCheckResponse responseObj = new PythonSiteHealthCheckResponse();
                         var monthly = await processManagerService.PythonAnalyzeData(siteOccupancyData, tempString, processName, pythonFileName);
                         response = monthly as ApiResponse;
 
