@@ -123,6 +123,12 @@ namespace DataManagerAPI.DataObject
             {
                 throw new Exception("Empty Comapany/Branch/IOTDevice");
             }
+            // A company or branch with no cameras has no rows, and an empty IN list is not valid SQL.
+            if (deviceIDs.Count == 0)
+            {
+                Data = outputTotal;
+                return;
+            }
 
 
 
@@ -242,6 +248,12 @@ namespace DataManagerAPI.DataObject
             else
             {
                 throw new Exception("Empty Comapany/Branch/IOTDevice");
+            }
+            // A company or branch with no cameras has no rows, and an empty IN list is not valid SQL.
+            if (deviceIDs.Count == 0)
+            {
+                Data = outputTotal;
+                return;
             }
 
 
