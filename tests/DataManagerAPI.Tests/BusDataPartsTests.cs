@@ -34,9 +34,9 @@ namespace DataManagerAPI.Tests
         {
             string log = Path.Combine(Directory.GetCurrentDirectory(), "BusDataGenrationLog.txt");
             long before = File.Exists(log) ? new FileInfo(log).Length : 0;
-            Guid route = Guid.NewGuid(), trip = Guid.NewGuid(), station = Guid.NewGuid();
-            Sql("RetailCamControlPanel", "INSERT INTO BusRoutes (Id, CompanyId, IsActive, IsDeleted) VALUES (@route, 1, 1, 0); INSERT INTO BusTrips (Id, BusRouteId, Date, IsActive, IsDeleted) VALUES (@trip, @route, '2031-05-06', 1, 0); INSERT INTO BusTripStations (Id, IsActive) VALUES (@station, 1)",
-                ("@route", route.ToString()), ("@trip", trip.ToString()), ("@station", station.ToString()));
+            Guid route = Guid.NewGuid(), trip = Guid.NewGuid(), trip2 = Guid.NewGuid(), station = Guid.NewGuid();
+            Sql("RetailCamControlPanel", "INSERT INTO BusRoutes (Id, CompanyId, IsActive, IsDeleted) VALUES (@route, 1, 1, 0); INSERT INTO BusTrips (Id, BusRouteId, Date, IsActive, IsDeleted) VALUES (@trip, @route, '2031-05-06', 1, 0), (@trip2, @route, '2031-05-07', 1, 0); INSERT INTO BusTripStations (Id, IsActive) VALUES (@station, 1)",
+                ("@route", route.ToString()), ("@trip", trip.ToString()), ("@trip2", trip2.ToString()), ("@station", station.ToString()));
             Sql("TimeseriesDB", "DELETE FROM BusTripStations");
 
             ResponseVM response;
@@ -47,8 +47,8 @@ namespace DataManagerAPI.Tests
             }
             finally
             {
-                Sql("RetailCamControlPanel", "DELETE FROM BusTripStations WHERE Id = @station; DELETE FROM BusTrips WHERE Id = @trip; DELETE FROM BusRoutes WHERE Id = @route",
-                    ("@route", route.ToString()), ("@trip", trip.ToString()), ("@station", station.ToString()));
+                Sql("RetailCamControlPanel", "DELETE FROM BusTripStations WHERE Id = @station; DELETE FROM BusTrips WHERE Id IN (@trip, @trip2); DELETE FROM BusRoutes WHERE Id = @route",
+                    ("@route", route.ToString()), ("@trip", trip.ToString()), ("@trip2", trip2.ToString()), ("@station", station.ToString()));
             }
 
             Assert.False(response.IsSuccessful);
@@ -65,6 +65,8 @@ namespace DataManagerAPI.Tests
             Assert.Equal("StartDataProcessing", lines[2]);
             Assert.Equal("=========================================", lines.Last());
             Assert.DoesNotContain(lines, l => l.Contains("failed at"));
+            // The route's second trip date pushes nothing again.
+            Assert.DoesNotContain(lines, l => l.Contains("Save State exception"));
         }
 
         [Fact]

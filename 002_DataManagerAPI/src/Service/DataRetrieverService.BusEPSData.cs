@@ -116,7 +116,7 @@ namespace DataManagerAPI.Service
                                             {
                                                 try
                                                 {
-                                                    var check = retailCamControlPanelContext.BusTripStations.Where(x => x.IsActive).Skip(v * 999).Take(999).ToList();
+                                                    var check = retailCamControlPanelContext.BusTripStations.Where(x => x.IsActive).OrderBy(x => x.Id).Skip(v * 999).Take(999).ToList();
                                                     if (check.Count == 0)
                                                         break;
                                                     streamWriter.WriteLine("Ready to push: BusTripStations");
@@ -144,7 +144,7 @@ namespace DataManagerAPI.Service
                                         // pages, until a page comes back empty.
                                         for (int listOf3000Area = 0; listOf3000Area <= 200; listOf3000Area++)
                                         {
-                                            var CurrentTicketSalesId = retailCamControlPanelContext.BusTicketSalesDatas.Where(x => x.IsActive).Skip(listOf3000Area * 3000)
+                                            var CurrentTicketSalesId = retailCamControlPanelContext.BusTicketSalesDatas.Where(x => x.IsActive).OrderBy(x => x.Id).Skip(listOf3000Area * 3000)
                                             .Take(3000).Select(x => x.Id).ToList();
                                             streamWriter.WriteLine("CurrentTicketSalesId: " + CurrentTicketSalesId.Count.ToString());
                                             if (CurrentTicketSalesId.Count == 0)
@@ -157,7 +157,7 @@ namespace DataManagerAPI.Service
                                             for (int listOf50Area = 0; listOf50Area <= 60; listOf50Area++)
                                             {
                                                 var BusTickSalesInBatchOf50 = retailCamControlPanelContext.BusTicketSalesDatas.Where(x => CurrentTicketSalesId.Contains(x.Id))
-                                                    .Skip(listOf50Area * 50).Take(50).ToList();
+                                                    .OrderBy(x => x.Id).Skip(listOf50Area * 50).Take(50).ToList();
                                                 streamWriter.WriteLine("BusTickSalesInBatchOf50: " + BusTickSalesInBatchOf50.Count.ToString());
                                                 if (BusTickSalesInBatchOf50.Count == 0)
                                                 {
@@ -196,6 +196,9 @@ namespace DataManagerAPI.Service
                                                 }
                                             }
                                         }
+                                        // The pushes above read the whole tables, not this date's
+                                        // rows, so one date's pass pushes everything once.
+                                        break;
                                     }
                                     break;
                                 }
