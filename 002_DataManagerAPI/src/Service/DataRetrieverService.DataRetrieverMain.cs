@@ -116,6 +116,8 @@ namespace DataManagerAPI.Service
                             string busTripIDInString = busTrip.BusTripId.ToString();
                             IEnumerable<BusTripStationLinks> stationListData = BusTripStationLinksLists.Where(w => w.BusTripId == busTrip.BusTripId);
                             BusSiteIdView busSiteID = BusSiteIdViewLists.Where(w => w.Serial == busTrip.Serial).FirstOrDefault();
+                            // A serial with no site view row has no bus or branch to report under.
+                            if (busSiteID == null) continue;
                             string busRouteID = BusToursLists.Where(w => w.Id == busTrip.BusTripId).FirstOrDefault().BusRouteId.ToString().ToUpper();
                             string serialToGetData = busSiteID.Serial;
 
@@ -249,11 +251,21 @@ namespace DataManagerAPI.Service
                                         MockData.FC01_1 = busData.FC01_1;
                                         MockData.FC02_1 = busData.FC02_1;
                                         // SO01_1 is written as the change from the previous row's
-                                        // cumulative value. The running value carries across
-                                        // stations within one trip and resets per trip. Example:
-                                        // cumulative 10 then 14 is written as 10 then 4.
-                                        MockData.SO01_1 = busData.SO01_1 - NoAreaCumulativeOccupancyForThisBusTrip;
-                                        NoAreaCumulativeOccupancyForThisBusTrip = busData.SO01_1;
+                                        // cumulative value of the same area. The running value
+                                        // carries across stations within one trip and resets per
+                                        // trip. Example: cumulative 10 then 14 is written as 10
+                                        // then 4. A row of no listed area uses the no-area value.
+                                        var areaCumulativeCount = ThisTripAreaCumulativeCount.FirstOrDefault(w => w.AreaId.ToString() == busData.AreaId);
+                                        if (areaCumulativeCount != null)
+                                        {
+                                            MockData.SO01_1 = busData.SO01_1 - areaCumulativeCount.CumulativeCount;
+                                            areaCumulativeCount.CumulativeCount = busData.SO01_1;
+                                        }
+                                        else
+                                        {
+                                            MockData.SO01_1 = busData.SO01_1 - NoAreaCumulativeOccupancyForThisBusTrip;
+                                            NoAreaCumulativeOccupancyForThisBusTrip = busData.SO01_1;
+                                        }
                                         AreaLevelBusData.Add(MockData);
                                     });
 
