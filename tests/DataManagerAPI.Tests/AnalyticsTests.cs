@@ -476,6 +476,36 @@ namespace DataManagerAPI.Tests
         }
 
         [Fact]
+        public void LoadRawVisitorCountData_OfACompanyWithNoRange_EndsAtTheUtcNow()
+        {
+            Ffbranches branch;
+            Ffareas area;
+            using (var db = new RetailCamControlPanelContext())
+            {
+                branch = new Ffbranches { CompanyId = company, BranchName = "Tokyo", BranchCode = "T" + company, Timezone = "Asia/Tokyo" };
+                db.Ffbranches.Add(branch);
+                db.SaveChanges();
+                area = new Ffareas { BranchId = branch.Id, Name = "Till", AreaCode = "T" + company };
+                db.Ffareas.Add(area);
+                db.SaveChanges();
+            }
+            try
+            {
+                // The company's id is also the id of an area in Tokyo, which has no say in the company's window.
+                JToken data = Ok(Post("LoadRawVisitorCountData", Query(("type", "company"), ("typeid", area.Id))))["Data"];
+                DateTime end = DateTime.ParseExact((string)data["EndDateTime"], "yyyy-MM-dd HH:mm", null);
+                Assert.InRange(end, DateTime.UtcNow.AddMinutes(-2), DateTime.UtcNow.AddMinutes(1));
+            }
+            finally
+            {
+                using var db = new RetailCamControlPanelContext();
+                db.Ffareas.Remove(db.Ffareas.Single(w => w.Id == area.Id));
+                db.Ffbranches.Remove(db.Ffbranches.Single(w => w.Id == branch.Id));
+                db.SaveChanges();
+            }
+        }
+
+        [Fact]
         public void SavePredictiveAnalyzationData_IsRefusedByTheBulkLibrarysLicence()
         {
             JObject answer = Post("SavePredictiveAnalyzationData", new { companyid = company, branchid = Branch, areaid = Area, cameraSerial = "S1", timeGranularity = "hour", metricCode = "PFC01",

@@ -58,7 +58,8 @@ namespace DataManagerAPI.Service
                 }
                 #endregion
 
-                var currentTime = type == "branch" ? Utility.GetBranchCurrentLocalTime(companyId) : Utility.GetAreaCurrentLocalTime(companyId);
+                // A company has no time zone of its own, so its default window is on UTC, as for a site with none.
+                var currentTime = type == "company" ? DateTime.UtcNow : type == "branch" ? Utility.GetBranchCurrentLocalTime(companyId) : Utility.GetAreaCurrentLocalTime(companyId);
                 var currDateTime = Convert.ToDateTime((string.IsNullOrEmpty(startDateTime) ? currentTime.AddHours(-3).ToString() : startDateTime));
                 var endDateTimeFilter = Convert.ToDateTime((string.IsNullOrEmpty(endDateTime) ? currentTime.ToString() : endDateTime));
 
