@@ -135,6 +135,8 @@ namespace DataManagerAPI
 		// This method gets called by the runtime. Use this method to configure the HTTP request pipeline.
 		public void Configure(IApplicationBuilder app, IWebHostEnvironment env)
 		{
+            // The proxy's scheme and client address are applied first, so every handler below sees them.
+            app.UseForwardedHeaders(new ForwardedHeadersOptions { ForwardedHeaders = ForwardedHeaders.XForwardedFor | ForwardedHeaders.XForwardedProto});
             app.UseCors("CorsPolicy");
             app.UseMiddleware<App_Start.Global>();
             if (env.IsDevelopment())
@@ -177,7 +179,6 @@ namespace DataManagerAPI
             
             app.UseGraphQL<GraphSchema>("/graphql");
             app.UseGraphQLPlayground("/ui/playground", new PlaygroundOptions());
-            app.UseForwardedHeaders(new ForwardedHeadersOptions { ForwardedHeaders = ForwardedHeaders.XForwardedFor | ForwardedHeaders.XForwardedProto});
 
 		}
 
