@@ -207,7 +207,8 @@ namespace DataManagerAPI.Service
             var payload = dagPayload;
             ResponseVM checkRoomAvailabilityTask = Utility.TriggerAirflowDAG(CheckRoomAvailability_DagId, payload.Serialize(false));
 
-            // The trigger responses are not read, and they do not affect the returned value.
+            // Scheduling succeeds only when all three triggers do.
+            result = syncTask.IsSuccessful && checkBookedTask.IsSuccessful && checkRoomAvailabilityTask.IsSuccessful;
             return result;
         }
 
