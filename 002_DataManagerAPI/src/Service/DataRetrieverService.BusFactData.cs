@@ -56,8 +56,9 @@ namespace DataManagerAPI.Service
                 branchCurrentLocalTimeInfo_list = branchCurrentLocalTimeInfo_list_temp.Where(w => w.LastHourEndTime.Value.Date == DateTime.Parse(w.EndTime).Date && w.LastHourEndTime.Value.Hour == DateTime.Parse(w.EndTime).Hour).ToList();
             }
 
+            // With no branch to process there is nothing to publish (Min and Max below need one).
+            if (branchCurrentLocalTimeInfo_list.Count == 0) return true;
             var BranchIDToPostProcess = branchCurrentLocalTimeInfo_list.Select(s => s.BranchId);
-            // Min and Max throw on an empty list, so the method fails when no branch qualifies.
             var processStartDateTime_Inclusive = branchCurrentLocalTimeInfo_list.Min(m => m.CompletedValueTimestamp.Value.Date);
             // The end is exclusive, one day past the latest completed date. For example, completed
             // dates 3 and 5 give the range from day 3 up to but not including day 6.
