@@ -107,13 +107,12 @@ namespace DataManagerAPI.Service
                 ["ActionDetails"] = actionDetails,
                 ["Message"] = payloaMessage,
             };
-            // actionDetails must be a JSON object with ComponentSerial, Grade, Location and
-            // UpdatedBy. Parsing fails on non-JSON text, and a missing key leaves nothing to call
-            // ToString on, so the call throws.
-            string componentSerial = JObject.Parse(actionDetails)["ComponentSerial"].ToString();
-            string grade = JObject.Parse(actionDetails)["Grade"].ToString();
-            string location = JObject.Parse(actionDetails)["Location"].ToString();
-            string updatedBy =  JObject.Parse(actionDetails)["UpdatedBy"].ToString();            
+            // actionDetails is a JSON object with ComponentSerial, Grade, Location and UpdatedBy.
+            // Left at its default empty value, or without one of these keys, the field is null.
+            string componentSerial = JObject.Parse(actionDetails == "" ? "{}" : actionDetails)["ComponentSerial"]?.ToString();
+            string grade = JObject.Parse(actionDetails == "" ? "{}" : actionDetails)["Grade"]?.ToString();
+            string location = JObject.Parse(actionDetails == "" ? "{}" : actionDetails)["Location"]?.ToString();
+            string updatedBy = JObject.Parse(actionDetails == "" ? "{}" : actionDetails)["UpdatedBy"]?.ToString();
             string payloadRawlog = rawlogs.ToString(Newtonsoft.Json.Formatting.None);
             // Besides the extracted fields, the full actionDetails text is kept under
             // "Description". The compact raw log is kept under "RawLogData".
