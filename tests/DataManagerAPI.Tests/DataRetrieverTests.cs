@@ -291,6 +291,31 @@ namespace DataManagerAPI.Tests
         }
 
         [Fact]
+        public void GetThreshold_SS01_LeavesOutADeletedDefinition()
+        {
+            var branch = Branch();
+            var serverGuid = Guid.NewGuid();
+            using (var db = new RetailCamControlPanelContext())
+            {
+                db.AllServerBranches.Add(new AllServerBranches { CompanyId = branch.CompanyId, ServerGuid = serverGuid.ToString(), BranchId = branch.Id });
+                var deleted = new MetricDefinitions { ServerGuid = serverGuid, CompanyId = branch.CompanyId, MetricCode = "SS01_T1", ThresholdCount = 1, IsDeleted = true, CreatedDateTime = DateTime.UtcNow, UpdatedDatetime = DateTime.UtcNow };
+                db.MetricDefinitions.Add(deleted);
+                db.SaveChanges();
+                db.MetricThresholdConfigurations.Add(new MetricThresholdConfigurations { MetricDefinitionId = deleted.Id, ServerGuid = serverGuid, Type = 2, TypeId = branch.Id.ToString(), ThresholdValue = 70, CreatedDateTime = DateTime.UtcNow, UpdatedDateTime = DateTime.UtcNow });
+                db.SaveChanges();
+            }
+            try
+            {
+                var thresholds = Json(Post("DataRetriever/GetThreshold", new[] { new { MetricCodeEnum = "SS01", DataLevel = 2, IDs = new[] { branch.Id.ToString() } } }));
+                Assert.Equal(10, thresholds[0]["Threshold1"].Value<double>());
+            }
+            finally
+            {
+                Delete($"DELETE c FROM MetricThresholdConfigurations c JOIN MetricDefinitions d ON d.Id = c.MetricDefinitionId WHERE d.ServerGuid = '{serverGuid}'; DELETE FROM MetricDefinitions WHERE ServerGuid = '{serverGuid}'; DELETE FROM AllServerBranches WHERE ServerGuid = '{serverGuid}'; DELETE FROM Ffbranches WHERE Id = {branch.Id}");
+            }
+        }
+
+        [Fact]
         public void PullDataFromPinot_GivesTheHourlyValuesOfTheMetricWithTheBranchsThresholds()
         {
             var branch = Branch();

@@ -354,13 +354,12 @@ namespace DataManagerAPI.Service
                     {
                         var branchInfo = retailCamControlPanelContext.AllServerBranches.Where(w => w.BranchId == Convert.ToInt32(dataToObtain.IDs.FirstOrDefault())).FirstOrDefault();
                         // Unlike SO10, the two slots come from two different codes: SS01_T1 holds
-                        // slot 1 and SS01_T2 holds slot 2. These definition queries do not filter
-                        // on IsDeleted.
+                        // slot 1 and SS01_T2 holds slot 2.
                         string Metric1 = Metric_code.SS01_T1.ToString();
                         string Metric2 = Metric_code.SS01_T2.ToString();
-                        List<MetricDefinitions> databranch = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> databranch = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId && x.IsDeleted == false).Include(x => x.MetricThresholdConfigurations).ToList();
 
-                        List<MetricDefinitions> dataserver = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> dataserver = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId && x.IsDeleted == false).Include(x => x.MetricThresholdConfigurations).ToList();
 
                         // The slot rule is the same as for SO10. The default of 10 applies when
                         // the slot has no definition or no matching live configuration.
@@ -392,9 +391,9 @@ namespace DataManagerAPI.Service
                         var branchInfo = retailCamControlPanelContext.AllServerBranches.Where(w => w.BranchId == Convert.ToInt32(dataToObtain.IDs.FirstOrDefault())).FirstOrDefault();
                         string Metric1 = Metric_code.SS01_T1.ToString();
                         string Metric2 = Metric_code.SS01_T2.ToString();
-                        List<MetricDefinitions> databranch = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> databranch = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId && x.IsDeleted == false).Include(x => x.MetricThresholdConfigurations).ToList();
 
-                        List<MetricDefinitions> dataserver = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> dataserver = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId && x.IsDeleted == false).Include(x => x.MetricThresholdConfigurations).ToList();
 
                         if (!databranch.IsNullOrEmpty() && databranch.Count() > 0)
                         {
@@ -426,9 +425,9 @@ namespace DataManagerAPI.Service
                         var branchInfo = retailCamControlPanelContext.AllServerBranches.Where(w => w.BranchId == Convert.ToInt32(dataToObtain.IDs.FirstOrDefault())).FirstOrDefault();
                         string Metric1 = Metric_code.SS01_T1.ToString();
                         string Metric2 = Metric_code.SS01_T2.ToString();
-                        List<MetricDefinitions> databranch = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> databranch = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId && x.IsDeleted == false).Include(x => x.MetricThresholdConfigurations).ToList();
 
-                        List<MetricDefinitions> dataserver = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> dataserver = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId && x.IsDeleted == false).Include(x => x.MetricThresholdConfigurations).ToList();
 
                         if (!databranch.IsNullOrEmpty() && databranch.Count() > 0)
                         {
@@ -459,12 +458,12 @@ namespace DataManagerAPI.Service
                     {
                         var branchInfo = retailCamControlPanelContext.AllServerBranches.Where(w => w.BranchId == Convert.ToInt32(dataToObtain.IDs.FirstOrDefault())).FirstOrDefault();
                         // DS01 follows the SS01 pattern. DS01_T1 holds slot 1, DS01_T2 holds slot
-                        // 2, and neither query filters on IsDeleted.
+                        // 2.
                         string Metric1 = Metric_code.DS01_T1.ToString();
                         string Metric2 = Metric_code.DS01_T2.ToString();
-                        List<MetricDefinitions> databranch = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> databranch = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId && x.IsDeleted == false).Include(x => x.MetricThresholdConfigurations).ToList();
 
-                        List<MetricDefinitions> dataserver = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> dataserver = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId && x.IsDeleted == false).Include(x => x.MetricThresholdConfigurations).ToList();
 
                         if (!databranch.IsNullOrEmpty() && databranch.Count() > 0)
                         {
@@ -494,9 +493,9 @@ namespace DataManagerAPI.Service
                         var branchInfo = retailCamControlPanelContext.AllServerBranches.Where(w => w.BranchId == Convert.ToInt32(dataToObtain.IDs.FirstOrDefault())).FirstOrDefault();
                         string Metric1 = Metric_code.DS01_T1.ToString();
                         string Metric2 = Metric_code.DS01_T2.ToString();
-                        List<MetricDefinitions> databranch = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> databranch = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId && x.IsDeleted == false).Include(x => x.MetricThresholdConfigurations).ToList();
 
-                        List<MetricDefinitions> dataserver = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> dataserver = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId && x.IsDeleted == false).Include(x => x.MetricThresholdConfigurations).ToList();
 
                         if (!databranch.IsNullOrEmpty() && databranch.Count() > 0)
                         {
@@ -528,9 +527,9 @@ namespace DataManagerAPI.Service
                         var branchInfo = retailCamControlPanelContext.AllServerBranches.Where(w => w.BranchId == Convert.ToInt32(dataToObtain.IDs.FirstOrDefault())).FirstOrDefault();
                         string Metric1 = Metric_code.DS01_T1.ToString();
                         string Metric2 = Metric_code.DS01_T2.ToString();
-                        List<MetricDefinitions> databranch = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> databranch = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric1 && x.ThresholdCount == 1 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId && x.IsDeleted == false).Include(x => x.MetricThresholdConfigurations).ToList();
 
-                        List<MetricDefinitions> dataserver = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId).Include(x => x.MetricThresholdConfigurations).ToList();
+                        List<MetricDefinitions> dataserver = branchInfo == null ? new List<MetricDefinitions>() : retailCamControlPanelContext.MetricDefinitions.Where(x => x.MetricCode == Metric2 && x.ThresholdCount == 2 && x.ServerGuid == new Guid(branchInfo.ServerGuid) && x.CompanyId == branchInfo.CompanyId && x.IsDeleted == false).Include(x => x.MetricThresholdConfigurations).ToList();
 
                         if (!databranch.IsNullOrEmpty() && databranch.Count() > 0)
                         {
