@@ -52,6 +52,8 @@ namespace DataManagerAPI.Tests
         {
             long companyId = NewCompanyId();
             var branch = Branch(companyId);
+            // A branch with no cameras in the company whose figures are scaled.
+            var scaledBranch = Branch(18828);
             long dayStamp = new DateTimeOffset(Day, TimeSpan.Zero).ToUnixTimeSeconds();
             try
             {
@@ -77,7 +79,7 @@ namespace DataManagerAPI.Tests
             {
                 Sql("druid", "DELETE FROM `site-area-1d-counting-data` WHERE BranchId = @b", ("@b", branch.Id));
                 Sql("RetailCamControlPanel", "DELETE FROM FfbranchSummaryDailyReports WHERE BranchId = @b", ("@b", branch.Id));
-                Sql("RetailCamControlPanel", "DELETE FROM Ffbranches WHERE Id = @b", ("@b", branch.Id));
+                Sql("RetailCamControlPanel", "DELETE FROM Ffbranches WHERE Id IN (@b, @s)", ("@b", branch.Id), ("@s", scaledBranch.Id));
             }
         }
 
