@@ -109,10 +109,11 @@ namespace DataManagerAPI.Service
             };
             // actionDetails is a JSON object with ComponentSerial, Grade, Location and UpdatedBy.
             // Left at its default empty value, or without one of these keys, the field is null.
-            string componentSerial = JObject.Parse(actionDetails == "" ? "{}" : actionDetails)["ComponentSerial"]?.ToString();
-            string grade = JObject.Parse(actionDetails == "" ? "{}" : actionDetails)["Grade"]?.ToString();
-            string location = JObject.Parse(actionDetails == "" ? "{}" : actionDetails)["Location"]?.ToString();
-            string updatedBy = JObject.Parse(actionDetails == "" ? "{}" : actionDetails)["UpdatedBy"]?.ToString();
+            JObject details = JObject.Parse(actionDetails == "" ? "{}" : actionDetails);
+            string componentSerial = details["ComponentSerial"]?.ToString();
+            string grade = details["Grade"]?.ToString();
+            string location = details["Location"]?.ToString();
+            string updatedBy = details["UpdatedBy"]?.ToString();
             string payloadRawlog = rawlogs.ToString(Newtonsoft.Json.Formatting.None);
             // Besides the extracted fields, the full actionDetails text is kept under
             // "Description". The compact raw log is kept under "RawLogData".
