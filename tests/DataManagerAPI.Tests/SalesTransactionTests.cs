@@ -94,11 +94,11 @@ namespace DataManagerAPI.Tests
 
                 using var db = new RetailCamControlPanelContext();
                 Assert.False(db.SalesTransactions.Any(s => s.BranchId == branch.Id));
+                Assert.False(db.SalesTransactions.Any(s => s.BranchId == 0 && s.SalesAmount == 914.14)); // nor under branch 0
             }
             finally
             {
                 using var db = new RetailCamControlPanelContext();
-                // A code the company does not hold maps to branch 0 (the controller's rule); remove that row too.
                 db.SalesTransactions.RemoveRange(db.SalesTransactions.Where(s => s.BranchId == branch.Id || (s.BranchId == 0 && s.SalesAmount == 914.14)));
                 db.Ffbranches.Remove(branch);
                 db.SaveChanges();

@@ -54,7 +54,8 @@ namespace DataManagerAPI.Controllers
                 });
                 var importMapper = config.CreateMapper();
 
-                var finalList = importMapper.Map<List<SalesTransactions>>(test);
+                // A row whose branch code the company doesn't hold maps to branch 0 and is not imported.
+                var finalList = importMapper.Map<List<SalesTransactions>>(test).Where(w => w.BranchId != 0).ToList();
 
                 var branchIdList = finalList.Select(s => s.BranchId).Distinct().ToList();
                
