@@ -339,26 +339,28 @@ namespace DataManagerAPI.Tests
         }
 
         [Fact]
-        public void GetBusCountingData_GivesInAndOutPerTimeOfTheCallersBranchesOnly()
+        public void GetBusCountingData_GivesInAndOutPerTimeAndBranchOfTheCallersBranchesOnly()
         {
             var branch = Branch();
+            var sameCompanyBranch = Branch(branch.CompanyId);
             var otherCompanyBranch = Branch();
-            string id = branch.Id.ToString(), other = otherCompanyBranch.Id.ToString();
-            Druid("INSERT INTO `pinot-site-counting-data` (ValueDateTime, Type, TypeId, FC01, FC02) VALUES (@a, 2, @id, 6, 2), (@a, 2, @other, 9, 9)",
-                ("@a", Day.AddHours(9)), ("@id", id), ("@other", other));
+            string id = branch.Id.ToString(), second = sameCompanyBranch.Id.ToString(), other = otherCompanyBranch.Id.ToString();
+            Druid("INSERT INTO `pinot-site-counting-data` (ValueDateTime, Type, TypeId, FC01, FC02) VALUES (@a, 2, @id, 6, 2), (@a, 2, @second, 4, 1), (@a, 2, @other, 9, 9)",
+                ("@a", Day.AddHours(9)), ("@id", id), ("@second", second), ("@other", other));
             try
             {
                 string token = HexToken(new AccessToken { UserID = 1, CompanyID = branch.CompanyId, Role = "admin" });
-                var result = Json(Post("DataRetriever/GetBusCountingData", new { Type = 2, TypeIds = new[] { id, other }, TypeCode = new string[0], Metric = new[] { "FC01", "FC02" }, StartDateTime = Day, EndDateTime = Day.AddDays(1), DataInterval = 2, DataIntervalValue = 1 }, token));
-                var row = Assert.Single(result);
-                Assert.Equal(branch.BranchCode, row["BranchCode"].ToString());
+                var result = Json(Post("DataRetriever/GetBusCountingData", new { Type = 2, TypeIds = new[] { id, second, other }, TypeCode = new string[0], Metric = new[] { "FC01", "FC02" }, StartDateTime = Day, EndDateTime = Day.AddDays(1), DataInterval = 2, DataIntervalValue = 1 }, token));
+                Assert.Equal(2, result.Count());
+                var row = result.Single(r => r["BranchCode"].ToString() == branch.BranchCode);
                 Assert.Equal(6, row["ValueIn"].Value<int>());
                 Assert.Equal(2, row["ValueOut"].Value<int>());
+                Assert.Equal(4, result.Single(r => r["BranchCode"].ToString() == sameCompanyBranch.BranchCode)["ValueIn"].Value<int>());
             }
             finally
             {
-                Druid("DELETE FROM `pinot-site-counting-data` WHERE TypeId IN (@id, @other)", ("@id", id), ("@other", other));
-                Delete($"DELETE FROM Ffbranches WHERE Id IN ({branch.Id},{otherCompanyBranch.Id})");
+                Druid("DELETE FROM `pinot-site-counting-data` WHERE TypeId IN (@id, @second, @other)", ("@id", id), ("@second", second), ("@other", other));
+                Delete($"DELETE FROM Ffbranches WHERE Id IN ({branch.Id},{sameCompanyBranch.Id},{otherCompanyBranch.Id})");
             }
         }
 

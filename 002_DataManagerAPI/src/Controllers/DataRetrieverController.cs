@@ -893,7 +893,7 @@ namespace DataManagerAPI.Controllers
             {
                 DataList[x].ForEach(y =>
                 {
-                    BusDataOutput data = outputList.Find(w => w.LocalDateTime == y.ValueDateTime);
+                    BusDataOutput data = outputList.Find(w => w.LocalDateTime == y.ValueDateTime && w.BranchCode == branchidcode[y.TypeId]);
                     int index = outputList.FindIndex(f => f == data);
 
                     if (data.IsNullOrEmpty())
