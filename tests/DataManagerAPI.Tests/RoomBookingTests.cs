@@ -370,7 +370,7 @@ namespace DataManagerAPI.Tests
             Assert.Equal(booking.Id.ToString(), byArea["BookingId"].ToString());
             Assert.Equal(room.Label.CounterSerial, byArea["EslSerial"].ToString());
 
-            JToken byId = Json(Send(HttpMethod.Get, "BookingRoom/GetRoomBookingDetails", room, new { BookingScheduleId = booking.Id.ToString(), IsOccupied = true }));
+            JToken byId = Json(Send(HttpMethod.Get, "BookingRoom/GetRoomBookingDetails?IsOccupied=true&BookingScheduleId=" + booking.Id, room));
             Assert.Equal("IN USE", byId["RoomBookingStatus"].ToString());
             Assert.Equal(room.Label.Serial, byId["EslSerial"].ToString());
             Assert.Equal(booking.BookingStartDateTimeUtc.AddMinutes(45), (DateTime)byId["ScheduleEndDateTimeUTC"]);

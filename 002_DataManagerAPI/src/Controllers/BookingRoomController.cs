@@ -361,7 +361,7 @@ namespace DataManagerAPI.Controllers
         }
 
         [HttpGet]
-        public ReturnRoomBookingObj GetRoomBookingDetails(BookingScheduleVM bookingScheduleObj)
+        public ReturnRoomBookingObj GetRoomBookingDetails([FromQuery] BookingScheduleVM bookingScheduleObj)
         {
             var roomBookingVM = new ReturnRoomBookingObj();
             try

@@ -446,7 +446,7 @@ namespace DataManagerAPI.Controllers
         }
 
         [HttpGet]
-        public ApiResponse GetRoomBookingDetails(BookingScheduleVM bookingScheduleObj)
+        public ApiResponse GetRoomBookingDetails([FromQuery] BookingScheduleVM bookingScheduleObj)
         {
             ApiResponse response = new ApiResponse();
             response.Status = (int)HttpStatusCode.NoContent;
