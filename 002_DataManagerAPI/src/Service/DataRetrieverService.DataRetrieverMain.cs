@@ -88,13 +88,15 @@ namespace DataManagerAPI.Service
                                 "\"query\" : \"SELECT CameraSerial, NearestStationId, TIME_PARSE(LocalDateTime) as LocalDateTime, NearestStationDist FROM " + "\\\"pinot-busgpsprocesseddatanew\\\"" + " WHERE NearestStationId IS NOT NULL AND DATE_TRUNC('day',TIME_PARSE(LocalDateTime)) = TIME_PARSE('" + dateToGenerate.Value.ToString("yyyy-MM-dd") + "')\"\n" +
                                 "}";
 
-                        // If the query fails or returns an empty body, BusGPSDatas stays empty and
-                        // every stop falls back to the ±30 second window around its schedule.
+                        // If the query returns an empty body, BusGPSDatas stays empty and every stop
+                        // falls back to the ±30 second window around its schedule. A failed query
+                        // ends the run with its failed response.
                         ResponseVM rVM = await Utility.QueryDruidAsyc(queryString);
                         if (rVM.IsSuccessful && !string.IsNullOrEmpty(rVM.Message))
                         {
                             BusGPSDatas = JsonConvert.DeserializeObject<List<BusGPSData>>(rVM.Message);
                         }
+                        else if (!rVM.IsSuccessful) return rVM;
 
                         
                         //counting data, have siteID first //#2  Get bus counting data
@@ -102,13 +104,14 @@ namespace DataManagerAPI.Service
                                 "\"query\" : \"SELECT AreaId, BranchId, CompanyId, FC01_1, FC02_1, SO01_1, __time as LocalDateTime FROM " + "\\\"site-area-1m-data\\\"" + " WHERE BranchId IN ('" + string.Join("','", branchIDList) + "') AND IsOperating=TRUE AND OperateDate='" + dateToGenerate.Value.ToString("yyyy-MM-dd") + "'\"\n" +
                                 "}";
 
-                        // Same fallback as the GPS query: on failure BusCountingDatas stays empty,
-                        // so every stop gets a single AreaId "-1" row.
+                        // As with the GPS query: with an empty body BusCountingDatas stays empty, so
+                        // every stop gets a single AreaId "-1" row, and a failed query ends the run.
                         rVM = await Utility.QueryDruidAsyc(queryString);
                         if (rVM.IsSuccessful && !string.IsNullOrEmpty(rVM.Message))
                         {
                             BusCountingDatas = JsonConvert.DeserializeObject<List<BusCountingData>>(rVM.Message);
                         }
+                        else if (!rVM.IsSuccessful) return rVM;
 
                         foreach (BusBusTripLink busTrip in BusBusTripLinksLists)
                         {
@@ -116,8 +119,9 @@ namespace DataManagerAPI.Service
                             string busTripIDInString = busTrip.BusTripId.ToString();
                             IEnumerable<BusTripStationLinks> stationListData = BusTripStationLinksLists.Where(w => w.BusTripId == busTrip.BusTripId);
                             BusSiteIdView busSiteID = BusSiteIdViewLists.Where(w => w.Serial == busTrip.Serial).FirstOrDefault();
-                            // A serial with no site view row has no bus or branch to report under.
-                            if (busSiteID == null) continue;
+                            // A serial with no site view row, or a row with no branch, has no bus or
+                            // branch to report under. A trip with no stop links has no stop to report.
+                            if (busSiteID == null || busSiteID.BranchId == null || !stationListData.Any()) continue;
                             string busRouteID = BusToursLists.Where(w => w.Id == busTrip.BusTripId).FirstOrDefault().BusRouteId.ToString().ToUpper();
                             string serialToGetData = busSiteID.Serial;
 
@@ -288,11 +292,10 @@ namespace DataManagerAPI.Service
                                     MockData2.ArrivalTimeDiscrepancy = Convert.ToInt64((actualArrivingTime.TimeOfDay - busStation.ScheduledStartTime.TimeOfDay).TotalMinutes);
                                     MockData2.FC01_1 = 0;
                                     MockData2.FC02_1 = 0;
-                                    // With no counting rows in the window, the last cumulative
-                                    // value is written as is, not as a difference, and the running
-                                    // value stays unchanged.
-                                    MockData2.SO01_1 = NoAreaCumulativeOccupancyForThisBusTrip;
-                                    NoAreaCumulativeOccupancyForThisBusTrip = MockData2.SO01_1;
+                                    // With no counting rows in the window, the change is 0, so the
+                                    // running value stays unchanged.
+                                    MockData2.SO01_1 = 0;
+                                    NoAreaCumulativeOccupancyForThisBusTrip += MockData2.SO01_1;
                                     AreaLevelBusData.Add(MockData2);
 
                                 }
