@@ -22,8 +22,8 @@ namespace DataManagerAPI.Service
     {
         /// <summary>
         /// Builds one record per stop of each bus trip for branches whose day is done, then
-        /// publishes them all to the "aggregated-bus-counting-data" stream. It always returns true,
-        /// even when a Druid query fails and the GPS or counting data stays empty.
+        /// publishes them all to the "aggregated-bus-counting-data" stream. It returns false, and
+        /// publishes nothing, when a Druid query fails.
         /// </summary>
         public async Task<bool> GetFactData(List<string> serialsUpdatedBusBusTripLink)
         {
@@ -95,6 +95,7 @@ namespace DataManagerAPI.Service
             {
                 busGPSDataList = JsonConvert.DeserializeObject<List<BusGPSData>>(druidBusGPS_results.Message);
             }
+            else if (!druidBusGPS_results.IsSuccessful) return false;
 
             string COUNTINGQUERYSTR = "{\r\n                            \n    \"query\" : \"SELECT BranchId, CompanyId, FC01_1, FC02_1, SO01_1, __time as LocalDateTime FROM \\\"site-area-1m-data\\\" WHERE BranchId IN ('" + string.Join("','", BranchIDToPostProcess) + "') AND IsOperating=TRUE AND AreaId=-1 AND DATE_TRUNC('day',TIME_PARSE(OperateDate)) >= TIME_PARSE('" + processStartDateTime_Inclusive.ToString("yyyy-MM-dd") + "') AND DATE_TRUNC('day',TIME_PARSE(OperateDate)) < TIME_PARSE('" + processEndDateTime_Exclusive.ToString("yyyy-MM-dd") + "')\"\n}";
 
@@ -104,6 +105,7 @@ namespace DataManagerAPI.Service
             {
                 busCountingDatas = JsonConvert.DeserializeObject<List<BusCountingData>>(druidBusCounting_results.Message);
             }
+            else if (!druidBusCounting_results.IsSuccessful) return false;
 
 
             foreach (var busTrip in dbBusBusTripLink_list)
@@ -114,6 +116,8 @@ namespace DataManagerAPI.Service
                 long previousBusTripFinalSO = 0;
 
                 var dbBusTripStationLinks_list = dbBusTripStationLinks_list_02.Where(w => w.BusTripId == busTrip.BusTripId);
+                // A trip with no stop links has no stop to publish (Min and Max below need one).
+                if (!dbBusTripStationLinks_list.Any()) continue;
 
                 var busSiteID = dbBusSiteIdView_list.Where(w => w.Serial == busTrip.Serial).FirstOrDefault();
                 // This throws if the trip link has no matching bus trip. The same applies to
