@@ -382,11 +382,12 @@ namespace DataManagerAPI.Service
                                 Count = allServerBranch_PR07.Where(w => w.CountingAggregationStatus == 0 || w.CountingAggregationStatus == 3 || w.CountingAggregationStatus == 4).Count()
                             }); /// Counting Aggregation Status
 
-                            // The six PR07 counts are not attached to the stored row. Only the
-                            // window start is written.
+                            // The stored row holds the sum of the six PR07 counts, as PR02 and
+                            // PR06 store the sum of theirs.
                             dataVM.Add(new ViewModels.QueryOutput()
                             {
-                                ValueDateTime = Query.ValueDateTime.Start
+                                ValueDateTime = Query.ValueDateTime.Start,
+                                Total = result.Sum(s => s.Count)
                             });
 
                             dataVM.ForEach(p =>
