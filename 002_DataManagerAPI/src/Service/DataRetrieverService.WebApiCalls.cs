@@ -338,8 +338,8 @@ List<DataManagerAPI.ViewModels.BusCountingData> busCountingDatas)
 
         /// <summary>
         /// The method records a device command transaction and posts the ticket-sales data to
-        /// cameras. It blocks on the post and then always reports success, unless something outside
-        /// the inner try blocks throws.
+        /// cameras. It blocks on the post and reports success only when the post answers success and
+        /// its transaction is saved.
         /// </summary>
         private async Task<ResponseVM> HandleStationCountingValuesData(List<BusTicketSalesDatas> busData)
         {
@@ -357,6 +357,7 @@ List<DataManagerAPI.ViewModels.BusCountingData> busCountingDatas)
                 deviceTransaction.InsDate = DateTime.Now;
                 deviceTransaction.InsUser = "System";
                 dbCtx.Add(deviceTransaction);
+                bool posted = false;
 
                 Task.Run(() =>
                 {
@@ -395,6 +396,7 @@ List<DataManagerAPI.ViewModels.BusCountingData> busCountingDatas)
                         deviceTransaction.ResBody = JsonConvert.SerializeObject(new { Data = postTask.Result.Data });
                         deviceTransaction.TryCount += 1;
                         dbCtx.BulkSaveChanges();
+                        posted = postTask.Result.Success;
                     }
                     catch (Exception ex)
                     {
@@ -403,7 +405,7 @@ List<DataManagerAPI.ViewModels.BusCountingData> busCountingDatas)
 
                 }).Wait();
 
-                return await Task.Run(() => { return new ResponseVM(null, true, String.Empty); });
+                return await Task.Run(() => { return new ResponseVM(null, posted, posted ? String.Empty : "Posting to the cameras failed"); });
             }
             catch (Exception exxx)
             {
